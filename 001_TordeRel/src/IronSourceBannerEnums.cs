@@ -1,0 +1,16 @@
+/// <summary>
+/// Values start at 1, so default(IronSourceBannerPosition) is 0 and matches no named member.
+/// </summary>
+public enum IronSourceBannerPosition
+{
+	TOP = 1,
+	BOTTOM = 2
+}
+
+public enum IronSourceBannerSize
+{
+	BANNER = 1,
+	LARGE_BANNER = 2,
+	RECTANGLE_BANNER = 3,
+	TABLET_BANNER = 4
+}

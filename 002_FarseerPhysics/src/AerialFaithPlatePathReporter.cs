@@ -1,0 +1,9 @@
+using TordeRel;
+using UnityEngine;
+
+/// <summary>
+/// Empty component; it adds no behaviour of its own.
+/// </summary>
+public class AerialFaithPlatePathReporter : MonoBehaviour
+{
+}

@@ -1,0 +1,37 @@
+using System.Collections;
+using TordeRel;
+using TordeRel.Coroutines;
+
+/// <summary>
+/// Shows the apply button only while some option entry holds an unapplied change.
+/// </summary>
+public class ApplyOptionsButtonVisibility : Visibility
+{
+    private OptionsViewCreator optionsViewCreator;
+    private CustomCoroutines.CoroutineEx coroutine;
+
+    protected override System.Collections.IEnumerable AwakeEx()
+    {
+        yield return InitializationBehaviour.WaitAll(
+            base.AwakeEx(),
+            GetService(ref optionsViewCreator));
+    }
+
+    protected override void OnServiceChanged()
+    {
+        base.OnServiceChanged();
+
+        // At most one check runs at a time; service changes within the same frame share it.
+        if (coroutine == null)
+            coroutine = StartCoroutine(SetVisibleCheck());
+    }
+
+    IEnumerable SetVisibleCheck()
+    {
+        // The check is delayed so all option entries exist before being asked.
+        yield return null; // wait one frame to be sure to have everything created!
+        SetVisible(optionsViewCreator.SomethingToApply());
+        // Cleared after the check so the next service change can start a new one.
+        coroutine = null;
+    }
+}

@@ -1,0 +1,34 @@
+using TordeRel;
+using UnityEngine;
+
+/// <summary>
+/// Creates one child instance of the prefab when enabled and destroys it with this object.
+/// </summary>
+public class InstantiatePrefab : InitializationBehaviour
+{
+  [SerializeField]
+  private GameObject prefab;
+  private GameObject instance;
+
+  protected override void OnEnableEx()
+  {
+    base.OnEnableEx();
+
+    if (this.prefab != null)
+    {
+      // Each enable creates a new instance; only the most recent one is kept and destroyed.
+      this.instance = GameObjectHelper.Instantiate(this.prefab, this.transform, activationType: ActivationType.Active);
+    }
+  }
+
+  protected override void OnDestroyEx()
+  {
+    base.OnDestroyEx();
+
+    if (this.instance != null)
+    {
+      Object.DestroyImmediate(this.instance);
+      this.instance = null;
+    }
+  }
+}

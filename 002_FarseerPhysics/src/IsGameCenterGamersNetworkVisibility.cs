@@ -1,0 +1,15 @@
+using TordeRel;
+using UnityEngine;
+
+public class IsGameCenterGamersNetworkVisibility : Visibility
+{
+	public bool showOnIOS = true;
+
+	public bool showOnMac = true;
+
+	protected override void OnServiceChanged()
+	{
+		base.OnServiceChanged();
+		SetVisible((PlatformHelper.GetPlatform(Application.platform) == PlatformHelper.Platform.iOS && showOnIOS) || (PlatformHelper.GetPlatform(Application.platform) == PlatformHelper.Platform.MacOSX && showOnMac && SingletonMonoBehaviour<AppStoreLink>.Instance.platform == AppStoreLink.Platform.AppStore));
+	}
+}

@@ -1,0 +1,10 @@
+using TordeRel;
+
+public class IsXBoxLiveGamersNetworkVisibility : Visibility
+{
+	protected override void OnServiceChanged()
+	{
+		base.OnServiceChanged();
+		SetVisible(false);
+	}
+}

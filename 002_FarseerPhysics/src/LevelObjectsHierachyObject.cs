@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker component, also active in edit mode.
+/// </summary>
+[ExecuteInEditMode]
+public class LevelObjectsHierachyObject : MonoBehaviour {
+
+}

@@ -1,0 +1,36 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections;
+using System.Collections.Generic;
+
+using TordeRel;
+
+public class LevelSign : InitializationBehaviour {
+	[Range(0,10)]
+	public int id;
+	/// <summary>
+	/// Color takes components in 0 to 1, so values like 200 are clamped to full intensity on
+	/// display.
+	/// </summary>
+	public Color offColor = new Color(200f, 206f, 207f, 80f);
+	public Color onColor = new Color(200f, 206f, 207f, 255f);
+
+	PortalLevelSigns pls;
+	Image img;
+
+	protected override IEnumerable AwakeEx() {
+		yield return WaitAll (base.AwakeEx (), GetService (ref pls));
+		img = GetComponent<Image> ();
+	}
+	protected override void OnServiceChanged() {
+		base.OnServiceChanged ();
+		PortalSigns.LevelSign ls = pls.GetSign (id);
+
+		// Signs without data leave the image's sprite and color unchanged.
+		if (ls == null || ls.sign == null) {
+			return;
+		}
+		img.sprite = ls.sign.sprite;
+		img.color = ls.on ? onColor : offColor;
+	}
+}

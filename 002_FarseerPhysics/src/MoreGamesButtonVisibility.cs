@@ -1,0 +1,10 @@
+using TordeRel;
+
+public class MoreGamesButtonVisibility : Visibility
+{
+    private void Update()
+    {
+        // Forced visible every frame, which overrides any other visibility change.
+        SetVisible(true);
+    }
+}

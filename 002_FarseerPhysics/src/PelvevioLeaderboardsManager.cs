@@ -1,0 +1,10 @@
+using TordeRel;
+using TordeRel.GamersNetwork;
+using TordeRel.SaveLoadManager;
+using UnityEngine;
+/// <summary>
+/// This class has no members.
+/// </summary>
+public class PelvevioLeaderboardsManager : InitializationBehaviour
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+#if UNITY_EDITOR
+using UnityEditor;
+#endif
+
+[ExecuteInEditMode]
+public class Portal2DVisualPrefabMapping : MonoBehaviour
+{}

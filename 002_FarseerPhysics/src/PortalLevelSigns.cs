@@ -1,0 +1,48 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using TordeRel;
+
+public class PortalLevelSigns : InitializationBehaviour {
+
+	IBinding<LevelTargetInfo> selectedLevelBinding;
+	PortalSigns portalSigns;
+
+	PortalSigns.LevelSign[] _levelSigns;
+
+	/// <summary>
+	/// Loaded lazily on first read and reloaded whenever the selected level changes.
+	/// </summary>
+	public PortalSigns.LevelSign[] levelSigns {
+		get {
+			if (_levelSigns == null) {
+				_levelSigns = portalSigns.GetLevelSigns (selectedLevelBinding.Data.name);
+			}
+			return _levelSigns;
+		}
+	}
+
+	/// <summary>
+	/// id must be inside the level's sign array or this throws; null when no level is selected.
+	/// </summary>
+	public PortalSigns.LevelSign GetSign(int id) {
+		if (selectedLevelBinding.Data != null) {
+			return levelSigns[id];
+		}
+		return null;
+	}
+
+	protected override IEnumerable AwakeEx()
+	{
+		yield return WaitAll(base.AwakeEx(), GetService(ref selectedLevelBinding), GetService(ref portalSigns));       
+	}
+
+	protected override void OnServiceChanged()
+	{
+		base.OnServiceChanged();
+
+		if (HasChanged (selectedLevelBinding)) {
+			_levelSigns = portalSigns.GetLevelSigns (selectedLevelBinding.Data.name);
+		}
+	}
+}

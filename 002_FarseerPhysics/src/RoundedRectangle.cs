@@ -1,0 +1,9 @@
+using TordeRel;
+
+
+/// <summary>
+/// Holds no logic; only the base initialization applies.
+/// </summary>
+public class RoundedRectangle : InitializationBehaviour
+{
+}

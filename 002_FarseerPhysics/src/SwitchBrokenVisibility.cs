@@ -1,0 +1,27 @@
+using TordeRel;
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// Shows this marker only while the switch found through the service lookup reports itself broken.
+/// </summary>
+public class SwitchBrokenVisibility : Visibility
+{
+	private Switch hierachySwitch;
+
+	protected override IEnumerable AwakeEx()
+	{
+		yield return InitializationBehaviour.WaitAll(base.AwakeEx(), GetService(ref hierachySwitch));
+		SetVisible(hierachySwitch.IsSwitchBroken());
+	}
+
+	protected override void OnServiceChanged()
+	{
+		base.OnServiceChanged();
+		// Re-reads the state only when the looked-up switch instance has been replaced.
+		if (HasChanged(hierachySwitch))
+		{
+			SetVisible(hierachySwitch.IsSwitchBroken());
+		}
+	}
+}
