@@ -88,7 +88,7 @@ public static partial class PortalExtensions {
 
 	//return -1 for flipped and 1 for not flipped
 	//flips Z on 0
-	public static float ZFlipValue(this Transform transform){
+	public static float ZFlipValue(this UnityEngine.Transform transform){
 		// Compares the transform's local forward with world forward: a negative dot product means
 		// the Z axis is flipped. Exactly perpendicular (dot 0) counts as not flipped.
 		return Vector3.Dot(transform.rotation * new Vector3(0,0,1),Vector3.forward) < 0 ? -1:1;

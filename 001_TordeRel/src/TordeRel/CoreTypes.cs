@@ -55,6 +55,7 @@ namespace TordeRel
 		CoroutineEx CoroutineAwakeEx { get; set; }
 		void OnEnableEx();
 		void OnDisableEx();
+		void WhenFinished(Action<IYield> action);
 	}
 
 	public interface INamedServiceProvider

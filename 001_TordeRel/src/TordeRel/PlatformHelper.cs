@@ -25,7 +25,11 @@ namespace TordeRel
             XBoxOne,
             PS4,
             Vita,
-            Switch
+            Switch,
+
+            Amazon,
+            TVOS_AppleTV,
+            TVOS_AppleWatch
         }
 
         #endregion Enums

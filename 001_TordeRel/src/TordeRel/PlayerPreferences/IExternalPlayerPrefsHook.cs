@@ -1,12 +1,15 @@
-namespace TordeRel.PlayerPreferences
+namespace TordeRel
 {
-	public interface IExternalPlayerPrefsHook<T>
+	public static partial class PlayerPreferences
 	{
-		/// <summary>
-		/// Try-get style: returns a bool, and the value comes back in an out parameter.
-		/// </summary>
-		bool GetValue(string key, out T value);
-		void SetValue(string key, T value);
-		bool hasKey(string key);
+		public interface IExternalPlayerPrefsHook<T>
+		{
+			/// <summary>
+			/// Try-get style: returns a bool, and the value comes back in an out parameter.
+			/// </summary>
+			bool GetValue(string key, out T value);
+			void SetValue(string key, T value);
+			bool hasKey(string key);
+		}
 	}
 }

@@ -24,7 +24,9 @@ namespace TordeRel.Coroutines.CustomCoroutines
 		None,
 		Auto,
 		Mine,
-		Theirs
+		Theirs,
+		Force,
+		Sequential
 	}
 
 	/// <summary>

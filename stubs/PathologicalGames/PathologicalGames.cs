@@ -1,0 +1,7 @@
+// Stand-in for the PoolManager library's namespace (PathologicalGames), which the code imports and uses nothing from.
+namespace PathologicalGames
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
