@@ -21,24 +21,4 @@ public static class EnumerableHelper
 		return list[UnityEngine.Random.Range(0, list.Count)];
 	}
 
-	// Sorts in place and keeps the order of elements that compare equal.
-	public static void StableBubbleSort<T>(this List<T> list, Func<T, T, int> comparer)
-	{
-		for (int end = list.Count - 1; end > 0; end--)
-		{
-			bool swapped = false;
-			for (int i = 0; i < end; i++)
-			{
-				if (comparer(list[i], list[i + 1]) > 0)
-				{
-					var tmp = list[i];
-					list[i] = list[i + 1];
-					list[i + 1] = tmp;
-					swapped = true;
-				}
-			}
-			if (!swapped)
-				return;
-		}
-	}
 }

@@ -12,7 +12,7 @@ public class AAOptionEntry : AOptionEntry
 
     public TMP_Dropdown selectable;
 
-    [CheatGui.CheatGuiDisplayable(true, true)]
+    [TordeRel.CheatGui.CheatGuiDisplayable(true, true)]
     public bool SomethingToApply_
     {
         get { return SomethingToApply(); }

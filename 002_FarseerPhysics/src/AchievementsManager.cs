@@ -1,6 +1,5 @@
 using TordeRel;
 using TordeRel.GamersNetwork;
-using TordeRel.SaveLoadManager;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

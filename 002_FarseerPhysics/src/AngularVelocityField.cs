@@ -1,6 +1,5 @@
 using System.Collections;
 using TordeRel;
-using Farseer.Xna.Framework;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,6 +1,6 @@
 using System.Collections;
 using TordeRel;
-using TordeRel.Coroutines;
+using CustomCoroutines = TordeRel.Coroutines.CustomCoroutines;
 
 /// <summary>
 /// Shows the apply button only while some option entry holds an unapplied change.

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using TordeRel;
-using TordeRel.Coroutines;
+using CustomCoroutines = TordeRel.Coroutines.CustomCoroutines;
 using UnityEngine;
 
 public class AssetBundleContainer : SyncInitializationBehaviour

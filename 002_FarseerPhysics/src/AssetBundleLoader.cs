@@ -135,7 +135,7 @@ public class AssetBundleLoader : SyncInitializationBehaviour {
 
 		// Sync ends only when every registered bundle is synced or has failed, so a failed bundle
 		// does not block startup.
-		while(bundles.Exists(x => x.SyncState != SyncState.IsSynced && x.SyncState != SyncState.Failed)) {
+		while(bundles.Exists(x => x.SyncState != SyncState.Done && x.SyncState != SyncState.Error)) {
 			yield return null;
 		}
 	}

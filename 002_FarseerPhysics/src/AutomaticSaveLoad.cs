@@ -148,11 +148,11 @@ public class AutomaticBridgeSavegameSaver : LevelStateListeningInitializationBeh
         base.OnLevelFinished();
 		switch (LevelController.instance.currentDifficulty)
 		{
-		case SerializedLevel.Mode.Normal:
+		case SerializedLevel.Mode.NORMAL:
 			// Finished bridges go to a fixed slot for each difficulty; other modes are not saved.
 			selectedLevelBinding.Data.SaveBridge(bridgeController.GetStoredBridgeForSerialization(), "slot5");
 			break;
-		case SerializedLevel.Mode.Hard:
+		case SerializedLevel.Mode.HARD:
 			selectedLevelBinding.Data.SaveBridge(bridgeController.GetStoredBridgeForSerialization(), "slot6");
 			break;
 		default:

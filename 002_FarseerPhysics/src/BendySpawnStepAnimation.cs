@@ -40,7 +40,7 @@ public class BendySpawnStepAnimation : InitializationBehaviour
 		base.OnServiceChanged();
 		if (HasChanged(selectedLevelBinding))
 		{
-			carCount = selectedLevelBinding.Data.GetConfiguration(SerializedLevel.Mode.Outgame).carCount;
+			carCount = selectedLevelBinding.Data.GetConfiguration(SerializedLevel.Mode.NORMAL).carCount;
 		}
 	}
 

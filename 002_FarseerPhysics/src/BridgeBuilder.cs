@@ -134,7 +134,7 @@ public class BridgeBuilder : LevelStateListeningInitializationBehaviour, CalraFe
 	protected override void OnLevelStateStart(LS lastState, LS state)
 	{
 		base.OnLevelStateStart(lastState, state);
-		// Only entering Build restores the material; Drive and Simulate clear it to Simple in
+		// Only entering Build restores the material; Drive and Simulate clear it to NONE in
 		// OnLevelStateReset.
 		if (state == LS.Build)
 		{
@@ -267,19 +267,19 @@ public class BridgeBuilder : LevelStateListeningInitializationBehaviour, CalraFe
 	
 	public void SwapCurrentBuildType()
 	{
-		// Simple is only set while simulating or driving, so swapping from it goes to Steel like
+		// NONE is only set while simulating or driving, so swapping from it goes to Steel like
 		// from cable.
 		switch (currentBridgeLinkType)
 		{
-			case BridgeLinkType.Simple:
-			case BridgeLinkType.Bungee:
+			case BridgeLinkType.NONE:
+			case BridgeLinkType.Cable:
 				if (tutActionNotificator.steelEnabled) {
 					SetCurrentBuildType(BridgeLinkType.Steel);
 				}
 				break;
 			case BridgeLinkType.Steel:
 				if (tutActionNotificator.cableEnabled) {
-					SetCurrentBuildType(BridgeLinkType.Bungee);
+					SetCurrentBuildType(BridgeLinkType.Cable);
 				}
 				break;
 		}
@@ -310,12 +310,12 @@ public class BridgeBuilder : LevelStateListeningInitializationBehaviour, CalraFe
 	{
 		var bridgeLinkType = GetCurrentBuildType();
 
-		// Keeping Simple here would make RestoreMaterialSelection restore Simple instead of a real
+		// Keeping NONE here would make RestoreMaterialSelection restore NONE instead of a real
 		// material.
-		if (bridgeLinkType != BridgeLinkType.Simple) // don't set Simple, it would make no sense
+		if (bridgeLinkType != BridgeLinkType.NONE) // don't set NONE, it would make no sense
 		{
 			previousBridgeLinkType = bridgeLinkType;
-			SetCurrentBuildType(BridgeLinkType.Simple);
+			SetCurrentBuildType(BridgeLinkType.NONE);
 		}
 	}
 	
@@ -387,7 +387,7 @@ public class BridgeBuilder : LevelStateListeningInitializationBehaviour, CalraFe
 		// Previous preview elements are destroyed first, so each update rebuilds the preview from
 		// scratch.
 		_RemoveAllBuildingUIElements();
-		bridgeController.FireBridgeChangedEvent();
+		bridgeController.FireBridgeChangedEvent(false);
 
 		if (_state != State.Building) {
 			return;
@@ -417,7 +417,7 @@ public class BridgeBuilder : LevelStateListeningInitializationBehaviour, CalraFe
 
 			validBuildingPos = _IsValidBuildingPos();
 
-			BuildTrackMode buildTrackMode = BuildTrackMode.None;
+			BuildTrackMode buildTrackMode = BuildTrackMode.auto;
 
 			// add building bridge
 			using (Initializer.Lock())
@@ -448,7 +448,7 @@ public class BridgeBuilder : LevelStateListeningInitializationBehaviour, CalraFe
 				}
 			}
 
-			bridgeController.FireBridgeChangedEvent();
+			bridgeController.FireBridgeChangedEvent(false);
 		}
 		SetChanged();
 	}
@@ -483,7 +483,7 @@ public class BridgeBuilder : LevelStateListeningInitializationBehaviour, CalraFe
 				if (buildingResult == BuildingResult.Ok)
 				{
 					// finish building link
-					BuildTrackMode buildTrackMode = BuildTrackMode.None;
+					BuildTrackMode buildTrackMode = BuildTrackMode.auto;
 
 					// The main link and all struttings share one undo group, so one undo removes
 					// them together.
@@ -522,7 +522,7 @@ public class BridgeBuilder : LevelStateListeningInitializationBehaviour, CalraFe
 								currentBridgeLinkType,
 								buildMeta.buildingEndPosition_PC,
 								joint.GetCurrentPos(),
-								BuildTrackMode.Tiling,
+								BuildTrackMode.auto,
 								false,
 								true,
 								false,
@@ -530,7 +530,7 @@ public class BridgeBuilder : LevelStateListeningInitializationBehaviour, CalraFe
 						}
 					}
 					
-					bridgeController.FireBridgeChangedEvent();
+					bridgeController.FireBridgeChangedEvent(false);
 					
 					bridgeController.EndUndoGroup();
 					
@@ -550,7 +550,7 @@ public class BridgeBuilder : LevelStateListeningInitializationBehaviour, CalraFe
 				}
 			}
 			
-			bridgeController.FireBridgeChangedEvent();
+			bridgeController.FireBridgeChangedEvent(false);
 
 			// Infinity marks the previous end position as unset, so no later comparison can match
 			// it.
@@ -635,7 +635,7 @@ public class BridgeBuilder : LevelStateListeningInitializationBehaviour, CalraFe
 			return;
 		}
 		
-		var allJoint = bridgeController._GetJointList();
+		var allJoint = bridgeController._GetJointList(false);
 		// The start joint and its direct neighbours are excluded since a link to them exists
 		// already.
 		var linkedJoints = new List<BridgeJoint>();
@@ -695,7 +695,7 @@ public class BridgeBuilder : LevelStateListeningInitializationBehaviour, CalraFe
 				if (screenPosition != null) {
 					bridgeController.RemoveElementWithChangeNotification(removableElement, screenPosition);
 				} else {
-					bridgeController.RemoveElementWithChangeNotification(removableElement);
+					bridgeController.RemoveElementWithChangeNotification(removableElement, null);
 				}
 				AudioController.Play("BuildRemove");
 			}
@@ -861,7 +861,7 @@ public class BridgeBuilder : LevelStateListeningInitializationBehaviour, CalraFe
 	public void OnKeyboardAxisInputAsButton (string key, CalraFen.ButtonPressState state)
 	{
 		// Undo triggers on key release and is blocked while the simulation runs.
-		if (state == CalraFen.ButtonPressState.Up 
+		if (state == CalraFen.ButtonPressState.Released 
 		&& !bridgeController.isSimulationRunning 
 		&& key.Equals("Undo"))
 			bridgeController.UndoLastConstructionStep();

@@ -53,6 +53,6 @@ public class BridgeConstructionStep
 
     private void _AddLink()
     {
-        bridgeController.AddLink(linkType, posFrom, posTo, isTrack);
+        bridgeController.AddLink(linkType, posFrom, posTo, isTrack, false, false, false);
     }
 }

@@ -805,7 +805,7 @@ public class BridgeController : SingletonInitializationBehaviour<BridgeControlle
 
     public void InstantiateJointSnapEffect(Vector2 gridAlignedPlanePosition)
     {
-        GameObjectHelper.Instantiate (this.jointSnapEffect, null, PlaneToWorldCoord(gridAlignedPlanePosition), null, null, null, ActivationType.Active);
+        GameObjectHelper.Instantiate (this.jointSnapEffect, null, PlaneToWorldCoord(gridAlignedPlanePosition), null, null, null, ActivationType.AlwaysActivate);
     }
 
     public void RegisterJoint(BridgeJoint joint)

@@ -262,11 +262,11 @@ public class BridgeLink : BridgeConstructionElement {
         this.InitElement();
         
         this.IsBuildingUIElement = isBuildingUI;
-        // Wood_1 is always replaced by Steel_2 here, so the Wood_1 branch in GetCosts is only
+        // Wood is always replaced by Steel here, so the Wood branch in GetCosts is only
         // reached if LinkType is set some other way.
-        if (type == BridgeLinkType.Wood_1) {
+        if (type == BridgeLinkType.Wood) {
             UnityEngine.Debug.Log("Found Wood tile!", this);
-            type = BridgeLinkType.Steel_2;
+            type = BridgeLinkType.Steel;
         }
         this.LinkType = type;
         this.isBatchable = _GetIsBatchable();
@@ -290,7 +290,7 @@ public class BridgeLink : BridgeConstructionElement {
 
         this.bridgeController.RegisterLink( this );
 
-        this.IsTrack = trackMode == BuildTrackMode.ON;
+        this.IsTrack = trackMode == BuildTrackMode.yes;
 
         if ( isBuildingUI ) {
             this.isValid = !setInvalid;
@@ -371,7 +371,7 @@ public class BridgeLink : BridgeConstructionElement {
             linkType = LinkType,
             posFrom = this.GetJoint( 0 ).GetOriginalPos(),
             posTo = this.GetJoint( 1 ).GetOriginalPos(),
-            isTrack = IsTrack ? BuildTrackMode.ON : BuildTrackMode.OFF
+            isTrack = IsTrack ? BuildTrackMode.yes : BuildTrackMode.no
         };
         return linkSaveData;
     }
@@ -925,7 +925,7 @@ public class BridgeLink : BridgeConstructionElement {
         var lengthVector = this.GetLengthVector();
         var length = lengthVector.magnitude;
         if( length == 0 ) {
-            if( LinkType != BridgeLinkType.Cable_3 ) {
+            if( LinkType != BridgeLinkType.Cable ) {
                 Debug.LogError("Link with length 0");
             }
             return Vector2.zero;
@@ -980,13 +980,13 @@ public class BridgeLink : BridgeConstructionElement {
 
         float concreteCosts = 0.0f;
         switch( this.LinkType ) {
-            case BridgeLinkType.Wood_1:
+            case BridgeLinkType.Wood:
                 concreteCosts = this.bridgeController.Wood_Costs;
                 break;
-            case BridgeLinkType.Steel_2:
+            case BridgeLinkType.Steel:
                 concreteCosts = this.bridgeController.Steel_Costs;
                 break;
-            case BridgeLinkType.Cable_3:
+            case BridgeLinkType.Cable:
                 concreteCosts = this.bridgeController.Cable_Costs;
                 break;
         }

@@ -126,7 +126,7 @@ public class BridgeLinkColor : LevelStateListeningInitializationBehaviour
 
         lastBreakFactorColor = (lastBreakFactorColor * breakTime + targetBreakFactor) / (breakTime + 1f);
         color = GetStressColor();
-        if (bridgeLinkType == BridgeLinkType.Parable)
+        if (bridgeLinkType == BridgeLinkType.Cable)
         {
             // For parabola beams, green and blue carry shape data rather than stress tint.
             color.g = bridgeLink.ComputeParabolaStrength() * 2f / 10f;
@@ -155,7 +155,7 @@ public class BridgeLinkColor : LevelStateListeningInitializationBehaviour
 
         for (int i = 0; i < vertices.Count; i++)
         {
-            if (bridgeLinkType == BridgeLinkType.Parable)
+            if (bridgeLinkType == BridgeLinkType.Cable)
             {
                 // Parabola beams store each vertex's negated x in blue, which replaces the
                 // per-beam blue value set before.

@@ -35,7 +35,7 @@ public class BridgeLinkToggler : InitializationBehaviour
     private void InputActions_OnClick1(Vector2 downPosition, Vector2 upPosition, int index)
     {
         // Only the primary click from a touch pointer toggles here.
-        if (index != 0 || SingletonInitializationBehaviour<PointerTypeManager>.instance.lastPointerType != PointerType.Touch)
+        if (index != 0 || SingletonInitializationBehaviour<PointerTypeManager>.instance.lastPointerType != PointerTypeManager.PointerType.TOUCH)
             return;
 
         // Refreshes the snapped element under the cursor so Toggle acts on what was just tapped.
@@ -58,8 +58,8 @@ public class BridgeLinkToggler : InitializationBehaviour
 
         BridgeLink link = elem as BridgeLink;
 
-        // Only standard and reinforced beams can switch between road and plain beam.
-        if (link.LinkType != BridgeLinkType.Standard && link.LinkType != BridgeLinkType.Reinforced)
+        // Only wood and steel beams can switch between road and plain beam.
+        if (link.LinkType != BridgeLinkType.Wood && link.LinkType != BridgeLinkType.Steel)
             return;
 
         // The kind and both joint positions are copied first, since the beam is removed before its
@@ -68,12 +68,12 @@ public class BridgeLinkToggler : InitializationBehaviour
         Vector2 tmp_posA = link.GetJointPosition(BF.A);
         Vector2 tmp_posB = link.GetJointPosition(BF.B);
         // A road beam turns into a plain beam and a plain beam into a road beam.
-        BuildTrackMode tmp_trackMode = BuildTrackMode.NoForce;
+        BuildTrackMode tmp_trackMode = BuildTrackMode.no;
         string sound = "TrackToggleOff";
 
         if (!link.IsTrack)
         {
-            tmp_trackMode = BuildTrackMode.DefaultTrack;
+            tmp_trackMode = BuildTrackMode.yes;
             sound = "TrackToggleOn";
         }
 
@@ -98,7 +98,7 @@ public class BridgeLinkToggler : InitializationBehaviour
         );
 
         bridgeController.EndUndoGroup();
-        bridgeController.FireBridgeChangedEvent();
+        bridgeController.FireBridgeChangedEvent(false);
 
         if (TrackToggled != null)
             TrackToggled();

@@ -29,9 +29,9 @@ public class BridgeSavegameUpdaterV1_2_V1_3
 			{
 				TypeModel typeModel = new BridgeConstructorSerializer();
 				// The header is read only to move the stream past it. Its contents are discarded.
-				typeModel.DeserializeWithLengthPrefix(memoryStream, null, typeof(BridgeSaveDataHeader), PrefixStyle.Base128, 0);
+				typeModel.DeserializeWithLengthPrefix(memoryStream, null, typeof(BridgeSaveDataHeader), PrefixStyle.Fixed32, 0);
 
-				BridgeSaveData_V1_2 bridgeSaveData = (BridgeSaveData_V1_2)typeModel.DeserializeWithLengthPrefix(memoryStream, null, typeof(BridgeSaveData_V1_2), PrefixStyle.Base128, 0);
+				BridgeSaveData_V1_2 bridgeSaveData = (BridgeSaveData_V1_2)typeModel.DeserializeWithLengthPrefix(memoryStream, null, typeof(BridgeSaveData_V1_2), PrefixStyle.Fixed32, 0);
 				bridgeData = new BridgeSaveData();
 				bridgeData.links = new List<BridgeLinkSaveData>();
 				for (int i = 0; i < bridgeSaveData.links.Count; i++)

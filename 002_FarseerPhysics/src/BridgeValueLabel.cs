@@ -1,4 +1,4 @@
-using DalneviaProtoModel;
+using BridgeConstructorModel;
 using UnityEngine;
 using TordeRel;
 using System.Collections;

@@ -58,8 +58,8 @@ public abstract class CSButton : InitializationBehaviour
         if (!listenOnButtonEvent)
             return;
 
-        // Only the Down state counts, so one press clicks once.
-        if (bt == buttonEvent && state == CalraFen.ButtonPressState.Down)
+        // Only the Pressed state counts, so one press clicks once.
+        if (bt == buttonEvent && state == CalraFen.ButtonPressState.Pressed)
         {
             _OnClicked();
         }

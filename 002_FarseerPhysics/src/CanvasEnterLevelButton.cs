@@ -32,6 +32,6 @@ public class CanvasEnterLevelButton : CSButton
 
         // Entering goes through the quick loading scene only after both package and level are
         // unlocked.
-        SingletonInitializationBehaviour<SceneFader>.instance.LoadScene("QuickLoadingScene");
+        SingletonInitializationBehaviour<SceneFader>.instance.LoadScene("QuickLoadingScene", true);
     }
 }

@@ -23,7 +23,7 @@ public class CheatBridgesLoader : InitializationBehaviour
     }
 
     [CheatGuiCustomContent]
-    CheatGui.Cursor ListBridges(CheatGui.Cursor cursor)
+    TordeRel.CheatGui.Cursor ListBridges(TordeRel.CheatGui.Cursor cursor)
     {
         // Found lazily, since the Bridges object may not exist when this wakes.
         if (bridges == null)

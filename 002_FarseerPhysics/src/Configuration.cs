@@ -176,6 +176,8 @@ public class Configuration : SingletonInitializationBehaviour<Configuration>
         {
           using (CsvReader csvReader = new CsvReader(bufferedReader))
           {
+            csvReader.Read();
+            csvReader.ReadHeader();
             while (csvReader.Read())
             {
               readLine.Invoke(csvReader);

@@ -1,6 +1,5 @@
 using TordeRel;
 using UnityEngine;
-using TordeRel.Extensions;
 
 /// <summary>
 /// Removes its object whenever the level state resets.

@@ -102,9 +102,8 @@ public class DetectScreenBasedUIScale : InitializationBehaviour
 				ScaleFactorVisual = 1.0f;
 				break;
 			}
-			case PlatformHelper.Platform.Web:
-			case PlatformHelper.Platform.WindowsStandalone:
-			case PlatformHelper.Platform.MacStandalone:
+			case PlatformHelper.Platform.Windows:
+			case PlatformHelper.Platform.Mac:
 			{
 				ScaleFactorText = scaleStandaloneText;
 				ScaleFactorVisual = scaleStandaloneVisuals;
@@ -112,15 +111,15 @@ public class DetectScreenBasedUIScale : InitializationBehaviour
 			}
 
 			case PlatformHelper.Platform.PS4:
-			case PlatformHelper.Platform.XboxOne:
+			case PlatformHelper.Platform.XBoxOne:
 			{
 				ScaleFactorText = scaleTVConsolesText;
 				ScaleFactorVisual = scaleTVConsolesVisual;
 				break;
 			}
 
-			case  PlatformHelper.Platform.IOS:
-			case PlatformHelper.Platform.IOSTV:
+			case  PlatformHelper.Platform.Ios:
+			case PlatformHelper.Platform.TVOS_AppleTV:
 			case PlatformHelper.Platform.Amazon:
 				{
 					if (sizeCM == 0.0f)

@@ -7,6 +7,6 @@ public class DriveToBuildModeInterstitialAdButton : CSButton
 {
     protected override void OnClicked()
     {
-        AdProvider.ShowFullscreenAd(AdLocation.BuildModeFromLevelStart);
+        AdProvider.ShowFullscreenAd(AdLocation.Custom1);
     }
 }

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.Dynamics.Contacts;
-using V3toV2;
 using TordeRel;
 using TordeRel.Math;
 
@@ -36,11 +35,11 @@ public class EnergyPelletCollider : MonoBehaviour {
 
 	void FarseerRigidbody_OnCollision(FarseerPhysics.Dynamics.Fixture fixtureA, FarseerPhysics.Dynamics.Fixture fixtureB, FarseerPhysics.Dynamics.Contacts.Contact contact, ref FarseerPhysics.Dynamics.ReturnBool enabled) {
 		GameObject collGameObject = (fixtureB.UserData as FarseerCollider).gameObject;
-		// Only structure links break; other link types on this layer fall through to the bounce
+		// Only steel links break; other link types on this layer fall through to the bounce
 		// code.
 		if (collGameObject.layer == LayerMask.NameToLayer ("Intact_Link_Track")) {
 			BridgeLink bridgeLink = collGameObject.gameObject.GetComponent<BridgeLink> ();
-			if (bridgeLink.LinkType == BridgeLinkType.Structure) {
+			if (bridgeLink.LinkType == BridgeLinkType.Steel) {
 				bridgeLink.Break ();
 				enabled.value = false;
 				return;
@@ -58,7 +57,7 @@ public class EnergyPelletCollider : MonoBehaviour {
 						if (!portal2DEntityParent.isDestroyed) {
 							Portal2DEntityDestructionMeta destructionMeta = new Portal2DEntityDestructionMeta ();
 							destructionMeta.reason = Portal2DEntityDestructionMeta.DestructionReason.HitByPellet;
-							destructionMeta.hitPoint = contact.GetContactPoint ();
+							destructionMeta.hitPoint = contact.GetContactPoint (0);
 							destructionMeta.launchImpulse = farseerRigidbody.velocity;
 							portal2DEntityParent.DestroyEntity (destructionMeta);
 						}
@@ -71,7 +70,7 @@ public class EnergyPelletCollider : MonoBehaviour {
 
 		Vector2 pos = farseerRigidbody.position;
 		// if we hit something we must check what is was ;)
-		Vector2 point = contact.GetContactPoint();
+		Vector2 point = contact.GetContactPoint(0);
 		// Restricts the following raycasts to the fixture just hit, through RayCastPredicate.
 		tmpCollFixture = fixtureB;
 		normals.Clear ();
@@ -121,7 +120,7 @@ public class EnergyPelletCollider : MonoBehaviour {
 
 			// The bounce is queued rather than applied, since EnergyPellet sets it on its next
 			// fixed step.
-			energyPellet.directionChange = Vector3.Reflect (energyPellet.worldMoveDirection, reflectNormal).ToV2 ();
+			energyPellet.directionChange = Vector3.Reflect (energyPellet.worldMoveDirection, reflectNormal).XY ();
 			AudioController.Play ("PelletObjectCollision", point);
 		}
 	}

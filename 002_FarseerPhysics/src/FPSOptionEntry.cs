@@ -11,7 +11,7 @@ public class FPSOptionEntry : AOptionEntry
 
     public TMP_Dropdown selectable;
 
-    [CheatGui.CheatGuiDisplayable(true, true)]
+    [TordeRel.CheatGui.CheatGuiDisplayable(true, true)]
     public bool SomethingToApply_
     {
         get { return SomethingToApply(); }

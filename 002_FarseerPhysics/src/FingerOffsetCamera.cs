@@ -1,7 +1,7 @@
 using TordeRel;
 using System.Collections;
 using UnityEngine;
-using static TordeRel.Coroutines.CustomCoroutines;
+using TordeRel.Coroutines.CustomCoroutines;
 
 public class FingerOffsetCamera : InitializationBehaviour {
     private CoroutineEx _moveCameraCoroutine;

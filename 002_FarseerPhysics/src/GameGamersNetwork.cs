@@ -34,13 +34,13 @@ public class GameGamersNetwork : GamersNetwork
 		if (implementation != null)
 		{
 			AddImplementation(implementation);
-			return GamersNetworkError.Ok;
+			return GamersNetworkError.Success;
 		}
 		else
 		{
 			Debug.LogError("Implementation not found on game object!");
 
-			return GamersNetworkError.ImplementationNotFound;
+			return GamersNetworkError.NotAvailable;
 		}
 	}
 }

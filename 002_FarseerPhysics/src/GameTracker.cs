@@ -92,7 +92,7 @@ public class GameTracker : InitializationBehaviour {
         purchaser.IAPPackagePurchased += TrackIapPackagePurchased;
 
         if (Application.platform == RuntimePlatform.IPhonePlayer) {
-            LogHook.AddExcludeFilter("An invalid object handle was used.", forwardToErrorHandler: true);
+            LogHook.AddExcludeFilter("An invalid object handle was used.", logOnce: true);
         }
 
         // Events are only sent once the tracker singleton reports it is initialized; this waits

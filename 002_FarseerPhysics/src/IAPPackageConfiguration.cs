@@ -23,7 +23,7 @@ public class IAPPackageConfiguration
         string currencyCode = "D";
         string formattedPrice = currencyCode + " " + realCost;
         cost = new RealMoney(realCost, formattedPrice, currencyCode);
-        csvReader.SafeTryGetField("Amount", ref amount);
+        csvReader.SafeTryGetField("Amount", out amount);
         csvReader.SafeTryGetEnum("Type", out iapPackageType);
         // Post-increment stores the current count and advances the caller's counter for the next
         // row.

@@ -42,7 +42,7 @@ public class IngameBendyEscapeAnimator : MonoBehaviour
 
 	private void OnEnable()
 	{
-		base.transform.SetChildrenActive(active: true);
+		base.transform.SetChildrenActive(isActive: true);
 	}
 
 	public void Register()
@@ -66,7 +66,7 @@ public class IngameBendyEscapeAnimator : MonoBehaviour
 		// added on every Register call.
 		if (!hasJumped)
 		{
-			base.transform.SetChildrenActive(active: true);
+			base.transform.SetChildrenActive(isActive: true);
 			_animator = bendyRoot.gameObject.GetComponent<Animator>();
 			_animator.SetBool("escape", value: false);
 			vehicleBendies.BendyTriggerCollided += OnBendyTriggerCollided;
@@ -117,7 +117,7 @@ public class IngameBendyEscapeAnimator : MonoBehaviour
 	/// </summary>
 	public void JumpedOnOtherInstance()
 	{
-		base.transform.SetChildrenActive(active: false);
+		base.transform.SetChildrenActive(isActive: false);
 		hasJumped = true;
 		if (entityParent != null)
 		{

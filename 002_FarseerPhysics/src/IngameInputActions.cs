@@ -4,8 +4,6 @@ using System.Collections;
 using CalraFen;
 using TordeRel;
 
-using CalraFen.Binding;
-
 using OldFingerGestures;
 
 
@@ -527,21 +525,21 @@ public class IngameInputActions : PortalInputActions
         switch (button)
         {
             case ButtonEvent.A:
-                if (state == ButtonPressState.Down)
+                if (state == ButtonPressState.Pressed)
                 {
                     if (!CheckPositionBlocked())
                         ClickDown(0, true);
                 }
-                else if (state == ButtonPressState.Up)
+                else if (state == ButtonPressState.Released)
                     ClickUp(0);
                 break;
             case ButtonEvent.B:
-                if (state == ButtonPressState.Down)
+                if (state == ButtonPressState.Pressed)
                 {
                     if (!bridgeBuilder.IsPlacingElementInBuildMode())
                         PrepareDelete();
                 }
-                else if (state == ButtonPressState.Up)
+                else if (state == ButtonPressState.Released)
                 {
                     if (bridgeBuilder.IsPlacingElementInBuildMode())
                     {
@@ -554,7 +552,7 @@ public class IngameInputActions : PortalInputActions
                 }
                 break;
             case ButtonEvent.X:
-                if (state == ButtonPressState.Down)
+                if (state == ButtonPressState.Pressed)
                 {
                     if (!CheckPositionBlocked())
                     {
@@ -563,17 +561,17 @@ public class IngameInputActions : PortalInputActions
                         FinalizeLongPress();
                     }
                 }
-                else if (state == ButtonPressState.Up)
+                else if (state == ButtonPressState.Released)
                     ClickUp(4);
                 break;
 
             case ButtonEvent.R3:
-                if (state == ButtonPressState.Down)
+                if (state == ButtonPressState.Pressed)
                 {
                     if (!CheckPositionBlocked())
                         ClickDown(99);
                 }
-                else if (state == ButtonPressState.Up)
+                else if (state == ButtonPressState.Released)
                     ClickUp(99);
                 break;
         }
@@ -665,7 +663,7 @@ public class IngameInputActions : PortalInputActions
 
         SetCursorPosition(MouseInputDelegator.GetCurrentInputState(PlayerIndex.One).Mouse.Position, 0);
 
-        if (state == ButtonPressState.Down)
+        if (state == ButtonPressState.Pressed)
         {
             if (!CheckPositionBlocked())
             {
@@ -673,12 +671,12 @@ public class IngameInputActions : PortalInputActions
                 PrepareLongPress();
             }
         }
-        else if (state == ButtonPressState.Up)
+        else if (state == ButtonPressState.Released)
         {
             ClickUp(0);
             mayLongPress = false;
         }
-        else if (state == ButtonPressState.Pressed)
+        else if (state == ButtonPressState.Stay)
         {
             // Mouse long press is driven by polling while the button is held, and fires once after
             // timeForLongPress seconds unless movement cancelled it.
@@ -695,12 +693,12 @@ public class IngameInputActions : PortalInputActions
         // Only the result of the second call is used; both calls set downBlocked.
         CheckPositionBlocked();
 
-        if (state == ButtonPressState.Down)
+        if (state == ButtonPressState.Pressed)
         {
             if (!CheckPositionBlocked())
                 ClickDown(1, true);
         }
-        else if (state == ButtonPressState.Up)
+        else if (state == ButtonPressState.Released)
         {
             ClickUp(1);
         }
@@ -713,12 +711,12 @@ public class IngameInputActions : PortalInputActions
 
         CheckPositionBlocked();
 
-        if (state == ButtonPressState.Down)
+        if (state == ButtonPressState.Pressed)
         {
             if (!CheckPositionBlocked())
                 ClickDown(2, true);
         }
-        else if (state == ButtonPressState.Up)
+        else if (state == ButtonPressState.Released)
             ClickUp(2);
     }
 
@@ -771,24 +769,24 @@ public class IngameInputActions : PortalInputActions
         switch (key)
         {
             case "AutoStrutting":
-                // The key counts as held on Down and Pressed, and as released on Up.
-                strgDown = state == ButtonPressState.Down || state == ButtonPressState.Pressed;
+                // The key counts as held on Pressed and Stay, and as let go on Released.
+                strgDown = state == ButtonPressState.Pressed || state == ButtonPressState.Stay;
                 break;
             case "SwapMaterial":
-                if (state == ButtonPressState.Up)
+                if (state == ButtonPressState.Released)
                 {
                     bridgeBuilder.SwapCurrentBuildType();
                 }
                 break;
             case "Undo":
                 // Undo is only forwarded while AutoStrutting is held, as a key combination.
-                if (strgDown && state == ButtonPressState.Up)
+                if (strgDown && state == ButtonPressState.Released)
                 {
-                    FireButtonEvent(1, keyboardButtonEventMappingDict[key], ButtonPressState.Down); // 1 == keyboard id
+                    FireButtonEvent(1, keyboardButtonEventMappingDict[key], ButtonPressState.Pressed); // 1 == keyboard id
                 }
                 break;
             case "Cancel":
-                if (state != ButtonPressState.Up)
+                if (state != ButtonPressState.Released)
                 {
                     return;
                 }
@@ -796,20 +794,20 @@ public class IngameInputActions : PortalInputActions
                 switch (levelStateManager.state)
                 {
                     case LS.Build:
-                        FireButtonEvent(1, ButtonEvent.START, ButtonPressState.Down); // 1 == keyboard id
+                        FireButtonEvent(1, ButtonEvent.START, ButtonPressState.Pressed); // 1 == keyboard id
                         break;
                     case LS.Drive:
                     case LS.Simulate:
-                        FireButtonEvent(1, ButtonEvent.B, ButtonPressState.Down); // 1 == keyboard id
+                        FireButtonEvent(1, ButtonEvent.B, ButtonPressState.Pressed); // 1 == keyboard id
                         break;
                     case LS.Pause:
                     case LS.Intro:
-                        FireButtonEvent(1, ButtonEvent.A, ButtonPressState.Down); // 1 == keyboard id
+                        FireButtonEvent(1, ButtonEvent.A, ButtonPressState.Pressed); // 1 == keyboard id
                         break;
                 }
                 break;
             case "Submit":
-                if (state != ButtonPressState.Up)
+                if (state != ButtonPressState.Released)
                 {
                     return;
                 }
@@ -819,16 +817,16 @@ public class IngameInputActions : PortalInputActions
                     case LS.Drive:
                     case LS.Intro:
                     case LS.Pause:
-                        FireButtonEvent(1, ButtonEvent.A, ButtonPressState.Down); // 1 == keyboard id
+                        FireButtonEvent(1, ButtonEvent.A, ButtonPressState.Pressed); // 1 == keyboard id
                         break;
                 }
                 break;
             case "PauseDrive":
                 if (levelStateManager.state == LS.Drive || levelStateManager.state == LS.Pause)
                 {
-                    if (state == ButtonPressState.Up)
+                    if (state == ButtonPressState.Released)
                     {
-                        FireButtonEvent(1, keyboardButtonEventMappingDict[key], ButtonPressState.Down); // 1 == keyboard id
+                        FireButtonEvent(1, keyboardButtonEventMappingDict[key], ButtonPressState.Pressed); // 1 == keyboard id
                     }
                 }
                 break;

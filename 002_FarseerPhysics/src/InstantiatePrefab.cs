@@ -17,7 +17,7 @@ public class InstantiatePrefab : InitializationBehaviour
     if (this.prefab != null)
     {
       // Each enable creates a new instance; only the most recent one is kept and destroyed.
-      this.instance = GameObjectHelper.Instantiate(this.prefab, this.transform, activationType: ActivationType.Active);
+      this.instance = GameObjectHelper.Instantiate(this.prefab, this.transform, activationType: ActivationType.AlwaysActivate);
     }
   }
 

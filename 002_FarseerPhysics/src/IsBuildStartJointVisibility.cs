@@ -71,7 +71,7 @@ public class IsBuildStartJointVisibility : TordeRel.Visibility
 		base.OnServiceChanged();
 
 		// Build mode takes priority over move mode; struts never show the start marker.
-		if (bridgeBuilder.IsPlacingElementInBuildMode() && bridgeBuilder.GetCurrentBuildType() != BridgeLinkType.STRUT)
+		if (bridgeBuilder.IsPlacingElementInBuildMode() && bridgeBuilder.GetCurrentBuildType() != BridgeLinkType.Steel)
         {
            
 			// The tutorial can suppress the marker even when this joint is the start joint.

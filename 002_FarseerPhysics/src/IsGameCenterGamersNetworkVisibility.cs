@@ -10,6 +10,6 @@ public class IsGameCenterGamersNetworkVisibility : Visibility
 	protected override void OnServiceChanged()
 	{
 		base.OnServiceChanged();
-		SetVisible((PlatformHelper.GetPlatform(Application.platform) == PlatformHelper.Platform.iOS && showOnIOS) || (PlatformHelper.GetPlatform(Application.platform) == PlatformHelper.Platform.MacOSX && showOnMac && SingletonMonoBehaviour<AppStoreLink>.Instance.platform == AppStoreLink.Platform.AppStore));
+		SetVisible((PlatformHelper.GetPlatform(Application.platform) == PlatformHelper.Platform.Ios && showOnIOS) || (PlatformHelper.GetPlatform(Application.platform) == PlatformHelper.Platform.Mac && showOnMac && SingletonMonoBehaviour<AppStoreLink>.Instance.platform == AppStoreLink.Platform.AppStore));
 	}
 }

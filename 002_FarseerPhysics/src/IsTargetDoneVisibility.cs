@@ -4,7 +4,7 @@ using TordeRel;
 public class IsTargetDoneVisibility : Visibility
 {
     private IBinding<TargetInfo> binding;
-    public SerializedLevel.Mode minDoneMode = SerializedLevel.Mode.SOLVABLE;
+    public SerializedLevel.Mode minDoneMode = SerializedLevel.Mode.NORMAL;
 
 	protected override IEnumerable AwakeEx()
     {

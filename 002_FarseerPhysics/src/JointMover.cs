@@ -112,7 +112,7 @@ public class JointMover : LevelStateListeningInitializationBehaviour {
         // Grounded joints are never selected, and a second press while already in control is
         // ignored.
         if (isInControl || index != 4 || levelStateManager.state != LS.Build || ele == null ||
-            ele.elementType != BridgeConstructionElementType.Joint || (ele as BridgeJoint).Grounded) {
+            ele.elementType != BridgeConstructionElement.ConstructionElementType.Joint || (ele as BridgeJoint).Grounded) {
             return;
         }
             
@@ -176,7 +176,7 @@ public class JointMover : LevelStateListeningInitializationBehaviour {
             AddTouchPositionToHistory(dragOffsetPosition);
 
             //touch offset test: perform move on where we lifted the finger from the screen + offset
-            if(PointerTypeManager.instance.lastPointerType == PointerTypeManager.PointerType.Touch) {
+            if(PointerTypeManager.instance.lastPointerType == PointerTypeManager.PointerType.TOUCH) {
                 // On touch, the joint is moved once more to a position taken from recent history
                 // rather than the raw lift point.
                 Vector2 pos = touchFixer.GetFingerUpPositionFromHistory(dragOffsetPosition);
@@ -244,7 +244,7 @@ public class JointMover : LevelStateListeningInitializationBehaviour {
             links[i].CallElementManipulated();
         }
         //joints in range
-        bridgeBuilder.FindJointsInBuildRangeOfJoint(j, jointMovement.inRangeJoints, BridgeLinkType.FixedLength);
+        bridgeBuilder.FindJointsInBuildRangeOfJoint(j, jointMovement.inRangeJoints, BridgeLinkType.Steel);
 
         if (CursorPositionSnapper.DoesSingletonInstanceExist()) {
             CursorPositionSnapper.instance.currentElement = null;
@@ -278,7 +278,7 @@ public class JointMover : LevelStateListeningInitializationBehaviour {
 
         //joints in range
         CheckLinkValidity(gridAlignedPlanePosition);
-        bridgeBuilder.FindJointsInBuildRangeOfJoint(jointMovement.selectedJoint, jointMovement.inRangeJoints, BridgeLinkType.FixedLength);
+        bridgeBuilder.FindJointsInBuildRangeOfJoint(jointMovement.selectedJoint, jointMovement.inRangeJoints, BridgeLinkType.Steel);
 
         // The snap effect plays once per arrival on another joint's position, not on every drag
         // event there.
@@ -428,11 +428,11 @@ public class JointMover : LevelStateListeningInitializationBehaviour {
         // undo.
         jointMovement.links.Clear();
         foreach (var l in linksToAddCache.Where(x => x.isTrack)) {
-            BridgeLink link = bridgeController.AddLink(l.bridgeLinkType, l.from, l.to, BuildTrackMode.Track);
+            BridgeLink link = bridgeController.AddLink(l.bridgeLinkType, l.from, l.to, BuildTrackMode.yes, false, false, false);
             jointMovement.links.Add(link);
         }
         foreach (var l in linksToAddCache.Where(x => !x.isTrack)) {
-            BridgeLink link = bridgeController.AddLink(l.bridgeLinkType, l.from, l.to, BuildTrackMode.Link);
+            BridgeLink link = bridgeController.AddLink(l.bridgeLinkType, l.from, l.to, BuildTrackMode.no, false, false, false);
             jointMovement.links.Add(link);
         }
     }

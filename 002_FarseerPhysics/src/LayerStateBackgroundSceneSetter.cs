@@ -147,11 +147,11 @@ public class LayerStateBackgroundSceneSetter : InitializationBehaviour
 		// a 0.5 s hold.
 		if(SingletonInitializationBehaviour<LevelPackages>.instance.lastUnlockedTarget.consecutiveNumber < 2)
 		{
-			SingletonInitializationBehaviour<OfficeFader>.instance.Fade(fade: 3f, holdTime: 4f);
+			SingletonInitializationBehaviour<OfficeFader>.instance.Fade(waitDuration: 4f, fadeInDuration: 3f);
 		}
         else
 		{
-			SingletonInitializationBehaviour<OfficeFader>.instance.Fade(fade: 1f, holdTime: 0.5f);
+			SingletonInitializationBehaviour<OfficeFader>.instance.Fade(waitDuration: 0.5f, fadeInDuration: 1f);
 		}
 
 		yield return new WaitForSeconds(0.5f);
@@ -169,7 +169,7 @@ public class LayerStateBackgroundSceneSetter : InitializationBehaviour
 
 	private IEnumerable DelayedStoryToMain(BackgroundSceneAnimationConfiguration configuration, float fade, float delay)
 	{
-		SingletonInitializationBehaviour<OfficeFader>.instance.Fade(fade: fade, holdTime: 1f, lerpTime: 0.2f);
+		SingletonInitializationBehaviour<OfficeFader>.instance.Fade(waitDuration: 1f, fadeInDuration: fade, fadeOutDuration: 0.2f);
 		yield return new WaitForSeconds(delay);
 		BackgroundSceneAnimationController.instance.LoadMenuState(configuration);
 	}
@@ -218,7 +218,7 @@ public class LayerStateBackgroundSceneSetter : InitializationBehaviour
 
 			if(SingletonInitializationBehaviour<LevelPackages>.instance.lastUnlockedTarget.GetTargetType() == TargetInfo.TargetType.STORY)
 			{
-				if(SingletonInitializationBehaviour<LevelPackages>.instance.lastUnlockedTarget.IsTargetDone(SerializedLevel.Mode.STORIES))
+				if(SingletonInitializationBehaviour<LevelPackages>.instance.lastUnlockedTarget.IsTargetDone(SerializedLevel.Mode.NORMAL))
 				{
 					// A finished story target counts as one more step of progress, so thresholds
 					// unlock one earlier.

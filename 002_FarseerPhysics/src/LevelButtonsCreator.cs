@@ -6,7 +6,7 @@ using TordeRel;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Assertions;
-using TordeRel.Coroutines;
+using CustomCoroutines = TordeRel.Coroutines.CustomCoroutines;
     
 /// <summary>
 /// Builds one page and one header per level pack, and one button per level, creating only objects
@@ -72,7 +72,7 @@ public class LevelButtonsCreator : LoadingManagerSyncIniBehaviour
 					lastPlayedLevel = info;
 					// Keeps the last solved target in pack order, so with levels 1 to 3 solved and
 					// 4 open, level 3 stays selected; null when nothing is solved.
-					currentSelected = info.IsTargetDone( SerializedLevel.Mode.SOLVABLE ) ? info : currentSelected;
+					currentSelected = info.IsTargetDone( SerializedLevel.Mode.NORMAL ) ? info : currentSelected;
 					// Appends on every call, so each sync adds every target again; the creation
 					// step filters by createdLevels to avoid duplicate buttons.
 					targets.Add(

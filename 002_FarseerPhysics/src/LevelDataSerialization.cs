@@ -60,7 +60,7 @@ public class LevelDataSerialization : LoadingManagerSyncIniBehaviour
         if (res != LevelHashes.HashCheckResult.Ok)
         {
             Debug.LogError("Level hash does not match or is not defined!");
-            SceneFader.instance.LoadScene("QuickLoadingScene");
+            SceneFader.instance.LoadScene("QuickLoadingScene", true);
             yield break;
         }
         #endregion

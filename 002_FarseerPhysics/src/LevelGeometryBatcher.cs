@@ -1,5 +1,6 @@
 using System.Collections;
 using TordeRel;
+using Coroutines = TordeRel.Coroutines;
 using UnityEngine;
 
 //Batches Level Geometry at Runtime

@@ -1,5 +1,4 @@
 using System;
-using Bridge;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.Linq;
@@ -118,7 +117,7 @@ public class LevelPackages : SingletonInitializationBehaviour<LevelPackages>
 
         // An unlock code unlocks by count over allTargets in build order. The package argument is
         // ignored.
-        TordeRel.UnlockCode.ServiceCodeHandler.AllLevelsUpToGivenLevelUnlocked += (package, level) => this.UnlockAllTargetsUntil(level);
+        TordeRel.UnlockCode.ServiceCodeHandling.AllLevelsUpToGivenLevelUnlocked += (package, level) => this.UnlockAllTargetsUntil(level);
     }
 
     /// <summary>
@@ -224,7 +223,7 @@ public class LevelPackages : SingletonInitializationBehaviour<LevelPackages>
 
         statisticsProfile.UpdateHighesSucceededLevel(level);
 
-        if (mode == SerializedLevel.Mode.Convoy)
+        if (mode == SerializedLevel.Mode.HARD)
         {
             statisticsProfile.convoysDelivered++;
         }
@@ -318,12 +317,12 @@ public class LevelPackages : SingletonInitializationBehaviour<LevelPackages>
                 break;
             }
 
-            TargetProfile.instance.SetTargetDone(allTargets[i], SerializedLevel.Mode.Normal);
+            TargetProfile.instance.SetTargetDone(allTargets[i], SerializedLevel.Mode.NORMAL);
         }
     }
 
     /// <summary>
-    /// Each level counts two points (Normal and Convoy) and each story counts one. For example, 2
+    /// Each level counts two points (NORMAL and HARD) and each story counts one. For example, 2
     /// levels and 1 story give 5 points; 3 of them done gives 60. With no targets, the result is
     /// 0/0, which is NaN.
     /// </summary>
@@ -340,12 +339,12 @@ public class LevelPackages : SingletonInitializationBehaviour<LevelPackages>
                 case TargetInfo.TargetType.LEVEL:
                     numberOfUnlocked += 2;
 
-                    if (target.IsTargetDone(SerializedLevel.Mode.Normal))
+                    if (target.IsTargetDone(SerializedLevel.Mode.NORMAL))
                     {
                         numberOfDone++;
                     }
 
-                    if (target.IsTargetDone(SerializedLevel.Mode.Convoy))
+                    if (target.IsTargetDone(SerializedLevel.Mode.HARD))
                     {
                         numberOfDone++;
                     }
@@ -353,7 +352,7 @@ public class LevelPackages : SingletonInitializationBehaviour<LevelPackages>
                 case TargetInfo.TargetType.STORY:
                     numberOfUnlocked ++;
 
-                    if (target.IsTargetDone(SerializedLevel.Mode.Normal))
+                    if (target.IsTargetDone(SerializedLevel.Mode.NORMAL))
                     {
                         numberOfDone++;
                     }

@@ -17,7 +17,7 @@ public class LevelStartInterstitialAd : InitializationBehaviour
 
         if (!hasShown)
         {
-            AdProvider.ShowFullscreenAd(AdLocation.GameLevelStart);
+            AdProvider.ShowFullscreenAd(AdLocation.LevelStart);
 
             hasShown = true;
         }

@@ -4,22 +4,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using PathologicalGames;
 using System.Collections.Generic;
-using Raycast = TordeRel.Raycast;
-
-/// <summary>
-/// Build, Drive, Simulate and Intro are play states. Fail, Win and Pause are handled separately by
-/// listeners.
-/// </summary>
-public enum LS
-{
-    Build,
-    Drive,
-    Simulate,
-    Intro,
-    Fail,
-    Win,
-    Pause
-}
 
 /// <summary>
 /// Central level state machine. Listeners register reset, start and resume actions, each receiving
@@ -87,7 +71,7 @@ public class LevelStateManager : SingletonInitializationBehaviour<LevelStateMana
 
     private void LevelFinishedLoading()
     {
-        TordeRel.AdProvider.AdProvider.ShowFullscreenAd(TordeRel.AdProvider.AdLocation.Levelstart);
+        TordeRel.AdProvider.AdProvider.ShowFullscreenAd(TordeRel.AdProvider.AdLocation.LevelStart);
         Intro();
     }
 

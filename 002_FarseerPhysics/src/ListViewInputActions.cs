@@ -125,7 +125,7 @@ public class ListViewInputActions : PortalInputActions {
 
         // Higher y comes first and ties go left to right; a stable sort keeps equal positions in
         // hierarchy order.
-        selectables.StableBubbleSort( (x,y) => {
+        FarseerWorld.StableBubbleSort( selectables, (x,y) => {
             if ( positions[ x ].y < positions[ y ].y )
                 return 1;
             else if ( positions[ x ].y > positions[ y ].y )
@@ -158,7 +158,7 @@ public class ListViewInputActions : PortalInputActions {
         // otherwise ignored for that event.
         if(this.SelectionOk() == false) {
             toSelect = this.GetFirstSelectable();
-        } else if ( state == CalraFen.ButtonPressState.BUTTON_DOWN ) {
+        } else if ( state == CalraFen.ButtonPressState.Pressed ) {
             if ( button == ButtonEvent.UP )
                 toSelect = this.GetPrevSelectable();
             else if ( button == ButtonEvent.DOWN )
@@ -179,7 +179,7 @@ public class ListViewInputActions : PortalInputActions {
                 }
             }
 
-        } else if ( state == CalraFen.ButtonPressState.BUTTON_STAY ) {
+        } else if ( state == CalraFen.ButtonPressState.Stay ) {
             // Sliders move on held buttons, once per event, by 1 for whole-number sliders or 0.015
             // otherwise.
             if ( button == ButtonEvent.RIGHT ) {

@@ -1,5 +1,5 @@
 using TordeRel;
-using TordeRel.Coroutines;
+using CustomCoroutines = TordeRel.Coroutines.CustomCoroutines;
 using System;
 using System.Collections;
 using System.Collections.Generic;

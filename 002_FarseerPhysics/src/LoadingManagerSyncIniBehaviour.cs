@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using TordeRel;
-using TordeRel.Coroutines;
+using CustomCoroutines = TordeRel.Coroutines.CustomCoroutines;
 
 /// <summary>
 /// Registers each subclass with the LoadingManager so its Sync runs behind the loading screen.

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.SceneManagement;
 using TordeRel;
-using TordeRel.Coroutines;
+using CustomCoroutines = TordeRel.Coroutines.CustomCoroutines;
 
 /// <summary>
 /// Full-screen fade used inside the office scene. It blocks raycasts from startup until the first

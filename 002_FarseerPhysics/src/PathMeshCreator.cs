@@ -1,5 +1,5 @@
 using TordeRel;
-using TordeRel.Coroutines;
+using CustomCoroutines = TordeRel.Coroutines.CustomCoroutines;
 using TordeRel.Math;
 using Game;
 using System.Collections;

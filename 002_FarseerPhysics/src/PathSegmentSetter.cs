@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using TordeRel;
-using TordeRel.Coroutines;
+using CustomCoroutines = TordeRel.Coroutines.CustomCoroutines;
 using System.Collections;
 
 /// <summary>

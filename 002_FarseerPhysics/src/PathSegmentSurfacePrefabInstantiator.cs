@@ -1,7 +1,7 @@
 using UnityEngine;
 using Game;
 using TordeRel;
-using TordeRel.Coroutines;
+using CustomCoroutines = TordeRel.Coroutines.CustomCoroutines;
 using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
@@ -135,7 +135,7 @@ public class PathSegmentSurfacePrefabInstantiator : LoadingManagerSyncIniBehavio
         {
             // Random.Range with ints excludes the upper bound, so the last prefab in the list is
             // never picked here.
-            current = GameObjectHelper.Instantiate(prefabs[firstAndLastSpecial ? 0 : UnityEngine.Random.Range(0, prefabs.Count - 1)], null, null, null, null, null, ActivationType.Active);
+            current = GameObjectHelper.Instantiate(prefabs[firstAndLastSpecial ? 0 : UnityEngine.Random.Range(0, prefabs.Count - 1)], null, null, null, null, null, ActivationType.AlwaysActivate);
             var ps = current.GetComponent<PrefabShadow>();
             Vector2 scale = (scalemult * current.transform.localScale) * (1 + UnityEngine.Random.Range(-randomScaleOffsetMax, randomScaleOffsetMax));
             var sref = ps.prefab.GetComponentInChildren<SpriteRenderer>(true);
@@ -152,7 +152,7 @@ public class PathSegmentSurfacePrefabInstantiator : LoadingManagerSyncIniBehavio
             length -= realScale.x / (density == -1 ? 1 : 2);
             current.transform.SetParent(parent.transform, true);
 
-            current = GameObjectHelper.Instantiate(prefabs[firstAndLastSpecial ? prefabs.Count - 1 : UnityEngine.Random.Range(0, prefabs.Count - 1)], null, null, null, null, null, ActivationType.Active);
+            current = GameObjectHelper.Instantiate(prefabs[firstAndLastSpecial ? prefabs.Count - 1 : UnityEngine.Random.Range(0, prefabs.Count - 1)], null, null, null, null, null, ActivationType.AlwaysActivate);
             ps = current.GetComponent<PrefabShadow>();
             scale = (scalemult * current.transform.localScale) * (1 + UnityEngine.Random.Range(-randomScaleOffsetMax, randomScaleOffsetMax));
             sref = ps.prefab.GetComponentInChildren<SpriteRenderer>(true);
@@ -198,7 +198,7 @@ public class PathSegmentSurfacePrefabInstantiator : LoadingManagerSyncIniBehavio
             var effectiveDist = currentPos + (density == -1 ? (spacing / 2f) : fixedPosOffset) + i * spacing + ((!firstAndLastSpecial && (i == 0 || i == count - 1)) ? 0f : UnityEngine.Random.Range(-spacing * randomPositionOffsetMaxPercent / 2f, spacing * randomPositionOffsetMaxPercent / 2f));
             // Middle pieces come from index 1 to Count-3, leaving out the special ends.
             var p = prefabs[firstAndLastSpecial ? UnityEngine.Random.Range(1, prefabs.Count - 2) : UnityEngine.Random.Range(0, prefabs.Count - 1)];
-            current = GameObjectHelper.Instantiate(p, null, null, null, null, null, ActivationType.Active);
+            current = GameObjectHelper.Instantiate(p, null, null, null, null, null, ActivationType.AlwaysActivate);
 
             var normal = pt.GetNormalOfPathPosition(effectiveDist, 0.001f);
             current.transform.rotation = Quaternion.LookRotation(Vector3.forward, normal);

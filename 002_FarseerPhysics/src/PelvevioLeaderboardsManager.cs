@@ -1,6 +1,5 @@
 using TordeRel;
 using TordeRel.GamersNetwork;
-using TordeRel.SaveLoadManager;
 using UnityEngine;
 /// <summary>
 /// This class has no members.

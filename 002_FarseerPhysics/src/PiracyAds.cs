@@ -85,8 +85,8 @@ public class PiracyAds : InitializationBehaviour
 
     void CheckForPiracyAndEnableAds()
     {
-        // Ads are enabled only for a NoPiracy result; any other state leaves them disabled.
-        if (piracyDetector.state == PiracyDetector.DetectionState.NoPiracy)
+        // Ads are enabled only for a NotPirated result; any other state leaves them disabled.
+        if (piracyDetector.state == PiracyDetector.DetectionState.NotPirated)
         {
             EnableAds();
         }

@@ -20,7 +20,7 @@ public class PointerTypeManager : SingletonInitializationBehaviour<PointerTypeMa
 
     private PointerType _lastPointerType;
 
-    [CheatGui.CheatGuiDisplayable( true, true )]
+    [TordeRel.CheatGui.CheatGuiDisplayable( true, true )]
     public PointerType lastPointerType {
         get {
             return this._lastPointerType;

@@ -10,9 +10,9 @@ public class Portal2D : LevelStateListeningInitializationBehaviour
         A = 0, B
     };
 
-    [SerializeFieldWithLevelAttribute(SerializationType.SerializeField, false)]
+    [SerializeFieldWithLevelAttribute(0, false)]
     public ComponentPairIndex id;
-    [SerializeFieldWithLevelAttribute(SerializationType.Int, false)]
+    [SerializeFieldWithLevelAttribute(1, false)]
     public ColorIndex colorIndex;
     public Vector2 clipPlanePositionOffset;
     public static List<Portal2D> portals = new List<Portal2D>();

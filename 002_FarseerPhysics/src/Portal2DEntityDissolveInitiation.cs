@@ -125,7 +125,7 @@ public class Portal2DEntityDissolveInitiation : MonoBehaviour
             instantiationPosition = transform.InverseTransformPoint(instantiationPosition);
         }
 
-        GameObject obj = GameObjectHelper.Instantiate(prefabMapping.prefab, prefabMapping.asChild ? transform : null, instantiationPosition, null, null, null, ActivationType.EnabledAfterInitialization);
+        GameObject obj = GameObjectHelper.Instantiate(prefabMapping.prefab, prefabMapping.asChild ? transform : null, instantiationPosition, null, null, null, ActivationType.AlwaysActivate);
         // Only child instances are tracked, so Abort removes those and never detached ones.
         if (prefabMapping.asChild)
         {

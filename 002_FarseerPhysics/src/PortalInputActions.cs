@@ -168,27 +168,27 @@ public abstract class PortalInputActions : InitializationBehaviour, CalraFen.ICo
         switch ( direction ) {
             case CalraFen.DPadDirection.LEFT:
                 // With button cycling the D-pad goes through the repeat timer, and a release is
-                // passed on as a zero direction so the held button gets its BUTTON_UP.
+                // passed on as a zero direction so the held button gets its Released.
                 if ( this.allowButtonCycle )
-                    this.SimulateButtonPress( gamepadId, state == CalraFen.ButtonPressState.BUTTON_UP ? Vector2.zero : Vector2.left );
+                    this.SimulateButtonPress( gamepadId, state == CalraFen.ButtonPressState.Released ? Vector2.zero : Vector2.left );
                 else if ( this.OnButtonEvent != null )
                     this.OnButtonEvent( gamepadId, ButtonEvent.LEFT, state );
                 break;
             case CalraFen.DPadDirection.UP:
                 if ( this.allowButtonCycle )
-                    this.SimulateButtonPress( gamepadId, state == CalraFen.ButtonPressState.BUTTON_UP ? Vector2.zero : Vector2.up );
+                    this.SimulateButtonPress( gamepadId, state == CalraFen.ButtonPressState.Released ? Vector2.zero : Vector2.up );
                 else if ( this.OnButtonEvent != null )
                     this.OnButtonEvent( gamepadId, ButtonEvent.UP, state );
                 break;
             case CalraFen.DPadDirection.RIGHT:
                 if ( this.allowButtonCycle )
-                    this.SimulateButtonPress( gamepadId, state == CalraFen.ButtonPressState.BUTTON_UP ? Vector2.zero : Vector2.right );
+                    this.SimulateButtonPress( gamepadId, state == CalraFen.ButtonPressState.Released ? Vector2.zero : Vector2.right );
                 else if ( this.OnButtonEvent != null )
                     this.OnButtonEvent( gamepadId, ButtonEvent.RIGHT, state );
                 break;
             case CalraFen.DPadDirection.DOWN:
                 if ( this.allowButtonCycle )
-                    this.SimulateButtonPress( gamepadId, state == CalraFen.ButtonPressState.BUTTON_UP ? Vector2.zero : Vector2.down );
+                    this.SimulateButtonPress( gamepadId, state == CalraFen.ButtonPressState.Released ? Vector2.zero : Vector2.down );
                 else if ( this.OnButtonEvent != null )
                     this.OnButtonEvent( gamepadId, ButtonEvent.DOWN, state );
                 break;
@@ -300,9 +300,9 @@ public abstract class PortalInputActions : InitializationBehaviour, CalraFen.ICo
             if ( mapping.key != key || mapping.dontHandleAutomatically )
                 continue;
 
-            // Mapped keys fire on release, reported as BUTTON_DOWN on gamepad id 1.
-            if ( state == CalraFen.ButtonPressState.BUTTON_UP )
-                this.FireButtonEvent( 1, this.keyboardButtonEventMappingDict[ key ], CalraFen.ButtonPressState.BUTTON_DOWN );
+            // Mapped keys fire on release, reported as Pressed on gamepad id 1.
+            if ( state == CalraFen.ButtonPressState.Released )
+                this.FireButtonEvent( 1, this.keyboardButtonEventMappingDict[ key ], CalraFen.ButtonPressState.Pressed );
         }
     }
 
@@ -403,7 +403,7 @@ public abstract class PortalInputActions : InitializationBehaviour, CalraFen.ICo
             return;
         this.lastSimulateFrameCounts[ gamepadId ] = Time.frameCount;
 
-        // A new direction backdates the timer so it fires BUTTON_DOWN at once; without cycling a
+        // A new direction backdates the timer so it fires Pressed at once; without cycling a
         // held direction keeps resetting the timer, so it never repeats.
         if ( value != lastDirection )
             lastDirectionTime = Time.timeSinceLevelLoad - this.timeBetweenPresses;
@@ -412,25 +412,25 @@ public abstract class PortalInputActions : InitializationBehaviour, CalraFen.ICo
 
         if ( value == Vector2.zero ) {
             if ( lastDirection != Vector2.zero )
-                this.SimButton( gamepadId, lastDirection, CalraFen.ButtonPressState.BUTTON_UP );
+                this.SimButton( gamepadId, lastDirection, CalraFen.ButtonPressState.Released );
         } else {
             if ( lastDirection != Vector2.zero && lastDirection != value )
-                this.SimButton( gamepadId, lastDirection, CalraFen.ButtonPressState.BUTTON_UP );
+                this.SimButton( gamepadId, lastDirection, CalraFen.ButtonPressState.Released );
 
             // The 1 ms tolerance absorbs float rounding, e.g. 0.2999 s still counts as 0.3 s.
             if ( Time.timeSinceLevelLoad - lastDirectionTime >= this.timeBetweenPresses - 0.001f ) {
                 lastDirectionTime = Time.timeSinceLevelLoad;
 
-                // A repeat sends UP and then DOWN, so listeners see a fresh press every 0.3 s
-                // while held.
+                // A repeat sends Released and then Pressed, so listeners see a fresh press every
+                // 0.3 s while held.
                 if ( lastDirection == value )
-                    this.SimButton( gamepadId, value, CalraFen.ButtonPressState.BUTTON_UP );
+                    this.SimButton( gamepadId, value, CalraFen.ButtonPressState.Released );
 
-                this.SimButton( gamepadId, value, CalraFen.ButtonPressState.BUTTON_DOWN );
+                this.SimButton( gamepadId, value, CalraFen.ButtonPressState.Pressed );
             } else {
-                // Between repeats a held direction reports BUTTON_STAY, which drives continuous
+                // Between repeats a held direction reports Stay, which drives continuous
                 // slider movement.
-                this.SimButton( gamepadId, value, CalraFen.ButtonPressState.BUTTON_STAY );
+                this.SimButton( gamepadId, value, CalraFen.ButtonPressState.Stay );
             }
         }
 

@@ -19,13 +19,13 @@ public class ProfileStorage : InitializationBehaviour
     }
 
     /// <summary>
-    /// Exactly one callback runs, and only for Success or Fail. Any other result calls neither.
+    /// Exactly one callback runs, and only for Ok or Error. Any other result calls neither.
     /// </summary>
     public static void DoesProfileExist(System.Action OnExists, System.Action OnNotExists)
     {
         CSFileSystem.FileSystem.Exists(serializedProfileFilename, delegate (CSFileSystem.CSFileSystemActionResult result)
         {
-            if (result == CSFileSystem.CSFileSystemActionResult.Success)
+            if (result == CSFileSystem.CSFileSystemActionResult.Ok)
             {
                 if (OnExists != null)
                 {
@@ -35,7 +35,7 @@ public class ProfileStorage : InitializationBehaviour
                 return;
             }
 
-            if (result == CSFileSystem.CSFileSystemActionResult.Fail)
+            if (result == CSFileSystem.CSFileSystemActionResult.Error)
             {
                 if (OnNotExists != null)
                 {
@@ -46,14 +46,14 @@ public class ProfileStorage : InitializationBehaviour
     }
 
     /// <summary>
-    /// readComplete runs only on success. On Fail only an error is logged, so a caller waiting for
+    /// readComplete runs only on success. On Error only an error is logged, so a caller waiting for
     /// the bytes is never called back.
     /// </summary>
     public static void Read(System.Action<byte[]> readComplete)
     {
         UnityEngine.Debug.Log("Reading Profile");
         CSFileSystem.FileSystem.ReadAllBytes(serializedProfileFilename, delegate (byte[] bytes, CSFileSystem.CSFileSystemActionResult result) {
-            if (result == CSFileSystem.CSFileSystemActionResult.Success)
+            if (result == CSFileSystem.CSFileSystemActionResult.Ok)
             {
                 if (readComplete != null)
                 {
@@ -63,7 +63,7 @@ public class ProfileStorage : InitializationBehaviour
                 return;
             }
 
-            if (result != CSFileSystem.CSFileSystemActionResult.Fail)
+            if (result != CSFileSystem.CSFileSystemActionResult.Error)
             {
                 return;
             }
@@ -80,7 +80,7 @@ public class ProfileStorage : InitializationBehaviour
     public static void Write(byte[] bytes)
     {
         CSFileSystem.FileSystem.WriteAllBytes(serializedProfileFilename, bytes, delegate (CSFileSystem.CSFileSystemActionResult result) {
-            if (result == CSFileSystem.CSFileSystemActionResult.Fail)
+            if (result == CSFileSystem.CSFileSystemActionResult.Error)
             {
                 UnityEngine.Debug.LogError("Error writing File!");
             }

@@ -21,11 +21,11 @@ public class QuickLoadingScene : SyncInitializationBehaviour
     {
         if(sceneState.state == SceneState.State.MainMenu)
         {
-			SceneManagement.LoadScene("Level", fadeOut: true);
+			SceneManagement.LoadScene("Level", true);
         }
 		else if(sceneState.state == SceneState.State.Level)
 		{
-			SceneManagement.LoadScene("MainMenu", fadeOut: true);
+			SceneManagement.LoadScene("MainMenu", true);
         }
     }
 

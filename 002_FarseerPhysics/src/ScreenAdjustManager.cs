@@ -204,13 +204,13 @@ public class ScreenAdjustManager : InitializationBehaviour, IControllerInputHand
 	}
 
 	public void OnButton1 ( int gamepadId, ButtonPressState state ) {
-		if ( state == ButtonPressState.OnPressDown ) {
+		if ( state == ButtonPressState.Pressed ) {
 			AdjustmentEnd( true );
 		}
 	}
 
 	public void OnButton2 ( int gamepadId, ButtonPressState state ) {
-		if ( state == ButtonPressState.OnPressDown ) {
+		if ( state == ButtonPressState.Pressed ) {
 			AdjustmentEnd( false );
 		}
 	}
@@ -258,7 +258,7 @@ public class ScreenAdjustManager : InitializationBehaviour, IControllerInputHand
 	}
 
 	public void OnKeyboardAxisInputAsButton ( string key, ButtonPressState state ) {
-		if ( state == ButtonPressState.OnPressDown ) {
+		if ( state == ButtonPressState.Pressed ) {
 			switch ( key ) {
 			case "Submit":
 				AdjustmentEnd( true );

@@ -23,9 +23,9 @@ public static class ScreenDimension
 		float dpi = 0f;
 		switch (TordeRel.PlatformHelper.GetPlatform())
 		{
-			case TordeRel.PlatformHelper.Platform.iOS:
+			case TordeRel.PlatformHelper.Platform.Ios:
 			case TordeRel.PlatformHelper.Platform.Android:
-			case TordeRel.PlatformHelper.Platform.WindowsPhone:
+			case TordeRel.PlatformHelper.Platform.WP8:
 				dpi = Screen.dpi;
 				break;
 		}
@@ -45,13 +45,12 @@ public static class ScreenDimension
 		switch (TordeRel.PlatformHelper.GetPlatform())
 		{
 			case TordeRel.PlatformHelper.Platform.Android:
-			case TordeRel.PlatformHelper.Platform.iOS:
+			case TordeRel.PlatformHelper.Platform.Ios:
 				return ScreenDimension.defaultDPiAssumption_TOUCH;
 			
-			case TordeRel.PlatformHelper.Platform.MacOSX:
+			case TordeRel.PlatformHelper.Platform.Mac:
 			case TordeRel.PlatformHelper.Platform.Windows:
 			case TordeRel.PlatformHelper.Platform.WebGL:
-			case TordeRel.PlatformHelper.Platform.Browser:
 				// Scales with width: 1920 × 0.06875 = 132 dpi, 1280 gives 88.
 				return 0.06875f * (float)Screen.width; //1920x1080 gets a dpi of 132
 			

@@ -59,7 +59,7 @@ public class SelectTargetButton : CSSelectable
         {
             switch (binding.Data.GetTargetType())
             {
-                case TargetInfo.TargetType.Level:
+                case TargetInfo.TargetType.LEVEL:
                     // Only level targets change interactability here; other target types keep
                     // whatever state they had.
                     selectable.interactable = binding.Data.IsTargetUnlocked();

@@ -1,4 +1,5 @@
 using TordeRel;
+using Coroutines = TordeRel.Coroutines;
 using System.Collections;
 using UnityEngine;
 

@@ -41,7 +41,7 @@ public class StoryContextButton: LayerButton
                 TargetInfo lastTarget = LevelPackages.instance.lastUnlockedTarget;
                 // A story target whose first story mode is not done is offered first; otherwise
                 // the button opens its layer as normal.
-                if (lastTarget.GetTargetType() == TargetInfo.TargetType.STORY && !lastTarget.IsTargetDone(SerializedLevel.Mode.STORY1))
+                if (lastTarget.GetTargetType() == TargetInfo.TargetType.STORY && !lastTarget.IsTargetDone(SerializedLevel.Mode.NORMAL))
                 {
                     TargetManager.instance.SetSelectedTarget(lastTarget);
                     bool found = storyManager.ShowStoryIfAny();

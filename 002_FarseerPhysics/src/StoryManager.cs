@@ -82,7 +82,7 @@ public class StoryManager : SingletonInitializationBehaviour<StoryManager>
 	{
 		return targetManager.SelectedTarget != null
 			&& targetManager.SelectedTarget.GetTargetType() == TargetInfo.TargetType.STORY
-			&& !targetManager.SelectedTarget.IsTargetDone();
+			&& !targetManager.SelectedTarget.IsTargetDone(SerializedLevel.Mode.NORMAL);
 	}
 
 	public void SetContext(StoryEnterContext context)
@@ -134,7 +134,7 @@ public class StoryManager : SingletonInitializationBehaviour<StoryManager>
 			return;
 		}
 		// Marked done first, so IsUndoneStorySelected is false for this target afterwards.
-		targetManager.SelectedTarget.SetDone();
+		targetManager.SelectedTarget.SetDone(SerializedLevel.Mode.NORMAL);
 		switch(context)
 		{
 		case StoryEnterContext.VIANEXTLEVEL:

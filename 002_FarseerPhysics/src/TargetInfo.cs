@@ -73,12 +73,12 @@ public abstract class TargetInfo : DependencyObject
     }
 
     /// <summary>
-    /// True for an unlocked target that is not yet done in Normal mode. Convoy completion is
+    /// True for an unlocked target that is not yet done in Normal mode. HARD completion is
     /// ignored.
     /// </summary>
     public bool IsLastUnlockedTarget()
     {
-        return IsTargetUnlocked() && !this.IsTargetDone(SerializedLevel.Mode.Normal);
+        return IsTargetUnlocked() && !this.IsTargetDone(SerializedLevel.Mode.NORMAL);
     }
 
     public virtual void SetDone(SerializedLevel.Mode mode)

@@ -37,7 +37,7 @@ public class TargetManager : SingletonInitializationBehaviour<TargetManager> {
          // Only one delayed set can be pending; further delayed requests are dropped until it
          // finishes, not queued.
          if (targetSetCoroutine == null)
-            StartCoroutine(DelayedTargetSet(info , delay) , ref targetSetCoroutine);
+            StartCoroutine(DelayedTargetSet(info , delay) , out targetSetCoroutine);
       }
    }
 
@@ -155,9 +155,9 @@ public class TargetManager : SingletonInitializationBehaviour<TargetManager> {
          inc2 = rect.width;
          rect.xMin += inc2;
          rect.xMax += inc2;
-         // 0 = not done, 1 = done in NORMAL only, 2 = done in EXPERT too; EXPERT only counts when
+         // 0 = not done, 1 = done in NORMAL only, 2 = done in HARD too; HARD only counts when
          // NORMAL is done.
-         int state = target.IsTargetDone(SerializedLevel.Mode.NORMAL) ? (target.IsTargetDone(SerializedLevel.Mode.EXPERT) ? 2 : 1) : 0;
+         int state = target.IsTargetDone(SerializedLevel.Mode.NORMAL) ? (target.IsTargetDone(SerializedLevel.Mode.HARD) ? 2 : 1) : 0;
          if (isRenderPass) {
             if (GUI.Button(rect , (state == 0 ? "Undone" : (state == 1 ? "Done" : "Expert")))) {
                // Each click cycles Undone -> Done -> Expert -> Undone.
@@ -165,7 +165,7 @@ public class TargetManager : SingletonInitializationBehaviour<TargetManager> {
                if (state == 0)
                   TargetProfile.instance.SetTargetNotDone(target);
                else {
-                  // Relies on state 1 and 2 matching the NORMAL and EXPERT enum values.
+                  // Relies on state 1 and 2 matching the NORMAL and HARD enum values.
                   TargetProfile.instance.SetTargetDone(target , (SerializedLevel.Mode)state);
                   StatisticsProfile.instance.UpdateHighesSucceededLevel(target);
                }

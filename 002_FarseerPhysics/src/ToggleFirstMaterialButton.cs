@@ -55,7 +55,7 @@ public class ToggleFirstMaterialButton : LevelStateListeningInitializationBehavi
     private void IngameInputActions_OnButtonEvent(int gamePadId, PortalInputActions.ButtonEvent button, CalraFen.ButtonPressState state)
     {
         // Acts only on the first frame of a press, so holding the button moves one step.
-        if (state == CalraFen.ButtonPressState.JustPressed)
+        if (state == CalraFen.ButtonPressState.Pressed)
         {
             switch (button)
             {
@@ -118,7 +118,7 @@ public class ToggleFirstMaterialButton : LevelStateListeningInitializationBehavi
     }
 
     /// <summary>
-    /// Picks the toggle for the level's first listed material; NONE becomes BUNGEE.
+    /// Picks the toggle for the level's first listed material; NONE becomes Cable.
     /// </summary>
     private void SelectFirstToggle()
     {
@@ -126,7 +126,7 @@ public class ToggleFirstMaterialButton : LevelStateListeningInitializationBehavi
         BridgeLinkType materialToSelect = this.selectedLevelBinding.Data.availableBridgeLinkMaterials[0];
 
         if (materialToSelect == BridgeLinkType.NONE)
-            materialToSelect = BridgeLinkType.BUNGEE;
+            materialToSelect = BridgeLinkType.Cable;
 
         // Each toggle needs a MaterialBinding on itself or a parent, or the [0] index throws.
         // Gives null when no toggle matches.

@@ -379,8 +379,8 @@ public class Turret : LevelStateListeningInitializationBehaviour
 				parent = vehicle.GetComponentInParent<Portal2DEntityParent>();
 				vehicleParentCache.Add(vehicle, parent);
 			}
-			// Only friendly entities are targeted; other vehicles are skipped.
-			if (parent.entityType != Portal2DEntityParent.Portal2DEntityType.Friendly)
+			// Only vehicle entities are targeted; other entity types are skipped.
+			if (parent.entityType != Portal2DEntityParent.EntityType.Vehicle)
 			{
 				continue;
 			}
@@ -442,9 +442,9 @@ public class Turret : LevelStateListeningInitializationBehaviour
 			if (farseerCollider.gameObject.layer == LayerMask.NameToLayer("Intact_Link_Track"))
 			{
 				BridgeLink bridgeLink = farseerCollider.GetComponent<BridgeLink>();
-				// Tension links never block, even if both shoot-through flags are off; this runs
+				// Cable links never block, even if both shoot-through flags are off; this runs
 				// only when one flag is set.
-				if (bridgeLink.LinkType == BridgeLinkType.Tension)
+				if (bridgeLink.LinkType == BridgeLinkType.Cable)
 				{
 					return false;
 				}

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using FarseerPhysics.Dynamics;
 using System.Collections;
+using TordeRel;
 
 /// <summary>
 /// Builds a fan-shaped mesh of the turret's sight, raycasting across the view angle and refining

@@ -301,11 +301,11 @@ public class Tutorial : LevelStateListeningInitializationBehaviour
 
     private void OnMaterialSelected(BridgeLinkType type)
     {
-        if (type == BridgeLinkType.Link_Steel)
+        if (type == BridgeLinkType.Steel)
         {
             FireTutorialEvent("SteelSelected");
         }
-        if (type == BridgeLinkType.Link_Cable)
+        if (type == BridgeLinkType.Cable)
         {
             FireTutorialEvent("CableSelected");
         }
@@ -767,10 +767,10 @@ public class Tutorial : LevelStateListeningInitializationBehaviour
             switch (parameters)
             {
                 case "Steel":
-                    bridgeBuilder.SetCurrentBuildType(BridgeLinkType.Link_Steel);
+                    bridgeBuilder.SetCurrentBuildType(BridgeLinkType.Steel);
                     break;
                 case "Cable":
-                    bridgeBuilder.SetCurrentBuildType(BridgeLinkType.Link_Cable);
+                    bridgeBuilder.SetCurrentBuildType(BridgeLinkType.Cable);
                     break;
                 default:
                     break;

@@ -49,7 +49,7 @@ public class VehicleRandomValues : InitializationBehaviour
                 }
 
                 //take
-                config.generatedNumber = probabilityList.TakeRandom();
+                config.generatedNumber = probabilityList.GetRandomElement();
             }
         }
     }

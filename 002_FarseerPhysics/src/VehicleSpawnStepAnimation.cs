@@ -62,7 +62,7 @@ public class VehicleSpawnStepAnimation : InitializationBehaviour
     base.OnServiceChanged();
     if (!this.HasChanged((IDependencyObject) this.selectedLevelBinding))
       return;
-    this.carCount = this.selectedLevelBinding.Data.GetConfiguration(SerializedLevel.Mode.Drive).carCount;
+    this.carCount = this.selectedLevelBinding.Data.GetConfiguration(SerializedLevel.Mode.NORMAL).carCount;
   }
 
   private void OnReset(float speed)

@@ -17,7 +17,7 @@ public class VehicleStartPosition : MonoBehaviour
   public void ProjectChildrenToFloor()
   {
     var hit = new FarseerRaycastHit();
-    if (FarseerWorld.Instance.Raycast(this.transform.position.XY(), Vector2.down, out hit, 10f, Category.All, filter: null))
+    if (FarseerWorld.Instance.Raycast(this.transform.position.XY(), Vector2.down, out hit, 10f, Category.All, predicate: null))
     {
       var pos = hit.point; 
       foreach (Transform t in this.transform)
@@ -48,7 +48,7 @@ public class VehicleStartPosition : MonoBehaviour
     var normal = Vector3.up;
     var layerMask = FarseerCollider.GetCategoryForLayer(LayerMask.NameToLayer("Default"));
     FarseerRaycastHit hit;
-    if (FarseerWorld.Instance.Raycast(finalPosition.XY(), Vector2.down, out hit, 1000f, layerMask, filter: null))
+    if (FarseerWorld.Instance.Raycast(finalPosition.XY(), Vector2.down, out hit, 1000f, layerMask, predicate: null))
     {
       position = hit.point;
       // The hit point is 2D, so the original depth is kept.

@@ -4,7 +4,8 @@ namespace CalraFen
 {
 	/// <summary>
 	/// Has three states, where ButtonPressStateSimple has two, so handlers taking this type must
-	/// also handle Stay.
+	/// also handle Stay. Pressed comes on the frame the button goes down, Stay on every further
+	/// frame it is held, Released on the frame it comes up.
 	/// </summary>
 	public enum ButtonPressState
 	{

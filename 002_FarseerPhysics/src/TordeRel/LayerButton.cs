@@ -16,7 +16,7 @@ namespace TordeRel
 
         protected override IEnumerable AwakeEx()
         {
-            yield return this.WaitAll(base.AwakeEx(), base.GetService<LayerManager>(ref this.layerManager, null, false, true));
+            yield return WaitAll(base.AwakeEx(), base.GetService<LayerManager>(ref this.layerManager, null, false, true));
         }
 
         protected override void OnClicked()

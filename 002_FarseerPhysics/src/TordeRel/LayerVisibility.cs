@@ -22,7 +22,7 @@ namespace TordeRel
                     x.state = base.gameObject.name;
                 }
             });
-            yield return this.WaitAll(base.AwakeEx(), base.GetService<LayerManager>(ref this.layerManager, null, false, true));
+            yield return WaitAll(base.AwakeEx(), base.GetService<LayerManager>(ref this.layerManager, null, false, true));
         }
 
         protected override void OnEnableEx()

@@ -27,10 +27,10 @@ namespace TordeRel
         static bool IsUpwardFromGroundTrackJoint(BridgeLinkSaveData link, Func<Vector2, BridgeJoint> getJointAt) {
             var bridgeJointFrom = getJointAt(link.posFrom);
             var bridgeJointTo = getJointAt(link.posTo);
-            if (bridgeJointFrom != null && bridgeJointFrom.Grounded && bridgeJointFrom.TrackBuildType != BuildTrackMode.None) {
+            if (bridgeJointFrom != null && bridgeJointFrom.Grounded && bridgeJointFrom.TrackBuildType != TrackBuildType.NoAutoTrack) {
                 return link.posTo.y > bridgeJointFrom.GetCurrentPos().y;
             }
-            if (bridgeJointTo != null && bridgeJointTo.Grounded && bridgeJointTo.TrackBuildType != BuildTrackMode.None) {
+            if (bridgeJointTo != null && bridgeJointTo.Grounded && bridgeJointTo.TrackBuildType != TrackBuildType.NoAutoTrack) {
                 return link.posFrom.y > bridgeJointTo.GetCurrentPos().y;
             }
             return false;

@@ -309,6 +309,11 @@ namespace UnityEngine
 		public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1) { }
 	}
 
+	public sealed class StaticBatchingUtility
+	{
+		public static void Combine(GameObject[] gos, GameObject staticBatchRoot) { }
+	}
+
 	public sealed class RenderSettings : Object
 	{
 		public static float ambientIntensity = 1f;

@@ -16,9 +16,8 @@ namespace TordeRel.AdProvider
 		Custom1 = 4,
 		Custom2 = 5,
 		Custom3 = 6,
-		BuildModeFromLevelStart = 7,
 		/// <summary>
-		/// Unknown is -1, outside the 0 to 7 range of named locations. Default, not Unknown, is the
+		/// Unknown is -1, outside the 0 to 6 range of named locations. Default, not Unknown, is the
 		/// zero value.
 		/// </summary>
 		Unknown = -1

@@ -4,6 +4,11 @@ using System.Collections.Generic;
 
 namespace TordeRel.CloudStorage
 {
+	public class CloudChange
+	{
+		public string relativePath;
+	}
+
 	public interface IAsyncAction
 	{
 		bool Completed { get; }

@@ -12,6 +12,26 @@ namespace TordeRel.GamersNetwork
 		NotAuthenticated
 	}
 
+	public class Achievement
+	{
+		public readonly string id;
+
+		public Achievement(string id)
+		{
+			this.id = id;
+		}
+	}
+
+	public class Leaderboard
+	{
+		public readonly string id;
+
+		public Leaderboard(string id)
+		{
+			this.id = id;
+		}
+	}
+
 	public interface IGamersNetworkImplementation
 	{
 		GamersNetworkError Initialize(GamersNetwork gamersNetwork, GamersNetwork.Callbacks callbacks);

@@ -115,6 +115,8 @@ namespace TordeRel.InAppStore {
                     using(MemoryStream csvProductsStream = new MemoryStream(csvProductFile.bytes))
                     using (StreamReader csvProductsStreamReader = new StreamReader(csvProductsStream, Encoding.UTF8))
                     using (CsvHelper.CsvReader csvReader = new CsvHelper.CsvReader(csvProductsStreamReader)) {
+                        csvReader.Read();
+                        csvReader.ReadHeader();
                         while (csvReader.Read()) {
                             productInfos.Add (CreateProductInfo(csvReader));
                         }

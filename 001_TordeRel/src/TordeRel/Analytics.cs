@@ -1,0 +1,19 @@
+using System;
+
+namespace TordeRel
+{
+	// Game-side analytics hub: tells the analytic bindings when a level is entered.
+	public static class Analytics
+	{
+		public static event Action<string> OnLevelEntered;
+
+		public static void LevelEntered(string reason)
+		{
+			Action<string> handler = OnLevelEntered;
+			if (handler != null)
+			{
+				handler(reason);
+			}
+		}
+	}
+}

@@ -1,0 +1,4 @@
+// Marks behaviours that create colliders of level geometry.
+public interface IColliderCreator
+{
+}

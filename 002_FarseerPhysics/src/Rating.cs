@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// The app-rating prompt service; the level tutorial waits until it exists.
+public class Rating : MonoBehaviour
+{
+}
