@@ -6,14 +6,5 @@ namespace TordeRel
 	public static class Analytics
 	{
 		public static event Action<string> OnLevelEntered;
-
-		public static void LevelEntered(string reason)
-		{
-			Action<string> handler = OnLevelEntered;
-			if (handler != null)
-			{
-				handler(reason);
-			}
-		}
 	}
 }

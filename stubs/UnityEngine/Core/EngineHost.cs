@@ -54,7 +54,7 @@ namespace UnityEngine
 
 		public static string PersistentDataPath
 		{
-			get { return s_PersistentDataPath ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), CompanyName, ProductName); }
+			get { return s_PersistentDataPath ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), CompanyName, ProductName); }
 			set { s_PersistentDataPath = value; PlayerPrefs.Unload(); }
 		}
 
@@ -134,6 +134,8 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
+			foreach (GameObject go in s_GameObjects.ToArray())
+				if (!go.m_Destroyed && go.transform.parent == null) Call(() => DestroyNow(go));
 			foreach (GameObject go in s_GameObjects) go.m_Destroyed = true;
 			foreach (MonoBehaviour mb in s_Behaviours) mb.m_Destroyed = true;
 			s_GameObjects.Clear();

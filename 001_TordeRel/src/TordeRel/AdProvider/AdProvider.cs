@@ -36,15 +36,15 @@ namespace TordeRel.AdProvider
 		private readonly Dictionary<ImplementationClass, List<IAdProviderImplementation>> _implementations = new Dictionary<ImplementationClass, List<IAdProviderImplementation>>();
 		private readonly List<AdProviderImplementationBase> _uniqueImplementations = new List<AdProviderImplementationBase>();
 
-		public static bool isInitialized { get; private set; }
+		private bool _initialized;
 
-		protected override void OnDestroy()
+		public static bool isInitialized
 		{
-			if (DoesInstanceExist() == this)
+			get
 			{
-				isInitialized = false;
+				AdProvider provider = DoesInstanceExist();
+				return provider != null && provider._initialized;
 			}
-			base.OnDestroy();
 		}
 
 		public static void Initialize()
@@ -60,7 +60,7 @@ namespace TordeRel.AdProvider
 			{
 				implementation.Init();
 			}
-			isInitialized = true;
+			provider._initialized = true;
 			provider.OnImplementationsInitialized();
 		}
 

@@ -1,0 +1,51 @@
+using TordeRel;
+using UnityEngine;
+
+namespace Player
+{
+	// The build's scenes in their order, each with the code that creates its objects.
+	public static class Scenes
+	{
+		public static void RegisterAll()
+		{
+			EngineHost.RegisterScene("StartScene", StartScene);
+			EngineHost.RegisterScene("MainMenu", MainMenu);
+			EngineHost.RegisterScene("QuickLoadingScene", QuickLoadingScene);
+			EngineHost.RegisterScene("Level", Level);
+			EngineHost.RegisterScene("AdjustScreen", AdjustScreen);
+		}
+
+		// The entry scene: the global services, kept across scene loads, and the loader of the main menu.
+		public static void StartScene()
+		{
+			GameObject root = new GameObject("Services");
+			root.SetActive(false);
+			Object.DontDestroyOnLoad(root);
+			root.AddComponent<PrefabsServicesProvider>().providerItems = Services.CreateProviderItems();
+			root.AddComponent<EntryScene>();
+			root.AddComponent<MainMenuLoader>().fixedDelay = 0.5f;
+			root.SetActive(true);
+		}
+
+		public static void MainMenu()
+		{
+			GameObject go = new GameObject("SceneState");
+			go.SetActive(false);
+			go.AddComponent<SceneStateSetter>().state = SceneState.State.MainMenu;
+			go.SetActive(true);
+		}
+
+		public static void QuickLoadingScene()
+		{
+			new GameObject("QuickLoadingScene").AddComponent<global::QuickLoadingScene>();
+		}
+
+		public static void Level()
+		{
+		}
+
+		public static void AdjustScreen()
+		{
+		}
+	}
+}
