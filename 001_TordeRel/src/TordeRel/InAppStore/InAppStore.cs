@@ -126,8 +126,8 @@ namespace TordeRel.InAppStore
 			}
 
 			implementation.Purchase(product);
-			// A disabled store never answers, so the purchase fails here.
-			if (_instance.disabled)
+			// A disabled or missing store never answers, so the purchase fails here.
+			if (implementation is DisabledInAppStoreImplementation)
 			{
 				FireProductPurchaseFailed(product, "Store disabled");
 			}
