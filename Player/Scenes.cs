@@ -29,10 +29,7 @@ namespace Player
 
 		public static void MainMenu()
 		{
-			GameObject go = new GameObject("SceneState");
-			go.SetActive(false);
-			go.AddComponent<SceneStateSetter>().state = SceneState.State.MainMenu;
-			go.SetActive(true);
+			MainMenuScene.Build();
 		}
 
 		public static void QuickLoadingScene()
