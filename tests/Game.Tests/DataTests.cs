@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	public class DataTests : IDisposable
+	public class DataTests : EngineTest
 	{
 		const string LevelTable =
 			"Package,Type,Name,Title,PreLevels,Wood,Steel,Cable,Budget,CarCount,StartSpeed,TimeBetweenSpawns,CarCountHard,Active\n" +
@@ -20,22 +20,6 @@ namespace Game.Tests
 			"P1,STORY,S1,Talk,L1,,,,,,,,,\n" +
 			"P1,LEVEL,Off,Hidden,,1,1,1,100,1,1,1,,0\n" +
 			"P2,LEVEL,L2,Second,S1; L1,0,1,0,900,,,,,\n";
-
-		readonly string dataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "data-tests-" + Guid.NewGuid().ToString("N"));
-
-		public DataTests()
-		{
-			EngineHost.Reset();
-			EngineHost.LogToConsole = false;
-			EngineHost.PersistentDataPath = dataPath;
-		}
-
-		public void Dispose()
-		{
-			EngineHost.Reset();
-			if (Directory.Exists(dataPath))
-				Directory.Delete(dataPath, true);
-		}
 
 		static List<LevelConfiguration> ReadLevelTable(string csv)
 		{

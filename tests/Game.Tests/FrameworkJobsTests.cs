@@ -69,24 +69,8 @@ namespace Game.Tests
 		}
 	}
 
-	public class FrameworkJobsTests : IDisposable
+	public class FrameworkJobsTests : EngineTest
 	{
-		readonly string dataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "fw-jobs-" + Guid.NewGuid().ToString("N"));
-
-		public FrameworkJobsTests()
-		{
-			EngineHost.Reset();
-			EngineHost.LogToConsole = false;
-			EngineHost.PersistentDataPath = dataPath;
-		}
-
-		public void Dispose()
-		{
-			EngineHost.Reset();
-			if (Directory.Exists(dataPath))
-				Directory.Delete(dataPath, true);
-		}
-
 		[Fact]
 		public void AwakeExRunsToDoneAndEnablesOnlyAfterItsServiceIsSynced()
 		{

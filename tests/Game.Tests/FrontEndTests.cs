@@ -12,25 +12,19 @@ using ButtonEvent = PortalInputActions.ButtonEvent;
 
 namespace Game.Tests
 {
-	public class FrontEndTests : IDisposable
+	public class FrontEndTests : EngineTest
 	{
-		readonly string dataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "front-tests-" + Guid.NewGuid().ToString("N"));
 		readonly List<string> failures = new List<string>();
 
 		public FrontEndTests()
 		{
-			EngineHost.Reset();
-			EngineHost.LogToConsole = false;
-			EngineHost.PersistentDataPath = dataPath;
 			InAppStore.OnProductPurchase_Failure += OnFailure;
 		}
 
-		public void Dispose()
+		public override void Dispose()
 		{
 			InAppStore.OnProductPurchase_Failure -= OnFailure;
-			EngineHost.Reset();
-			if (Directory.Exists(dataPath))
-				Directory.Delete(dataPath, true);
+			base.Dispose();
 		}
 
 		void OnFailure(InAppStoreProduct product, string reason) { failures.Add((product != null ? product.productID : "-") + ": " + reason); }

@@ -11,30 +11,15 @@ using Xunit;
 
 namespace Game.Tests
 {
-	public class MainMenuTests : IDisposable
+	public class MainMenuTests : EngineTest
 	{
-		readonly string dataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "menu-" + Guid.NewGuid().ToString("N"));
-		readonly List<string> errors = new List<string>();
-		readonly List<string> logs = new List<string>();
-
 		public MainMenuTests()
 		{
-			EngineHost.Reset();
-			EngineHost.LogToConsole = false;
-			EngineHost.PersistentDataPath = dataPath;
-			Application.logMessageReceived += (text, trace, type) => { logs.Add(text); if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
 			Player.Scenes.RegisterAll();
 			EngineHost.LoadScene(0);
 			for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "MainMenu"; i++)
 				EngineHost.RunFrame();
 			EngineHost.RunFrames(60);
-		}
-
-		public void Dispose()
-		{
-			EngineHost.Reset();
-			if (Directory.Exists(dataPath))
-				Directory.Delete(dataPath, true);
 		}
 
 		static GameObject Find(string name)

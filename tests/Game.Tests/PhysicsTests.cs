@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	public class PhysicsTests : IDisposable
+	public class PhysicsTests : EngineTest
 	{
 		readonly FarseerWorld world;
 		readonly PhysicsSynchronizer sync;
@@ -14,18 +14,11 @@ namespace Game.Tests
 
 		public PhysicsTests()
 		{
-			EngineHost.Reset();
-			EngineHost.LogToConsole = false;
 			var level = new GameObject("Level");
 			world = level.AddComponent<FarseerWorld>();
 			level.AddComponent<LoadingManager>();
 			states = level.AddComponent<LevelStateManager>();
 			sync = level.AddComponent<PhysicsSynchronizer>();
-		}
-
-		public void Dispose()
-		{
-			EngineHost.Reset();
 		}
 
 		// A body object as a level holds it: the rigidbody and one collider, fields set before it wakes.

@@ -10,27 +10,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-	public class StartTests : IDisposable
+	public class StartTests : EngineTest
 	{
-		readonly string dataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
-		readonly List<string> errors = new List<string>();
-		readonly List<string> logs = new List<string>();
-
-		public StartTests()
-		{
-			EngineHost.Reset();
-			EngineHost.LogToConsole = false;
-			EngineHost.PersistentDataPath = dataPath;
-			Application.logMessageReceived += (text, trace, type) => { logs.Add(text); if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
-		}
-
-		public void Dispose()
-		{
-			EngineHost.Reset();
-			if (Directory.Exists(dataPath))
-				Directory.Delete(dataPath, true);
-		}
-
 		[Fact]
 		public void TheStartEndsAtTheSteamCheckWithTheProfileWrittenAndTheTablesRead()
 		{
