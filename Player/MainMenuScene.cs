@@ -36,8 +36,146 @@ namespace Player
 			GameObject graphicsContent = new GameObject("GraphicsContent");
 			graphicsContent.transform.SetParent(graphics.transform);
 			Button<HierarchyElementBackButton>(graphicsContent, "GraphicsBackButton");
+			Button<AdjustScreenButton>(optionsScreen, "AdjustScreenButton");
+			OptionsView.Build(optionsScreen);
 
+			StoryButton(start, "ContinueButton", StoryManager.StoryEnterContext.VIACONTINUEBUTTON);
+			Text<LocalizedText>(Child(Find(start, "ContinueButton"), "Label"), "key", "LC_MENU_CONTINUE");
+			StoryButton(start, "LevelSelectionButton", StoryManager.StoryEnterContext.VIALEVELSELECTBUTTON);
+			Button<MoreGamesButton>(start, "MoreGamesButton");
+			LevelSelection(root, MenuScreen(root, "LevelSelection"));
+			MenuScreen(root, "Story");
+			Office(root);
+
+			DebugObjects.AddToMainMenu(root);
+			PlatformUi.Build(root);
 			root.SetActive(true);
+		}
+
+		// The screen adjustment scene: the adjust camera, the quad that previews the viewport, and the manager moving it with keys.
+		public static void BuildAdjustScreen()
+		{
+			GameObject root = new GameObject("AdjustScreen");
+			root.SetActive(false);
+			GameObject camera = Child(root, "AdjustCamera");
+			camera.tag = "ScreenAdjustCam";
+			ScreenAdjustManager manager = root.AddComponent<ScreenAdjustManager>();
+			manager.AdjustCam = camera.AddComponent<Camera>();
+			manager.QuadScaler = Child(root, "Quad");
+			manager.widthSpeedCurve = new AnimationCurve(new Keyframe(0f, 1f));
+			manager.heightSpeedCurve = new AnimationCurve(new Keyframe(0f, 1f));
+			root.SetActive(true);
+		}
+
+		// The start screen's buttons that go on with the last unlocked target, showing its story first if it has one.
+		static void StoryButton(GameObject parent, string name, StoryManager.StoryEnterContext context)
+		{
+			StoryContextButton button = Button<StoryContextButton>(parent, name);
+			button.contextToSet = context;
+			Services.Set(button, "layer", "Screens");
+			Services.Set(button, "state", "LevelSelection");
+			button.addOldLayerToStack = true;
+		}
+
+		// The level selection: the package arrows, the button entering the selected level, and one page and header per level package, built by the LevelButtonsCreator under an
+		// object that stays active (the creator looks for the page's toggle group among active objects), each shown while its package is selected.
+		static void LevelSelection(GameObject root, GameObject content)
+		{
+			LevelButtonsCreator creator = root.AddComponent<LevelButtonsCreator>();
+			GameObject pages = Child(root, "LevelPages");
+			creator.levelPackageParent = Child(pages, "Packages").transform;
+			creator.levelPackageHeaderParent = Child(pages, "Headers").transform;
+
+			creator.levelPackagePrefab = EngineHost.CreatePrefab("LevelPackage");
+			creator.levelPackagePrefab.AddComponent<LevelPackageRootBinding>();
+			creator.levelPackagePrefab.AddComponent<IsLevelPackageSelectedVisibility>();
+			creator.levelPackagePrefab.AddComponent<ToggleGroup>();
+			Child(Child(Child(creator.levelPackagePrefab, "LevelList"), "Viewport"), "Content").AddComponent<RectTransform>();
+
+			creator.levelPackageHeaderPrefab = EngineHost.CreatePrefab("LevelPackageHeader");
+			creator.levelPackageHeaderPrefab.AddComponent<LevelPackageRootBinding>();
+			creator.levelPackageHeaderPrefab.AddComponent<IsLevelPackageSelectedVisibility>();
+			Text<PackageInfoSetter>(Child(creator.levelPackageHeaderPrefab, "Title"), null, null);
+
+			GameObject level = EngineHost.CreatePrefab("LevelNode");
+			level.AddComponent<RectTransform>();
+			level.AddComponent<LevelRootBinding>();
+			level.AddComponent<TargetRootBinding>();
+			GameObject toggle = Child(level, "Toggle");
+			toggle.AddComponent<Toggle>();
+			toggle.AddComponent<SelectTargetButton>();
+			Services.Set(creator, "targetNodePrefabs", new System.Collections.Generic.List<LevelButtonsCreator.LevelNodePrefab>
+			{
+				new LevelButtonsCreator.LevelNodePrefab { targetType = TargetInfo.TargetType.LEVEL, prefab = level }
+			});
+
+			Button<CycleLevelPackageButton>(content, "PrevPackageButton").direction = CycleLevelPackageButton.NextPrev.Prev;
+			Button<CycleLevelPackageButton>(content, "NextPackageButton").direction = CycleLevelPackageButton.NextPrev.Next;
+			Button<CanvasEnterLevelButton>(content, "EnterLevelButton");
+		}
+
+		// The office behind the menu: a camera, the fader, and one animator whose controller goes to the ani scene the layer states
+		// pick (state "SceneNN" tagged "AssemblyPoseNN") and plays the first story's dialog in scene 1.
+		static void Office(GameObject root)
+		{
+			GameObject camera = Child(root, "Main Camera");
+			camera.tag = "MainCamera";
+			camera.AddComponent<Camera>();
+			GameObject fader = Child(root, "OfficeFader");
+			fader.AddComponent<CanvasGroup>();
+			fader.AddComponent<OfficeFader>();
+
+			GameObject office = Child(root, "Office");
+			Animator animator = office.AddComponent<Animator>();
+			animator.AddTransition(null, "PickAniScene", "AniSceneLoaded");
+			for (int id = 0; id < 3; id++)
+			{
+				animator.SetStateTag("Scene0" + id, "AssemblyPose0" + id);
+				animator.AddTransition("PickAniScene", "Scene0" + id, "AssemblyPose", id);
+			}
+			animator.SetStateTag("Story01", "AssemblyPose01");
+			animator.AddTransition("Scene01", "Story01", "LoopChanged");
+			animator.AddTransition("Story01", "Scene01", "PlayerInput");
+			StateMachineShowStoryTextOnEnter text = ScriptableObject.CreateInstance<StateMachineShowStoryTextOnEnter>();
+			text.lokaId = "LC_STORY_01_TEXT";
+			text.answers = new[] { "LC_STORY_01_ANSWER" };
+			text.formatType = StoryDialog.StoryDialofFormatType.SHORT1BUTTON;
+			animator.AddStateBehaviour("Story01", text);
+			animator.AddStateBehaviour("Story01", ScriptableObject.CreateInstance<StateMachineEndStoryOnExit>());
+			office.AddComponent<OfficeAnimator>().fxConfigurations = new FxConfiguration[0];
+
+			office.AddComponent<BackgroundSceneAnimationController>();
+			office.AddComponent<LayerStateBackgroundSceneSetter>().menuConfigurations = new[]
+			{
+				MenuState("Start", 0), MenuState("LevelSelection", 2), MenuState("Story", 1)
+			};
+		}
+
+		static BackgroundSceneAnimationConfiguration MenuState(string screen, int aniScene)
+		{
+			return new BackgroundSceneAnimationConfiguration { name = screen, fromScreenState = "Any", toScreenState = screen, aniScene = aniScene, eligibleLoops = new[] { 1 }, loopProbabilities = new[] { 1f } };
+		}
+
+		static GameObject Child(GameObject parent, string name)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent.transform);
+			return go;
+		}
+
+		static GameObject Find(GameObject parent, string name)
+		{
+			return parent.transform.Find(name).gameObject;
+		}
+
+		// A text label shown by a UIText, with a serialized field set (e.g. the localization key).
+		static T Text<T>(GameObject go, string field, object value) where T : Component
+		{
+			go.AddComponent<TMPro.TextMeshProUGUI>();
+			T text = go.AddComponent<T>();
+			if (field != null)
+				Services.Set(text, field, value);
+			return text;
 		}
 
 		// A screen object under the root, its content visible while the Screens layer is in the screen's state.
@@ -60,7 +198,7 @@ namespace Player
 		}
 
 		// The layer definitions of the LayerManager, as name and start state pairs.
-		static Array Layers(params string[] nameAndStartState)
+		internal static Array Layers(params string[] nameAndStartState)
 		{
 			Type type = typeof(LayerManager).GetNestedType("LayerDefinition", BindingFlags.NonPublic);
 			Array layers = Array.CreateInstance(type, nameAndStartState.Length / 2);

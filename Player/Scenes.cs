@@ -13,6 +13,7 @@ namespace Player
 			EngineHost.RegisterScene("QuickLoadingScene", QuickLoadingScene);
 			EngineHost.RegisterScene("Level", Level);
 			EngineHost.RegisterScene("AdjustScreen", AdjustScreen);
+			LevelPrefabs.RegisterBundles();
 		}
 
 		// The entry scene: the global services, kept across scene loads, and the loader of the main menu.
@@ -39,10 +40,12 @@ namespace Player
 
 		public static void Level()
 		{
+			LevelScene.Build();
 		}
 
 		public static void AdjustScreen()
 		{
+			MainMenuScene.BuildAdjustScreen();
 		}
 	}
 }

@@ -21,8 +21,9 @@ public class ApplyOptionsButtonVisibility : Visibility
     {
         base.OnServiceChanged();
 
-        // At most one check runs at a time; service changes within the same frame share it.
-        if (coroutine == null)
+        // At most one check runs at a time; service changes within the same frame share it. A check
+        // stopped by the deactivation of this object no longer counts as running.
+        if (coroutine == null || coroutine.State != CustomCoroutines.YieldState.Yielding)
             coroutine = StartCoroutine(SetVisibleCheck());
     }
 

@@ -218,7 +218,7 @@ public class IngameInputActions : PortalInputActions
         if (this.implementation != null)
         {
             this.implementation.UnRegisterHandler(this);
-            this.implementation.OnBuildLimitExceeded -= OnBuildLimitExceeded;
+            this.implementation.OnBuildLimitExceeded -= FireBuildLimitExceeded;
         }
 
         this.implementation = implementation;
@@ -226,8 +226,15 @@ public class IngameInputActions : PortalInputActions
         if (this.implementation != null)
         {
             this.implementation.RegisterHandler(this);
-            this.implementation.OnBuildLimitExceeded += OnBuildLimitExceeded;
+            this.implementation.OnBuildLimitExceeded += FireBuildLimitExceeded;
         }
+    }
+
+    // Raises OnBuildLimitExceeded to whoever listens at the moment the handler reports the limit.
+    void FireBuildLimitExceeded()
+    {
+        if (OnBuildLimitExceeded != null)
+            OnBuildLimitExceeded();
     }
 
     protected override void OnDestroyEx()

@@ -11,7 +11,7 @@ namespace UnityEngine
 	{
 		sealed class Messages
 		{
-			public MethodInfo Awake, OnEnable, Start, Update, FixedUpdate, LateUpdate, OnDisable, OnDestroy, OnApplicationPause, OnApplicationFocus, OnApplicationQuit;
+			public MethodInfo Awake, OnEnable, Start, Update, FixedUpdate, LateUpdate, OnGUI, OnDisable, OnDestroy, OnApplicationPause, OnApplicationFocus, OnApplicationQuit;
 		}
 
 		sealed class PendingInvoke
@@ -35,6 +35,8 @@ namespace UnityEngine
 		public static readonly List<Action> FixedStepHooks = new List<Action>();
 		public static readonly List<Action> FrameHooks = new List<Action>();
 		public static readonly List<string> OpenedUrls = new List<string>();
+		// The texts the last frame's OnGUI calls drew as labels, buttons and fields.
+		public static readonly List<string> GuiTexts = new List<string>();
 
 		static EngineHost()
 		{
@@ -67,6 +69,9 @@ namespace UnityEngine
 
 		public static void RegisterResource(string path, Object asset) { Resources.Register(path, asset); }
 		public static void RegisterAssetBundle(string fileName, params Object[] assets) { AssetBundle.Register(fileName, assets); }
+
+		// The player clicks the GUI button with this text: the first such button drawn in the next frame's OnGUI reports the click.
+		public static void ClickGuiButton(string text) { GUI.s_Click = text; }
 
 		public static void RunFrames(int n)
 		{
@@ -123,6 +128,9 @@ namespace UnityEngine
 				CoroutineScheduler.Run(CoroutineScheduler.Phase.Update);
 				foreach (Action hook in FrameHooks.ToArray()) Call(hook);
 				RunMessage(m => m.LateUpdate);
+				GuiTexts.Clear();
+				RunMessage(m => m.OnGUI);
+				GUI.s_Click = null;
 				CoroutineScheduler.Run(CoroutineScheduler.Phase.EndOfFrame);
 				RunPendingDestroys();
 				SceneManager.RunPendingLoads();
@@ -144,6 +152,8 @@ namespace UnityEngine
 			s_Invokes.Clear();
 			FixedStepHooks.Clear();
 			FrameHooks.Clear();
+			GuiTexts.Clear();
+			GUI.s_Click = null;
 			Array.Copy(s_DefaultLayers, LayerNames, 32);
 			CoroutineScheduler.Reset();
 			SceneManager.Reset();
@@ -226,7 +236,7 @@ namespace UnityEngine
 			m = new Messages
 			{
 				Awake = Find(type, "Awake", none), OnEnable = Find(type, "OnEnable", none), Start = Find(type, "Start", none),
-				Update = Find(type, "Update", none), FixedUpdate = Find(type, "FixedUpdate", none), LateUpdate = Find(type, "LateUpdate", none),
+				Update = Find(type, "Update", none), FixedUpdate = Find(type, "FixedUpdate", none), LateUpdate = Find(type, "LateUpdate", none), OnGUI = Find(type, "OnGUI", none),
 				OnDisable = Find(type, "OnDisable", none), OnDestroy = Find(type, "OnDestroy", none),
 				OnApplicationPause = Find(type, "OnApplicationPause", flag), OnApplicationFocus = Find(type, "OnApplicationFocus", flag),
 				OnApplicationQuit = Find(type, "OnApplicationQuit", none)

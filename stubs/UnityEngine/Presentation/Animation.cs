@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's animation types (UnityEngine): Animator keeps its parameters and current state and calls the state machine behaviours the host attaches to states; nothing is played back.
+// Stand-in for the Unity engine's animation types (UnityEngine): Animator keeps its parameters and current state, takes the transitions the host gives its controller once a frame and calls the state machine behaviours the host attaches to states; nothing is played back.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -42,7 +42,11 @@ namespace UnityEngine
 		// Shared with clones, as the controller asset is.
 		[SerializeField] Dictionary<string, List<StateMachineBehaviour>> m_StateBehaviours = new Dictionary<string, List<StateMachineBehaviour>>();
 		[SerializeField] Dictionary<string, string> m_StateTags = new Dictionary<string, string>();
+		[SerializeField] List<Transition> m_Transitions = new List<Transition>();
+		readonly HashSet<string> m_Triggers = new HashSet<string>();
 		AnimatorStateInfo m_State;
+
+		public Animator() { EngineHost.FrameHooks.Add(UpdateState); }
 
 		public RuntimeAnimatorController runtimeAnimatorController;
 
@@ -52,9 +56,9 @@ namespace UnityEngine
 		public int GetInteger(string name) { int v; return m_Ints.TryGetValue(name, out v) ? v : 0; }
 		public void SetBool(string name, bool value) { m_Bools[name] = value; }
 		public bool GetBool(string name) { bool v; return m_Bools.TryGetValue(name, out v) && v; }
-		// A trigger is a bool that stays set until it is reset, as no transition consumes it here.
-		public void SetTrigger(string name) { m_Bools[name] = true; }
-		public void ResetTrigger(string name) { m_Bools[name] = false; }
+		// A trigger is a bool that stays set until a transition uses it or it is reset.
+		public void SetTrigger(string name) { m_Bools[name] = true; m_Triggers.Add(name); }
+		public void ResetTrigger(string name) { m_Bools[name] = false; m_Triggers.Remove(name); }
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return m_State; }
 		public bool IsInTransition(int layerIndex) { return false; }
@@ -68,6 +72,34 @@ namespace UnityEngine
 		}
 
 		public void SetStateTag(string stateName, string tag) { m_StateTags[stateName] = tag; }
+
+		// Host side: a transition from a state (null: from any other state) to another, taken when the parameter is an int equal to
+		// the value or a set bool or trigger (a trigger is used up).
+		public void AddTransition(string fromState, string toState, string parameter, int value = 1)
+		{
+			m_Transitions.Add(new Transition { from = fromState, to = toState, parameter = parameter, value = value });
+		}
+
+		// Once a frame, while active and enabled: the first transition of the current state whose condition holds.
+		void UpdateState()
+		{
+			if (this == null || !isActiveAndEnabled) return;
+			foreach (Transition t in m_Transitions)
+			{
+				if (t.to == m_State.m_Name || (t.from != null && t.from != m_State.m_Name)) continue;
+				int i;
+				if (m_Ints.TryGetValue(t.parameter, out i) ? i != t.value : !GetBool(t.parameter)) continue;
+				if (m_Triggers.Contains(t.parameter)) ResetTrigger(t.parameter);
+				Play(t.to);
+				return;
+			}
+		}
+
+		sealed class Transition
+		{
+			public string from, to, parameter;
+			public int value;
+		}
 
 		// Leaves the current state (OnStateExit) and enters the named one (OnStateEnter); playing the current state again without a time keeps it.
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)

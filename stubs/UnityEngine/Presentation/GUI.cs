@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's immediate-mode GUI, Gizmos and Cursor (UnityEngine): styles keep their values, nothing is drawn and no GUI button is ever pressed.
+// Stand-in for the Unity engine's immediate-mode GUI, Gizmos and Cursor (UnityEngine): styles keep their values, nothing is drawn; drawn texts are listed in EngineHost.GuiTexts and a button reports the click EngineHost.ClickGuiButton asks for.
 namespace UnityEngine
 {
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
@@ -32,20 +32,30 @@ namespace UnityEngine
 	{
 		public static Matrix4x4 matrix = Matrix4x4.identity;
 
-		public static void Box(Rect position, string text) { }
-		public static void Label(Rect position, string text) { }
-		public static void Label(Rect position, string text, GUIStyle style) { }
-		public static bool Button(Rect position, string text) { return false; }
-		public static bool Button(Rect position, string text, GUIStyle style) { return false; }
-		public static bool Toggle(Rect position, bool value, string text) { return value; }
-		public static string TextField(Rect position, string text) { return text; }
+		internal static string s_Click;
+
+		public static void Box(Rect position, string text) { EngineHost.GuiTexts.Add(text); }
+		public static void Label(Rect position, string text) { EngineHost.GuiTexts.Add(text); }
+		public static void Label(Rect position, string text, GUIStyle style) { EngineHost.GuiTexts.Add(text); }
+		public static bool Button(Rect position, string text) { return Pressed(text); }
+		public static bool Button(Rect position, string text, GUIStyle style) { return Pressed(text); }
+		public static bool Toggle(Rect position, bool value, string text) { EngineHost.GuiTexts.Add(text); return value; }
+		public static string TextField(Rect position, string text) { EngineHost.GuiTexts.Add(text); return text; }
+
+		internal static bool Pressed(string text)
+		{
+			EngineHost.GuiTexts.Add(text);
+			if (s_Click == null || s_Click != text) return false;
+			s_Click = null;
+			return true;
+		}
 	}
 
 	public class GUILayout
 	{
 		public static void BeginVertical(params GUILayoutOption[] options) { }
 		public static void EndVertical() { }
-		public static bool Button(string text, params GUILayoutOption[] options) { return false; }
+		public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Pressed(text); }
 	}
 
 	public sealed class Gizmos

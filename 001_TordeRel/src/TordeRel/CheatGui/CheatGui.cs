@@ -22,20 +22,29 @@ namespace TordeRel.CheatGui
 		public static GUIStyle buttonStyle = new GUIStyle();
 		public static GUIStyle labelStyle = new GUIStyle();
 
+		private static readonly Dictionary<KeyValuePair<Type, Type>, MemberInfo[]> marked = new Dictionary<KeyValuePair<Type, Type>, MemberInfo[]>();
+
 		public static List<Entry> FindEntries(Type attributeType)
 		{
 			var entries = new List<Entry>();
 			var components = FindObjectsOfType<MonoBehaviour>();
 			for (int i = 0; i < components.Length; i++)
 			{
-				var members = components[i].GetType().GetMembers(Members);
+				var members = MarkedMembers(components[i].GetType(), attributeType);
 				for (int m = 0; m < members.Length; m++)
-				{
-					if (members[m].IsDefined(attributeType, true))
-						entries.Add(new Entry { component = components[i], member = members[m] });
-				}
+					entries.Add(new Entry { component = components[i], member = members[m] });
 			}
 			return entries;
+		}
+
+		// The members of a type that carry the attribute, looked up once per type.
+		private static MemberInfo[] MarkedMembers(Type type, Type attributeType)
+		{
+			var key = new KeyValuePair<Type, Type>(type, attributeType);
+			MemberInfo[] members;
+			if (!marked.TryGetValue(key, out members))
+				marked[key] = members = Array.FindAll(type.GetMembers(Members), m => m.IsDefined(attributeType, true));
+			return members;
 		}
 
 		public static object GetValue(Entry entry)

@@ -1,0 +1,85 @@
+using UnityEngine;
+
+namespace Player
+{
+	// The prefabs the Level scene and the level files name, built in code with blank placeholder art, and the asset bundles that hold them.
+	public static class LevelPrefabs
+	{
+		public const string Theme = "default";
+
+		// The bundle files of StreamingAssets/Project/AssetBundles: the level objects and the theme variant the levels use.
+		public static void RegisterBundles()
+		{
+			EngineHost.RegisterAssetBundle(LevelDataSerialization.prefabBundleName, Ground(), Anchor(), BridgeStore(), VehicleStart(),
+				Checkpoint("Checkpoint", global::Checkpoint.Type.Normal), Checkpoint("Finish", global::Checkpoint.Type.Final));
+			EngineHost.RegisterAssetBundle("themesbundle." + Theme);
+		}
+
+		// A block of terrain, 10 by 4 world units, its top edge at the object's position.
+		static GameObject Ground()
+		{
+			GameObject go = EngineHost.CreatePrefab("Ground");
+			go.AddComponent<FarseerRigidbody>().bodyType = FarseerPhysics.Dynamics.BodyType.Static;
+			FarseerBoxCollider box = go.AddComponent<FarseerBoxCollider>();
+			box.size = new Vector2(10f, 4f);
+			box.center = new Vector2(0f, -2f);
+			return go;
+		}
+
+		// A grounded joint the bridge starts from.
+		static GameObject Anchor()
+		{
+			GameObject go = Joint("Anchor");
+			go.GetComponent<BridgeJoint>().Grounded = true;
+			return go;
+		}
+
+		static GameObject BridgeStore()
+		{
+			GameObject go = EngineHost.CreatePrefab("Bridges");
+			go.AddComponent<Bridges>();
+			return go;
+		}
+
+		static GameObject VehicleStart()
+		{
+			GameObject go = EngineHost.CreatePrefab("VehicleStart");
+			go.AddComponent<VehicleStartPosition>();
+			return go;
+		}
+
+		static GameObject Checkpoint(string name, global::Checkpoint.Type type)
+		{
+			GameObject go = EngineHost.CreatePrefab(name);
+			go.AddComponent<FarseerRigidbody>().bodyType = FarseerPhysics.Dynamics.BodyType.Static;
+			FarseerBoxCollider box = go.AddComponent<FarseerBoxCollider>();
+			box.size = new Vector2(1f, 4f);
+			box.isTrigger = true;
+			Services.Set(go.AddComponent<global::Checkpoint>(), "type", type);
+			return go;
+		}
+
+		public static GameObject Joint(string name = "BridgeJoint")
+		{
+			GameObject go = EngineHost.CreatePrefab(name);
+			go.AddComponent<FarseerRigidbody>();
+			go.AddComponent<FarseerCircleCollider>().radius = 0.25f;
+			go.AddComponent<BridgeJoint>();
+			return go;
+		}
+
+		// A link one world unit long along x; the bridge scales it to the distance of its joints.
+		public static GameObject Link(string name)
+		{
+			GameObject go = EngineHost.CreatePrefab(name);
+			go.AddComponent<FarseerRigidbody>();
+			FarseerBoxCollider box = go.AddComponent<FarseerBoxCollider>();
+			box.size = new Vector2(1f, 0.2f);
+			box.center = new Vector2(0.5f, 0f);
+			go.AddComponent<MeshFilter>();
+			go.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Standard"));
+			go.AddComponent<BridgeLink>();
+			return go;
+		}
+	}
+}

@@ -1,0 +1,185 @@
+using System.Collections.Generic;
+using OldFingerGestures;
+using TordeRel;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Player
+{
+	// The Level scene: its state, loading and level data, physics, camera, bridge building, input, tutorial,
+	// vehicles and checkpoints, and the buttons of its screens. The level's own objects come from its level file.
+	public static class LevelScene
+	{
+		// The shipped level files by name, each with the hash of its file as shipped.
+		static readonly KeyValuePair<string, int>[] ShippedLevels =
+		{
+			new KeyValuePair<string, int>("Level01", -1013791572),
+			new KeyValuePair<string, int>("Level02", 820567450),
+			new KeyValuePair<string, int>("Level03", -2115721021),
+		};
+
+		public static void Build()
+		{
+			GameObject root = new GameObject("Level");
+			root.SetActive(false);
+			root.AddComponent<HierarchyServicesProvider>();
+			root.AddComponent<SceneStateSetter>().state = SceneState.State.Level;
+			Services.Set(root.AddComponent<LayerManager>(), "layerDefinitions", MainMenuScene.Layers("Screens", "", "Windows", "", "LoadingScreen", "", "SceneFader", ""));
+			root.AddComponent<LoadingManager>();
+			root.AddComponent<LevelStateManager>();
+			root.AddComponent<LevelDataSerialization>().levelHashes = Hashes();
+			root.AddComponent<EventSystem>();
+			root.AddComponent<FrameRate>();
+			root.AddComponent<LevelController>();
+			root.AddComponent<Rating>();
+
+			GameObject physics = Child(root, "Physics");
+			physics.AddComponent<FarseerWorld>();
+			physics.AddComponent<PhysicsSynchronizer>();
+			physics.AddComponent<GlobalEntityInstantiator>();
+
+			Camera(root);
+			Bridge(root);
+			Input(root);
+			Play(root);
+			Screens(root);
+
+			root.SetActive(true);
+		}
+
+		static LevelHashes Hashes()
+		{
+			LevelHashes hashes = ScriptableObject.CreateInstance<LevelHashes>();
+			foreach (KeyValuePair<string, int> level in ShippedLevels)
+				hashes.levelHashes.Add(new LevelHashes.LevelHashesContainer { levelName = level.Key, hash = level.Value });
+			return hashes;
+		}
+
+		static void Camera(GameObject root)
+		{
+			GameObject view = Child(root, "Main Camera");
+			view.tag = "MainCamera";
+			view.transform.position = new Vector3(0f, 0f, -40f);
+			view.AddComponent<UnityEngine.Camera>();
+			view.AddComponent<CameraPerspectiveEditor>();
+			view.AddComponent<CameraProjection>();
+			view.AddComponent<ViewCamera>();
+
+			GameObject movement = Child(root, "CameraMovement");
+			CameraMovement cameraMovement = movement.AddComponent<CameraMovement>();
+			movement.AddComponent<SmoothCameraPan>();
+			cameraMovement.buildCameraMover = movement.AddComponent<BuildCameraMover>();
+			cameraMovement.driveCameraMover = movement.AddComponent<DriveCameraMover>();
+		}
+
+		static void Bridge(GameObject root)
+		{
+			GameObject plane = Child(root, "ConstructionPlane");
+			plane.AddComponent<ConstructionPlane>();
+
+			GameObject bridge = Child(root, "Bridge");
+			BridgeController controller = bridge.AddComponent<BridgeController>();
+			controller.BridgeJointPrefab = LevelPrefabs.Joint();
+			// The batched (LQ) and the detailed links share one placeholder per kind.
+			controller.BridgeLinkPrefab_Wood = controller.BridgeLinkPrefab_LQ_Wood = LevelPrefabs.Link("Wood");
+			controller.BridgeLinkPrefab_Wood_noStrutting = controller.BridgeLinkPrefab_LQ_Wood_noStrutting = LevelPrefabs.Link("Wood_noStrutting");
+			controller.BridgeLinkPrefab_Wood_Track = controller.BridgeLinkPrefab_LQ_Wood_Track = LevelPrefabs.Link("Wood_Track");
+			controller.BridgeLinkPrefab_Steel = controller.BridgeLinkPrefab_LQ_Steel = LevelPrefabs.Link("Steel");
+			controller.BridgeLinkPrefab_Steel_noStrutting = controller.BridgeLinkPrefab_LQ_Steel_noStrutting = LevelPrefabs.Link("Steel_noStrutting");
+			controller.BridgeLinkPrefab_Steel_Track = controller.BridgeLinkPrefab_LQ_Steel_Track = LevelPrefabs.Link("Steel_Track");
+			controller.BridgeLinkPrefab_Cable = controller.BridgeLinkPrefab_LQ_Cable = LevelPrefabs.Link("Cable");
+			controller.jointSnapEffect = EngineHost.CreatePrefab("JointSnapEffect");
+			bridge.AddComponent<BridgeBuilder>().autoTrackBuildConstraints = new BridgeBuilder.AutoTrackBuildConstraints();
+			bridge.AddComponent<JointMover>();
+			bridge.AddComponent<BridgeLinkToggler>();
+			bridge.AddComponent<CursorPosition>();
+			bridge.AddComponent<CursorPositionSnapper>();
+			bridge.AddComponent<AutomaticBridgeSavegameLoader>();
+			bridge.AddComponent<AutomaticBridgeSavegameSaver>();
+		}
+
+		static void Input(GameObject root)
+		{
+			GameObject input = Child(root, "Input");
+			IngameInputActions actions = input.AddComponent<IngameInputActions>();
+			Services.Set(actions, "keyboardButtonEventMapping", new List<PortalInputActions.KeyBoardButtonEventMapping>
+			{
+				Key("Submit", PortalInputActions.ButtonEvent.A),
+				Key("Cancel", PortalInputActions.ButtonEvent.B),
+				Key("Undo", PortalInputActions.ButtonEvent.Y),
+				Key("PauseDrive", PortalInputActions.ButtonEvent.START),
+			});
+			actions.cursorImpl = input.AddComponent<IngameInputHandlerCursor>();
+			actions.touchImpl = input.AddComponent<IngameInputHandlerTouch>();
+			input.AddComponent<FingerGesturesInputMask>();
+			input.AddComponent<BuildLimitMessageLayerSetter>();
+			input.AddComponent<TouchScreenGesturesWithNativeInput>();
+			Child(input, "GestureRecognizer").AddComponent<DragGestureRecognizer>();
+			Child(input, "AdditionalTwoFingerDragGestureRecognizer").AddComponent<DragGestureRecognizer>().RequiredFingerCount = 2;
+			Child(input, "LongPressGestureRecognizer").AddComponent<LongPressGestureRecognizer>().Duration = 0.3f;
+		}
+
+		static PortalInputActions.KeyBoardButtonEventMapping Key(string key, PortalInputActions.ButtonEvent value)
+		{
+			return new PortalInputActions.KeyBoardButtonEventMapping { key = key, value = value };
+		}
+
+		static void Play(GameObject root)
+		{
+			GameObject tutorial = Child(root, "Tutorial");
+			tutorial.AddComponent<TutorialActionNotificator>();
+			tutorial.AddComponent<TutorialHighlight>();
+			tutorial.AddComponent<Tutorial>();
+
+			GameObject play = Child(root, "Play");
+			play.AddComponent<Vehicles>();
+			play.AddComponent<Checkpoints>();
+			play.AddComponent<TimeAnalyticRootBinding>();
+			play.AddComponent<TravelAnalyticRootBinding>();
+			play.AddComponent<ScoreAnalyticRootBinding>();
+			play.AddComponent<PortalAnalyticRootBinding>();
+			play.AddComponent<BounceAnalyticRootBinding>();
+			play.AddComponent<LevelAnalytic>();
+		}
+
+		// The screen content shown in each level state, with its buttons.
+		static void Screens(GameObject root)
+		{
+			GameObject intro = Screen(root, "Intro", LS.Intro);
+			BuildButton build = Button<BuildButton>(intro, "BuildButton");
+			build.listenOnButtonEvent = true;
+			build.buttonEvent = PortalInputActions.ButtonEvent.A;
+
+			GameObject building = Screen(root, "Build", LS.Build);
+			Button<SimulateButton>(building, "SimulateButton");
+			Button<UndoButton>(building, "UndoButton");
+			Button<ClearConstructionButton>(building, "ClearConstructionButton");
+			Button<ExitLevelButton>(building, "ExitLevelButton");
+
+			GameObject simulation = Screen(root, "Simulate", LS.Simulate);
+			Button<BuildButton>(simulation, "BackToBuildButton");
+		}
+
+		static GameObject Screen(GameObject root, string name, params LS[] states)
+		{
+			GameObject screen = Child(root, name + "Screen");
+			screen.AddComponent<LevelStateVisibility>().visibleOn = states;
+			return Child(screen, name + "Content");
+		}
+
+		static T Button<T>(GameObject parent, string name) where T : CSButton
+		{
+			GameObject go = Child(parent, name);
+			go.AddComponent<Button>();
+			return go.AddComponent<T>();
+		}
+
+		static GameObject Child(GameObject parent, string name)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent.transform);
+			return go;
+		}
+	}
+}

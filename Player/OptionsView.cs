@@ -1,0 +1,98 @@
+using System.Collections.Generic;
+using TMPro;
+using TordeRel;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+	// The options view of the Options screen: the entry prefabs the OptionsManager lists for the desktop platforms, the
+	// OptionsViewCreator that instantiates them, Apply (shown while a change is pending), Cancel and the reset of the progress.
+	public static class OptionsView
+	{
+		static readonly PlatformHelper.Platform[] Desktop = { PlatformHelper.Platform.Windows, PlatformHelper.Platform.Mac, PlatformHelper.Platform.Linux };
+
+		public static List<OptionEntry> Entries()
+		{
+			return new List<OptionEntry>
+			{
+				Entry(Dropdown<AAOptionEntry>("AAOption")),
+				Entry(Dropdown<FPSOptionEntry>("FPSOption")),
+				Entry(Dropdown<ShadowOptionEntry>("ShadowOption")),
+				Entry(Dropdown<PostFXOptionEntry>("PostFXOption")),
+				Entry(Dropdown<ResolutionOptionEntry>("ResolutionOption")),
+				Entry(Dropdown<LanguageOptionEntry>("LanguageOption")),
+				Entry(Fullscreen()),
+				Entry(Slider("MusicOption", SliderOptionEntry.OptionType.Music, 0f, 1f)),
+				Entry(Slider("EffectsOption", SliderOptionEntry.OptionType.Fx, 0f, 1f)),
+				Entry(Slider("VoiceOption", SliderOptionEntry.OptionType.Voice, 0f, 1f)),
+				Entry(Slider("SensitivityOption", SliderOptionEntry.OptionType.Sensitivity, 0.25f, 2f)),
+			};
+		}
+
+		// The view under the Options screen's content; Cancel also leaves the screen, so reopening it shows the stored values.
+		public static void Build(GameObject optionsContent)
+		{
+			GameObject view = Child(optionsContent, "OptionsView");
+			view.AddComponent<OptionsViewCreator>().parentTransform = Child(view, "Entries").transform;
+			ButtonEventsInputAction input = view.AddComponent<ButtonEventsInputAction>();
+			Services.Set(input, "keyboardButtonEventMapping", new List<PortalInputActions.KeyBoardButtonEventMapping>());
+
+			GameObject apply = Child(view, "ApplyVisibility");
+			apply.AddComponent<ApplyOptionsButtonVisibility>();
+			Button<ApplyOptionsButton>(apply, "ApplyButton");
+
+			GameObject cancel = Button<CancelOptionsButton>(view, "CancelButton").gameObject;
+			LayerButton back = cancel.AddComponent<LayerButton>();
+			Services.Set(back, "layer", "Screens");
+			back.getLayerFromStack = true;
+
+			Button<DeleteSavegameButton>(view, "DeleteSavegameButton").inputActions = input;
+		}
+
+		static OptionEntry Entry(GameObject prefab)
+		{
+			return new OptionEntry { optionPrefab = prefab, available = new List<PlatformHelper.Platform>(Desktop) };
+		}
+
+		static GameObject Dropdown<T>(string name) where T : AOptionEntry
+		{
+			GameObject prefab = EngineHost.CreatePrefab(name);
+			Services.Set(prefab.AddComponent<T>(), "selectable", prefab.AddComponent<TMP_Dropdown>());
+			return prefab;
+		}
+
+		static GameObject Fullscreen()
+		{
+			GameObject prefab = EngineHost.CreatePrefab("FullscreenOption");
+			prefab.AddComponent<ToggleOptionEntry>().toggle = prefab.AddComponent<Toggle>();
+			return prefab;
+		}
+
+		static GameObject Slider(string name, SliderOptionEntry.OptionType type, float min, float max)
+		{
+			GameObject prefab = EngineHost.CreatePrefab(name);
+			Slider slider = prefab.AddComponent<Slider>();
+			slider.minValue = min;
+			slider.maxValue = max;
+			SliderOptionEntry entry = prefab.AddComponent<SliderOptionEntry>();
+			entry.soundType = type;
+			entry.slider = slider;
+			return prefab;
+		}
+
+		static GameObject Child(GameObject parent, string name)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent.transform);
+			return go;
+		}
+
+		static T Button<T>(GameObject parent, string name) where T : CSButton
+		{
+			GameObject go = Child(parent, name);
+			go.AddComponent<Button>();
+			return go.AddComponent<T>();
+		}
+	}
+}

@@ -1,0 +1,85 @@
+using TMPro;
+using TordeRel;
+using TordeRel.CloudStorage;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+	// The main menu's platform objects: gamers network buttons, the shop package with its purchase windows,
+	// restore, offer wall and banner, cloud buttons and the unlock-code settings.
+	public static class PlatformUi
+	{
+		public static void Build(GameObject root)
+		{
+			root.AddComponent<PurchaseInProgressWindowLayerSetter>();
+			root.AddComponent<PurchaseErrorWindowLayerSetter>();
+			SetAppIDForUnlockCodeSystem unlockCodes = root.AddComponent<SetAppIDForUnlockCodeSystem>();
+			unlockCodes.productLine = "PC";
+			unlockCodes.appId = 1;
+			unlockCodes.codeVersion = 1;
+
+			GameObject network = Child(root, "GamersNetwork");
+			Button<AchievementsButton>(network, "AchievementsButton");
+			Button<LeaderboardsButton>(network, "LeaderboardsButton");
+			Button<GamersNetworkLogInButton>(network, "GamersNetworkLogInButton");
+			GameObject loggedIn = Child(network, "LoggedIn");
+			loggedIn.AddComponent<IsGamersNetworkLoggedInVisibility>();
+			Button<GamersNetworkLogOutButton>(Child(loggedIn, "LoggedInContent"), "GamersNetworkLogOutButton");
+
+			GameObject package = Child(root, "IAPPackage");
+			package.AddComponent<IAPPackageConfigurationBinding>();
+			GameObject cost = Child(package, "CostText");
+			cost.AddComponent<TextMeshProUGUI>();
+			cost.AddComponent<IAPPackageCostText>();
+			GameObject amount = Child(package, "AmountText");
+			amount.AddComponent<TextMeshProUGUI>();
+			amount.AddComponent<IAPPackageAmountText>();
+			Button<BuyIAPPackageButton>(package, "BuyIAPPackageButton");
+			GameObject restore = Child(root, "RestorePurchases");
+			restore.AddComponent<RequiresRestorePurchasesVisibility>();
+			Button<RestorePurchasesButton>(Child(restore, "RestorePurchasesContent"), "RestorePurchasesButton");
+			Window(root, "PurchaseInProgressWindow");
+			Button<PurchaserConfirmErrorMessageButton>(Window(root, "PurchaseErrorWindow"), "ConfirmErrorButton");
+
+			Button<OfferWallButton>(root, "OfferWallButton");
+			Child(root, "AdBanner").AddComponent<AdBanner>();
+
+			GameObject cloud = Child(root, "Cloud");
+			GameObject cloudOptions = Child(cloud, "CloudOptions");
+			Services.Set(Button<ReinitializeCloudButton>(cloudOptions, "KeepCloudButton"), "mode", CloudSynchronizer.Mode.KeepCloud);
+			ReloadAfterExternalChangeButton reload = Button<ReloadAfterExternalChangeButton>(cloudOptions, "ReloadAfterExternalChangeButton");
+			reload.optionPanel = cloudOptions;
+			reload.pleaseWaitPanel = Child(cloud, "PleaseWait");
+			reload.pleaseWaitPanel.SetActive(false);
+		}
+
+		// The level's ad button, which asks for an interstitial when the player goes back from driving to building.
+		public static void BuildLevelAds(GameObject root)
+		{
+			Button<DriveToBuildModeInterstitialAdButton>(root, "DriveToBuildModeButton");
+		}
+
+		// A window of the Windows layer: its content is visible while the layer is in the window's state.
+		static GameObject Window(GameObject root, string state)
+		{
+			GameObject window = Child(root, state);
+			Services.Set(window.AddComponent<LayerVisibility>(), "layersOR", new System.Collections.Generic.List<LayerState> { new LayerState("Windows", state) });
+			return Child(window, state + "Content");
+		}
+
+		static GameObject Child(GameObject parent, string name)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent.transform);
+			return go;
+		}
+
+		static T Button<T>(GameObject parent, string name) where T : CSButton
+		{
+			GameObject go = Child(parent, name);
+			go.AddComponent<Button>();
+			return go.AddComponent<T>();
+		}
+	}
+}

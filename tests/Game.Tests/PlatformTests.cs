@@ -1,0 +1,263 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Facebook.Unity;
+using TMPro;
+using TordeRel;
+using TordeRel.AdProvider;
+using TordeRel.GamersNetwork;
+using TordeRel.InAppStore;
+using TordeRel.Tracker;
+using TordeRel.UnlockCode;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class PlatformTests : EngineTest
+	{
+		// An analytics backend that keeps what the Tracker hands it.
+		public class RecordingTracker : MonoBehaviour, ITrackerImplementation
+		{
+			public static readonly List<string> events = new List<string>();
+			public void Initialize() { }
+			public void Deinitialize() { }
+			public void TrackError(string message, ErrorSeverity severity) { }
+			public void TrackEvent(string eventName) { events.Add(eventName); }
+			public void TrackEvent(string eventName, Dictionary<string, string> parameters) { events.Add(eventName + string.Concat(parameters.Select(p => " " + p.Key + "=" + p.Value))); }
+			public void TrackPurchase(string currencyCode, int amountInCents, string itemType, string itemId, string cartType, Dictionary<string, string> additionalInfo) { }
+			public void TrackPurchase_iOS(string currencyCode, int amountInCents, string itemType, string itemId, string cartType, string receipt, Dictionary<string, string> additionalInfo) { }
+			public void TrackPurchase_GooglePlay(string currencyCode, int amountInCents, string itemType, string itemId, string cartType, string receipt, string signature, Dictionary<string, string> additionalInfo) { }
+			public void TrackResourceReceived(string resourceType, float amount, string sourceItemID) { }
+			public void TrackResourceSpent(string resourceType, float amount, string purchasedItemID) { }
+			public void TrackProgress(ProgressionStatus status, string progressionContext1, string progressionContext2) { }
+			public void TrackScore(int score, string progressionContext1, string progressionContext2) { }
+		}
+
+		// An ad network reached through the ad provider that has no ad to show and keeps what it was asked.
+		public class RecordingAdNetwork : AdProviderImplementation_Chartboost
+		{
+			public readonly List<string> calls = new List<string>();
+			public override bool HasCachedFullscreenAd(AdLocation location) { calls.Add("Ad " + location); return false; }
+			public override bool IsOfferwallAvailable() { calls.Add("Offerwall"); return false; }
+			public override void ShowBanner() { calls.Add("ShowBanner"); }
+			public override void HideBanner() { calls.Add("HideBanner"); }
+		}
+
+		static void Boot(Action changeServices = null)
+		{
+			Player.Scenes.RegisterAll();
+			EngineHost.LoadScene(0);
+			if (changeServices != null)
+				changeServices();
+			for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "MainMenu"; i++)
+				EngineHost.RunFrame();
+			EngineHost.RunFrames(60);
+		}
+
+		static GameObject Find(string name)
+		{
+			return LayerManager.instance.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject).Single(g => g.name == name);
+		}
+
+		static void Click(string name)
+		{
+			Click(Find(name));
+		}
+
+		static void Click(GameObject go)
+		{
+			Button button = go.GetComponent<Button>();
+			Assert.True(button.isActiveAndEnabled && button.interactable);
+			button.onClick.Invoke();
+			EngineHost.RunFrames(2);
+		}
+
+		[Fact]
+		public void StatisticsReachTheGamersNetworkAsAchievementsAndItsButtonsFailSignedOut()
+		{
+			Boot();
+			StatisticsProfile.instance.convoysDelivered = 30;
+			var pending = (Dictionary<string, float>)typeof(GamersNetwork).GetField("_pendingAchievements", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GamersNetwork.Instance);
+			Assert.Equal(100f, pending[AchievementsManager._20ConvoysDelivered]);
+			Assert.Equal(75f, pending[AchievementsManager._40ConvoysDelivered]);
+			Assert.Equal(50f, pending[AchievementsManager._60ConvoysDelivered]);
+
+			Click("AchievementsButton");
+			Click("LeaderboardsButton");
+			Click("GamersNetworkLogInButton");
+			Assert.Contains("GamersNetwork ShowAchievements: NotAuthenticated", logs);
+			Assert.Contains("GamersNetwork ShowLeaderboard: NotAuthenticated", logs);
+			Assert.Contains("GamersNetwork Steam not signed in: NotAvailable", logs);
+			Assert.False(GamersNetwork.Instance.isPlayerAuthenticated);
+			Assert.False(Find("LoggedInContent").activeInHierarchy);
+		}
+
+		[Fact]
+		public void BuyingAPackageShowsProgressThenTheErrorUntilConfirmedAndOnlyAPaidPurchaseReachesTheListeners()
+		{
+			Boot();
+			Assert.Equal("D 0.99", Find("CostText").GetComponent<TextMeshProUGUI>().text);
+			Assert.Equal("100", Find("AmountText").GetComponent<TextMeshProUGUI>().text);
+			var purchased = new List<string>();
+			Purchaser.instance.IAPPackagePurchased += (package, cents, id, receipt, signature) => purchased.Add(id);
+
+			Click("BuyIAPPackageButton");
+			Assert.True(Find("PurchaseInProgressWindowContent").activeInHierarchy);
+			EngineHost.RunFrames(70);
+			Assert.False(Find("PurchaseInProgressWindowContent").activeInHierarchy);
+			Assert.True(Find("PurchaseErrorWindowContent").activeInHierarchy);
+			Click("ConfirmErrorButton");
+			Assert.False(Find("PurchaseErrorWindowContent").activeInHierarchy);
+			Assert.Empty(purchased);
+
+			UnityEngine.Object.FindObjectOfType<CsvDebugInAppStoreImplementation>().alwaysFailOnPurchase = false;
+			Click("BuyIAPPackageButton");
+			EngineHost.RunFrames(70);
+			Assert.Equal(new[] { "coins_small" }, purchased);
+			Assert.False(Purchaser.instance.isPurchasing);
+			Assert.False(Find("PurchaseInProgressWindowContent").activeInHierarchy);
+			Assert.False(Find("PurchaseErrorWindowContent").activeInHierarchy);
+		}
+
+		[Fact]
+		public void RestoreIsHiddenWhereTheStoreRestoresByItselfAndRestoresNothingElsewhere()
+		{
+			Boot();
+			Assert.False(Find("RestorePurchasesContent").activeInHierarchy);
+
+			EngineHost.Reset();
+			var restored = 0;
+			InAppStore.OnRestoreTransactions_Success = () => restored++;
+			var go = new GameObject("FortumoStore");
+			go.AddComponent<FortumoInAppStoreImplementation>();
+			var store = go.AddComponent<InAppStore>();
+			var product = new InAppStoreProduct { productID = "unlock_all", consumable = false };
+			product.implementationID["Fortumo"] = "service secret";
+			store.products = new[] { product };
+			InAppStore.Initialize();
+			var visibility = new GameObject("RestorePurchases");
+			visibility.AddComponent<RequiresRestorePurchasesVisibility>();
+			var button = new GameObject("RestorePurchasesButton");
+			button.transform.SetParent(visibility.transform);
+			button.AddComponent<Button>();
+			button.AddComponent<RestorePurchasesButton>();
+			EngineHost.RunFrames(3);
+
+			Click(button);
+			InAppStore.Purchase("unlock_all");
+			EngineHost.RunFrames(3);
+			Assert.Equal(1, restored);
+			Assert.False(product.purchased);
+			InAppStore.OnRestoreTransactions_Success = null;
+		}
+
+		[Fact]
+		public void AdRequestsReachTheProviderWhichHasNoAdAndTheBannerStaysHiddenForPremium()
+		{
+			Boot();
+			var ads = UnityEngine.Object.FindObjectOfType<GameAdProvider>();
+			var network = ads.gameObject.AddComponent<RecordingAdNetwork>();
+			ads.adProvider_Mediation1 = GameAdProvider.Provider.Chartboost;
+			AdProvider.Initialize();
+			var level = new GameObject("Level");
+			level.AddComponent<LevelStartInterstitialAd>();
+			Player.PlatformUi.BuildLevelAds(level);
+			EngineHost.RunFrames(200);
+
+			Click(level.transform.Find("DriveToBuildModeButton").gameObject);
+			Click("OfferWallButton");
+			Assert.Equal(new[] { "Ad LevelStart", "ShowBanner", "Ad Custom1", "Offerwall" }, network.calls);
+			Assert.Contains("No FullscreenAd shown at LevelStart", logs);
+
+			network.calls.Clear();
+			global::Profile.instance.premiumUpgradePurchased = true;
+			Find("AdBanner").SetActive(false);
+			Find("AdBanner").SetActive(true);
+			EngineHost.RunFrames(2);
+			Assert.Equal(new[] { "HideBanner" }, network.calls);
+		}
+
+		[Fact]
+		public void EachStartTracksAppInfoAndThePiracyStateAndOnlyTheFirstTracksFirstLaunch()
+		{
+			RecordingTracker.events.Clear();
+			Action addTracker = () => { SingletonMonoBehaviour<Tracker>.Instance.gameObject.AddComponent<RecordingTracker>(); Tracker.Initialize(); };
+			Boot(addTracker);
+			Click("ExitGameButton");
+			EngineHost.RunUntilQuit(1);
+			Assert.Equal(1, PlayerPrefs.GetInt("AppAlreadyStarted"));
+
+			EngineHost.Reset();
+			EngineHost.PersistentDataPath = dataPath;
+			Boot(addTracker);
+			var names = RecordingTracker.events.Select(e => e.Split(' ')[0]).ToArray();
+			Assert.Equal(new[] { "AppInfo", "FirstAppLaunch", "Piracy", "AppInfo", "Piracy" }, names);
+			Assert.Contains("Piracy state=Unknown", RecordingTracker.events);
+			Assert.True(SingletonMonoBehaviour<Tracker>.Instance.isInitialized);
+		}
+
+		[Fact]
+		public void TheCloudButtonsFindTheCloudUnavailableAndTheGameKeepsItsProfile()
+		{
+			Boot();
+			var profile = global::Profile.instance;
+			Click("KeepCloudButton");
+			Assert.Contains("CloudStorage: cloud unavailable, KeepCloud not done", logs);
+
+			Click("ReloadAfterExternalChangeButton");
+			Assert.True(Find("PleaseWait").activeSelf);
+			Assert.False(Find("CloudOptions").activeSelf);
+			EngineHost.RunFrames(610);
+			Assert.Contains("CloudStorage: cloud unavailable, ReloadAfterExternalChange not done", logs);
+			Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+			Assert.Same(profile, global::Profile.instance);
+		}
+
+		[Fact]
+		public void TheUnlockCodeSystemIsConfiguredAndAReportedUnlockMarksTheFirstTargetsDone()
+		{
+			Boot();
+			Assert.Equal(1, ServiceCodeHandling.appID);
+			Assert.Equal(1, ServiceCodeHandling.appVersionMajor);
+			Assert.Equal(0, ServiceCodeHandling.appVersionMinor);
+
+			var unlocked = (Action<int, int>)typeof(ServiceCodeHandling).GetField("AllLevelsUpToGivenLevelUnlocked", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+			unlocked(0, 2);
+			var targets = LevelPackages.instance.levelPackages.SelectMany(p => p.targets).ToArray();
+			Assert.Equal(new[] { true, true, false }, targets.Take(3).Select(t => TargetProfile.instance.IsTargetDone(t, SerializedLevel.Mode.NORMAL)));
+		}
+
+		[Fact]
+		public void TheLogSenderListsTheUserFiles()
+		{
+			Boot();
+			Assert.Contains(CSFileSystem.FileSystem.GetUserPath() + ProfileStorage.serializedProfileFilename, UnitySendLog.UnitySendLog.Instance.additionalFilesToSend.Select(f => f.path));
+		}
+
+		[Fact]
+		public void FacebookPostsFailSignedOutAndTheFortumoDemoGetsNothingOffAndroid()
+		{
+			new GameObject("Facebook").AddComponent<FacebookAuthorizerController>();
+			EngineHost.RunFrame();
+			var results = new List<string>();
+			FacebookController.PostImage(new byte[] { 1 }, "bridge", (error, raw) => results.Add("posted"), () => results.Add("failed"));
+			FacebookController.PostMessageWithLinkAndLinkToImage("built", "https://example.org/", "link", "https://example.org/a.png", "caption", (error, raw) => results.Add("shared"), () => results.Add("share failed"));
+			Assert.Equal(new[] { "failed", "share failed" }, results);
+			Assert.False(FB.IsLoggedIn);
+
+			var demo = new GameObject("FortumoDemo").AddComponent<FortumoDemo>();
+			EngineHost.RunFrame();
+			EngineHost.ClickGuiButton("Potion");
+			EngineHost.RunFrame();
+			EngineHost.ClickGuiButton("restore");
+			EngineHost.RunFrame();
+			Assert.Equal(0, demo.potionCount);
+			Assert.False(demo.bonusUnlocked);
+			Assert.Contains("Potions: ", EngineHost.GuiTexts);
+		}
+	}
+}
