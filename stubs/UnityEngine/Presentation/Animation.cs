@@ -83,7 +83,8 @@ namespace UnityEngine
 		// Once a frame, while active and enabled: the first transition of the current state whose condition holds.
 		void UpdateState()
 		{
-			if (this == null || !isActiveAndEnabled) return;
+			if (this == null) { EngineHost.FrameHooks.Remove(UpdateState); return; }
+			if (!isActiveAndEnabled) return;
 			foreach (Transition t in m_Transitions)
 			{
 				if (t.to == m_State.m_Name || (t.from != null && t.from != m_State.m_Name)) continue;
