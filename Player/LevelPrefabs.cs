@@ -11,7 +11,7 @@ namespace Player
 		public static void RegisterBundles()
 		{
 			EngineHost.RegisterAssetBundle(LevelDataSerialization.prefabBundleName, Ground(), Anchor(), BridgeStore(), VehicleStart(),
-				Checkpoint("Checkpoint", global::Checkpoint.Type.Normal), Checkpoint("Finish", global::Checkpoint.Type.Final));
+				Checkpoint("Checkpoint", global::Checkpoint.Type.Normal), Checkpoint("Finish", global::Checkpoint.Type.Final), PortalPair(), Corner());
 			EngineHost.RegisterAssetBundle("themesbundle." + Theme);
 		}
 
@@ -57,6 +57,41 @@ namespace Player
 			box.isTrigger = true;
 			Services.Set(go.AddComponent<global::Checkpoint>(), "type", type);
 			return go;
+		}
+
+		// A corner of the region the camera may show.
+		static GameObject Corner()
+		{
+			GameObject go = EngineHost.CreatePrefab("LevelCorner");
+			go.AddComponent<LevelCorner>();
+			return go;
+		}
+
+		// Two connected portals 10 world units apart, each movable within the 4 by 4 area around its start.
+		static GameObject PortalPair()
+		{
+			GameObject go = EngineHost.CreatePrefab("PortalPair");
+			Portal a = AddPortal(go, "PortalA", -5f), b = AddPortal(go, "PortalB", 5f);
+			a.connectedPortal = b;
+			b.connectedPortal = a;
+			return go;
+		}
+
+		static Portal AddPortal(GameObject pair, string name, float x)
+		{
+			GameObject area = new GameObject(name + "MoveArea");
+			area.transform.SetParent(pair.transform);
+			area.transform.localPosition = new Vector3(x, 0f, 0f);
+			area.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 10f);
+
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(pair.transform);
+			go.transform.localPosition = new Vector3(x, 0f, 0f);
+			go.layer = LayerMask.NameToLayer("Portal2D");
+			go.AddComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
+			Portal portal = go.AddComponent<Portal>();
+			portal.portalMoveArea = area.transform;
+			return portal;
 		}
 
 		public static GameObject Joint(string name = "BridgeJoint")

@@ -14,9 +14,10 @@ namespace Player
 		// The shipped level files by name, each with the hash of its file as shipped.
 		static readonly KeyValuePair<string, int>[] ShippedLevels =
 		{
-			new KeyValuePair<string, int>("Level01", -1013791572),
+			new KeyValuePair<string, int>("Level01", -1841791788),
 			new KeyValuePair<string, int>("Level02", 820567450),
 			new KeyValuePair<string, int>("Level03", -2115721021),
+			new KeyValuePair<string, int>("Level04", -501464777),
 		};
 
 		public static void Build()
@@ -44,6 +45,9 @@ namespace Player
 			Input(root);
 			Play(root);
 			Screens(root);
+			LevelObjects.Build(root);
+			SavegameUi.Build(root);
+			TutorialUi.Build(root);
 
 			root.SetActive(true);
 		}
@@ -75,8 +79,11 @@ namespace Player
 
 		static void Bridge(GameObject root)
 		{
+			// The plane's collider is what the portal mover's rays hit.
 			GameObject plane = Child(root, "ConstructionPlane");
+			plane.layer = LayerMask.NameToLayer("Construction Plane");
 			plane.AddComponent<ConstructionPlane>();
+			plane.AddComponent<BoxCollider>().size = new Vector3(1000f, 1000f, 0f);
 
 			GameObject bridge = Child(root, "Bridge");
 			BridgeController controller = bridge.AddComponent<BridgeController>();
@@ -92,6 +99,7 @@ namespace Player
 			controller.jointSnapEffect = EngineHost.CreatePrefab("JointSnapEffect");
 			bridge.AddComponent<BridgeBuilder>().autoTrackBuildConstraints = new BridgeBuilder.AutoTrackBuildConstraints();
 			bridge.AddComponent<JointMover>();
+			bridge.AddComponent<PortalMover>();
 			bridge.AddComponent<BridgeLinkToggler>();
 			bridge.AddComponent<CursorPosition>();
 			bridge.AddComponent<CursorPositionSnapper>();
@@ -118,6 +126,9 @@ namespace Player
 			Child(input, "GestureRecognizer").AddComponent<DragGestureRecognizer>();
 			Child(input, "AdditionalTwoFingerDragGestureRecognizer").AddComponent<DragGestureRecognizer>().RequiredFingerCount = 2;
 			Child(input, "LongPressGestureRecognizer").AddComponent<LongPressGestureRecognizer>().Duration = 0.3f;
+			GameObject handlerText = Child(input, "CurrentInputHandlerDebugText");
+			handlerText.AddComponent<TMPro.TextMeshProUGUI>();
+			handlerText.AddComponent<CurrentInputHandlerDebugText>();
 		}
 
 		static PortalInputActions.KeyBoardButtonEventMapping Key(string key, PortalInputActions.ButtonEvent value)
@@ -156,6 +167,14 @@ namespace Player
 			Button<UndoButton>(building, "UndoButton");
 			Button<ClearConstructionButton>(building, "ClearConstructionButton");
 			Button<ExitLevelButton>(building, "ExitLevelButton");
+			// One button per material, shown only where the level allows that material.
+			foreach (BridgeLinkType type in new[] { BridgeLinkType.Wood, BridgeLinkType.Steel, BridgeLinkType.Cable })
+			{
+				GameObject material = Child(building, type + "Material");
+				material.AddComponent<MaterialBinding>().material = type;
+				material.AddComponent<IsMaterialAvailableVisibility>();
+				Button<SelectMaterialButton>(material, "Select" + type + "Button");
+			}
 
 			GameObject simulation = Screen(root, "Simulate", LS.Simulate);
 			Button<BuildButton>(simulation, "BackToBuildButton");

@@ -84,7 +84,7 @@ public class BridgeLinkToggler : InitializationBehaviour
 
         // Removal and re-adding share one undo group, so a single undo reverts the toggle.
         bridgeController.StartUndoGroup(false);
-        bridgeController.RemoveLink(link);
+        bridgeController.RemoveLink(link, true);
         bridgeController.AddLinkWithChangeNotification(
             tmp_bridgeLinkType, 
             tmp_posA, 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using TordeRel;
 using UnityEngine;
@@ -61,6 +62,7 @@ namespace Game.Tests
 			BridgeSaveData stored = new BridgeSaveData();
 			stored.links.Add(new BridgeLinkSaveData(BridgeLinkType.Steel, new Vector2(-4f, 0f), new Vector2(-2f, 1f), BuildTrackMode.no));
 			level.SaveBridge(stored);
+			TutorialProfile.instance.SetTutorialState("Level01", true);
 
 			Enter("Level01");
 			Input.SetButton("Submit", true);
@@ -116,9 +118,7 @@ namespace Game.Tests
 		[Fact]
 		public void ClickingTheAnchorAndThenAPointBuildsALinkToAJointSnappedToTheGrid()
 		{
-			Enter("Level02");
-			Find("BuildButton").onClick.Invoke();
-			EngineHost.RunFrames(2);
+			StartBuilding("Level02");
 			Assert.Empty(BridgeController.instance._brLinks);
 
 			ClickAt(new Vector2(-5f, 0f));
@@ -135,9 +135,7 @@ namespace Game.Tests
 		[Fact]
 		public void ALinkEndsAtTheMaterialsMaximumLengthAndNoneIsBuiltPastTheLinkLimit()
 		{
-			Enter("Level02");
-			Find("BuildButton").onClick.Invoke();
-			EngineHost.RunFrames(2);
+			StartBuilding("Level02");
 
 			ClickAt(new Vector2(-5f, 0f));
 			ClickAt(new Vector2(0f, 0f));
@@ -149,6 +147,265 @@ namespace Game.Tests
 			ClickAt(new Vector2(1f, 0f));
 			Assert.Single(BridgeController.instance._brLinks);
 			Assert.True(LayerManager.instance.IsSet("Windows", "BuildLimitMessage"));
+		}
+
+		static void StartBuilding(string level)
+		{
+			Enter(level);
+			Find("BuildButton").onClick.Invoke();
+			EngineHost.RunFrames(2);
+		}
+
+		// Turns the wheel to zoom in as far as the camera goes.
+		static void ZoomIn()
+		{
+			Input.SetMousePosition(new Vector2(Screen.width / 2f, Screen.height / 2f));
+			Input.SetMouseScrollDelta(new Vector2(0f, 1f));
+			EngineHost.RunFrames(30);
+		}
+
+		static Vector2 ScreenOf(Vector3 world)
+		{
+			return Object.FindObjectOfType<CameraPerspectiveEditor>().WorldToScreenPoint(world);
+		}
+
+		static void MoveMouse(Vector2 planePosition)
+		{
+			Input.SetMousePosition(ScreenOf(BridgeController.PlaneToWorldCoord(planePosition)));
+			EngineHost.RunFrames(2);
+		}
+
+		static void Mouse(int button, bool down, int frames)
+		{
+			Input.SetMouseButton(button, down);
+			EngineHost.RunFrames(frames);
+		}
+
+		// Clicks the points in turn, then a right click ends the chain of links the builder keeps offering after each one.
+		static void BuildChain(params Vector2[] points)
+		{
+			foreach (Vector2 point in points)
+				ClickAt(point);
+			Mouse(1, true, 2);
+			Mouse(1, false, 20);
+		}
+
+		static void DoubleClickAt(Vector2 planePosition)
+		{
+			MoveMouse(planePosition);
+			Mouse(0, true, 2);
+			Mouse(0, false, 2);
+			Mouse(0, true, 2);
+			Mouse(0, false, 20);
+		}
+
+		// A long press on the joint, then the pointer moves to the target and lets go.
+		static void MoveJoint(Vector2 from, Vector2 to)
+		{
+			MoveMouse(from);
+			Mouse(0, true, 30);
+			MoveMouse((from + to) / 2f);
+			MoveMouse(to);
+			Mouse(0, false, 20);
+		}
+
+		static BridgeLink LinkBetween(float x0, float y0, float x1, float y1)
+		{
+			return BridgeController.instance.GetLinkAtPos(new Vector2(x0, y0), new Vector2(x1, y1));
+		}
+
+		static readonly Vector2 Anchor = new Vector2(-5f, 0f);
+
+		static readonly System.Func<float, float, bool> Near = (x, y) => System.Math.Abs(x - y) < 0.01f;
+
+		[Fact]
+		public void ALinkOverlappingAnotherIsRefused()
+		{
+			StartBuilding("Level02");
+			ClickAt(Anchor);
+			ClickAt(new Vector2(-3f, 0f));
+			ClickAt(new Vector2(-4f, 0f));
+
+			Assert.NotNull(LinkBetween(-5f, 0f, -3f, 0f));
+			Assert.Single(BridgeController.instance._brLinks);
+			Assert.False(BridgeController.instance.isPlacingElement);
+		}
+
+		[Fact]
+		public void OnlyTheLevelsMaterialsAreOfferedAndTheSwapKeyChangesBetweenThem()
+		{
+			StartBuilding("Level04");
+			BridgeBuilder builder = Object.FindObjectOfType<BridgeBuilder>();
+			Assert.Equal(BridgeLinkType.Steel, builder.GetCurrentBuildType());
+			Assert.False(Find("SelectWoodButton").isActiveAndEnabled);
+			Assert.True(Find("SelectSteelButton").isActiveAndEnabled);
+
+			Find("SelectCableButton").onClick.Invoke();
+			Assert.Equal(BridgeLinkType.Cable, builder.GetCurrentBuildType());
+			ClickAt(Anchor);
+			ClickAt(new Vector2(-3f, 0f));
+			Assert.Equal(BridgeLinkType.Cable, BridgeController.instance._brLinks.Single().LinkType);
+
+			Input.SetButton("SwapMaterial", true);
+			EngineHost.RunFrames(2);
+			Input.SetButton("SwapMaterial", false);
+			EngineHost.RunFrames(2);
+			Assert.Equal(BridgeLinkType.Steel, builder.GetCurrentBuildType());
+		}
+
+		[Fact]
+		public void ClickingALinkTogglesItsRoad()
+		{
+			StartBuilding("Level02");
+			ZoomIn();
+			BuildChain(Anchor, new Vector2(-1f, 0f));
+			bool track = BridgeController.instance._brLinks.Single().IsTrack;
+
+			ClickAt(new Vector2(-3f, 0f));
+			Assert.Equal(!track, BridgeController.instance._brLinks.Single().IsTrack);
+			ClickAt(new Vector2(-3f, 0f));
+			Assert.Equal(track, BridgeController.instance._brLinks.Single().IsTrack);
+		}
+
+		[Fact]
+		public void DoubleClickingALinkRemovesItAndItsOrphanedJoint()
+		{
+			StartBuilding("Level02");
+			ZoomIn();
+			BuildChain(Anchor, new Vector2(-1f, 0f), new Vector2(3f, 0f));
+
+			DoubleClickAt(new Vector2(1f, 0f));
+			Assert.NotNull(LinkBetween(-5f, 0f, -1f, 0f));
+			Assert.Single(BridgeController.instance._brLinks);
+			Assert.False(BridgeController.instance.IsJointAtPos(new Vector2(3f, 0f)));
+		}
+
+		[Fact]
+		public void ALongPressAndDragMovesAJointWithItsLinks()
+		{
+			StartBuilding("Level02");
+			ZoomIn();
+			BuildChain(Anchor, new Vector2(-1f, 0f), new Vector2(2f, 0f));
+
+			MoveJoint(new Vector2(-1f, 0f), new Vector2(-1.5f, 0.5f));
+			Assert.False(BridgeController.instance.IsJointAtPos(new Vector2(-1f, 0f)));
+			Assert.NotNull(LinkBetween(-5f, 0f, -1.5f, 0.5f));
+			Assert.NotNull(LinkBetween(-1.5f, 0.5f, 2f, 0f));
+		}
+
+		[Fact]
+		public void UndoTakesBackEachBuildMoveAndDeleteStepInTurn()
+		{
+			StartBuilding("Level02");
+			ZoomIn();
+			BuildChain(Anchor, new Vector2(-1f, 0f), new Vector2(2f, 0f));
+			MoveJoint(new Vector2(-1f, 0f), new Vector2(-1.5f, 0.5f));
+			DoubleClickAt(new Vector2(0.25f, 0.25f));
+			Assert.Single(BridgeController.instance._brLinks);
+
+			Button undo = Find("UndoButton");
+			undo.onClick.Invoke();
+			Assert.NotNull(LinkBetween(-1.5f, 0.5f, 2f, 0f));
+			undo.onClick.Invoke();
+			Assert.NotNull(LinkBetween(-1f, 0f, 2f, 0f));
+			undo.onClick.Invoke();
+			Assert.NotNull(LinkBetween(-5f, 0f, -1f, 0f));
+			Assert.Single(BridgeController.instance._brLinks);
+			undo.onClick.Invoke();
+			Assert.Empty(BridgeController.instance._brLinks);
+		}
+
+		[Fact]
+		public void TheClearButtonRemovesTheWholeBridgeInOneUndoableStep()
+		{
+			StartBuilding("Level02");
+			BuildChain(Anchor, new Vector2(-1f, 0f), new Vector2(3f, 0f));
+
+			Find("ClearConstructionButton").onClick.Invoke();
+			Assert.Empty(BridgeController.instance._brLinks);
+			Find("UndoButton").onClick.Invoke();
+			Assert.Equal(2, BridgeController.instance._brLinks.Count);
+		}
+
+		[Fact]
+		public void InBuildModeAPortalIsDraggedWithinItsAreaAndRotatedInSteps()
+		{
+			StartBuilding("Level04");
+			Transform a = GameObject.Find("PortalA").transform, b = GameObject.Find("PortalB").transform;
+
+			Input.SetMousePosition(ScreenOf(new Vector3(-5f, 6f, 0f)));
+			Mouse(0, true, 2);
+			Input.SetMousePosition(ScreenOf(new Vector3(-4f, 6.5f, 0f)));
+			EngineHost.RunFrames(2);
+			Assert.Equal(new[] { -4f, 6.5f }, new[] { a.position.x, a.position.y }, Near);
+			Input.SetMousePosition(ScreenOf(new Vector3(5f, 6f, 0f)));
+			EngineHost.RunFrames(2);
+			Mouse(0, false, 2);
+			Assert.Equal(new[] { -3f, 6f }, new[] { a.position.x, a.position.y }, Near);
+
+			Input.SetMousePosition(ScreenOf(new Vector3(5f, 6f, 0f)));
+			Mouse(1, true, 2);
+			Input.SetMousePosition(ScreenOf(new Vector3(5f, 6f, 0f)) + new Vector2(0f, Screen.height / 40f));
+			EngineHost.RunFrames(1);
+			Mouse(1, false, 2);
+			Assert.Equal(15f, b.eulerAngles.z, 3);
+		}
+
+		[Fact]
+		public void TheWheelZoomsADragPansAndAPinchZoomsTheCameraWithinItsLimits()
+		{
+			StartBuilding("Level04");
+			CameraProjection projection = Object.FindObjectOfType<CameraProjection>();
+			ViewCamera view = Object.FindObjectOfType<ViewCamera>();
+			ZoomIn();
+			Assert.Equal(projection.minOrthographicSize, projection.orthographicSize, 2);
+
+			Vector2 center = new Vector2(Screen.width / 2f, Screen.height / 2f);
+			Vector2 focus = view.GetFocusPoint();
+			Mouse(0, true, 2);
+			Input.SetMousePosition(center + new Vector2(100f, 0f));
+			EngineHost.RunFrames(2);
+			Assert.True(view.GetFocusPoint().x < focus.x);
+			Input.SetMousePosition(center + new Vector2(5000f, 0f));
+			EngineHost.RunFrames(2);
+			Mouse(0, false, 2);
+			// The level's corners span 120 world units; the view may go as far as its own width allows.
+			float limit = -(120f - 2f * projection.orthographicSize * view._camera.aspect) / 2f;
+			Assert.Equal(limit, view.GetFocusPoint().x, 2);
+
+			Input.SetTouches(Finger(0, center - new Vector2(200f, 0f)), Finger(1, center + new Vector2(200f, 0f)));
+			EngineHost.RunFrames(2);
+			Input.SetTouches(Finger(0, center - new Vector2(20f, 0f)), Finger(1, center + new Vector2(20f, 0f)));
+			EngineHost.RunFrames(2);
+			Input.SetTouches();
+			EngineHost.RunFrames(2);
+			Assert.Equal(projection.maxOrthographicSize, projection.orthographicSize, 2);
+		}
+
+		static Touch Finger(int id, Vector2 position)
+		{
+			return new Touch { fingerId = id, position = position, phase = TouchPhase.Moved };
+		}
+
+		[Fact]
+		public void AFingerDragOnTheTouchScreenReachesTheInputActionsAsADragAndTheDebugTextShowsTheTouchHandler()
+		{
+			StartBuilding("Level02");
+			TMPro.TextMeshProUGUI handler = GameObject.Find("CurrentInputHandlerDebugText").GetComponent<TMPro.TextMeshProUGUI>();
+			Assert.Equal("Cursor Handler", handler.text);
+			List<Vector2> drag = new List<Vector2>();
+			Object.FindObjectOfType<IngameInputActions>().OnBuildDrag += (start, position, delta) => drag.AddRange(new[] { start, position, delta });
+
+			Vector2 down = new Vector2(600f, 300f);
+			Input.SetTouches(Finger(0, down));
+			EngineHost.RunFrames(2);
+			Assert.StartsWith("Touch Handler: 1 touches", handler.text);
+			Input.SetTouches(Finger(0, down + new Vector2(40f, 0f)));
+			EngineHost.RunFrames(2);
+			Input.SetTouches();
+			EngineHost.RunFrames(2);
+
+			Assert.Equal(new[] { down, down + new Vector2(40f, 0f), new Vector2(40f, 0f) }, drag);
 		}
 	}
 }

@@ -22,7 +22,7 @@ namespace Game.Tests
 			Assert.Equal("StartScene", SceneManager.GetActiveScene().name);
 			Assert.True(File.Exists(System.IO.Path.Combine(dataPath, ProfileStorage.serializedProfileFilename)));
 			Configuration configuration = Configuration.instance;
-			Assert.Equal(new[] { "Level01", "Level02", "Story01", "Level03" }, configuration.levelConfigurations.Select(l => l.name));
+			Assert.Equal(new[] { "Level01", "Level02", "Story01", "Level03", "Level04" }, configuration.levelConfigurations.Select(l => l.name));
 			Assert.Equal(2, configuration.iAPPackageConfigurations.Count);
 			Assert.Equal("Level01", configuration.tutorialStepConfigurations[0].label);
 		}

@@ -1,0 +1,123 @@
+using System.Collections.Generic;
+using TordeRel;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+	// The level's bridge savegames: the buttons that open the save and load menus with their seven slots, and the save,
+	// rename and delete dialogs, each a window of the Windows layer. The rename and delete dialogs act on the savegame held
+	// by the root's binding.
+	public static class SavegameUi
+	{
+		const int Slots = 7;
+
+		public static void Build(GameObject root)
+		{
+			GameObject savegames = Child(root, "Savegames");
+			savegames.AddComponent<RootBinding<SerializedBridgeSavegame>>();
+
+			GameObject buttons = Child(savegames, "SavegameButtons");
+			buttons.AddComponent<LevelStateVisibility>().visibleOn = new[] { LS.Build };
+			GameObject content = Child(buttons, "SavegameButtonsContent");
+			Open(content, "SaveMenuButton", "SaveMenu");
+			Open(content, "LoadMenuButton", "LoadMenu");
+			Open(content, "RenameMenuButton", "RenameDialog");
+			Open(content, "DeleteMenuButton", "DeleteDialog");
+
+			GameObject save = Child(Window(savegames, "SaveMenu"), "SaveSlots");
+			save.AddComponent<SaveBridgeMenuVisibility>();
+			for (int i = 0; i < Slots; i++)
+				Close(Button<SaveBridgeSavegameButton>(Slot(save, "SaveSlot", i), "SaveSlotButton" + i).gameObject);
+			Open(save, "SaveAsButton", "SaveDialog");
+
+			GameObject load = Child(Window(savegames, "LoadMenu"), "LoadSlots");
+			load.AddComponent<LoadBridgeMenuVisibility>();
+			for (int i = 0; i < Slots; i++)
+			{
+				GameObject button = Button<LoadBridgeSavegameButton>(Slot(load, "LoadSlot", i), "LoadSlotButton" + i).gameObject;
+				button.AddComponent<SavegameSlotInteractability>();
+				Close(button);
+			}
+
+			// The save dialog sits on its window, as it offers the default name again each time the window shows.
+			GameObject saveWindow = Window(savegames, "SaveDialog");
+			Dialog(saveWindow.transform.parent.gameObject.AddComponent<BridgeSavegameSaveDialog>(), "stateAfterSave");
+			NameField<SavegameSaveDialogNameBinding>(saveWindow);
+			Button<SavegameSaveDialogSaveButton>(saveWindow, "SaveDialogSaveButton");
+			Button<SavegameSaveDialogCancelButton>(saveWindow, "SaveDialogCancelButton");
+
+			// The rename and delete dialogs sit in their windows' content, so they read the bound savegame when they appear.
+			GameObject rename = Window(savegames, "RenameDialog");
+			Dialog(rename.AddComponent<BridgeSavegameRenameDialog>(), "stateAfterRename");
+			NameField<SavegameRenameDialogNameBinding>(rename);
+			Button<SavegameRenameDialogRenameButton>(rename, "RenameDialogRenameButton");
+			Button<SavegameRenameDialogeCancelButton>(rename, "RenameDialogCancelButton");
+
+			GameObject delete = Window(savegames, "DeleteDialog");
+			Dialog(delete.AddComponent<BridgeSavegameDeleteDialog>(), "stateAfterDelete");
+			Button<SavegameDeleteDialogDeleteButton>(delete, "DeleteDialogDeleteButton");
+			Button<SavegameDeleteDialogCancelButton>(delete, "DeleteDialogCancelButton");
+		}
+
+		// A dialog returns the Windows layer to its empty state after its action or a cancel.
+		static void Dialog(InitializationBehaviour dialog, string stateAfterAction)
+		{
+			Services.Set(dialog, "layer", "Windows");
+			Services.Set(dialog, stateAfterAction, string.Empty);
+			Services.Set(dialog, "stateAfterCancel", string.Empty);
+		}
+
+		// The name the player types: the field writes each change into the dialog's name through the binding.
+		static void NameField<T>(GameObject parent) where T : Binding<Name>
+		{
+			GameObject go = Child(parent, "NameInputField");
+			InputField input = go.AddComponent<InputField>();
+			go.AddComponent<T>();
+			NameInputField field = go.AddComponent<NameInputField>();
+			input.onValueChanged.AddListener(text => field.OnValueChange(input));
+		}
+
+		// A slot's button also closes its menu.
+		static void Close(GameObject button)
+		{
+			Services.Set(button.AddComponent<LayerButton>(), "layer", "Windows");
+		}
+
+		static GameObject Slot(GameObject parent, string name, int index)
+		{
+			GameObject slot = Child(parent, name + index);
+			Services.Set(slot.AddComponent<LevelBridgeSavegame>(), "savegameIndex", index);
+			return slot;
+		}
+
+		static void Open(GameObject parent, string name, string window)
+		{
+			LayerButton button = Button<LayerButton>(parent, name);
+			Services.Set(button, "layer", "Windows");
+			Services.Set(button, "state", window);
+		}
+
+		// A window of the Windows layer: its content is visible while the layer is in the window's state.
+		static GameObject Window(GameObject parent, string state)
+		{
+			GameObject window = Child(parent, state);
+			Services.Set(window.AddComponent<LayerVisibility>(), "layersOR", new List<LayerState> { new LayerState("Windows", state) });
+			return Child(window, state + "Content");
+		}
+
+		static GameObject Child(GameObject parent, string name)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent.transform);
+			return go;
+		}
+
+		static T Button<T>(GameObject parent, string name) where T : CSButton
+		{
+			GameObject go = Child(parent, name);
+			go.AddComponent<Button>();
+			return go.AddComponent<T>();
+		}
+	}
+}

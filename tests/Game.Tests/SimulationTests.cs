@@ -1,0 +1,282 @@
+using System.Linq;
+using TordeRel;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class SimulationTests : EngineTest
+	{
+		public SimulationTests()
+		{
+			Player.Scenes.RegisterAll();
+			EngineHost.LoadScene(0);
+			for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "MainMenu"; i++)
+				EngineHost.RunFrame();
+			EngineHost.RunFrames(60);
+		}
+
+		static LevelTargetInfo Target(string level)
+		{
+			return (LevelTargetInfo)LevelPackages.instance.levelPackages.SelectMany(p => p.targets).Single(t => t.name == level);
+		}
+
+		// Selects the level as the level selection does, enters it and starts building.
+		static void Enter(string level)
+		{
+			TargetManager.instance.SetSelectedTarget(Target(level));
+			SceneFader.instance.LoadScene("QuickLoadingScene", true);
+			for (int i = 0; i < 600 && SceneManager.GetActiveScene().name != "Level"; i++)
+				EngineHost.RunFrame();
+			EngineHost.RunFrames(120);
+			Click("BuildButton");
+		}
+
+		static void Click(string name)
+		{
+			Button button = Resources.FindObjectsOfTypeAll<Button>().Single(b => b.name == name);
+			Assert.True(button.isActiveAndEnabled && button.interactable, name);
+			button.onClick.Invoke();
+			EngineHost.RunFrames(2);
+		}
+
+		// Runs frames until the given simulated time has passed.
+		static void RunUntil(float simulatedTime)
+		{
+			for (int i = 0; i < 2000 && PhysicsSynchronizer.instance.simulatedTime < simulatedTime; i++)
+				EngineHost.RunFrame();
+		}
+
+		static Vehicle[] Spawned()
+		{
+			return Object.FindObjectOfType<Vehicles>().spawnedVehicleReferences.Select(r => r.Get()).ToArray();
+		}
+
+		// The stand-in solves no contacts, so the vehicle's way is given: all its bodies are moved to the point, at rest.
+		static void Place(Vehicle vehicle, Vector3 point)
+		{
+			Vector2 offset = (Vector2)point - vehicle.GetComponentInChildren<FarseerRigidbody>().position;
+			foreach (FarseerRigidbody body in vehicle.GetComponentsInChildren<FarseerRigidbody>())
+			{
+				body.position += offset;
+				body.velocity = Vector2.zero;
+			}
+			EngineHost.RunFrames(3);
+		}
+
+		[Fact]
+		public void SimulatingSagsTheBridgeBreaksAnOverstressedLinkAndBackToBuildRestoresIt()
+		{
+			Enter("Level01");
+			BridgeController bridge = BridgeController.instance;
+			bridge.Steel_BreakForce = 80f;
+
+			Click("SimulateButton");
+			Assert.Equal(LS.Simulate, LevelStateManager.instance.state);
+			BridgeLink middle = bridge._brLinks.Single(l => l.GetJointPosition(0) == new Vector2(-2f, 0f));
+			BridgeJoint joint = middle.GetJoint(1);
+			Mesh mesh = middle.GetComponent<Portal2DEntityMeshPropertyManager>().GetMesh("main");
+			float lowest = 0f, stressColour = 0f;
+			for (int i = 0; i < 300 && !middle.isBroken; i++)
+			{
+				EngineHost.RunFrame();
+				lowest = Mathf.Min(lowest, joint.transform.position.y);
+				if (!middle.isBroken)
+					stressColour = Mathf.Max(stressColour, mesh.colors[0].r);
+			}
+			Assert.True(lowest < -0.3f, "sag " + lowest);
+			Assert.True(stressColour > 0.5f, "stress colour " + stressColour);
+			Assert.True(middle.isBroken);
+			Assert.False(bridge.isBridgeIntact);
+
+			Click("BackToBuildButton");
+			Assert.Equal(LS.Build, LevelStateManager.instance.state);
+			Assert.Equal(4, bridge._brLinks.Count);
+			Assert.All(bridge._brLinks, l => Assert.False(l.isBroken));
+			Assert.Contains(bridge._brLinks, l => l.GetJointPosition(0) == new Vector2(-2f, 0f) && l.GetJointPosition(1) == new Vector2(0f, 0f));
+		}
+
+		[Fact]
+		public void DrivingSpawnsTheLevelsVehiclesOneEveryTimeBetweenSpawnsAndHardWaitsForNormal()
+		{
+			Enter("Level03");
+			Click("DriveHardButton");
+			Assert.Equal(LS.Build, LevelStateManager.instance.state);
+
+			Click("DriveButton");
+			Assert.Equal(LS.Drive, LevelStateManager.instance.state);
+			Assert.Equal(SerializedLevel.Mode.NORMAL, LevelController.instance.currentDifficulty);
+			RunUntil(0.3f);
+			Vehicle first = Assert.Single(Spawned());
+			Assert.Equal(-20f, first.transform.position.x, 1);
+			RunUntil(1.2f);
+			Assert.Single(Spawned());
+			RunUntil(1.3f);
+			Assert.Equal(2, Spawned().Length);
+			RunUntil(3f);
+			Assert.Equal(2, Spawned().Length);
+		}
+
+		[Fact]
+		public void PauseFreezesTheDriveAndUnPauseResumesItWithoutAReset()
+		{
+			Enter("Level01");
+			Click("DriveButton");
+			RunUntil(0.5f);
+			Vehicle vehicle = Assert.Single(Spawned());
+
+			Click("DrivePauseButton");
+			Assert.Equal(LS.Pause, LevelStateManager.instance.state);
+			float time = PhysicsSynchronizer.instance.simulatedTime;
+			Vector3 position = vehicle.transform.GetChild(0).position;
+			EngineHost.RunFrames(30);
+			Assert.Equal(time, PhysicsSynchronizer.instance.simulatedTime);
+			Assert.Equal(position, vehicle.transform.GetChild(0).position);
+			Assert.True(Time.timeScale < 0.001f);
+
+			Click("UnPauseButton");
+			Assert.Equal(LS.Drive, LevelStateManager.instance.state);
+			Assert.Equal(1f, Time.timeScale);
+			EngineHost.RunFrames(10);
+			Assert.Same(vehicle, Assert.Single(Spawned()));
+			Assert.True(PhysicsSynchronizer.instance.simulatedTime > time);
+		}
+
+		[Fact]
+		public void BackToBuildFromDriveRemovesTheVehiclesAndRebuildsTheStoredBridge()
+		{
+			Enter("Level01");
+			Click("DriveButton");
+			RunUntil(2f);
+			Assert.Single(Spawned());
+
+			Click("DriveBackToBuildButton");
+			Assert.Equal(LS.Build, LevelStateManager.instance.state);
+			Assert.Empty(Spawned());
+			Assert.Empty(Object.FindObjectsOfType<Vehicle>());
+			Assert.Equal(4, BridgeController.instance._brLinks.Count);
+			Assert.All(BridgeController.instance._brLinks, l => Assert.Equal(0f, l.GetJointPosition(0).y));
+		}
+
+		[Fact]
+		public void AVehicleThroughTheCheckpointToTheFinishWinsTheLevel()
+		{
+			Enter("Level01");
+			Assert.False(Target("Level02").IsTargetUnlocked());
+			Click("DriveButton");
+			RunUntil(0.5f);
+			Vehicle vehicle = Assert.Single(Spawned());
+			Checkpoint[] checkpoints = Object.FindObjectsOfType<Checkpoint>();
+			Checkpoint normal = checkpoints.Single(c => !c.isFinal), finish = checkpoints.Single(c => c.isFinal);
+			Portal2DEntityDestructionMeta.DestructionReason? destruction = null;
+			vehicle.GetComponent<Portal2DEntityParent>().OnDestroyed += m => destruction = m.reason;
+
+			Place(vehicle, normal.transform.position);
+			Assert.Equal(1, normal.GetVehicleTriggeredCount());
+			Assert.Equal(LS.Drive, LevelStateManager.instance.state);
+			Place(vehicle, finish.transform.position);
+
+			Assert.Equal(Portal2DEntityDestructionMeta.DestructionReason.FinishReached, destruction);
+			Assert.Equal(1, finish.GetVehicleTriggeredCount());
+			Assert.Equal(LS.Win, LevelStateManager.instance.state);
+			Assert.True(Target("Level01").IsTargetDone(SerializedLevel.Mode.NORMAL));
+			Assert.Equal(LevelAnalytic.scoreAnalyticBinding.Data.ScoreThisRound, Target("Level01").GetHighScore(SerializedLevel.Mode.NORMAL));
+			Assert.True(Target("Level02").IsTargetUnlocked());
+			Assert.True(Target("Level01").DifficultyUnlocked(SerializedLevel.Mode.HARD));
+			Assert.Equal(1, StatisticsProfile.instance.vehicleDeliveries);
+			Assert.Contains("Audio item 'VehicleReachedGoal' does not exist.", logs);
+			Assert.Contains("Audio item 'LevelSuccess' does not exist.", logs);
+		}
+
+		[Fact]
+		public void AVehicleDestroyedOnTheWayFailsTheLevel()
+		{
+			Enter("Level01");
+			Click("DriveButton");
+			RunUntil(0.5f);
+			Vehicle vehicle = Assert.Single(Spawned());
+
+			vehicle.GetComponent<VehicleHealth>().Adjust(-3);
+			Assert.True(vehicle.isDestroyed);
+			for (int i = 0; i < 600 && LevelStateManager.instance.state == LS.Drive; i++)
+				EngineHost.RunFrame();
+
+			Assert.Equal(LS.Fail, LevelStateManager.instance.state);
+			Assert.False(Target("Level01").IsTargetDone(SerializedLevel.Mode.NORMAL));
+			Assert.Equal(1, StatisticsProfile.instance.vehicleDestructions);
+		}
+	
+		// Moves the mouse to the point of the construction plane and clicks there.
+		static void ClickAt(Vector2 planePosition)
+		{
+			Input.SetMousePosition(Object.FindObjectOfType<CameraPerspectiveEditor>().WorldToScreenPoint(BridgeController.PlaneToWorldCoord(planePosition)));
+			EngineHost.RunFrames(2);
+			Input.SetMouseButton(0, true);
+			EngineHost.RunFrames(2);
+			Input.SetMouseButton(0, false);
+			EngineHost.RunFrames(20);
+		}
+
+		[Fact]
+		public void TheBridgeIsSavedOnDrivingAndLeavingAndLoadedOnEntering()
+		{
+			Enter("Level02");
+			ClickAt(new Vector2(-5f, 0f));
+			ClickAt(new Vector2(-3f, 0f));
+			Assert.Single(BridgeController.instance._brLinks);
+			Assert.Null(Target("Level02").ReadBridge("autoSave"));
+
+			Click("DriveButton");
+			Assert.Single(Target("Level02").ReadBridge("autoSave").links);
+			Click("DriveBackToBuildButton");
+			ClickAt(new Vector2(-3f, 0f));
+			ClickAt(new Vector2(-1f, 0f));
+			Click("ExitLevelButton");
+			for (int i = 0; i < 600 && SceneManager.GetActiveScene().name != "MainMenu"; i++)
+				EngineHost.RunFrame();
+			Assert.Equal(2, Target("Level02").ReadBridge("autoSave").links.Count);
+			Assert.True(System.IO.File.Exists(System.IO.Path.Combine(dataPath, ProfileStorage.serializedProfileFilename)));
+
+			Enter("Level02");
+			Assert.Equal(2, BridgeController.instance._brLinks.Count);
+		}
+
+		[Fact]
+		public void EachDriveStartsFreshAnalyticsWhileTheStatisticsAddUp()
+		{
+			Enter("Level01");
+			for (int run = 1; run <= 2; run++)
+			{
+				Click(run == 1 ? "DriveButton" : "RetryButton");
+				if (run == 2)
+					Click("DriveButton");
+				RunUntil(1f);
+				Assert.InRange(LevelAnalytic.timeAnalyticBinding.Data.TimeThisRoundMS, 900, 1100);
+				Assert.Equal(0, LevelAnalytic.scoreAnalyticBinding.Data.ScoreThisRound);
+				Assert.Single(Spawned()).GetComponent<VehicleHealth>().Adjust(-3);
+				for (int i = 0; i < 600 && LevelStateManager.instance.state == LS.Drive; i++)
+					EngineHost.RunFrame();
+				Assert.Equal(run, StatisticsProfile.instance.vehicleDestructions);
+			}
+		}
+
+		[Fact]
+		public void TheLevelRequestsItsMusicAndEventSoundsFromTheAudioToolkit()
+		{
+			Enter("Level01");
+			Assert.Contains("Audio item 'BuildMusic' does not exist.", logs);
+			Assert.DoesNotContain("Audio item 'DriveMusic' does not exist.", logs);
+
+			Click("DriveButton");
+			Assert.Contains("Audio item 'DriveMusic' does not exist.", logs);
+			Assert.Contains("Audio item 'EnterDrive' does not exist.", logs);
+			RunUntil(0.5f);
+			Spawned()[0].GetComponent<VehicleHealth>().Adjust(-3);
+			for (int i = 0; i < 600 && LevelStateManager.instance.state == LS.Drive; i++)
+				EngineHost.RunFrame();
+			Assert.Contains("Audio item 'LevelFail' does not exist.", logs);
+		}
+	}
+}
