@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 namespace Player
@@ -10,8 +11,8 @@ namespace Player
 		// The bundle files of StreamingAssets/Project/AssetBundles: the level objects and the theme variant the levels use.
 		public static void RegisterBundles()
 		{
-			EngineHost.RegisterAssetBundle(LevelDataSerialization.prefabBundleName, Ground(), Anchor(), BridgeStore(), VehicleStart(),
-				Checkpoint("Checkpoint", global::Checkpoint.Type.Normal), Checkpoint("Finish", global::Checkpoint.Type.Final), PortalPair(), Corner());
+			EngineHost.RegisterAssetBundle(LevelDataSerialization.prefabBundleName, new[] { Ground(), Anchor(), BridgeStore(), VehicleStart(),
+				Checkpoint("Checkpoint", global::Checkpoint.Type.Normal), Checkpoint("Finish", global::Checkpoint.Type.Final), PortalPair(), Corner() }.Concat(LevelObjects.Prefabs()).ToArray());
 			EngineHost.RegisterAssetBundle("themesbundle." + Theme);
 		}
 
@@ -111,6 +112,7 @@ namespace Player
 			FarseerBoxCollider box = go.AddComponent<FarseerBoxCollider>();
 			box.size = new Vector2(1f, 0.2f);
 			box.center = new Vector2(0.5f, 0f);
+			box._allowRescale = true;
 			go.AddComponent<MeshFilter>();
 			go.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Standard"));
 			go.AddComponent<BridgeLink>();

@@ -278,5 +278,147 @@ namespace Game.Tests
 				EngineHost.RunFrame();
 			Assert.Contains("Audio item 'LevelFail' does not exist.", logs);
 		}
+	
+		static T Find<T>() where T : Object
+		{
+			return Object.FindObjectOfType<T>();
+		}
+
+		static FarseerRigidbody Body(Component part)
+		{
+			return part.GetComponentInChildren<FarseerRigidbody>();
+		}
+
+		// Enters Level03, which holds the level objects, starts driving and takes the first vehicle.
+		static Vehicle DriveLevelObjects()
+		{
+			Enter("Level03");
+			Click("DriveButton");
+			RunUntil(0.3f);
+			return Spawned()[0];
+		}
+
+		[Fact]
+		public void APressurePlateSwitchesItsObjectOnWhilePressedAndOffWhenReleased()
+		{
+			Vehicle vehicle = DriveLevelObjects();
+			SwitchSystem switches = Find<SwitchSystem>();
+			Portal2DEntityDestroyTrigger grid = Find<Portal2DEntityDestroyTrigger>();
+			Vector3 plate = Find<SwitchOverlay>().transform.position;
+			Assert.False(grid.isActive);
+
+			Place(vehicle, plate);
+			Assert.True(switches.IsSwitchOn(SwitchSystem.SwitchName.OFF1));
+			Assert.True(grid.isActive);
+			Assert.Contains("Audio item 'CollisionButtonPress' does not exist.", logs);
+
+			Place(vehicle, plate + new Vector3(0f, -5f, 0f));
+			Assert.False(switches.IsSwitchOn(SwitchSystem.SwitchName.OFF1));
+			Assert.False(grid.isActive);
+		}
+
+		[Fact]
+		public void TheCrusherMovesAndTheSwitchedOnGridDestroysAVehiclePassingIt()
+		{
+			Vehicle vehicle = DriveLevelObjects();
+			Transform panel = Find<CrusherPanel>().transform;
+			float top = Find<Crusher>().transform.position.y, lowest = top;
+			for (int i = 0; i < 60; i++)
+			{
+				EngineHost.RunFrame();
+				lowest = Mathf.Min(lowest, panel.position.y);
+			}
+			Assert.Equal(top - 3f, lowest, 1);
+			RunUntil(PhysicsSynchronizer.instance.simulatedTime + 0.5f);
+			Assert.Equal(top, panel.position.y, 1);
+
+			RunUntil(1.3f);
+			Vehicle second = Spawned()[1];
+			Place(vehicle, Find<SwitchOverlay>().transform.position);
+			Portal2DEntityDestructionMeta.DestructionReason? destruction = null;
+			second.GetComponent<Portal2DEntityParent>().OnDestroyed += m => destruction = m.reason;
+			Place(second, Find<Portal2DEntityDestroyTrigger>().transform.position);
+			Assert.Equal(Portal2DEntityDestructionMeta.DestructionReason.LaserGrid, destruction);
+			Assert.Equal(1, StatisticsProfile.instance.vehicleDestructions);
+		}
+
+		[Fact]
+		public void ATurretShootsAVehicleInItsConeAndATippedTurretIsDestroyedAndCounted()
+		{
+			Vehicle vehicle = DriveLevelObjects();
+			Turret turret = Find<Turret>();
+			Portal2DEntityDestructionMeta.DestructionReason? destruction = null;
+			vehicle.GetComponent<Portal2DEntityParent>().OnDestroyed += m => destruction = m.reason;
+			Place(vehicle, turret.transform.position + new Vector3(5f, 0f, 0f));
+			EngineHost.RunFrames(40);
+			Assert.Equal(Portal2DEntityDestructionMeta.DestructionReason.KilledByTurret, destruction);
+			Assert.Contains("Audio item 'TurretShotImpact' does not exist.", logs);
+
+			turret.GetComponent<Portal2DEntityParent>().OnDestroyed += m => destruction = m.reason;
+			Body(turret).rotation = 90f;
+			EngineHost.RunFrames(3);
+			Assert.Equal(Portal2DEntityDestructionMeta.DestructionReason.HeavyDamage, destruction);
+			Assert.Equal(1, StatisticsProfile.instance.turretDestructions);
+		}
+
+		[Fact]
+		public void PelletsBreakASteelTrackLinkAndBounceIntoTheCatcherAndTheDispenserDropsACube()
+		{
+			DriveLevelObjects();
+			BridgeLink middle = BridgeController.instance._brLinks.Single(l => l.GetJoint(0).GetOriginalPos() == new Vector2(-2f, 0f));
+			EnergyPellet pellet = Object.FindObjectsOfType<EnergyPellet>().Single(p => Body(p).position.y > 20f);
+			Assert.True(Body(pellet).velocity.x > 9f);
+			RunUntil(1f);
+			Assert.True(Body(pellet).velocity.x < -9f);
+			Assert.True(middle.isBroken);
+			Assert.Equal(2, BridgeController.instance._brLinks.Count(l => !l.isBroken));
+			RunUntil(2f);
+			Assert.True(Find<SwitchSystem>().IsSwitchOn(SwitchSystem.SwitchName.OFF2));
+
+			Portal2DEntityParent cube = Object.FindObjectsOfType<Portal2DEntityParent>().Single(p => p.entityType == Portal2DEntityParent.EntityType.WeightedCube);
+			Assert.True(Body(cube).position.y < Find<WeightedCubeDispenser>().transform.position.y - 1f);
+		}
+
+		[Fact]
+		public void TheFaithPlateAndTheGelChangeAVehiclesVelocityAndPlatformsFollowTheirPaths()
+		{
+			Vehicle vehicle = DriveLevelObjects();
+			Place(vehicle, Find<AerialFaithPlate>().transform.position);
+			Vector2 launched = Body(vehicle).velocity;
+			Assert.Equal(30f, Vector2.Angle(Vector2.up, launched), 0);
+			Assert.True(launched.x > 4f);
+
+			Vector2 gel = Find<RepulsionGelSurface>().transform.position;
+			foreach (FarseerRigidbody body in vehicle.GetComponentsInChildren<FarseerRigidbody>())
+			{
+				body.position += gel + new Vector2(0f, 0.6f) - Body(vehicle).position;
+				body.velocity = new Vector2(0f, -5f);
+			}
+			EngineHost.RunFrames(3);
+			Assert.True(Body(vehicle).velocity.y > 3f);
+
+			Assert.Equal(1, StatisticsProfile.instance.longestBounceStreak);
+
+			// After 1 s the platform has gone half its way and the rotating one a quarter turn.
+			RunUntil(1f);
+			Assert.Equal(Find<PathMover>().transform.position.x + 5f, Body(Find<PathMover>()).position.x, 1);
+			Assert.Equal(90f, Body(Find<RotatingLevelObject>()).rotation, 0);
+		}
+
+		[Fact]
+		public void AVehicleEnteringOnePortalComesOutOfTheOtherWithItsVelocityTurnedAndIsCounted()
+		{
+			Vehicle vehicle = DriveLevelObjects();
+			Portal2D[] portals = Object.FindObjectsOfType<Portal2D>().OrderBy(p => p.transform.position.x).ToArray();
+			Place(vehicle, portals[0].transform.position - new Vector3(2f, 0f, 0f));
+			foreach (FarseerRigidbody body in vehicle.GetComponentsInChildren<FarseerRigidbody>())
+				body.velocity = new Vector2(10f, 0f);
+			EngineHost.RunFrames(30);
+
+			FarseerRigidbody chassis = vehicle.GetComponent<Portal2DEntityParent>().master.rigidBodies[0];
+			Assert.True(Vector2.Distance(chassis.position, portals[1].transform.position) < 5f);
+			Assert.True(chassis.velocity.y > 5f && Mathf.Abs(chassis.velocity.x) < 1f);
+			Assert.Equal(1, StatisticsProfile.instance.portalDriveThroughs);
+		}
 	}
 }
