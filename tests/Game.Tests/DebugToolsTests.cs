@@ -6,53 +6,16 @@ using TordeRel;
 using TordeRel.CheatGui;
 using TordeRel.InAppStore;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
 {
 	public class DebugToolsTests : EngineTest
 	{
-		static void Boot()
-		{
-			Player.Scenes.RegisterAll();
-			EngineHost.LoadScene(0);
-			WaitForMainMenu();
-		}
-
-		static void WaitForMainMenu()
-		{
-			for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "MainMenu"; i++)
-				EngineHost.RunFrame();
-			EngineHost.RunFrames(60);
-		}
-
 		static void BootWithCheatGuiAllowed()
 		{
-			Boot();
-			AllowCheatGui();
-		}
-
-		// A developer build: the cheat prefab allows the GUI; the menu shown after that shows its button.
-		static void AllowCheatGui()
-		{
-			Player.Services.Set(Cheat.instance, "_allowGui", true);
-			EngineHost.LoadScene("MainMenu");
-			WaitForMainMenu();
-		}
-
-		static GameObject Find(string name)
-		{
-			return LayerManager.instance.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject).Single(g => g.name == name);
-		}
-
-		static void Click(string name)
-		{
-			Button button = Find(name).GetComponent<Button>();
-			Assert.True(button.isActiveAndEnabled);
-			button.onClick.Invoke();
-			EngineHost.RunFrames(2);
+			Play.Boot();
+			Play.AllowCheatGui();
 		}
 
 		static void ClickGui(string text)
@@ -61,28 +24,23 @@ namespace Game.Tests
 			EngineHost.RunFrame();
 		}
 
-		static LevelTargetInfo Level(string name)
-		{
-			return LevelPackages.instance.levelPackages.SelectMany(p => p.targets).OfType<LevelTargetInfo>().Single(t => t.name == name);
-		}
-
 		[Fact]
 		public void TipsUnlockAsTheHighestSucceededLevelRisesAndTheButtonsPageThroughThem()
 		{
-			Boot();
+			Play.Boot();
 			TipsManager tips = TipsManager.instance;
 			Assert.Equal("TipBuild", tips.selectedTip);
 			Assert.Equal(1, tips.TipCount(true));
-			Click("NextTipButton");
+			Play.ClickMenu("NextTipButton");
 			Assert.Equal("TipBuild", tips.selectedTip);
 
-			StatisticsProfile.instance.UpdateHighesSucceededLevel(Level("Level01"));
+			StatisticsProfile.instance.UpdateHighesSucceededLevel(Play.Level("Level01"));
 			EngineHost.RunFrame();
 			Assert.True(tips.IsUnlocked("TipStress"));
 			Assert.False(tips.IsUnlocked("TipPortals"));
-			Click("NextTipButton");
+			Play.ClickMenu("NextTipButton");
 			Assert.Equal("TipStress", tips.selectedTip);
-			Click("PrevTipButton");
+			Play.ClickMenu("PrevTipButton");
 			Assert.Equal("TipBuild", tips.selectedTip);
 			Assert.Equal(new[] { "TipBuild", "TipStress" }, Profile.instance.serializedProfile.serializedTips.unlockedTips);
 		}
@@ -90,12 +48,12 @@ namespace Game.Tests
 		[Fact]
 		public void CheatGuiOpensOnlyWhereAllowedListsDisplayablesAndRunsInvokables()
 		{
-			Boot();
-			Assert.False(Find("CheatGuiButton").activeInHierarchy);
+			Play.Boot();
+			Assert.False(Play.MenuObject("CheatGuiButton").activeInHierarchy);
 			Assert.False(CheatGui.Instance.enabled);
 
-			AllowCheatGui();
-			Click("CheatGuiButton");
+			Play.AllowCheatGui();
+			Play.ClickMenu("CheatGuiButton");
 			Assert.True(CheatGui.Instance.enabled);
 			Assert.Contains("Cheat.allowGui = True", EngineHost.GuiTexts);
 			Assert.Contains("StatisticsProfile.highestSucceededLevel = 0", EngineHost.GuiTexts);
@@ -112,15 +70,15 @@ namespace Game.Tests
 		public void CheatLevelEntriesUnlockLockAndCycleATarget()
 		{
 			BootWithCheatGuiAllowed();
-			Click("CheatGuiButton");
-			LevelTargetInfo level01 = Level("Level01"), level03 = Level("Level03");
+			Play.ClickMenu("CheatGuiButton");
+			LevelTargetInfo level01 = Play.Level("Level01"), level03 = Play.Level("Level03");
 			Assert.Contains(LevelPackages.instance.levelPackages[0].name, EngineHost.GuiTexts);
 			Assert.False(level03.IsTargetUnlocked());
 
 			ClickGui("All Unlocked");
 			Assert.True(LevelPackages.instance.levelPackages[0].targets.All(t => t.IsTargetDone(SerializedLevel.Mode.NORMAL)));
 			Assert.True(level03.IsTargetUnlocked());
-			Assert.Equal(Level("Level02").id, StatisticsProfile.instance.highestSucceededLevel);
+			Assert.Equal(Play.Level("Level02").id, StatisticsProfile.instance.highestSucceededLevel);
 
 			ClickGui("All Locked");
 			Assert.DoesNotContain(LevelPackages.instance.levelPackages[0].targets, t => t.IsTargetDone(SerializedLevel.Mode.NORMAL));
@@ -142,7 +100,7 @@ namespace Game.Tests
 		public void ACheatSavegameRestartsTheGameWithItsProfile()
 		{
 			BootWithCheatGuiAllowed();
-			Click("CheatGuiButton");
+			Play.ClickMenu("CheatGuiButton");
 			StatisticsProfile.instance.highestSucceededLevel = 7;
 			byte[] bytes;
 			ProfileSerializer.Serialize(Profile.instance.serializedProfile, out bytes);
@@ -152,7 +110,7 @@ namespace Game.Tests
 
 			ClickGui("Progress7");
 			Assert.True(oldCheat == null);
-			WaitForMainMenu();
+			Play.WaitFor("MainMenu", 60, 300);
 
 			Assert.Null(Profile.profileToLoadOnRestart);
 			Assert.Equal(7, StatisticsProfile.instance.highestSucceededLevel);
@@ -164,7 +122,7 @@ namespace Game.Tests
 			Camera camera = new GameObject("OfficeCamera").AddComponent<Camera>();
 			Object.DontDestroyOnLoad(camera.gameObject);
 			BootWithCheatGuiAllowed();
-			Click("CheatGuiButton");
+			Play.ClickMenu("CheatGuiButton");
 
 			ClickGui("OfficeCamera");
 			Assert.False(camera.enabled);
@@ -176,7 +134,7 @@ namespace Game.Tests
 		public void ThePointerTypeDebugTextFollowsTheLastPointer()
 		{
 			BootWithCheatGuiAllowed();
-			TextMeshProUGUI text = Find("LastPointerTypeDebugText").GetComponent<TextMeshProUGUI>();
+			TextMeshProUGUI text = Play.MenuObject("LastPointerTypeDebugText").GetComponent<TextMeshProUGUI>();
 			Assert.Equal("LastPointerType: MOUSE", text.text);
 
 			UnityEngine.Input.SetTouches(new Touch { position = Vector2.one });
@@ -187,7 +145,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheStoreTestScreenReachesTheStoreUnpaidAndTheErrorTestLogsItsError()
 		{
-			Boot();
+			Play.Boot();
 			new GameObject("InAppStoreTest").AddComponent<InAppStoreTest>();
 			new GameObject("FlurryTestError").AddComponent<FlurryTestError>();
 			List<string> failures = new List<string>();

@@ -12,41 +12,20 @@ namespace Game.Tests
 	{
 		public LevelBuildTests()
 		{
-			Player.Scenes.RegisterAll();
-			EngineHost.LoadScene(0);
-			for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "MainMenu"; i++)
-				EngineHost.RunFrame();
-			EngineHost.RunFrames(60);
-		}
-
-		// Selects the level as the level selection does and enters it through the quick loading scene.
-		static void Enter(string level)
-		{
-			TargetInfo target = LevelPackages.instance.levelPackages.SelectMany(p => p.targets).Single(t => t.name == level);
-			TargetManager.instance.SetSelectedTarget(target);
-			SceneFader.instance.LoadScene("QuickLoadingScene", true);
-			for (int i = 0; i < 600 && SceneManager.GetActiveScene().name != "Level"; i++)
-				EngineHost.RunFrame();
-			EngineHost.RunFrames(120);
-		}
-
-		// A button of the level's screens, shown or not.
-		static Button Find(string name)
-		{
-			return Resources.FindObjectsOfTypeAll<Button>().Single(b => b.name == name);
+			Play.Boot();
 		}
 
 		[Fact]
 		public void EnteringALevelLoadsItIntoTheIntroAndTheBuildButtonStartsBuilding()
 		{
-			Enter("Level01");
+			Play.Enter("Level01");
 			Assert.Equal("Level", SceneManager.GetActiveScene().name);
 			Assert.Equal(new[] { "Steam Manager not initialized!" }, errors);
 			Assert.Equal(LoadingManager.LoadingState.Loaded, Object.FindObjectOfType<LoadingManager>().State);
 			Assert.Equal(LS.Intro, LevelStateManager.instance.state);
 			Assert.Equal(4, BridgeController.instance._brLinks.Count);
 
-			Button build = Find("BuildButton");
+			Button build = Play.Button("BuildButton");
 			Assert.True(build.isActiveAndEnabled);
 			build.onClick.Invoke();
 			EngineHost.RunFrames(2);
@@ -58,13 +37,13 @@ namespace Game.Tests
 		[Fact]
 		public void SubmitStartsBuildingWithTheStoredBridgeOfTheLevelInsteadOfItsDefault()
 		{
-			LevelTargetInfo level = (LevelTargetInfo)LevelPackages.instance.levelPackages.SelectMany(p => p.targets).Single(t => t.name == "Level01");
+			LevelTargetInfo level = Play.Level("Level01");
 			BridgeSaveData stored = new BridgeSaveData();
 			stored.links.Add(new BridgeLinkSaveData(BridgeLinkType.Steel, new Vector2(-4f, 0f), new Vector2(-2f, 1f), BuildTrackMode.no));
 			level.SaveBridge(stored);
 			TutorialProfile.instance.SetTutorialState("Level01", true);
 
-			Enter("Level01");
+			Play.Enter("Level01");
 			Input.SetButton("Submit", true);
 			EngineHost.RunFrames(2);
 			Input.SetButton("Submit", false);
@@ -89,9 +68,8 @@ namespace Game.Tests
 				Assert.True(LevelDataSerializer.Serialize(data, out changed, out hash));
 				System.IO.File.WriteAllBytes(file, changed);
 
-				Enter("Level02");
-				for (int i = 0; i < 600 && SceneManager.GetActiveScene().name != "MainMenu"; i++)
-					EngineHost.RunFrame();
+				Play.Enter("Level02");
+				Play.WaitFor("MainMenu");
 
 				Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
 				Assert.Contains("Level hash does not match or is not defined!", errors);
@@ -103,27 +81,15 @@ namespace Game.Tests
 			}
 		}
 
-		// Moves the mouse to the point of the construction plane and clicks there, then waits longer than a double click takes.
-		static void ClickAt(Vector2 planePosition)
-		{
-			Vector2 screen = Object.FindObjectOfType<CameraPerspectiveEditor>().WorldToScreenPoint(BridgeController.PlaneToWorldCoord(planePosition));
-			Input.SetMousePosition(screen);
-			EngineHost.RunFrames(2);
-			Input.SetMouseButton(0, true);
-			EngineHost.RunFrames(2);
-			Input.SetMouseButton(0, false);
-			EngineHost.RunFrames(20);
-		}
-
 		[Fact]
 		public void ClickingTheAnchorAndThenAPointBuildsALinkToAJointSnappedToTheGrid()
 		{
-			StartBuilding("Level02");
+			Play.StartBuilding("Level02");
 			Assert.Empty(BridgeController.instance._brLinks);
 
-			ClickAt(new Vector2(-5f, 0f));
+			Play.ClickAt(new Vector2(-5f, 0f));
 			Assert.True(BridgeController.instance.isPlacingElement);
-			ClickAt(new Vector2(-3.1f, 0.2f));
+			Play.ClickAt(new Vector2(-3.1f, 0.2f));
 
 			BridgeLink link = BridgeController.instance._brLinks.Single();
 			Assert.Equal(Object.FindObjectOfType<BridgeBuilder>().GetCurrentBuildType(), link.LinkType);
@@ -135,25 +101,18 @@ namespace Game.Tests
 		[Fact]
 		public void ALinkEndsAtTheMaterialsMaximumLengthAndNoneIsBuiltPastTheLinkLimit()
 		{
-			StartBuilding("Level02");
+			Play.StartBuilding("Level02");
 
-			ClickAt(new Vector2(-5f, 0f));
-			ClickAt(new Vector2(0f, 0f));
+			Play.ClickAt(new Vector2(-5f, 0f));
+			Play.ClickAt(new Vector2(0f, 0f));
 			BridgeLink link = BridgeController.instance._brLinks.Single();
 			Assert.True(link.GetJoint(1).GetOriginalPos() == new Vector2(-5f + BridgeController.instance.GetMaxLength(link.LinkType), 0f));
 
 			BridgeController.instance.MaximumAllowedLinks = 1;
 			Assert.False(LayerManager.instance.IsSet("Windows", "BuildLimitMessage"));
-			ClickAt(new Vector2(1f, 0f));
+			Play.ClickAt(new Vector2(1f, 0f));
 			Assert.Single(BridgeController.instance._brLinks);
 			Assert.True(LayerManager.instance.IsSet("Windows", "BuildLimitMessage"));
-		}
-
-		static void StartBuilding(string level)
-		{
-			Enter(level);
-			Find("BuildButton").onClick.Invoke();
-			EngineHost.RunFrames(2);
 		}
 
 		// Turns the wheel to zoom in as far as the camera goes.
@@ -185,7 +144,7 @@ namespace Game.Tests
 		static void BuildChain(params Vector2[] points)
 		{
 			foreach (Vector2 point in points)
-				ClickAt(point);
+				Play.ClickAt(point);
 			Mouse(1, true, 2);
 			Mouse(1, false, 20);
 		}
@@ -221,10 +180,10 @@ namespace Game.Tests
 		[Fact]
 		public void ALinkOverlappingAnotherIsRefused()
 		{
-			StartBuilding("Level02");
-			ClickAt(Anchor);
-			ClickAt(new Vector2(-3f, 0f));
-			ClickAt(new Vector2(-4f, 0f));
+			Play.StartBuilding("Level02");
+			Play.ClickAt(Anchor);
+			Play.ClickAt(new Vector2(-3f, 0f));
+			Play.ClickAt(new Vector2(-4f, 0f));
 
 			Assert.NotNull(LinkBetween(-5f, 0f, -3f, 0f));
 			Assert.Single(BridgeController.instance._brLinks);
@@ -234,16 +193,16 @@ namespace Game.Tests
 		[Fact]
 		public void OnlyTheLevelsMaterialsAreOfferedAndTheSwapKeyChangesBetweenThem()
 		{
-			StartBuilding("Level04");
+			Play.StartBuilding("Level04");
 			BridgeBuilder builder = Object.FindObjectOfType<BridgeBuilder>();
 			Assert.Equal(BridgeLinkType.Steel, builder.GetCurrentBuildType());
-			Assert.False(Find("SelectWoodButton").isActiveAndEnabled);
-			Assert.True(Find("SelectSteelButton").isActiveAndEnabled);
+			Assert.False(Play.Button("SelectWoodButton").isActiveAndEnabled);
+			Assert.True(Play.Button("SelectSteelButton").isActiveAndEnabled);
 
-			Find("SelectCableButton").onClick.Invoke();
+			Play.Button("SelectCableButton").onClick.Invoke();
 			Assert.Equal(BridgeLinkType.Cable, builder.GetCurrentBuildType());
-			ClickAt(Anchor);
-			ClickAt(new Vector2(-3f, 0f));
+			Play.ClickAt(Anchor);
+			Play.ClickAt(new Vector2(-3f, 0f));
 			Assert.Equal(BridgeLinkType.Cable, BridgeController.instance._brLinks.Single().LinkType);
 
 			Input.SetButton("SwapMaterial", true);
@@ -256,21 +215,21 @@ namespace Game.Tests
 		[Fact]
 		public void ClickingALinkTogglesItsRoad()
 		{
-			StartBuilding("Level02");
+			Play.StartBuilding("Level02");
 			ZoomIn();
 			BuildChain(Anchor, new Vector2(-1f, 0f));
 			bool track = BridgeController.instance._brLinks.Single().IsTrack;
 
-			ClickAt(new Vector2(-3f, 0f));
+			Play.ClickAt(new Vector2(-3f, 0f));
 			Assert.Equal(!track, BridgeController.instance._brLinks.Single().IsTrack);
-			ClickAt(new Vector2(-3f, 0f));
+			Play.ClickAt(new Vector2(-3f, 0f));
 			Assert.Equal(track, BridgeController.instance._brLinks.Single().IsTrack);
 		}
 
 		[Fact]
 		public void DoubleClickingALinkRemovesItAndItsOrphanedJoint()
 		{
-			StartBuilding("Level02");
+			Play.StartBuilding("Level02");
 			ZoomIn();
 			BuildChain(Anchor, new Vector2(-1f, 0f), new Vector2(3f, 0f));
 
@@ -283,7 +242,7 @@ namespace Game.Tests
 		[Fact]
 		public void ALongPressAndDragMovesAJointWithItsLinks()
 		{
-			StartBuilding("Level02");
+			Play.StartBuilding("Level02");
 			ZoomIn();
 			BuildChain(Anchor, new Vector2(-1f, 0f), new Vector2(2f, 0f));
 
@@ -296,14 +255,14 @@ namespace Game.Tests
 		[Fact]
 		public void UndoTakesBackEachBuildMoveAndDeleteStepInTurn()
 		{
-			StartBuilding("Level02");
+			Play.StartBuilding("Level02");
 			ZoomIn();
 			BuildChain(Anchor, new Vector2(-1f, 0f), new Vector2(2f, 0f));
 			MoveJoint(new Vector2(-1f, 0f), new Vector2(-1.5f, 0.5f));
 			DoubleClickAt(new Vector2(0.25f, 0.25f));
 			Assert.Single(BridgeController.instance._brLinks);
 
-			Button undo = Find("UndoButton");
+			Button undo = Play.Button("UndoButton");
 			undo.onClick.Invoke();
 			Assert.NotNull(LinkBetween(-1.5f, 0.5f, 2f, 0f));
 			undo.onClick.Invoke();
@@ -318,19 +277,19 @@ namespace Game.Tests
 		[Fact]
 		public void TheClearButtonRemovesTheWholeBridgeInOneUndoableStep()
 		{
-			StartBuilding("Level02");
+			Play.StartBuilding("Level02");
 			BuildChain(Anchor, new Vector2(-1f, 0f), new Vector2(3f, 0f));
 
-			Find("ClearConstructionButton").onClick.Invoke();
+			Play.Button("ClearConstructionButton").onClick.Invoke();
 			Assert.Empty(BridgeController.instance._brLinks);
-			Find("UndoButton").onClick.Invoke();
+			Play.Button("UndoButton").onClick.Invoke();
 			Assert.Equal(2, BridgeController.instance._brLinks.Count);
 		}
 
 		[Fact]
 		public void InBuildModeAPortalIsDraggedWithinItsAreaAndRotatedInSteps()
 		{
-			StartBuilding("Level04");
+			Play.StartBuilding("Level04");
 			Transform a = GameObject.Find("PortalA").transform, b = GameObject.Find("PortalB").transform;
 
 			Input.SetMousePosition(ScreenOf(new Vector3(-5f, 6f, 0f)));
@@ -354,7 +313,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheWheelZoomsADragPansAndAPinchZoomsTheCameraWithinItsLimits()
 		{
-			StartBuilding("Level04");
+			Play.StartBuilding("Level04");
 			CameraProjection projection = Object.FindObjectOfType<CameraProjection>();
 			ViewCamera view = Object.FindObjectOfType<ViewCamera>();
 			ZoomIn();
@@ -390,7 +349,7 @@ namespace Game.Tests
 		[Fact]
 		public void AFingerDragOnTheTouchScreenReachesTheInputActionsAsADragAndTheDebugTextShowsTheTouchHandler()
 		{
-			StartBuilding("Level02");
+			Play.StartBuilding("Level02");
 			TMPro.TextMeshProUGUI handler = GameObject.Find("CurrentInputHandlerDebugText").GetComponent<TMPro.TextMeshProUGUI>();
 			Assert.Equal("Cursor Handler", handler.text);
 			List<Vector2> drag = new List<Vector2>();

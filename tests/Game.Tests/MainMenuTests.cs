@@ -17,11 +17,7 @@ namespace Game.Tests
 
 		public MainMenuTests()
 		{
-			Player.Scenes.RegisterAll();
-			EngineHost.LoadScene(0);
-			for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "MainMenu"; i++)
-				EngineHost.RunFrame();
-			EngineHost.RunFrames(60);
+			Play.Boot();
 			SceneManager.sceneLoaded += (scene, mode) => loadedScenes.Add(scene.name);
 		}
 
@@ -29,25 +25,20 @@ namespace Game.Tests
 		void Progress(params string[] done)
 		{
 			foreach (string name in done)
-				TargetProfile.instance.SetTargetDone(Target(name), SerializedLevel.Mode.NORMAL);
+				TargetProfile.instance.SetTargetDone(Play.Target(name), SerializedLevel.Mode.NORMAL);
 			EngineHost.LoadScene("MainMenu");
 			EngineHost.RunFrames(90);
 			loadedScenes.Clear();
 		}
 
-		static TargetInfo Target(string name)
-		{
-			return LevelPackages.instance.levelPackages.SelectMany(p => p.targets).Single(t => t.name == name);
-		}
-
 		static Selectable Control(string name)
 		{
-			return Find(name).GetComponentInChildren<Selectable>(true);
+			return Play.MenuObject(name).GetComponentInChildren<Selectable>(true);
 		}
 
 		static string Shown(string name)
 		{
-			return Find(name).GetComponentsInChildren<TMPro.TextMeshProUGUI>().Single().text;
+			return Play.MenuObject(name).GetComponentsInChildren<TMPro.TextMeshProUGUI>().Single().text;
 		}
 
 		static void Press(Selectable toggle)
@@ -58,20 +49,7 @@ namespace Game.Tests
 
 		static Animator Office()
 		{
-			return Find("Office").GetComponent<Animator>();
-		}
-
-		static GameObject Find(string name)
-		{
-			return LayerManager.instance.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject).Single(g => g.name == name);
-		}
-
-		static void Click(string name)
-		{
-			Button button = Find(name).GetComponent<Button>();
-			Assert.True(button.isActiveAndEnabled);
-			button.onClick.Invoke();
-			EngineHost.RunFrames(2);
+			return Play.MenuObject("Office").GetComponent<Animator>();
 		}
 
 		[Fact]
@@ -82,30 +60,30 @@ namespace Game.Tests
 			Assert.Equal(SceneState.State.MainMenu, UnityEngine.Object.FindObjectOfType<SceneState>().state);
 			Assert.Equal(LoadingManager.LoadingState.Loaded, UnityEngine.Object.FindObjectOfType<LoadingManager>().State);
 			Assert.True(LayerManager.instance.IsSet("Screens", "Start"));
-			Assert.True(Find("StartContent").activeInHierarchy);
-			Assert.False(Find("OptionsContent").activeInHierarchy);
+			Assert.True(Play.MenuObject("StartContent").activeInHierarchy);
+			Assert.False(Play.MenuObject("OptionsContent").activeInHierarchy);
 			Assert.Equal(new[] { "Steam Manager not initialized!" }, errors);
 		}
 
 		[Fact]
 		public void LayerAndHierarchyButtonsOpenScreensAndTheBackButtonsReturn()
 		{
-			Click("OptionsButton");
+			Play.ClickMenu("OptionsButton");
 			Assert.True(LayerManager.instance.IsSet("Screens", "Options"));
 			Assert.Equal("Start", LayerManager.instance.TopOfStack("Screens"));
-			Assert.True(Find("OptionsContent").activeInHierarchy);
-			Assert.False(Find("StartContent").activeInHierarchy);
+			Assert.True(Play.MenuObject("OptionsContent").activeInHierarchy);
+			Assert.False(Play.MenuObject("StartContent").activeInHierarchy);
 
-			Click("GraphicsButton");
-			Assert.True(Find("GraphicsContent").activeInHierarchy);
-			Click("GraphicsBackButton");
-			Assert.False(Find("GraphicsContent").activeInHierarchy);
+			Play.ClickMenu("GraphicsButton");
+			Assert.True(Play.MenuObject("GraphicsContent").activeInHierarchy);
+			Play.ClickMenu("GraphicsBackButton");
+			Assert.False(Play.MenuObject("GraphicsContent").activeInHierarchy);
 
-			Click("BackButton");
+			Play.ClickMenu("BackButton");
 			Assert.True(LayerManager.instance.IsSet("Screens", "Start"));
 			Assert.False(LayerManager.instance.HasSomethingOnStack("Screens"));
-			Assert.True(Find("StartContent").activeInHierarchy);
-			Assert.False(Find("OptionsContent").activeInHierarchy);
+			Assert.True(Play.MenuObject("StartContent").activeInHierarchy);
+			Assert.False(Play.MenuObject("OptionsContent").activeInHierarchy);
 		}
 
 		[Fact]
@@ -114,7 +92,7 @@ namespace Game.Tests
 			string profile = System.IO.Path.Combine(dataPath, ProfileStorage.serializedProfileFilename);
 			File.Delete(profile);
 
-			Click("ExitGameButton");
+			Play.ClickMenu("ExitGameButton");
 			Assert.True(EngineHost.QuitRequested);
 			EngineHost.RunUntilQuit(1);
 
@@ -128,7 +106,7 @@ namespace Game.Tests
 			ConfigurableLocalizer localizer = UnityEngine.Object.FindObjectOfType<ConfigurableLocalizer>();
 			Assert.Equal("English", localizer.currentLanguage);
 			Assert.Equal("Continue", Shown("ContinueButton"));
-			LocalizedText label = Find("ContinueButton").GetComponentInChildren<LocalizedText>();
+			LocalizedText label = Play.MenuObject("ContinueButton").GetComponentInChildren<LocalizedText>();
 			label.SetNewKey("LC_MENU_MISSING");
 			Assert.Equal("ERR:LC_MENU_MISSING", Shown("ContinueButton"));
 			label.SetNewKey("LC_MENU_CONTINUE");
@@ -148,36 +126,36 @@ namespace Game.Tests
 		[Fact]
 		public void TheLevelSelectionButtonOpensTheLevelSelection()
 		{
-			Click("LevelSelectionButton");
+			Play.ClickMenu("LevelSelectionButton");
 			Assert.True(LayerManager.instance.IsSet("Screens", "LevelSelection"));
-			Assert.True(Find("LevelSelectionContent").activeInHierarchy);
-			Assert.False(Find("StartContent").activeInHierarchy);
+			Assert.True(Play.MenuObject("LevelSelectionContent").activeInHierarchy);
+			Assert.False(Play.MenuObject("StartContent").activeInHierarchy);
 		}
 
 		[Fact]
 		public void PackageArrowsBrowseThePackagesUpToTheLastUnlockedOne()
 		{
-			Func<string> header = () => Find("Headers").GetComponentsInChildren<TMPro.TextMeshProUGUI>().Single().text;
-			Click("LevelSelectionButton");
+			Func<string> header = () => Play.MenuObject("Headers").GetComponentsInChildren<TMPro.TextMeshProUGUI>().Single().text;
+			Play.ClickMenu("LevelSelectionButton");
 			Assert.Equal("Chapter 1", header());
 			Assert.False(Control("PrevPackageButton").interactable);
 			Assert.False(Control("NextPackageButton").interactable);
 
 			Progress("Level01", "Level02", "Story01");
-			Click("LevelSelectionButton");
+			Play.ClickMenu("LevelSelectionButton");
 			Assert.True(Control("NextPackageButton").interactable);
-			Click("NextPackageButton");
+			Play.ClickMenu("NextPackageButton");
 			Assert.Equal("LC_PACKAGE_2", LevelPackages.instance.SelectedLevelPackage.name);
 			Assert.Equal("Chapter 2", header());
 			Assert.False(Control("NextPackageButton").interactable);
-			Click("PrevPackageButton");
+			Play.ClickMenu("PrevPackageButton");
 			Assert.Equal("Chapter 1", header());
 		}
 
 		[Fact]
 		public void LevelTogglesSelectUnlockedLevelsOnly()
 		{
-			Click("LevelSelectionButton");
+			Play.ClickMenu("LevelSelectionButton");
 			Selectable first = Control("Level01"), second = Control("Level02");
 			Assert.True(first.interactable);
 			Assert.False(second.interactable);
@@ -189,12 +167,10 @@ namespace Game.Tests
 
 		void EnterLevel01()
 		{
-			Click("LevelSelectionButton");
+			Play.ClickMenu("LevelSelectionButton");
 			Press(Control("Level01"));
-			Click("EnterLevelButton");
-			for (int i = 0; i < 600 && SceneManager.GetActiveScene().name != "Level"; i++)
-				EngineHost.RunFrame();
-			EngineHost.RunFrames(120);
+			Play.ClickMenu("EnterLevelButton");
+			Play.WaitFor("Level", 120);
 		}
 
 		[Fact]
@@ -206,9 +182,9 @@ namespace Game.Tests
 			Assert.Equal(LS.Intro, LevelStateManager.instance.state);
 
 			Progress();
-			Click("LevelSelectionButton");
-			TargetManager.instance.SetSelectedTarget(Target("Level02"));
-			Click("EnterLevelButton");
+			Play.ClickMenu("LevelSelectionButton");
+			TargetManager.instance.SetSelectedTarget(Play.Target("Level02"));
+			Play.ClickMenu("EnterLevelButton");
 			EngineHost.RunFrames(60);
 			Assert.Empty(loadedScenes);
 			Assert.Equal("Level is not Unlocked!", errors.Last());
@@ -221,15 +197,14 @@ namespace Game.Tests
 			string profile = System.IO.Path.Combine(dataPath, ProfileStorage.serializedProfileFilename);
 			File.Delete(profile);
 			loadedScenes.Clear();
-			Func<string, Button> button = name => Resources.FindObjectsOfTypeAll<Button>().Single(b => b.name == name);
-			button("BuildButton").onClick.Invoke();
+			Play.Button("BuildButton").onClick.Invoke();
 			EngineHost.RunFrames(2);
-			Assert.True(button("ExitLevelButton").isActiveAndEnabled);
-			button("ExitLevelButton").onClick.Invoke();
+			Assert.True(Play.Button("ExitLevelButton").isActiveAndEnabled);
+			Play.Button("ExitLevelButton").onClick.Invoke();
 			EngineHost.RunFrames(120);
 
 			Assert.Equal(new[] { "QuickLoadingScene", "MainMenu" }, loadedScenes);
-			Assert.True(((LevelTargetInfo)Target("Level01")).HasBridgeSavegame());
+			Assert.True(Play.Level("Level01").HasBridgeSavegame());
 			Assert.True(File.Exists(profile));
 			Assert.Equal(new[] { "Steam Manager not initialized!" }, errors);
 		}
@@ -238,7 +213,7 @@ namespace Game.Tests
 		public void ContinueEntersTheLastUnlockedLevel()
 		{
 			Progress("Level01");
-			Click("ContinueButton");
+			Play.ClickMenu("ContinueButton");
 			Assert.Equal("Level02", TargetManager.instance.SelectedTarget.name);
 			EngineHost.RunFrames(60);
 			Assert.Equal(new[] { "QuickLoadingScene", "Level" }, loadedScenes.Take(2));
@@ -248,7 +223,7 @@ namespace Game.Tests
 		public void AStoryPlaysItsDialogAndAtItsEndIsDoneAndTheLevelSelectionFollows()
 		{
 			Progress("Level01", "Level02");
-			Click("LevelSelectionButton");
+			Play.ClickMenu("LevelSelectionButton");
 			Assert.True(LayerManager.instance.IsSet("Screens", "Story"));
 			EngineHost.RunFrames(10);
 			Assert.True(Office().GetCurrentAnimatorStateInfo(0).IsName("Story01"));
@@ -258,7 +233,7 @@ namespace Game.Tests
 
 			dialog.Answer(0);
 			EngineHost.RunFrames(10);
-			Assert.True(Target("Story01").IsTargetDone(SerializedLevel.Mode.NORMAL));
+			Assert.True(Play.Target("Story01").IsTargetDone(SerializedLevel.Mode.NORMAL));
 			Assert.True(LayerManager.instance.IsSet("Screens", "LevelSelection"));
 			Assert.Equal("Level03", LevelPackages.instance.lastUnlockedTarget.name);
 		}
@@ -266,8 +241,8 @@ namespace Game.Tests
 		[Fact]
 		public void TheAdjustedViewportIsSavedAndAppliedToTheMenuCameras()
 		{
-			Click("OptionsButton");
-			Click("AdjustScreenButton");
+			Play.ClickMenu("OptionsButton");
+			Play.ClickMenu("AdjustScreenButton");
 			EngineHost.RunFrames(30);
 			Assert.Equal("AdjustScreen", SceneManager.GetActiveScene().name);
 			Input.SetAxis("SecHorizontal", -1f);
@@ -282,13 +257,13 @@ namespace Game.Tests
 			Rect saved = new Rect(PlayerPrefs.GetFloat("BC_VIEWPORT_SETTINGS_X"), PlayerPrefs.GetFloat("BC_VIEWPORT_SETTINGS_Y"), PlayerPrefs.GetFloat("BC_VIEWPORT_SETTINGS_W"), PlayerPrefs.GetFloat("BC_VIEWPORT_SETTINGS_H"));
 			Assert.Equal(0.8f, saved.width, 3);
 			Assert.True(saved.x > 0f);
-			Assert.Equal(saved, Find("Main Camera").GetComponent<Camera>().rect);
+			Assert.Equal(saved, Play.MenuObject("Main Camera").GetComponent<Camera>().rect);
 		}
 
 		[Fact]
 		public void MoreGamesOpensThePublishersStorePage()
 		{
-			Click("MoreGamesButton");
+			Play.ClickMenu("MoreGamesButton");
 			Assert.StartsWith("http://store.steampowered.com/search/?publisher=", Assert.Single(EngineHost.OpenedUrls));
 		}
 
@@ -297,7 +272,7 @@ namespace Game.Tests
 		{
 			EngineHost.RunFrames(30);
 			Assert.True(Office().GetCurrentAnimatorStateInfo(0).IsName("Scene00"));
-			Click("LevelSelectionButton");
+			Play.ClickMenu("LevelSelectionButton");
 			EngineHost.RunFrames(30);
 			Assert.True(Office().GetCurrentAnimatorStateInfo(0).IsName("Scene02"));
 			Assert.Equal(1, Office().GetInteger("Loop"));

@@ -47,39 +47,21 @@ namespace Game.Tests
 			public override void HideBanner() { calls.Add("HideBanner"); }
 		}
 
-		static void Boot(Action changeServices = null)
-		{
-			Player.Scenes.RegisterAll();
-			EngineHost.LoadScene(0);
-			if (changeServices != null)
-				changeServices();
-			for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "MainMenu"; i++)
-				EngineHost.RunFrame();
-			EngineHost.RunFrames(60);
-		}
-
-		static GameObject Find(string name)
-		{
-			return LayerManager.instance.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject).Single(g => g.name == name);
-		}
-
+		// The buttons here must be shown and usable when clicked.
 		static void Click(string name)
 		{
-			Click(Find(name));
+			Play.ClickMenu(name, true);
 		}
 
 		static void Click(GameObject go)
 		{
-			Button button = go.GetComponent<Button>();
-			Assert.True(button.isActiveAndEnabled && button.interactable);
-			button.onClick.Invoke();
-			EngineHost.RunFrames(2);
+			Play.Click(go.GetComponent<Button>(), true);
 		}
 
 		[Fact]
 		public void StatisticsReachTheGamersNetworkAsAchievementsAndItsButtonsFailSignedOut()
 		{
-			Boot();
+			Play.Boot();
 			StatisticsProfile.instance.convoysDelivered = 30;
 			var pending = (Dictionary<string, float>)typeof(GamersNetwork).GetField("_pendingAchievements", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GamersNetwork.Instance);
 			Assert.Equal(100f, pending[AchievementsManager._20ConvoysDelivered]);
@@ -93,25 +75,25 @@ namespace Game.Tests
 			Assert.Contains("GamersNetwork ShowLeaderboard: NotAuthenticated", logs);
 			Assert.Contains("GamersNetwork Steam not signed in: NotAvailable", logs);
 			Assert.False(GamersNetwork.Instance.isPlayerAuthenticated);
-			Assert.False(Find("LoggedInContent").activeInHierarchy);
+			Assert.False(Play.MenuObject("LoggedInContent").activeInHierarchy);
 		}
 
 		[Fact]
 		public void BuyingAPackageShowsProgressThenTheErrorUntilConfirmedAndOnlyAPaidPurchaseReachesTheListeners()
 		{
-			Boot();
-			Assert.Equal("D 0.99", Find("CostText").GetComponent<TextMeshProUGUI>().text);
-			Assert.Equal("100", Find("AmountText").GetComponent<TextMeshProUGUI>().text);
+			Play.Boot();
+			Assert.Equal("D 0.99", Play.MenuObject("CostText").GetComponent<TextMeshProUGUI>().text);
+			Assert.Equal("100", Play.MenuObject("AmountText").GetComponent<TextMeshProUGUI>().text);
 			var purchased = new List<string>();
 			Purchaser.instance.IAPPackagePurchased += (package, cents, id, receipt, signature) => purchased.Add(id);
 
 			Click("BuyIAPPackageButton");
-			Assert.True(Find("PurchaseInProgressWindowContent").activeInHierarchy);
+			Assert.True(Play.MenuObject("PurchaseInProgressWindowContent").activeInHierarchy);
 			EngineHost.RunFrames(70);
-			Assert.False(Find("PurchaseInProgressWindowContent").activeInHierarchy);
-			Assert.True(Find("PurchaseErrorWindowContent").activeInHierarchy);
+			Assert.False(Play.MenuObject("PurchaseInProgressWindowContent").activeInHierarchy);
+			Assert.True(Play.MenuObject("PurchaseErrorWindowContent").activeInHierarchy);
 			Click("ConfirmErrorButton");
-			Assert.False(Find("PurchaseErrorWindowContent").activeInHierarchy);
+			Assert.False(Play.MenuObject("PurchaseErrorWindowContent").activeInHierarchy);
 			Assert.Empty(purchased);
 
 			UnityEngine.Object.FindObjectOfType<CsvDebugInAppStoreImplementation>().alwaysFailOnPurchase = false;
@@ -119,15 +101,15 @@ namespace Game.Tests
 			EngineHost.RunFrames(70);
 			Assert.Equal(new[] { "coins_small" }, purchased);
 			Assert.False(Purchaser.instance.isPurchasing);
-			Assert.False(Find("PurchaseInProgressWindowContent").activeInHierarchy);
-			Assert.False(Find("PurchaseErrorWindowContent").activeInHierarchy);
+			Assert.False(Play.MenuObject("PurchaseInProgressWindowContent").activeInHierarchy);
+			Assert.False(Play.MenuObject("PurchaseErrorWindowContent").activeInHierarchy);
 		}
 
 		[Fact]
 		public void RestoreIsHiddenWhereTheStoreRestoresByItselfAndRestoresNothingElsewhere()
 		{
-			Boot();
-			Assert.False(Find("RestorePurchasesContent").activeInHierarchy);
+			Play.Boot();
+			Assert.False(Play.MenuObject("RestorePurchasesContent").activeInHierarchy);
 
 			EngineHost.Reset();
 			var restored = 0;
@@ -158,7 +140,7 @@ namespace Game.Tests
 		[Fact]
 		public void AdRequestsReachTheProviderWhichHasNoAdAndTheBannerStaysHiddenForPremium()
 		{
-			Boot();
+			Play.Boot();
 			var ads = UnityEngine.Object.FindObjectOfType<GameAdProvider>();
 			var network = ads.gameObject.AddComponent<RecordingAdNetwork>();
 			ads.adProvider_Mediation1 = GameAdProvider.Provider.Chartboost;
@@ -175,8 +157,8 @@ namespace Game.Tests
 
 			network.calls.Clear();
 			global::Profile.instance.premiumUpgradePurchased = true;
-			Find("AdBanner").SetActive(false);
-			Find("AdBanner").SetActive(true);
+			Play.MenuObject("AdBanner").SetActive(false);
+			Play.MenuObject("AdBanner").SetActive(true);
 			EngineHost.RunFrames(2);
 			Assert.Equal(new[] { "HideBanner" }, network.calls);
 		}
@@ -186,14 +168,14 @@ namespace Game.Tests
 		{
 			RecordingTracker.events.Clear();
 			Action addTracker = () => { SingletonMonoBehaviour<Tracker>.Instance.gameObject.AddComponent<RecordingTracker>(); Tracker.Initialize(); };
-			Boot(addTracker);
+			Play.Boot(addTracker);
 			Click("ExitGameButton");
 			EngineHost.RunUntilQuit(1);
 			Assert.Equal(1, PlayerPrefs.GetInt("AppAlreadyStarted"));
 
 			EngineHost.Reset();
 			EngineHost.PersistentDataPath = dataPath;
-			Boot(addTracker);
+			Play.Boot(addTracker);
 			var names = RecordingTracker.events.Select(e => e.Split(' ')[0]).ToArray();
 			Assert.Equal(new[] { "AppInfo", "FirstAppLaunch", "Piracy", "AppInfo", "Piracy" }, names);
 			Assert.Contains("Piracy state=Unknown", RecordingTracker.events);
@@ -203,14 +185,14 @@ namespace Game.Tests
 		[Fact]
 		public void TheCloudButtonsFindTheCloudUnavailableAndTheGameKeepsItsProfile()
 		{
-			Boot();
+			Play.Boot();
 			var profile = global::Profile.instance;
 			Click("KeepCloudButton");
 			Assert.Contains("CloudStorage: cloud unavailable, KeepCloud not done", logs);
 
 			Click("ReloadAfterExternalChangeButton");
-			Assert.True(Find("PleaseWait").activeSelf);
-			Assert.False(Find("CloudOptions").activeSelf);
+			Assert.True(Play.MenuObject("PleaseWait").activeSelf);
+			Assert.False(Play.MenuObject("CloudOptions").activeSelf);
 			EngineHost.RunFrames(610);
 			Assert.Contains("CloudStorage: cloud unavailable, ReloadAfterExternalChange not done", logs);
 			Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
@@ -220,7 +202,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheUnlockCodeSystemIsConfiguredAndAReportedUnlockMarksTheFirstTargetsDone()
 		{
-			Boot();
+			Play.Boot();
 			Assert.Equal(1, ServiceCodeHandling.appID);
 			Assert.Equal(1, ServiceCodeHandling.appVersionMajor);
 			Assert.Equal(0, ServiceCodeHandling.appVersionMinor);
@@ -234,7 +216,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheLogSenderListsTheUserFiles()
 		{
-			Boot();
+			Play.Boot();
 			Assert.Contains(CSFileSystem.FileSystem.GetUserPath() + ProfileStorage.serializedProfileFilename, UnitySendLog.UnitySendLog.Instance.additionalFilesToSend.Select(f => f.path));
 		}
 

@@ -4,7 +4,6 @@ using TordeRel;
 using TordeRel.Coroutines.CustomCoroutines;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -21,28 +20,6 @@ namespace Game.Tests
 			Application.logMessageReceived += (text, trace, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
 		}
 
-		static void Boot()
-		{
-			Player.Scenes.RegisterAll();
-			EngineHost.LoadScene(0);
-			for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "MainMenu"; i++)
-				EngineHost.RunFrame();
-			EngineHost.RunFrames(60);
-		}
-
-		static GameObject Find(string name)
-		{
-			return LayerManager.instance.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject).Single(g => g.name == name);
-		}
-
-		static void Click(string name)
-		{
-			Button button = Find(name).GetComponent<Button>();
-			Assert.True(button.isActiveAndEnabled, name);
-			button.onClick.Invoke();
-			EngineHost.RunFrames(2);
-		}
-
 		static T Entry<T>() where T : Component
 		{
 			return Object.FindObjectOfType<T>();
@@ -51,11 +28,11 @@ namespace Game.Tests
 		[Fact]
 		public void OptionsChangedInTheViewAreAppliedAndStoredAndCancelRestoresThem()
 		{
-			Boot();
-			Click("OptionsButton");
+			Play.Boot();
+			Play.ClickMenu("OptionsButton");
 			EngineHost.RunFrames(5);
 			SerializedOptions stored = Profile.instance.serializedProfile.serializedOptions;
-			Assert.False(Find("ApplyButton").activeInHierarchy);
+			Assert.False(Play.MenuObject("ApplyButton").activeInHierarchy);
 
 			Entry<AAOptionEntry>().selectable.value = 0;
 			Entry<FPSOptionEntry>().selectable.value = 1;
@@ -64,25 +41,25 @@ namespace Game.Tests
 			Entry<ResolutionOptionEntry>().selectable.value = 0;
 			Entry<ToggleOptionEntry>().toggle.isOn = false;
 			EngineHost.RunFrames(2);
-			Assert.True(Find("ApplyButton").activeInHierarchy);
+			Assert.True(Play.MenuObject("ApplyButton").activeInHierarchy);
 			Assert.Equal(2, QualitySettings.antiAliasing);
 
-			Click("ApplyButton");
+			Play.ClickMenu("ApplyButton");
 			Assert.Equal(0, QualitySettings.antiAliasing);
 			Assert.Equal(ShadowQuality.Disable, QualitySettings.shadows);
 			Assert.Equal((2560, 1440, false), (Screen.width, Screen.height, Screen.fullScreen));
 			Assert.Equal(("NoAA", "60FPS", "Low", "Low"), (stored.aASetting, stored.fpsPreset, stored.shadowPreset, stored.postFXPreset));
-			Assert.False(Find("ApplyButton").activeInHierarchy);
+			Assert.False(Play.MenuObject("ApplyButton").activeInHierarchy);
 
 			Entry<AAOptionEntry>().selectable.value = 1;
 			EngineHost.RunFrames(2);
-			Assert.True(Find("ApplyButton").activeInHierarchy);
-			Click("CancelButton");
+			Assert.True(Play.MenuObject("ApplyButton").activeInHierarchy);
+			Play.ClickMenu("CancelButton");
 			Assert.True(LayerManager.instance.IsSet("Screens", "Start"));
-			Click("OptionsButton");
+			Play.ClickMenu("OptionsButton");
 			Assert.Equal(0, Entry<AAOptionEntry>().selectable.value);
 			Assert.Equal((0, "NoAA"), (QualitySettings.antiAliasing, stored.aASetting));
-			Assert.False(Find("ApplyButton").activeInHierarchy);
+			Assert.False(Play.MenuObject("ApplyButton").activeInHierarchy);
 
 			float music = AudioController.GetCategoryVolume("Music");
 			SliderOptionEntry[] sliders = Object.FindObjectsOfType<SliderOptionEntry>();
@@ -91,14 +68,14 @@ namespace Game.Tests
 			EngineHost.RunFrame();
 			Assert.Equal((0.5f, 0.5f, 0.5f, 0.5f), (stored.musicVolume, stored.effectVolume, stored.voiceVolume, stored.controllerCursorSensitivity));
 			Assert.Equal(music / 2, AudioController.GetCategoryVolume("Music"));
-			Assert.False(Find("ApplyButton").activeInHierarchy);
+			Assert.False(Play.MenuObject("ApplyButton").activeInHierarchy);
 			Assert.Empty(errors.Skip(1));
 
 			Entry<LanguageOptionEntry>().selectable.value = 1;
 			EngineHost.RunFrames(2);
 			Assert.Equal(("German", "German"), (Object.FindObjectOfType<ConfigurableLocalizer>().currentLanguage, stored.selectedLanguage));
 			Assert.Equal("Aus", Entry<AAOptionEntry>().selectable.options[0].text);
-			Assert.False(Find("ApplyButton").activeInHierarchy);
+			Assert.False(Play.MenuObject("ApplyButton").activeInHierarchy);
 		}
 
 		// Marks progress of each kind the profile keeps, through the game's own profile services.
@@ -117,7 +94,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheProfileWrittenOnQuitIsReadAndAppliedAtTheNextStart()
 		{
-			Boot();
+			Play.Boot();
 			float music = AudioController.GetCategoryVolume("Music");
 			MakeProgress();
 			Application.Quit();
@@ -125,7 +102,7 @@ namespace Game.Tests
 
 			Restart();
 			QualitySettings.antiAliasing = 8;
-			Boot();
+			Play.Boot();
 			TargetInfo first = LevelPackages.instance.levelPackages[0].targets[0];
 			Assert.True(first.IsTargetDone(SerializedLevel.Mode.NORMAL));
 			Assert.True(TutorialProfile.instance.IsTutorialFinished(first.name));
@@ -148,7 +125,7 @@ namespace Game.Tests
 			Directory.CreateDirectory(dataPath);
 			File.WriteAllBytes(ProfileFile, bytes);
 
-			Boot();
+			Play.Boot();
 			Assert.DoesNotContain(Profile.instance.serializedProfile.serializedLevels, l => l.done != SerializedLevel.Mode.NONE);
 			Assert.Contains("Profile Deserialization failed: HeaderMismatch", errors);
 			SerializedProfile written;
@@ -159,12 +136,12 @@ namespace Game.Tests
 		[Fact]
 		public void DeletingTheSavegameClearsProgressKeepsOptionsAndRestartsAtTheEntryScene()
 		{
-			Boot();
+			Play.Boot();
 			MakeProgress();
 			var loaded = new System.Collections.Generic.List<string>();
 			SceneManager.sceneLoaded += (scene, mode) => loaded.Add(scene.name);
-			Click("OptionsButton");
-			Click("DeleteSavegameButton");
+			Play.ClickMenu("OptionsButton");
+			Play.ClickMenu("DeleteSavegameButton");
 
 			SerializedProfile written;
 			Assert.Equal(ProfileSerializer.DeSerializationStatus.Success, ProfileSerializer.Deserialize(File.ReadAllBytes(ProfileFile), out written));

@@ -1,7 +1,6 @@
 using System.Linq;
 using TordeRel;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -14,31 +13,15 @@ namespace Game.Tests
 		// Boots into the menu, enters Level02 (no default bridge) and starts building.
 		public SavegameTests()
 		{
-			Player.Scenes.RegisterAll();
-			EngineHost.LoadScene(0);
-			for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "MainMenu"; i++)
-				EngineHost.RunFrame();
-			EngineHost.RunFrames(60);
-			level = (LevelTargetInfo)LevelPackages.instance.levelPackages.SelectMany(p => p.targets).Single(t => t.name == "Level02");
-			TargetManager.instance.SetSelectedTarget(level);
-			SceneFader.instance.LoadScene("QuickLoadingScene", true);
-			for (int i = 0; i < 600 && SceneManager.GetActiveScene().name != "Level"; i++)
-				EngineHost.RunFrame();
-			EngineHost.RunFrames(120);
-			Click("BuildButton");
+			Play.Boot();
+			level = Play.Level("Level02");
+			Play.StartBuilding("Level02", 3);
 		}
 
-		static Button Find(string name)
-		{
-			return Resources.FindObjectsOfTypeAll<Button>().Single(b => b.name == name);
-		}
-
+		// The level's buttons must be shown and usable when clicked; three frames run after each click.
 		static void Click(string name)
 		{
-			Button button = Find(name);
-			Assert.True(button.isActiveAndEnabled && button.interactable, name);
-			button.onClick.Invoke();
-			EngineHost.RunFrames(3);
+			Play.Click(name, true, 3);
 		}
 
 		// The name field of the open dialog.
@@ -47,23 +30,12 @@ namespace Game.Tests
 			return Resources.FindObjectsOfTypeAll<InputField>().Single(f => f.isActiveAndEnabled);
 		}
 
-		static void ClickAt(Vector2 planePosition)
-		{
-			Vector2 screen = Object.FindObjectOfType<CameraPerspectiveEditor>().WorldToScreenPoint(BridgeController.PlaneToWorldCoord(planePosition));
-			Input.SetMousePosition(screen);
-			EngineHost.RunFrames(2);
-			Input.SetMouseButton(0, true);
-			EngineHost.RunFrames(2);
-			Input.SetMouseButton(0, false);
-			EngineHost.RunFrames(20);
-		}
-
 		// Builds a link from the anchor and a second one on from its end, where building goes on.
 		static void BuildTwoLinks()
 		{
-			ClickAt(new Vector2(-5f, 0f));
-			ClickAt(new Vector2(-3f, 0f));
-			ClickAt(new Vector2(-2f, 1f));
+			Play.ClickAt(new Vector2(-5f, 0f));
+			Play.ClickAt(new Vector2(-3f, 0f));
+			Play.ClickAt(new Vector2(-2f, 1f));
 		}
 
 		static string[] Links(BridgeSaveData data)
@@ -89,8 +61,8 @@ namespace Game.Tests
 
 			Click("ClearConstructionButton");
 			Click("SaveMenuButton");
-			Assert.False(Find("SaveSlotButton2").isActiveAndEnabled);
-			Assert.False(Find("SaveAsButton").isActiveAndEnabled);
+			Assert.False(Play.Button("SaveSlotButton2").isActiveAndEnabled);
+			Assert.False(Play.Button("SaveAsButton").isActiveAndEnabled);
 			Assert.Equal(2, level.ReadBridge("slot2").links.Count);
 		}
 
@@ -105,7 +77,7 @@ namespace Game.Tests
 			Assert.Empty(BridgeController.instance._brLinks);
 
 			Click("LoadMenuButton");
-			Assert.False(Find("LoadSlotButton0").interactable);
+			Assert.False(Play.Button("LoadSlotButton0").interactable);
 			Click("LoadSlotButton4");
 
 			Assert.Equal(2, saved.Length);

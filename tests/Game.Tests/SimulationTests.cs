@@ -1,8 +1,6 @@
 using System.Linq;
 using TordeRel;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -11,35 +9,13 @@ namespace Game.Tests
 	{
 		public SimulationTests()
 		{
-			Player.Scenes.RegisterAll();
-			EngineHost.LoadScene(0);
-			for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "MainMenu"; i++)
-				EngineHost.RunFrame();
-			EngineHost.RunFrames(60);
+			Play.Boot();
 		}
 
-		static LevelTargetInfo Target(string level)
-		{
-			return (LevelTargetInfo)LevelPackages.instance.levelPackages.SelectMany(p => p.targets).Single(t => t.name == level);
-		}
-
-		// Selects the level as the level selection does, enters it and starts building.
-		static void Enter(string level)
-		{
-			TargetManager.instance.SetSelectedTarget(Target(level));
-			SceneFader.instance.LoadScene("QuickLoadingScene", true);
-			for (int i = 0; i < 600 && SceneManager.GetActiveScene().name != "Level"; i++)
-				EngineHost.RunFrame();
-			EngineHost.RunFrames(120);
-			Click("BuildButton");
-		}
-
+		// The level's buttons must be shown and usable when clicked.
 		static void Click(string name)
 		{
-			Button button = Resources.FindObjectsOfTypeAll<Button>().Single(b => b.name == name);
-			Assert.True(button.isActiveAndEnabled && button.interactable, name);
-			button.onClick.Invoke();
-			EngineHost.RunFrames(2);
+			Play.Click(name, true);
 		}
 
 		// Runs frames until the given simulated time has passed.
@@ -69,7 +45,7 @@ namespace Game.Tests
 		[Fact]
 		public void SimulatingSagsTheBridgeBreaksAnOverstressedLinkAndBackToBuildRestoresIt()
 		{
-			Enter("Level01");
+			Play.StartBuilding("Level01");
 			BridgeController bridge = BridgeController.instance;
 			bridge.Steel_BreakForce = 80f;
 
@@ -101,7 +77,7 @@ namespace Game.Tests
 		[Fact]
 		public void DrivingSpawnsTheLevelsVehiclesOneEveryTimeBetweenSpawnsAndHardWaitsForNormal()
 		{
-			Enter("Level03");
+			Play.StartBuilding("Level03");
 			Click("DriveHardButton");
 			Assert.Equal(LS.Build, LevelStateManager.instance.state);
 
@@ -122,7 +98,7 @@ namespace Game.Tests
 		[Fact]
 		public void PauseFreezesTheDriveAndUnPauseResumesItWithoutAReset()
 		{
-			Enter("Level01");
+			Play.StartBuilding("Level01");
 			Click("DriveButton");
 			RunUntil(0.5f);
 			Vehicle vehicle = Assert.Single(Spawned());
@@ -147,7 +123,7 @@ namespace Game.Tests
 		[Fact]
 		public void BackToBuildFromDriveRemovesTheVehiclesAndRebuildsTheStoredBridge()
 		{
-			Enter("Level01");
+			Play.StartBuilding("Level01");
 			Click("DriveButton");
 			RunUntil(2f);
 			Assert.Single(Spawned());
@@ -163,8 +139,8 @@ namespace Game.Tests
 		[Fact]
 		public void AVehicleThroughTheCheckpointToTheFinishWinsTheLevel()
 		{
-			Enter("Level01");
-			Assert.False(Target("Level02").IsTargetUnlocked());
+			Play.StartBuilding("Level01");
+			Assert.False(Play.Level("Level02").IsTargetUnlocked());
 			Click("DriveButton");
 			RunUntil(0.5f);
 			Vehicle vehicle = Assert.Single(Spawned());
@@ -181,10 +157,10 @@ namespace Game.Tests
 			Assert.Equal(Portal2DEntityDestructionMeta.DestructionReason.FinishReached, destruction);
 			Assert.Equal(1, finish.GetVehicleTriggeredCount());
 			Assert.Equal(LS.Win, LevelStateManager.instance.state);
-			Assert.True(Target("Level01").IsTargetDone(SerializedLevel.Mode.NORMAL));
-			Assert.Equal(LevelAnalytic.scoreAnalyticBinding.Data.ScoreThisRound, Target("Level01").GetHighScore(SerializedLevel.Mode.NORMAL));
-			Assert.True(Target("Level02").IsTargetUnlocked());
-			Assert.True(Target("Level01").DifficultyUnlocked(SerializedLevel.Mode.HARD));
+			Assert.True(Play.Level("Level01").IsTargetDone(SerializedLevel.Mode.NORMAL));
+			Assert.Equal(LevelAnalytic.scoreAnalyticBinding.Data.ScoreThisRound, Play.Level("Level01").GetHighScore(SerializedLevel.Mode.NORMAL));
+			Assert.True(Play.Level("Level02").IsTargetUnlocked());
+			Assert.True(Play.Level("Level01").DifficultyUnlocked(SerializedLevel.Mode.HARD));
 			Assert.Equal(1, StatisticsProfile.instance.vehicleDeliveries);
 			Assert.Contains("Audio item 'VehicleReachedGoal' does not exist.", logs);
 			Assert.Contains("Audio item 'LevelSuccess' does not exist.", logs);
@@ -193,7 +169,7 @@ namespace Game.Tests
 		[Fact]
 		public void AVehicleDestroyedOnTheWayFailsTheLevel()
 		{
-			Enter("Level01");
+			Play.StartBuilding("Level01");
 			Click("DriveButton");
 			RunUntil(0.5f);
 			Vehicle vehicle = Assert.Single(Spawned());
@@ -204,49 +180,37 @@ namespace Game.Tests
 				EngineHost.RunFrame();
 
 			Assert.Equal(LS.Fail, LevelStateManager.instance.state);
-			Assert.False(Target("Level01").IsTargetDone(SerializedLevel.Mode.NORMAL));
+			Assert.False(Play.Level("Level01").IsTargetDone(SerializedLevel.Mode.NORMAL));
 			Assert.Equal(1, StatisticsProfile.instance.vehicleDestructions);
-		}
-	
-		// Moves the mouse to the point of the construction plane and clicks there.
-		static void ClickAt(Vector2 planePosition)
-		{
-			Input.SetMousePosition(Object.FindObjectOfType<CameraPerspectiveEditor>().WorldToScreenPoint(BridgeController.PlaneToWorldCoord(planePosition)));
-			EngineHost.RunFrames(2);
-			Input.SetMouseButton(0, true);
-			EngineHost.RunFrames(2);
-			Input.SetMouseButton(0, false);
-			EngineHost.RunFrames(20);
 		}
 
 		[Fact]
 		public void TheBridgeIsSavedOnDrivingAndLeavingAndLoadedOnEntering()
 		{
-			Enter("Level02");
-			ClickAt(new Vector2(-5f, 0f));
-			ClickAt(new Vector2(-3f, 0f));
+			Play.StartBuilding("Level02");
+			Play.ClickAt(new Vector2(-5f, 0f));
+			Play.ClickAt(new Vector2(-3f, 0f));
 			Assert.Single(BridgeController.instance._brLinks);
-			Assert.Null(Target("Level02").ReadBridge("autoSave"));
+			Assert.Null(Play.Level("Level02").ReadBridge("autoSave"));
 
 			Click("DriveButton");
-			Assert.Single(Target("Level02").ReadBridge("autoSave").links);
+			Assert.Single(Play.Level("Level02").ReadBridge("autoSave").links);
 			Click("DriveBackToBuildButton");
-			ClickAt(new Vector2(-3f, 0f));
-			ClickAt(new Vector2(-1f, 0f));
+			Play.ClickAt(new Vector2(-3f, 0f));
+			Play.ClickAt(new Vector2(-1f, 0f));
 			Click("ExitLevelButton");
-			for (int i = 0; i < 600 && SceneManager.GetActiveScene().name != "MainMenu"; i++)
-				EngineHost.RunFrame();
-			Assert.Equal(2, Target("Level02").ReadBridge("autoSave").links.Count);
+			Play.WaitFor("MainMenu");
+			Assert.Equal(2, Play.Level("Level02").ReadBridge("autoSave").links.Count);
 			Assert.True(System.IO.File.Exists(System.IO.Path.Combine(dataPath, ProfileStorage.serializedProfileFilename)));
 
-			Enter("Level02");
+			Play.StartBuilding("Level02");
 			Assert.Equal(2, BridgeController.instance._brLinks.Count);
 		}
 
 		[Fact]
 		public void EachDriveStartsFreshAnalyticsWhileTheStatisticsAddUp()
 		{
-			Enter("Level01");
+			Play.StartBuilding("Level01");
 			for (int run = 1; run <= 2; run++)
 			{
 				Click(run == 1 ? "DriveButton" : "RetryButton");
@@ -265,7 +229,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheLevelRequestsItsMusicAndEventSoundsFromTheAudioToolkit()
 		{
-			Enter("Level01");
+			Play.StartBuilding("Level01");
 			Assert.Contains("Audio item 'BuildMusic' does not exist.", logs);
 			Assert.DoesNotContain("Audio item 'DriveMusic' does not exist.", logs);
 
@@ -292,7 +256,7 @@ namespace Game.Tests
 		// Enters Level03, which holds the level objects, starts driving and takes the first vehicle.
 		static Vehicle DriveLevelObjects()
 		{
-			Enter("Level03");
+			Play.StartBuilding("Level03");
 			Click("DriveButton");
 			RunUntil(0.3f);
 			return Spawned()[0];

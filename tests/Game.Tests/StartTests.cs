@@ -32,11 +32,7 @@ namespace Game.Tests
 		{
 			var loaded = new List<string>();
 			SceneManager.sceneLoaded += (scene, mode) => loaded.Add(scene.name);
-			Player.Scenes.RegisterAll();
-			EngineHost.LoadScene(0);
-			for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "MainMenu"; i++)
-				EngineHost.RunFrame();
-			EngineHost.RunFrames(5);
+			Play.Boot(thenFrames: 5);
 
 			Assert.Equal(new[] { "StartScene", "MainMenu" }, loaded);
 			var provider = UnityEngine.Object.FindObjectOfType<PrefabsServicesProvider>();
