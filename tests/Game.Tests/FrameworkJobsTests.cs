@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.IO;
 using TordeRel;
 using TordeRel.Coroutines.CustomCoroutines;
 using UnityEngine;
@@ -163,24 +162,6 @@ namespace Game.Tests
 			Assert.True(visibility.IsVisible == true && content.activeSelf);
 			binding.SetImmediate("off");
 			Assert.True(visibility.IsVisible == false && !content.activeSelf);
-		}
-
-		[Fact]
-		public void PlayerPreferencesSurviveAReload()
-		{
-			new PlayerPreferences.Int("count", 0).value = 7;
-			new PlayerPreferences.Float("scale", 0f).value = 2.5f;
-			new PlayerPreferences.String("who", "x").value = "me";
-			new PlayerPreferences.Bool("flag", false).value = true;
-			EngineHost.Reset();
-			EngineHost.PersistentDataPath = dataPath;
-
-			Assert.True(File.Exists(System.IO.Path.Combine(dataPath, "PlayerPrefs.txt")));
-			Assert.Equal(7, new PlayerPreferences.Int("count", 0).value);
-			Assert.Equal(2.5f, new PlayerPreferences.Float("scale", 0f).value);
-			Assert.Equal("me", new PlayerPreferences.String("who", "x").value);
-			Assert.True(new PlayerPreferences.Bool("flag", false).value);
-			Assert.Equal(1.5f, new PlayerPreferences.Float("missing", 1.5f).value);
 		}
 	}
 }

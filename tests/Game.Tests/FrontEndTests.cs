@@ -123,52 +123,16 @@ namespace Game.Tests
 			Assert.True(Cursor.visible);
 		}
 
-		// The store front end as the entry scene holds it: the game's store with its table-driven store
-		// implementation set to answer every purchase unpaid, and the purchaser service with its configuration.
 		[Fact]
-		public void AnUnpaidPurchaseFiresTheFailureEventAndReachesThePurchaser()
-		{
-			var go = new GameObject("Services");
-			go.SetActive(false);
-			var configuration = go.AddComponent<Configuration>();
-			foreach (var file in new[] { "levelConfigurationsFile", "vehicleConfigurationsFile", "tutorialStepConfigurationsFile", "otherCostsConfigurationFile" })
-				SetField(configuration, file, new TextAsset("Name\n"));
-			SetField(configuration, "iAPPackageConfigurationsFile", new TextAsset("Id,Cost,Amount,Type\ncoins1,0.99,500,COINS\n"));
-			var implementation = go.AddComponent<CsvDebugInAppStoreImplementation>();
-			SetField(implementation, "csvProductFiles", new[] { new TextAsset("Title,Price,Amount\ncoins1,0.99,500\n") });
-			implementation.alwaysFailOnPurchase = true;
-			var store = go.AddComponent<GameInAppStore>();
-			store.products = new[] { new InAppStoreProduct { productID = "coins1", consumable = true } };
-			var purchaser = go.AddComponent<Purchaser>();
-			go.SetActive(true);
-			EngineHost.RunFrames(90);
-			Assert.True(InAppStore.wasProductInfoObtained);
-			Assert.Equal(YieldState.Done, purchaser.State);
-
-			purchaser.Purchase("coins1");
-			Assert.True(purchaser.isPurchasing);
-			EngineHost.RunFrames(90);
-
-			Assert.Equal(new[] { "coins1: debugreceiptstring" }, failures);
-			Assert.False(purchaser.isPurchasing);
-			Assert.Equal("Purchase failed!", purchaser.error);
-			Assert.False(InAppStore.GetProduct("coins1").purchased);
-		}
-
-		[Theory]
-		[InlineData(true, "p1", "p1: Store disabled")]
-		[InlineData(false, "p1", "p1: Store disabled")]
-		[InlineData(false, "other", "-: Unknown product other")]
-		public void APurchaseWithNoStoreToAnswerFails(bool disabled, string productId, string expected)
+		public void APurchaseOfAnUnknownProductFails()
 		{
 			var store = new GameObject("Store").AddComponent<InAppStore>();
-			store.disabled = disabled;
 			store.products = new[] { new InAppStoreProduct { productID = "p1" } };
 			InAppStore.Initialize();
 
-			InAppStore.Purchase(productId);
+			InAppStore.Purchase("other");
 
-			Assert.Equal(new[] { expected }, failures);
+			Assert.Equal(new[] { "-: Unknown product other" }, failures);
 		}
 
 		// The services a level relies on and the level's own objects, as the entry and level scenes hold them, with

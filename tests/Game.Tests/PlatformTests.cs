@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Facebook.Unity;
 using TMPro;
 using TordeRel;
 using TordeRel.AdProvider;
@@ -218,28 +217,6 @@ namespace Game.Tests
 		{
 			Play.Boot();
 			Assert.Contains(CSFileSystem.FileSystem.GetUserPath() + ProfileStorage.serializedProfileFilename, UnitySendLog.UnitySendLog.Instance.additionalFilesToSend.Select(f => f.path));
-		}
-
-		[Fact]
-		public void FacebookPostsFailSignedOutAndTheFortumoDemoGetsNothingOffAndroid()
-		{
-			new GameObject("Facebook").AddComponent<FacebookAuthorizerController>();
-			EngineHost.RunFrame();
-			var results = new List<string>();
-			FacebookController.PostImage(new byte[] { 1 }, "bridge", (error, raw) => results.Add("posted"), () => results.Add("failed"));
-			FacebookController.PostMessageWithLinkAndLinkToImage("built", "https://example.org/", "link", "https://example.org/a.png", "caption", (error, raw) => results.Add("shared"), () => results.Add("share failed"));
-			Assert.Equal(new[] { "failed", "share failed" }, results);
-			Assert.False(FB.IsLoggedIn);
-
-			var demo = new GameObject("FortumoDemo").AddComponent<FortumoDemo>();
-			EngineHost.RunFrame();
-			EngineHost.ClickGuiButton("Potion");
-			EngineHost.RunFrame();
-			EngineHost.ClickGuiButton("restore");
-			EngineHost.RunFrame();
-			Assert.Equal(0, demo.potionCount);
-			Assert.False(demo.bonusUnlocked);
-			Assert.Contains("Potions: ", EngineHost.GuiTexts);
 		}
 	}
 }

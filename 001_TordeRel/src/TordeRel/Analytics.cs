@@ -2,7 +2,7 @@ using System;
 
 namespace TordeRel
 {
-	// Game-side analytics hub: tells the analytic bindings when a level is entered.
+	// The event the analytic bindings listen on for a level being entered.
 	public static class Analytics
 	{
 		public static event Action<string> OnLevelEntered;

@@ -126,11 +126,6 @@ namespace TordeRel.InAppStore
 			}
 
 			implementation.Purchase(product);
-			// A disabled or missing store never answers, so the purchase fails here.
-			if (implementation is DisabledInAppStoreImplementation)
-			{
-				FireProductPurchaseFailed(product, "Store disabled");
-			}
 		}
 
 		public static void RestoreTransactions()
