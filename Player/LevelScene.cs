@@ -111,6 +111,8 @@ namespace Player
 		{
 			GameObject input = Child(root, "Input");
 			IngameInputActions actions = input.AddComponent<IngameInputActions>();
+			// Cursor and pan speed in pixels per frame on a 1920 pixel wide screen, rising the longer the stick is held.
+			actions.controllerMoveSpeedFactor = actions.controllerPanSpeedFactor = new AnimationCurve(new Keyframe(0f, 8f), new Keyframe(1f, 24f));
 			Services.Set(actions, "keyboardButtonEventMapping", new List<PortalInputActions.KeyBoardButtonEventMapping>
 			{
 				Key("Submit", PortalInputActions.ButtonEvent.A),

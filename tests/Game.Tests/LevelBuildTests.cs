@@ -168,6 +168,28 @@ namespace Game.Tests
 			Mouse(0, false, 20);
 		}
 
+		// Holds the pad's left stick towards the point of the plane until the cursor is on it, then lets go.
+		static void StickTo(Vector2 planePosition)
+		{
+			Vector2 target = ScreenOf(BridgeController.PlaneToWorldCoord(planePosition));
+			for (int i = 0; i < 300 && (target - CursorPosition.instance.cursorPositionScreenSpace).magnitude > 0.5f; i++)
+			{
+				Vector2 stick = Vector2.ClampMagnitude((target - CursorPosition.instance.cursorPositionScreenSpace) / 40f, 1f);
+				Input.SetAxis("LeftStickX", stick.x);
+				Input.SetAxis("LeftStickY", stick.y);
+				EngineHost.RunFrame();
+			}
+			Input.SetAxis("LeftStickX", 0f);
+			Input.SetAxis("LeftStickY", 0f);
+			EngineHost.RunFrames(2);
+		}
+
+		static void Pad(KeyCode button, bool down, int frames)
+		{
+			Input.SetKey(button, down);
+			EngineHost.RunFrames(frames);
+		}
+
 		static BridgeLink LinkBetween(float x0, float y0, float x1, float y1)
 		{
 			return BridgeController.instance.GetLinkAtPos(new Vector2(x0, y0), new Vector2(x1, y1));
@@ -176,6 +198,22 @@ namespace Game.Tests
 		static readonly Vector2 Anchor = new Vector2(-5f, 0f);
 
 		static readonly System.Func<float, float, bool> Near = (x, y) => System.Math.Abs(x - y) < 0.01f;
+
+		[Fact]
+		public void ThePadsStickAndAButtonBuildALinkFromTheAnchor()
+		{
+			Play.StartBuilding("Level02");
+			StickTo(Anchor);
+			Pad(KeyCode.JoystickButton0, true, 2);
+			Pad(KeyCode.JoystickButton0, false, 2);
+			Assert.True(BridgeController.instance.isPlacingElement);
+			StickTo(new Vector2(-3f, 0f));
+			Pad(KeyCode.JoystickButton0, true, 2);
+			Pad(KeyCode.JoystickButton0, false, 2);
+
+			Assert.NotNull(LinkBetween(-5f, 0f, -3f, 0f));
+			Assert.Single(BridgeController.instance._brLinks);
+		}
 
 		[Fact]
 		public void ALinkOverlappingAnotherIsRefused()
@@ -253,6 +291,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ThePadsXButtonAndStickMoveAJoint()
+		{
+			Play.StartBuilding("Level02");
+			ZoomIn();
+			BuildChain(Anchor, new Vector2(-1f, 0f));
+
+			StickTo(new Vector2(-1f, 0f));
+			Pad(KeyCode.JoystickButton2, true, 2);
+			StickTo(new Vector2(-1.5f, 0.5f));
+			Pad(KeyCode.JoystickButton2, false, 20);
+			Assert.NotNull(LinkBetween(-5f, 0f, -1.5f, 0.5f));
+		}
+
+		[Fact]
 		public void UndoTakesBackEachBuildMoveAndDeleteStepInTurn()
 		{
 			Play.StartBuilding("Level02");
@@ -319,8 +371,15 @@ namespace Game.Tests
 			ZoomIn();
 			Assert.Equal(projection.minOrthographicSize, projection.orthographicSize, 2);
 
-			Vector2 center = new Vector2(Screen.width / 2f, Screen.height / 2f);
 			Vector2 focus = view.GetFocusPoint();
+			Input.SetAxis("Horizontal", 1f);
+			EngineHost.RunFrames(10);
+			Input.SetAxis("Horizontal", 0f);
+			EngineHost.RunFrames(10);
+			Assert.True(view.GetFocusPoint().x > focus.x);
+
+			Vector2 center = new Vector2(Screen.width / 2f, Screen.height / 2f);
+			focus = view.GetFocusPoint();
 			Mouse(0, true, 2);
 			Input.SetMousePosition(center + new Vector2(100f, 0f));
 			EngineHost.RunFrames(2);
