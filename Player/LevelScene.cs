@@ -41,9 +41,11 @@ namespace Player
 			physics.AddComponent<GlobalEntityInstantiator>();
 
 			Camera(root);
+			// The tutorial's objects come first: the builder waits for them, and once ready before the screens it restores
+			// its material on entering Build ahead of the material toggles that pick the level's first material.
+			Play(root);
 			Bridge(root);
 			Input(root);
-			Play(root);
 			Screens(root);
 			LevelObjects.Build(root);
 			SavegameUi.Build(root);
@@ -169,14 +171,23 @@ namespace Player
 			Button<UndoButton>(building, "UndoButton");
 			Button<ClearConstructionButton>(building, "ClearConstructionButton");
 			Button<ExitLevelButton>(building, "ExitLevelButton");
-			// One button per material, shown only where the level allows that material.
+			// One button per material, shown only where the level allows that material, with a toggle of one group
+			// that the pad's UP and DOWN turn on in turn; a toggle turned on clicks its button.
+			ToggleGroup group = building.AddComponent<ToggleGroup>();
+			List<Toggle> toggles = new List<Toggle>();
 			foreach (BridgeLinkType type in new[] { BridgeLinkType.Wood, BridgeLinkType.Steel, BridgeLinkType.Cable })
 			{
 				GameObject material = Child(building, type + "Material");
 				material.AddComponent<MaterialBinding>().material = type;
 				material.AddComponent<IsMaterialAvailableVisibility>();
-				Button<SelectMaterialButton>(material, "Select" + type + "Button");
+				Button button = Button<SelectMaterialButton>(material, "Select" + type + "Button").GetComponent<Button>();
+				Toggle toggle = button.gameObject.AddComponent<Toggle>();
+				toggle.group = group;
+				toggle.onValueChanged.AddListener(on => { if (on) button.onClick.Invoke(); });
+				toggles.Add(toggle);
 			}
+			// After the materials, so that their toggles are enabled in the group before it turns the first one on.
+			Services.Set(Child(building, "ToggleFirstMaterialButton").AddComponent<ToggleFirstMaterialButton>(), "toggles", toggles);
 
 			GameObject simulation = Screen(root, "Simulate", LS.Simulate);
 			Button<BuildButton>(simulation, "BackToBuildButton");

@@ -30,6 +30,7 @@ namespace Game.Tests
 			build.onClick.Invoke();
 			EngineHost.RunFrames(2);
 			Assert.Equal(LS.Build, LevelStateManager.instance.state);
+			Assert.Equal(BridgeLinkType.Wood, Object.FindObjectOfType<BridgeBuilder>().GetCurrentBuildType());
 			Assert.Equal(4, BridgeController.instance._brLinks.Count);
 			Assert.False(build.isActiveAndEnabled);
 		}
@@ -248,6 +249,19 @@ namespace Game.Tests
 			Input.SetButton("SwapMaterial", false);
 			EngineHost.RunFrames(2);
 			Assert.Equal(BridgeLinkType.Steel, builder.GetCurrentBuildType());
+
+			DPad(-1f);
+			Assert.Equal(BridgeLinkType.Cable, builder.GetCurrentBuildType());
+			DPad(1f);
+			Assert.Equal(BridgeLinkType.Steel, builder.GetCurrentBuildType());
+		}
+
+		static void DPad(float y)
+		{
+			Input.SetAxis("DPadY", y);
+			EngineHost.RunFrames(2);
+			Input.SetAxis("DPadY", 0f);
+			EngineHost.RunFrames(2);
 		}
 
 		[Fact]
