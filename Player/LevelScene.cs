@@ -119,7 +119,8 @@ namespace Player
 			{
 				Key("Submit", PortalInputActions.ButtonEvent.A),
 				Key("Cancel", PortalInputActions.ButtonEvent.B),
-				Key("Undo", PortalInputActions.ButtonEvent.Y),
+				// Left out of the automatic mapping: the input actions fire Undo only with AutoStrutting held.
+				Key("Undo", PortalInputActions.ButtonEvent.Y, true),
 				Key("PauseDrive", PortalInputActions.ButtonEvent.START),
 			});
 			actions.cursorImpl = input.AddComponent<IngameInputHandlerCursor>();
@@ -135,9 +136,9 @@ namespace Player
 			handlerText.AddComponent<CurrentInputHandlerDebugText>();
 		}
 
-		static PortalInputActions.KeyBoardButtonEventMapping Key(string key, PortalInputActions.ButtonEvent value)
+		static PortalInputActions.KeyBoardButtonEventMapping Key(string key, PortalInputActions.ButtonEvent value, bool dontHandleAutomatically = false)
 		{
-			return new PortalInputActions.KeyBoardButtonEventMapping { key = key, value = value };
+			return new PortalInputActions.KeyBoardButtonEventMapping { key = key, value = value, dontHandleAutomatically = dontHandleAutomatically };
 		}
 
 		static void Play(GameObject root)
@@ -168,7 +169,9 @@ namespace Player
 
 			GameObject building = Screen(root, "Build", LS.Build);
 			Button<SimulateButton>(building, "SimulateButton");
-			Button<UndoButton>(building, "UndoButton");
+			UndoButton undo = Button<UndoButton>(building, "UndoButton");
+			undo.listenOnButtonEvent = true;
+			undo.buttonEvent = PortalInputActions.ButtonEvent.Y;
 			Button<ClearConstructionButton>(building, "ClearConstructionButton");
 			Button<ExitLevelButton>(building, "ExitLevelButton");
 			// One button per material, shown only where the level allows that material, with a toggle of one group

@@ -328,9 +328,17 @@ namespace Game.Tests
 			DoubleClickAt(new Vector2(0.25f, 0.25f));
 			Assert.Single(BridgeController.instance._brLinks);
 
-			Button undo = Play.Button("UndoButton");
-			undo.onClick.Invoke();
+			// Undo with AutoStrutting held takes back one step, as the button does.
+			Input.SetButton("AutoStrutting", true);
+			EngineHost.RunFrames(2);
+			Input.SetButton("Undo", true);
+			EngineHost.RunFrames(2);
+			Input.SetButton("Undo", false);
+			EngineHost.RunFrames(2);
+			Input.SetButton("AutoStrutting", false);
+			EngineHost.RunFrames(2);
 			Assert.NotNull(LinkBetween(-1.5f, 0.5f, 2f, 0f));
+			Button undo = Play.Button("UndoButton");
 			undo.onClick.Invoke();
 			Assert.NotNull(LinkBetween(-1f, 0f, 2f, 0f));
 			undo.onClick.Invoke();
