@@ -32,13 +32,17 @@ namespace Player
 			Button<PauseButton>(building, "PauseButton");
 
 			GameObject driving = Screen(root, "Drive", LS.Drive);
-			Button<PauseButton>(driving, "DrivePauseButton");
+			PauseButton pause = Button<PauseButton>(driving, "DrivePauseButton");
+			pause.listenOnButtonEvent = true;
+			pause.buttonEvent = PortalInputActions.ButtonEvent.START;
 			Button<BuildButton>(driving, "DriveBackToBuildButton");
 
 			Button<BuildButton>(Screen(root, "End", LS.Win, LS.Fail), "RetryButton");
 
 			GameObject paused = Screen(root, "Pause", LS.Pause);
-			Button<UnPauseButton>(paused, "UnPauseButton");
+			UnPauseButton unPause = Button<UnPauseButton>(paused, "UnPauseButton");
+			unPause.listenOnButtonEvent = true;
+			unPause.buttonEvent = PortalInputActions.ButtonEvent.START;
 		}
 
 		// Each link kind shows its stress in the vertex colours of a quad.

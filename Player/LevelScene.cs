@@ -119,9 +119,10 @@ namespace Player
 			{
 				Key("Submit", PortalInputActions.ButtonEvent.A),
 				Key("Cancel", PortalInputActions.ButtonEvent.B),
-				// Left out of the automatic mapping: the input actions fire Undo only with AutoStrutting held.
+				// Left out of the automatic mapping: the input actions fire Undo only with AutoStrutting held, and PauseDrive
+				// only while driving or paused, each once on release.
 				Key("Undo", PortalInputActions.ButtonEvent.Y, true),
-				Key("PauseDrive", PortalInputActions.ButtonEvent.START),
+				Key("PauseDrive", PortalInputActions.ButtonEvent.START, true),
 			});
 			actions.cursorImpl = input.AddComponent<IngameInputHandlerCursor>();
 			actions.touchImpl = input.AddComponent<IngameInputHandlerTouch>();

@@ -121,6 +121,26 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void OnePressOfThePauseDriveKeyPausesTheDriveAndTheNextResumesIt()
+		{
+			Play.StartBuilding("Level01");
+			Click("DriveButton");
+			int starts = 0;
+			Object.FindObjectOfType<IngameInputActions>().OnButtonEvent += (pad, button, state) => starts += button == PortalInputActions.ButtonEvent.START ? 1 : 0;
+
+			LS[] expected = { LS.Pause, LS.Drive };
+			for (int i = 0; i < expected.Length; i++)
+			{
+				Input.SetButton("PauseDrive", true);
+				EngineHost.RunFrames(2);
+				Input.SetButton("PauseDrive", false);
+				EngineHost.RunFrames(2);
+				Assert.Equal(expected[i], LevelStateManager.instance.state);
+				Assert.Equal(i + 1, starts);
+			}
+		}
+
+		[Fact]
 		public void BackToBuildFromDriveRemovesTheVehiclesAndRebuildsTheStoredBridge()
 		{
 			Play.StartBuilding("Level01");
