@@ -41,9 +41,11 @@ namespace Player
 			physics.AddComponent<GlobalEntityInstantiator>();
 
 			Camera(root);
+			// The tutorial's objects come first: the builder waits for them, and once ready before the screens it restores
+			// its material on entering Build ahead of the material toggles that pick the level's first material.
+			Play(root);
 			Bridge(root);
 			Input(root);
-			Play(root);
 			Screens(root);
 			LevelObjects.Build(root);
 			SavegameUi.Build(root);
@@ -111,12 +113,16 @@ namespace Player
 		{
 			GameObject input = Child(root, "Input");
 			IngameInputActions actions = input.AddComponent<IngameInputActions>();
+			// Cursor and pan speed in pixels per frame on a 1920 pixel wide screen, rising the longer the stick is held.
+			actions.controllerMoveSpeedFactor = actions.controllerPanSpeedFactor = new AnimationCurve(new Keyframe(0f, 8f), new Keyframe(1f, 24f));
 			Services.Set(actions, "keyboardButtonEventMapping", new List<PortalInputActions.KeyBoardButtonEventMapping>
 			{
 				Key("Submit", PortalInputActions.ButtonEvent.A),
 				Key("Cancel", PortalInputActions.ButtonEvent.B),
-				Key("Undo", PortalInputActions.ButtonEvent.Y),
-				Key("PauseDrive", PortalInputActions.ButtonEvent.START),
+				// Left out of the automatic mapping: the input actions fire Undo only with AutoStrutting held, and PauseDrive
+				// only while driving or paused, each once on release.
+				Key("Undo", PortalInputActions.ButtonEvent.Y, true),
+				Key("PauseDrive", PortalInputActions.ButtonEvent.START, true),
 			});
 			actions.cursorImpl = input.AddComponent<IngameInputHandlerCursor>();
 			actions.touchImpl = input.AddComponent<IngameInputHandlerTouch>();
@@ -131,9 +137,9 @@ namespace Player
 			handlerText.AddComponent<CurrentInputHandlerDebugText>();
 		}
 
-		static PortalInputActions.KeyBoardButtonEventMapping Key(string key, PortalInputActions.ButtonEvent value)
+		static PortalInputActions.KeyBoardButtonEventMapping Key(string key, PortalInputActions.ButtonEvent value, bool dontHandleAutomatically = false)
 		{
-			return new PortalInputActions.KeyBoardButtonEventMapping { key = key, value = value };
+			return new PortalInputActions.KeyBoardButtonEventMapping { key = key, value = value, dontHandleAutomatically = dontHandleAutomatically };
 		}
 
 		static void Play(GameObject root)
@@ -164,17 +170,28 @@ namespace Player
 
 			GameObject building = Screen(root, "Build", LS.Build);
 			Button<SimulateButton>(building, "SimulateButton");
-			Button<UndoButton>(building, "UndoButton");
+			UndoButton undo = Button<UndoButton>(building, "UndoButton");
+			undo.listenOnButtonEvent = true;
+			undo.buttonEvent = PortalInputActions.ButtonEvent.Y;
 			Button<ClearConstructionButton>(building, "ClearConstructionButton");
 			Button<ExitLevelButton>(building, "ExitLevelButton");
-			// One button per material, shown only where the level allows that material.
+			// One button per material, shown only where the level allows that material, with a toggle of one group
+			// that the pad's UP and DOWN turn on in turn; a toggle turned on clicks its button.
+			ToggleGroup group = building.AddComponent<ToggleGroup>();
+			List<Toggle> toggles = new List<Toggle>();
 			foreach (BridgeLinkType type in new[] { BridgeLinkType.Wood, BridgeLinkType.Steel, BridgeLinkType.Cable })
 			{
 				GameObject material = Child(building, type + "Material");
 				material.AddComponent<MaterialBinding>().material = type;
 				material.AddComponent<IsMaterialAvailableVisibility>();
-				Button<SelectMaterialButton>(material, "Select" + type + "Button");
+				Button button = Button<SelectMaterialButton>(material, "Select" + type + "Button").GetComponent<Button>();
+				Toggle toggle = button.gameObject.AddComponent<Toggle>();
+				toggle.group = group;
+				toggle.onValueChanged.AddListener(on => { if (on) button.onClick.Invoke(); });
+				toggles.Add(toggle);
 			}
+			// After the materials, so that their toggles are enabled in the group before it turns the first one on.
+			Services.Set(Child(building, "ToggleFirstMaterialButton").AddComponent<ToggleFirstMaterialButton>(), "toggles", toggles);
 
 			GameObject simulation = Screen(root, "Simulate", LS.Simulate);
 			Button<BuildButton>(simulation, "BackToBuildButton");
