@@ -117,10 +117,10 @@ namespace Player
 			actions.controllerMoveSpeedFactor = actions.controllerPanSpeedFactor = new AnimationCurve(new Keyframe(0f, 8f), new Keyframe(1f, 24f));
 			Services.Set(actions, "keyboardButtonEventMapping", new List<PortalInputActions.KeyBoardButtonEventMapping>
 			{
-				Key("Submit", PortalInputActions.ButtonEvent.A),
-				Key("Cancel", PortalInputActions.ButtonEvent.B),
-				// Left out of the automatic mapping: the input actions fire Undo only with AutoStrutting held, and PauseDrive
-				// only while driving or paused, each once on release.
+				// Left out of the automatic mapping: the input actions fire Submit and Cancel by the level's state, Undo only
+				// with AutoStrutting held, and PauseDrive only while driving or paused, each once on release.
+				Key("Submit", PortalInputActions.ButtonEvent.A, true),
+				Key("Cancel", PortalInputActions.ButtonEvent.B, true),
 				Key("Undo", PortalInputActions.ButtonEvent.Y, true),
 				Key("PauseDrive", PortalInputActions.ButtonEvent.START, true),
 			});
