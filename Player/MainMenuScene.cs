@@ -9,6 +9,8 @@ namespace Player
 	// The main menu scene: its layers, loading manager and screens, each screen shown by its Screens layer state.
 	public static class MainMenuScene
 	{
+		static readonly string[] StoryAnswers = { "LC_STORY_01_ANSWER" };
+
 		public static void Build()
 		{
 			GameObject root = new GameObject("MainMenu");
@@ -16,6 +18,8 @@ namespace Player
 			root.AddComponent<SceneStateSetter>().state = SceneState.State.MainMenu;
 			Services.Set(root.AddComponent<LayerManager>(), "layerDefinitions", Layers("Screens", "Start", "Windows", "", "LoadingScreen", "", "SceneFader", "", "OfficeFader", ""));
 			root.AddComponent<LoadingManager>();
+			root.AddComponent<StoryDialogRootBinding>();
+			root.AddComponent<StoryManager>();
 
 			GameObject start = MenuScreen(root, "Start");
 			Button<ExitGameButton>(start, "ExitGameButton");
@@ -44,7 +48,7 @@ namespace Player
 			StoryButton(start, "LevelSelectionButton", StoryManager.StoryEnterContext.VIALEVELSELECTBUTTON);
 			Button<MoreGamesButton>(start, "MoreGamesButton");
 			LevelSelection(root, MenuScreen(root, "LevelSelection"));
-			MenuScreen(root, "Story");
+			Story(MenuScreen(root, "Story"));
 			Office(root);
 
 			DebugObjects.AddToMainMenu(root);
@@ -114,6 +118,18 @@ namespace Player
 			Button<CanvasEnterLevelButton>(content, "EnterLevelButton");
 		}
 
+		// The story screen: the text of the dialog the StoryManager binds and one button per answer of the office's story, answering the dialog with its number.
+		static void Story(GameObject content)
+		{
+			Text<StoryDialogText>(Child(content, "StoryText"), null, null);
+			for (int i = 0; i < StoryAnswers.Length; i++)
+			{
+				StoryDialogAnswerButton button = Button<StoryDialogAnswerButton>(content, "StoryAnswerButton" + i);
+				button.answer = i;
+				Text<StoryDialogText>(Child(button.gameObject, "Label"), "answer", i);
+			}
+		}
+
 		// The office behind the menu: a camera, the fader, and one animator whose controller goes to the ani scene the layer states
 		// pick (state "SceneNN" tagged "AssemblyPoseNN") and plays the first story's dialog in scene 1.
 		static void Office(GameObject root)
@@ -138,7 +154,7 @@ namespace Player
 			animator.AddTransition("Story01", "Scene01", "PlayerInput");
 			StateMachineShowStoryTextOnEnter text = ScriptableObject.CreateInstance<StateMachineShowStoryTextOnEnter>();
 			text.lokaId = "LC_STORY_01_TEXT";
-			text.answers = new[] { "LC_STORY_01_ANSWER" };
+			text.answers = StoryAnswers;
 			text.formatType = StoryDialog.StoryDialofFormatType.SHORT1BUTTON;
 			animator.AddStateBehaviour("Story01", text);
 			animator.AddStateBehaviour("Story01", ScriptableObject.CreateInstance<StateMachineEndStoryOnExit>());

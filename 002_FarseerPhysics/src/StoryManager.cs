@@ -34,7 +34,7 @@ public class StoryManager : SingletonInitializationBehaviour<StoryManager>
 			base.AwakeEx(),
 			GetService<TargetManager>(out targetManager),
 			GetService<LevelPackages>(out levelPackages),
-			TryGetService<LayerManager>(out layerManager),
+			GetService<LayerManager>(out layerManager),
 			GetService<StoryDialogRootBinding>(out dialogRootBinding)
 		);
 

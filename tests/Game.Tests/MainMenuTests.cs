@@ -219,23 +219,39 @@ namespace Game.Tests
 			Assert.Equal(new[] { "QuickLoadingScene", "Level" }, loadedScenes.Take(2));
 		}
 
-		[Fact]
-		public void AStoryPlaysItsDialogAndAtItsEndIsDoneAndTheLevelSelectionFollows()
+		// Reads the story screen's dialog and answers it with its button, which ends the story.
+		void AnswerStory()
 		{
-			Progress("Level01", "Level02");
-			Play.ClickMenu("LevelSelectionButton");
 			Assert.True(LayerManager.instance.IsSet("Screens", "Story"));
 			EngineHost.RunFrames(10);
 			Assert.True(Office().GetCurrentAnimatorStateInfo(0).IsName("Story01"));
-			StoryDialog dialog = UnityEngine.Object.FindObjectOfType<StoryDialogRootBinding>().Data;
-			Assert.True(dialog.active);
-			Assert.Equal("LC_STORY_01_TEXT", dialog.lokaString);
+			Assert.Equal("The first bridges are built. The office wants more.", Shown("StoryText"));
+			Assert.Equal("On to the next chapter", Shown("StoryAnswerButton0"));
 
-			dialog.Answer(0);
+			Play.ClickMenu("StoryAnswerButton0");
 			EngineHost.RunFrames(10);
 			Assert.True(Play.Target("Story01").IsTargetDone(SerializedLevel.Mode.NORMAL));
+		}
+
+		[Fact]
+		public void AStoryAnsweredWithItsButtonIsDoneAndTheLevelSelectionFollows()
+		{
+			Progress("Level01", "Level02");
+			Play.ClickMenu("LevelSelectionButton");
+			AnswerStory();
 			Assert.True(LayerManager.instance.IsSet("Screens", "LevelSelection"));
 			Assert.Equal("Level03", LevelPackages.instance.lastUnlockedTarget.name);
+		}
+
+		[Fact]
+		public void AStoryContinuedToAndAnsweredLoadsTheNextLevel()
+		{
+			Progress("Level01", "Level02");
+			Play.ClickMenu("ContinueButton");
+			AnswerStory();
+			Play.WaitFor("Level");
+			Assert.Equal(new[] { "QuickLoadingScene", "Level" }, loadedScenes);
+			Assert.Equal("Level03", TargetManager.instance.SelectedTarget.name);
 		}
 
 		[Fact]
