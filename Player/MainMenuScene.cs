@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using TordeRel;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Player
@@ -18,6 +20,7 @@ namespace Player
 			root.AddComponent<SceneStateSetter>().state = SceneState.State.MainMenu;
 			Services.Set(root.AddComponent<LayerManager>(), "layerDefinitions", Layers("Screens", "Start", "Windows", "", "LoadingScreen", "", "SceneFader", "", "OfficeFader", ""));
 			root.AddComponent<LoadingManager>();
+			root.AddComponent<EventSystem>();
 			root.AddComponent<StoryDialogRootBinding>();
 			root.AddComponent<StoryManager>();
 
@@ -29,9 +32,7 @@ namespace Player
 			options.addOldLayerToStack = true;
 
 			GameObject optionsScreen = MenuScreen(root, "Options");
-			LayerButton back = Button<LayerButton>(optionsScreen, "BackButton");
-			Services.Set(back, "layer", "Screens");
-			back.getLayerFromStack = true;
+			LayerButton back = BackButton(optionsScreen, "BackButton");
 			root.AddComponent<HierarchyUIElementBinding>();
 			Button<HierarchyUIElement>(optionsScreen, "GraphicsButton");
 			GameObject graphics = new GameObject("Graphics");
@@ -41,7 +42,7 @@ namespace Player
 			graphicsContent.transform.SetParent(graphics.transform);
 			Button<HierarchyElementBackButton>(graphicsContent, "GraphicsBackButton");
 			Button<AdjustScreenButton>(optionsScreen, "AdjustScreenButton");
-			OptionsView.Build(optionsScreen);
+			back.inputActions = OptionsView.Build(optionsScreen);
 
 			StoryButton(start, "ContinueButton", StoryManager.StoryEnterContext.VIACONTINUEBUTTON);
 			Text<LocalizedText>(Child(Find(start, "ContinueButton"), "Label"), "key", "LC_MENU_CONTINUE");
@@ -81,20 +82,27 @@ namespace Player
 			button.addOldLayerToStack = true;
 		}
 
-		// The level selection: the package arrows, the button entering the selected level, and one page and header per level package, built by the LevelButtonsCreator under an
-		// object that stays active (the creator looks for the page's toggle group among active objects), each shown while its package is selected.
+		// The level selection: the package arrows, the button entering the selected level, the back button, the pad's navigation over the level toggles, and one page and header
+		// per level package, built by the LevelButtonsCreator under an object that stays active (the creator looks for the page's toggle group among active objects), each shown
+		// while its package is selected. The pages' scroll is held within the packages' range, and each page's level list has the pad's scroller.
 		static void LevelSelection(GameObject root, GameObject content)
 		{
 			LevelButtonsCreator creator = root.AddComponent<LevelButtonsCreator>();
 			GameObject pages = Child(root, "LevelPages");
 			creator.levelPackageParent = Child(pages, "Packages").transform;
+			pages.AddComponent<ScrollRect>();
+			Services.Set(pages.AddComponent<ScrollPositionSnapper>(), "contentTransform", creator.levelPackageParent);
 			creator.levelPackageHeaderParent = Child(pages, "Headers").transform;
 
 			creator.levelPackagePrefab = EngineHost.CreatePrefab("LevelPackage");
 			creator.levelPackagePrefab.AddComponent<LevelPackageRootBinding>();
 			creator.levelPackagePrefab.AddComponent<IsLevelPackageSelectedVisibility>();
 			creator.levelPackagePrefab.AddComponent<ToggleGroup>();
-			Child(Child(Child(creator.levelPackagePrefab, "LevelList"), "Viewport"), "Content").AddComponent<RectTransform>();
+			GameObject list = Child(creator.levelPackagePrefab, "LevelList");
+			CSScrollRect scroll = list.AddComponent<CSScrollRect>();
+			scroll.viewport = Child(list, "Viewport").AddComponent<RectTransform>();
+			scroll.content = Child(scroll.viewport.gameObject, "Content").AddComponent<RectTransform>();
+			list.AddComponent<ControllerMoveScrollRectHorizontal>();
 
 			creator.levelPackageHeaderPrefab = EngineHost.CreatePrefab("LevelPackageHeader");
 			creator.levelPackageHeaderPrefab.AddComponent<LevelPackageRootBinding>();
@@ -106,6 +114,7 @@ namespace Player
 			level.AddComponent<LevelRootBinding>();
 			level.AddComponent<TargetRootBinding>();
 			GameObject toggle = Child(level, "Toggle");
+			toggle.AddComponent<RectTransform>();
 			toggle.AddComponent<Toggle>();
 			toggle.AddComponent<SelectTargetButton>();
 			Services.Set(creator, "targetNodePrefabs", new System.Collections.Generic.List<LevelButtonsCreator.LevelNodePrefab>
@@ -116,6 +125,31 @@ namespace Player
 			Button<CycleLevelPackageButton>(content, "PrevPackageButton").direction = CycleLevelPackageButton.NextPrev.Prev;
 			Button<CycleLevelPackageButton>(content, "NextPackageButton").direction = CycleLevelPackageButton.NextPrev.Next;
 			Button<CanvasEnterLevelButton>(content, "EnterLevelButton");
+			BackButton(content, "LevelSelectionBackButton").inputActions = ListInput(content, creator.levelPackageParent);
+		}
+
+		// A button going back to the screen on top of the Screens stack, also on the B of its input layer.
+		static LayerButton BackButton(GameObject parent, string name)
+		{
+			LayerButton back = Button<LayerButton>(parent, name);
+			Services.Set(back, "layer", "Screens");
+			back.getLayerFromStack = true;
+			back.listenOnButtonEvent = true;
+			back.buttonEvent = PortalInputActions.ButtonEvent.B;
+			return back;
+		}
+
+		// A screen's input layer walking the selectables under the parent with the pad; the keyboard's Cancel counts as the pad's B.
+		internal static ListViewInputActions ListInput(GameObject screen, Transform selectables)
+		{
+			ListViewInputActions input = screen.AddComponent<ListViewInputActions>();
+			input.selectablesParent = selectables;
+			input.autoToggleOnSelectToggle = false;
+			Services.Set(input, "keyboardButtonEventMapping", new List<PortalInputActions.KeyBoardButtonEventMapping>
+			{
+				new PortalInputActions.KeyBoardButtonEventMapping { key = "Cancel", value = PortalInputActions.ButtonEvent.B }
+			});
+			return input;
 		}
 
 		// The story screen: the text of the dialog the StoryManager binds and one button per answer of the office's story, answering the dialog with its number.

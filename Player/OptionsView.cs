@@ -7,10 +7,10 @@ using UnityEngine.UI;
 namespace Player
 {
 	// The options view of the Options screen: the entry prefabs the OptionsManager lists for the desktop platforms, the
-	// OptionsViewCreator that instantiates them, Apply (shown while a change is pending), Cancel and the reset of the progress.
+	// OptionsViewCreator that instantiates them into a scrolled list the pad walks, Apply (shown while a change is pending), Cancel and the reset of the progress.
 	public static class OptionsView
 	{
-		static readonly PlatformHelper.Platform[] Desktop = { PlatformHelper.Platform.Windows, PlatformHelper.Platform.Mac, PlatformHelper.Platform.Linux };
+		internal static readonly PlatformHelper.Platform[] Desktop = { PlatformHelper.Platform.Windows, PlatformHelper.Platform.Mac, PlatformHelper.Platform.Linux };
 
 		public static List<OptionEntry> Entries()
 		{
@@ -30,13 +30,17 @@ namespace Player
 			};
 		}
 
-		// The view under the Options screen's content; Cancel also leaves the screen, so reopening it shows the stored values.
-		public static void Build(GameObject optionsContent)
+		// The view under the Options screen's content, returning its input layer; Cancel also leaves the screen, so reopening it shows the stored values.
+		public static PortalInputActions Build(GameObject optionsContent)
 		{
 			GameObject view = Child(optionsContent, "OptionsView");
-			view.AddComponent<OptionsViewCreator>().parentTransform = Child(view, "Entries").transform;
-			ButtonEventsInputAction input = view.AddComponent<ButtonEventsInputAction>();
-			Services.Set(input, "keyboardButtonEventMapping", new List<PortalInputActions.KeyBoardButtonEventMapping>());
+			GameObject list = Child(view, "OptionsList");
+			CSScrollRect scroll = list.AddComponent<CSScrollRect>();
+			scroll.viewport = Child(list, "Viewport").AddComponent<RectTransform>();
+			scroll.content = Child(scroll.viewport.gameObject, "Entries").AddComponent<RectTransform>();
+			list.AddComponent<ControllerMoveScrollRectVertical>();
+			view.AddComponent<OptionsViewCreator>().parentTransform = scroll.content;
+			ListViewInputActions input = MainMenuScene.ListInput(view, scroll.content);
 
 			GameObject apply = Child(view, "ApplyVisibility");
 			apply.AddComponent<ApplyOptionsButtonVisibility>();
@@ -48,6 +52,7 @@ namespace Player
 			back.getLayerFromStack = true;
 
 			Button<DeleteSavegameButton>(view, "DeleteSavegameButton").inputActions = input;
+			return input;
 		}
 
 		static OptionEntry Entry(GameObject prefab)
@@ -58,6 +63,7 @@ namespace Player
 		static GameObject Dropdown<T>(string name) where T : AOptionEntry
 		{
 			GameObject prefab = EngineHost.CreatePrefab(name);
+			prefab.AddComponent<RectTransform>();
 			Services.Set(prefab.AddComponent<T>(), "selectable", prefab.AddComponent<TMP_Dropdown>());
 			return prefab;
 		}
@@ -65,6 +71,7 @@ namespace Player
 		static GameObject Fullscreen()
 		{
 			GameObject prefab = EngineHost.CreatePrefab("FullscreenOption");
+			prefab.AddComponent<RectTransform>();
 			prefab.AddComponent<ToggleOptionEntry>().toggle = prefab.AddComponent<Toggle>();
 			return prefab;
 		}
@@ -72,6 +79,7 @@ namespace Player
 		static GameObject Slider(string name, SliderOptionEntry.OptionType type, float min, float max)
 		{
 			GameObject prefab = EngineHost.CreatePrefab(name);
+			prefab.AddComponent<RectTransform>();
 			Slider slider = prefab.AddComponent<Slider>();
 			slider.minValue = min;
 			slider.maxValue = max;

@@ -254,6 +254,43 @@ namespace Game.Tests
 			Assert.Equal("Level03", TargetManager.instance.SelectedTarget.name);
 		}
 
+		// Holds a key or pad button down for a frame and lets it go.
+		static void Press(Action<bool> button)
+		{
+			button(true);
+			EngineHost.RunFrames(2);
+			button(false);
+			EngineHost.RunFrames(2);
+		}
+
+		[Fact]
+		public void TheBackButtonCancelAndThePadsBReturnFromTheLevelSelectionToTheStart()
+		{
+			foreach (Action back in new Action[] { () => Play.ClickMenu("LevelSelectionBackButton"), () => Press(down => Input.SetButton("Cancel", down)), () => Press(down => Input.SetKey(KeyCode.JoystickButton1, down)) })
+			{
+				Play.ClickMenu("LevelSelectionButton");
+				Assert.True(LayerManager.instance.IsSet("Screens", "LevelSelection"));
+				back();
+				Assert.True(LayerManager.instance.IsSet("Screens", "Start"));
+				Assert.False(LayerManager.instance.HasSomethingOnStack("Screens"));
+				Assert.True(Play.MenuObject("StartContent").activeInHierarchy);
+			}
+		}
+
+		[Fact]
+		public void ThePadWalksTheOptionsListAndItsACyclesTheSelectedDropdown()
+		{
+			Play.ClickMenu("OptionsButton");
+			EngineHost.RunFrames(5);
+			TMPro.TMP_Dropdown frameRate = UnityEngine.Object.FindObjectOfType<FPSOptionEntry>().selectable;
+			int value = frameRate.value;
+			// Taking up the pad selects the list's first entry; down moves on to the frame rate.
+			Press(down => Input.SetAxis("DPadY", down ? -1f : 0f));
+			Press(down => Input.SetKey(KeyCode.JoystickButton0, down));
+			Assert.Equal((value + 1) % frameRate.options.Count, frameRate.value);
+			Assert.True(Play.MenuObject("ApplyButton").activeInHierarchy);
+		}
+
 		[Fact]
 		public void TheAdjustedViewportIsSavedAndAppliedToTheMenuCameras()
 		{
