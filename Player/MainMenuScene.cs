@@ -164,8 +164,9 @@ namespace Player
 			}
 		}
 
-		// The office behind the menu: a camera, the fader, and one animator whose controller goes to the ani scene the layer states
-		// pick (state "SceneNN" tagged "AssemblyPoseNN") and plays the first story's dialog in scene 1.
+		// The office behind the menu: a camera, the fader and its layer, and one animator whose controller goes to the ani scene the layer states pick (state "SceneNN"
+		// tagged "AssemblyPoseNN") and plays the first story's dialog in scene 1. Its parts, blank placeholders, are a desk and shelves the assemblers move in when the office
+		// is built at the start, and the monitor whose screen changes with the ani scene.
 		static void Office(GameObject root)
 		{
 			GameObject camera = Child(root, "Main Camera");
@@ -174,6 +175,7 @@ namespace Player
 			GameObject fader = Child(root, "OfficeFader");
 			fader.AddComponent<CanvasGroup>();
 			fader.AddComponent<OfficeFader>();
+			fader.AddComponent<OfficeFaderLayerSetter>();
 
 			GameObject office = Child(root, "Office");
 			Animator animator = office.AddComponent<Animator>();
@@ -193,12 +195,56 @@ namespace Player
 			animator.AddStateBehaviour("Story01", text);
 			animator.AddStateBehaviour("Story01", ScriptableObject.CreateInstance<StateMachineEndStoryOnExit>());
 			office.AddComponent<OfficeAnimator>().fxConfigurations = new FxConfiguration[0];
+			OfficeSoundEvents sounds = ScriptableObject.CreateInstance<OfficeSoundEvents>();
+			sounds.animations = new OfficeSoundAnimation[0];
+			office.AddComponent<MenuBackgroundSoundPlayer>().soundEvents = sounds;
+
+			SingleObjectOfficeAssembler desk = Assembler<SingleObjectOfficeAssembler>(Child(office, "Desk"));
+			desk.assemblyRoot = Art(desk.gameObject, "DeskModel").transform;
+			desk.assemblyAxis = Vector3.up;
+			GameObject shelves = Child(office, "Shelves");
+			Art(shelves, "Shelf-Up-0");
+			Art(shelves, "Plant-Left-1");
+			Assembler<MultiObjectOfficeAssembler>(shelves).layerToLayerDelay = 0.1f;
+
+			MonitorMaterialChanger monitor = office.AddComponent<MonitorMaterialChanger>();
+			monitor.screenRenderer = Art(office, "Monitor").GetComponent<Renderer>();
+			monitor.defaultMaterial = Blank("MonitorDefault");
+			monitor.aniSceneConfigurations = new[] { new AniSceneMaterialConfiguration { aniScene = 1, startMaterial = Blank("MonitorStory") } };
+			monitor.monitorMaterials = new MonitorMaterial[0];
 
 			office.AddComponent<BackgroundSceneAnimationController>();
+			BackgroundSceneAnimationConfiguration build = MenuState("Start", 0);
+			build.fromScreenState = string.Empty;
+			build.assemble = true;
 			office.AddComponent<LayerStateBackgroundSceneSetter>().menuConfigurations = new[]
 			{
-				MenuState("Start", 0), MenuState("LevelSelection", 2), MenuState("Story", 1)
+				build, MenuState("Start", 0), MenuState("LevelSelection", 2), MenuState("Story", 1)
 			};
+		}
+
+		// An assembler of office parts, moving them in over a quarter second.
+		static T Assembler<T>(GameObject go) where T : OfficeAssembler
+		{
+			T assembler = go.AddComponent<T>();
+			assembler.assemblySpeed = 4f;
+			assembler.verticalDisplacementDistance = assembler.horizontalDisplacementDistance = 10f;
+			assembler.verticalAssemblyCurve = assembler.horizontalAssemblyCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+			assembler.specialAssemblyConfigurations = new List<AniSceneAssemblyConfiguration>();
+			return assembler;
+		}
+
+		// A placeholder part of the office: a renderer with a blank material.
+		static GameObject Art(GameObject parent, string name)
+		{
+			GameObject go = Child(parent, name);
+			go.AddComponent<MeshRenderer>().sharedMaterial = Blank(name);
+			return go;
+		}
+
+		static Material Blank(string name)
+		{
+			return new Material(Shader.Find("Standard")) { name = name };
 		}
 
 		static BackgroundSceneAnimationConfiguration MenuState(string screen, int aniScene)

@@ -21,13 +21,13 @@ namespace Game.Tests
 			SceneManager.sceneLoaded += (scene, mode) => loadedScenes.Add(scene.name);
 		}
 
-		// Marks targets done, as played levels do, and comes back to the main menu.
+		// Marks targets done, as played levels do, and comes back to the main menu, waiting while the office is built behind the fader.
 		void Progress(params string[] done)
 		{
 			foreach (string name in done)
 				TargetProfile.instance.SetTargetDone(Play.Target(name), SerializedLevel.Mode.NORMAL);
 			EngineHost.LoadScene("MainMenu");
-			EngineHost.RunFrames(90);
+			EngineHost.RunFrames(150);
 			loadedScenes.Clear();
 		}
 
@@ -227,6 +227,7 @@ namespace Game.Tests
 			Assert.True(Office().GetCurrentAnimatorStateInfo(0).IsName("Story01"));
 			Assert.Equal("The first bridges are built. The office wants more.", Shown("StoryText"));
 			Assert.Equal("On to the next chapter", Shown("StoryAnswerButton0"));
+			Assert.Equal("MonitorStory", Play.MenuObject("Monitor").GetComponent<Renderer>().sharedMaterial.name);
 
 			Play.ClickMenu("StoryAnswerButton0");
 			EngineHost.RunFrames(10);
@@ -321,10 +322,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheScreensSetTheOfficeBackgroundScene()
+		public void TheOfficeIsBuiltBehindTheFaderAndTheScreensSetItsBackgroundScene()
 		{
-			EngineHost.RunFrames(30);
+			Assert.True(LayerManager.instance.IsSet("OfficeFader", "Fading"));
+			Transform plant = Play.MenuObject("Plant-Left-1").transform;
+			for (int i = 0; i < 60 && plant.position == Vector3.zero; i++)
+				EngineHost.RunFrame();
+			Assert.NotEqual(Vector3.zero, plant.position);
+			EngineHost.RunFrames(60);
+			Assert.Equal(Vector3.zero, plant.position);
 			Assert.True(Office().GetCurrentAnimatorStateInfo(0).IsName("Scene00"));
+			Assert.All(UnityEngine.Object.FindObjectsOfType<OfficeAssembler>(), assembler => Assert.True(assembler.isAssembled));
+			Assert.True(Play.MenuObject("DeskModel").GetComponent<Renderer>().enabled);
+			Assert.Equal("MonitorDefault", Play.MenuObject("Monitor").GetComponent<Renderer>().sharedMaterial.name);
 			Play.ClickMenu("LevelSelectionButton");
 			EngineHost.RunFrames(30);
 			Assert.True(Office().GetCurrentAnimatorStateInfo(0).IsName("Scene02"));
