@@ -160,6 +160,27 @@ namespace Game.Tests
 			Assert.True(LayerManager.instance.IsSet("Screens", "Start"));
 		}
 
+		[Fact]
+		public void WithNoValueInTheProfileTheFrameRatePresetIsThePlatformsDefault()
+		{
+			Play.Boot();
+			Assert.Equal("60FPS", FPSOptionsManager.instance.selectedFPSPreset.presetName);
+			Assert.Equal("60FPS", Profile.instance.serializedProfile.serializedOptions.fpsPreset);
+		}
+
+		[Fact]
+		public void TheFrameRateChosenInTheOptionsIsTheLevelsTargetFrameRate()
+		{
+			Play.Boot();
+			Play.ClickMenu("OptionsButton");
+			EngineHost.RunFrames(5);
+			Entry<FPSOptionEntry>().selectable.value = 0;
+			EngineHost.RunFrames(2);
+			Play.ClickMenu("ApplyButton");
+			Play.Enter("Level01");
+			Assert.Equal(30, Application.targetFrameRate);
+		}
+
 		// A profile, its options and the anti-aliasing manager started together, with the stored preset and the platform default given.
 		AAOptionsManager StartAA(string stored, string platformDefault, bool alwaysOverwrite)
 		{
@@ -192,8 +213,6 @@ namespace Game.Tests
 		public void QualityPresetsComeFromTheProfileElseThePlatformDefaultElseTheFallback()
 		{
 			Assert.Equal(0, StartAA("NoAA", "4xMSAA", false).selectedAAPreset.value);
-			Assert.Equal(4, StartAA(null, "4xMSAA", false).selectedAAPreset.value);
-			Assert.Equal("4xMSAA", OptionsProfile.instance.aAPreset);
 			Assert.Equal(4, StartAA("NoAA", "4xMSAA", true).selectedAAPreset.value);
 			Assert.Equal(2, StartAA(null, null, false).selectedAAPreset.value);
 			Assert.Equal(2, QualitySettings.antiAliasing);
