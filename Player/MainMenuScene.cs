@@ -164,14 +164,16 @@ namespace Player
 			}
 		}
 
-		// The office behind the menu: a camera, the fader and its layer, and one animator whose controller goes to the ani scene the layer states pick (state "SceneNN"
-		// tagged "AssemblyPoseNN") and plays the first story's dialog in scene 1. Its parts, blank placeholders, are a desk and shelves the assemblers move in when the office
-		// is built at the start, and the monitor whose screen changes with the ani scene.
+		// The office behind the menu: a camera with the post effects of the selected preset, the fader and its layer, and one animator whose controller goes to the ani scene the
+		// layer states pick (state "SceneNN" tagged "AssemblyPoseNN") and plays the first story's dialog in scene 1. Its parts, blank placeholders, are a desk and shelves the
+		// assemblers move in when the office is built at the start, the monitor whose screen changes with the ani scene, and a window whose material and effects follow the
+		// post effects preset.
 		static void Office(GameObject root)
 		{
 			GameObject camera = Child(root, "Main Camera");
 			camera.tag = "MainCamera";
 			camera.AddComponent<Camera>();
+			camera.AddComponent<PostFxManagerPostProcessingBehaviour>().mappingName = "Office";
 			GameObject fader = Child(root, "OfficeFader");
 			fader.AddComponent<CanvasGroup>();
 			fader.AddComponent<OfficeFader>();
@@ -212,6 +214,13 @@ namespace Player
 			monitor.defaultMaterial = Blank("MonitorDefault");
 			monitor.aniSceneConfigurations = new[] { new AniSceneMaterialConfiguration { aniScene = 1, startMaterial = Blank("MonitorStory") } };
 			monitor.monitorMaterials = new MonitorMaterial[0];
+
+			FxSettingsMaterialReplacer window = Art(office, "Window").AddComponent<FxSettingsMaterialReplacer>();
+			window.fallback = Blank("WindowLow");
+			window.mapping = new List<FxSettingsMaterialReplacer.MaterialMapping> { new FxSettingsMaterialReplacer.MaterialMapping { preset = "Medium", material = Blank("WindowMedium") } };
+			GameObject effects = Child(office, "WindowEffects");
+			effects.AddComponent<FXSettingsVisibility>();
+			Art(effects, "Dust");
 
 			office.AddComponent<BackgroundSceneAnimationController>();
 			BackgroundSceneAnimationConfiguration build = MenuState("Start", 0);

@@ -181,6 +181,25 @@ namespace Game.Tests
 			Assert.Equal(30, Application.targetFrameRate);
 		}
 
+		[Fact]
+		public void ThePostEffectsPresetChosenInTheOptionsSwitchesTheOfficeCamerasEffectsAndTheWindow()
+		{
+			Play.Boot();
+			PostFxManagerPostProcessingBehaviour effects = Play.MenuObject("Main Camera").GetComponent<PostFxManagerPostProcessingBehaviour>();
+			Assert.True(effects.enabled && effects.profile != null);
+			Assert.True(Play.MenuObject("Dust").activeInHierarchy);
+			Assert.Equal("WindowMedium", Play.MenuObject("Window").GetComponent<Renderer>().sharedMaterial.name);
+
+			Play.ClickMenu("OptionsButton");
+			EngineHost.RunFrames(5);
+			Entry<PostFXOptionEntry>().selectable.value = 0;
+			EngineHost.RunFrames(2);
+			Play.ClickMenu("ApplyButton");
+			Assert.False(effects.enabled);
+			Assert.False(Play.MenuObject("Dust").activeInHierarchy);
+			Assert.Equal("WindowLow", Play.MenuObject("Window").GetComponent<Renderer>().sharedMaterial.name);
+		}
+
 		// A profile, its options and the anti-aliasing manager started together, with the stored preset and the platform default given.
 		AAOptionsManager StartAA(string stored, string platformDefault, bool alwaysOverwrite)
 		{
