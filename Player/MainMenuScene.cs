@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using TordeRel;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Player
@@ -9,6 +11,8 @@ namespace Player
 	// The main menu scene: its layers, loading manager and screens, each screen shown by its Screens layer state.
 	public static class MainMenuScene
 	{
+		static readonly string[] StoryAnswers = { "LC_STORY_01_ANSWER" };
+
 		public static void Build()
 		{
 			GameObject root = new GameObject("MainMenu");
@@ -16,6 +20,9 @@ namespace Player
 			root.AddComponent<SceneStateSetter>().state = SceneState.State.MainMenu;
 			Services.Set(root.AddComponent<LayerManager>(), "layerDefinitions", Layers("Screens", "Start", "Windows", "", "LoadingScreen", "", "SceneFader", "", "OfficeFader", ""));
 			root.AddComponent<LoadingManager>();
+			root.AddComponent<EventSystem>();
+			root.AddComponent<StoryDialogRootBinding>();
+			root.AddComponent<StoryManager>();
 
 			GameObject start = MenuScreen(root, "Start");
 			Button<ExitGameButton>(start, "ExitGameButton");
@@ -25,9 +32,7 @@ namespace Player
 			options.addOldLayerToStack = true;
 
 			GameObject optionsScreen = MenuScreen(root, "Options");
-			LayerButton back = Button<LayerButton>(optionsScreen, "BackButton");
-			Services.Set(back, "layer", "Screens");
-			back.getLayerFromStack = true;
+			LayerButton back = BackButton(optionsScreen, "BackButton");
 			root.AddComponent<HierarchyUIElementBinding>();
 			Button<HierarchyUIElement>(optionsScreen, "GraphicsButton");
 			GameObject graphics = new GameObject("Graphics");
@@ -37,14 +42,14 @@ namespace Player
 			graphicsContent.transform.SetParent(graphics.transform);
 			Button<HierarchyElementBackButton>(graphicsContent, "GraphicsBackButton");
 			Button<AdjustScreenButton>(optionsScreen, "AdjustScreenButton");
-			OptionsView.Build(optionsScreen);
+			back.inputActions = OptionsView.Build(optionsScreen);
 
 			StoryButton(start, "ContinueButton", StoryManager.StoryEnterContext.VIACONTINUEBUTTON);
 			Text<LocalizedText>(Child(Find(start, "ContinueButton"), "Label"), "key", "LC_MENU_CONTINUE");
 			StoryButton(start, "LevelSelectionButton", StoryManager.StoryEnterContext.VIALEVELSELECTBUTTON);
 			Button<MoreGamesButton>(start, "MoreGamesButton");
 			LevelSelection(root, MenuScreen(root, "LevelSelection"));
-			MenuScreen(root, "Story");
+			Story(MenuScreen(root, "Story"));
 			Office(root);
 
 			DebugObjects.AddToMainMenu(root);
@@ -77,20 +82,27 @@ namespace Player
 			button.addOldLayerToStack = true;
 		}
 
-		// The level selection: the package arrows, the button entering the selected level, and one page and header per level package, built by the LevelButtonsCreator under an
-		// object that stays active (the creator looks for the page's toggle group among active objects), each shown while its package is selected.
+		// The level selection: the package arrows, the button entering the selected level, the back button, the pad's navigation over the level toggles, and one page and header
+		// per level package, built by the LevelButtonsCreator under an object that stays active (the creator looks for the page's toggle group among active objects), each shown
+		// while its package is selected. The pages' scroll is held within the packages' range, and each page's level list has the pad's scroller.
 		static void LevelSelection(GameObject root, GameObject content)
 		{
 			LevelButtonsCreator creator = root.AddComponent<LevelButtonsCreator>();
 			GameObject pages = Child(root, "LevelPages");
 			creator.levelPackageParent = Child(pages, "Packages").transform;
+			pages.AddComponent<ScrollRect>();
+			Services.Set(pages.AddComponent<ScrollPositionSnapper>(), "contentTransform", creator.levelPackageParent);
 			creator.levelPackageHeaderParent = Child(pages, "Headers").transform;
 
 			creator.levelPackagePrefab = EngineHost.CreatePrefab("LevelPackage");
 			creator.levelPackagePrefab.AddComponent<LevelPackageRootBinding>();
 			creator.levelPackagePrefab.AddComponent<IsLevelPackageSelectedVisibility>();
 			creator.levelPackagePrefab.AddComponent<ToggleGroup>();
-			Child(Child(Child(creator.levelPackagePrefab, "LevelList"), "Viewport"), "Content").AddComponent<RectTransform>();
+			GameObject list = Child(creator.levelPackagePrefab, "LevelList");
+			CSScrollRect scroll = list.AddComponent<CSScrollRect>();
+			scroll.viewport = Child(list, "Viewport").AddComponent<RectTransform>();
+			scroll.content = Child(scroll.viewport.gameObject, "Content").AddComponent<RectTransform>();
+			list.AddComponent<ControllerMoveScrollRectHorizontal>();
 
 			creator.levelPackageHeaderPrefab = EngineHost.CreatePrefab("LevelPackageHeader");
 			creator.levelPackageHeaderPrefab.AddComponent<LevelPackageRootBinding>();
@@ -102,6 +114,7 @@ namespace Player
 			level.AddComponent<LevelRootBinding>();
 			level.AddComponent<TargetRootBinding>();
 			GameObject toggle = Child(level, "Toggle");
+			toggle.AddComponent<RectTransform>();
 			toggle.AddComponent<Toggle>();
 			toggle.AddComponent<SelectTargetButton>();
 			Services.Set(creator, "targetNodePrefabs", new System.Collections.Generic.List<LevelButtonsCreator.LevelNodePrefab>
@@ -112,18 +125,59 @@ namespace Player
 			Button<CycleLevelPackageButton>(content, "PrevPackageButton").direction = CycleLevelPackageButton.NextPrev.Prev;
 			Button<CycleLevelPackageButton>(content, "NextPackageButton").direction = CycleLevelPackageButton.NextPrev.Next;
 			Button<CanvasEnterLevelButton>(content, "EnterLevelButton");
+			BackButton(content, "LevelSelectionBackButton").inputActions = ListInput(content, creator.levelPackageParent);
 		}
 
-		// The office behind the menu: a camera, the fader, and one animator whose controller goes to the ani scene the layer states
-		// pick (state "SceneNN" tagged "AssemblyPoseNN") and plays the first story's dialog in scene 1.
+		// A button going back to the screen on top of the Screens stack, also on the B of its input layer.
+		static LayerButton BackButton(GameObject parent, string name)
+		{
+			LayerButton back = Button<LayerButton>(parent, name);
+			Services.Set(back, "layer", "Screens");
+			back.getLayerFromStack = true;
+			back.listenOnButtonEvent = true;
+			back.buttonEvent = PortalInputActions.ButtonEvent.B;
+			return back;
+		}
+
+		// A screen's input layer walking the selectables under the parent with the pad; the keyboard's Cancel counts as the pad's B.
+		internal static ListViewInputActions ListInput(GameObject screen, Transform selectables)
+		{
+			ListViewInputActions input = screen.AddComponent<ListViewInputActions>();
+			input.selectablesParent = selectables;
+			input.autoToggleOnSelectToggle = false;
+			Services.Set(input, "keyboardButtonEventMapping", new List<PortalInputActions.KeyBoardButtonEventMapping>
+			{
+				new PortalInputActions.KeyBoardButtonEventMapping { key = "Cancel", value = PortalInputActions.ButtonEvent.B }
+			});
+			return input;
+		}
+
+		// The story screen: the text of the dialog the StoryManager binds and one button per answer of the office's story, answering the dialog with its number.
+		static void Story(GameObject content)
+		{
+			Text<StoryDialogText>(Child(content, "StoryText"), null, null);
+			for (int i = 0; i < StoryAnswers.Length; i++)
+			{
+				StoryDialogAnswerButton button = Button<StoryDialogAnswerButton>(content, "StoryAnswerButton" + i);
+				button.answer = i;
+				Text<StoryDialogText>(Child(button.gameObject, "Label"), "answer", i);
+			}
+		}
+
+		// The office behind the menu: a camera with the post effects of the selected preset, the fader and its layer, and one animator whose controller goes to the ani scene the
+		// layer states pick (state "SceneNN" tagged "AssemblyPoseNN") and plays the first story's dialog in scene 1. Its parts, blank placeholders, are a desk and shelves the
+		// assemblers move in when the office is built at the start, the monitor whose screen changes with the ani scene, and a window whose material and effects follow the
+		// post effects preset.
 		static void Office(GameObject root)
 		{
 			GameObject camera = Child(root, "Main Camera");
 			camera.tag = "MainCamera";
 			camera.AddComponent<Camera>();
+			camera.AddComponent<PostFxManagerPostProcessingBehaviour>().mappingName = "Office";
 			GameObject fader = Child(root, "OfficeFader");
 			fader.AddComponent<CanvasGroup>();
 			fader.AddComponent<OfficeFader>();
+			fader.AddComponent<OfficeFaderLayerSetter>();
 
 			GameObject office = Child(root, "Office");
 			Animator animator = office.AddComponent<Animator>();
@@ -138,17 +192,68 @@ namespace Player
 			animator.AddTransition("Story01", "Scene01", "PlayerInput");
 			StateMachineShowStoryTextOnEnter text = ScriptableObject.CreateInstance<StateMachineShowStoryTextOnEnter>();
 			text.lokaId = "LC_STORY_01_TEXT";
-			text.answers = new[] { "LC_STORY_01_ANSWER" };
+			text.answers = StoryAnswers;
 			text.formatType = StoryDialog.StoryDialofFormatType.SHORT1BUTTON;
 			animator.AddStateBehaviour("Story01", text);
 			animator.AddStateBehaviour("Story01", ScriptableObject.CreateInstance<StateMachineEndStoryOnExit>());
 			office.AddComponent<OfficeAnimator>().fxConfigurations = new FxConfiguration[0];
+			OfficeSoundEvents sounds = ScriptableObject.CreateInstance<OfficeSoundEvents>();
+			sounds.animations = new OfficeSoundAnimation[0];
+			office.AddComponent<MenuBackgroundSoundPlayer>().soundEvents = sounds;
+
+			SingleObjectOfficeAssembler desk = Assembler<SingleObjectOfficeAssembler>(Child(office, "Desk"));
+			desk.assemblyRoot = Art(desk.gameObject, "DeskModel").transform;
+			desk.assemblyAxis = Vector3.up;
+			GameObject shelves = Child(office, "Shelves");
+			Art(shelves, "Shelf-Up-0");
+			Art(shelves, "Plant-Left-1");
+			Assembler<MultiObjectOfficeAssembler>(shelves).layerToLayerDelay = 0.1f;
+
+			MonitorMaterialChanger monitor = office.AddComponent<MonitorMaterialChanger>();
+			monitor.screenRenderer = Art(office, "Monitor").GetComponent<Renderer>();
+			monitor.defaultMaterial = Blank("MonitorDefault");
+			monitor.aniSceneConfigurations = new[] { new AniSceneMaterialConfiguration { aniScene = 1, startMaterial = Blank("MonitorStory") } };
+			monitor.monitorMaterials = new MonitorMaterial[0];
+
+			FxSettingsMaterialReplacer window = Art(office, "Window").AddComponent<FxSettingsMaterialReplacer>();
+			window.fallback = Blank("WindowLow");
+			window.mapping = new List<FxSettingsMaterialReplacer.MaterialMapping> { new FxSettingsMaterialReplacer.MaterialMapping { preset = "Medium", material = Blank("WindowMedium") } };
+			GameObject effects = Child(office, "WindowEffects");
+			effects.AddComponent<FXSettingsVisibility>();
+			Art(effects, "Dust");
 
 			office.AddComponent<BackgroundSceneAnimationController>();
+			BackgroundSceneAnimationConfiguration build = MenuState("Start", 0);
+			build.fromScreenState = string.Empty;
+			build.assemble = true;
 			office.AddComponent<LayerStateBackgroundSceneSetter>().menuConfigurations = new[]
 			{
-				MenuState("Start", 0), MenuState("LevelSelection", 2), MenuState("Story", 1)
+				build, MenuState("Start", 0), MenuState("LevelSelection", 2), MenuState("Story", 1)
 			};
+		}
+
+		// An assembler of office parts, moving them in over a quarter second.
+		static T Assembler<T>(GameObject go) where T : OfficeAssembler
+		{
+			T assembler = go.AddComponent<T>();
+			assembler.assemblySpeed = 4f;
+			assembler.verticalDisplacementDistance = assembler.horizontalDisplacementDistance = 10f;
+			assembler.verticalAssemblyCurve = assembler.horizontalAssemblyCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+			assembler.specialAssemblyConfigurations = new List<AniSceneAssemblyConfiguration>();
+			return assembler;
+		}
+
+		// A placeholder part of the office: a renderer with a blank material.
+		static GameObject Art(GameObject parent, string name)
+		{
+			GameObject go = Child(parent, name);
+			go.AddComponent<MeshRenderer>().sharedMaterial = Blank(name);
+			return go;
+		}
+
+		static Material Blank(string name)
+		{
+			return new Material(Shader.Find("Standard")) { name = name };
 		}
 
 		static BackgroundSceneAnimationConfiguration MenuState(string screen, int aniScene)

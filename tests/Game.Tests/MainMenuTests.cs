@@ -21,13 +21,13 @@ namespace Game.Tests
 			SceneManager.sceneLoaded += (scene, mode) => loadedScenes.Add(scene.name);
 		}
 
-		// Marks targets done, as played levels do, and comes back to the main menu.
+		// Marks targets done, as played levels do, and comes back to the main menu, waiting while the office is built behind the fader.
 		void Progress(params string[] done)
 		{
 			foreach (string name in done)
 				TargetProfile.instance.SetTargetDone(Play.Target(name), SerializedLevel.Mode.NORMAL);
 			EngineHost.LoadScene("MainMenu");
-			EngineHost.RunFrames(90);
+			EngineHost.RunFrames(150);
 			loadedScenes.Clear();
 		}
 
@@ -219,23 +219,77 @@ namespace Game.Tests
 			Assert.Equal(new[] { "QuickLoadingScene", "Level" }, loadedScenes.Take(2));
 		}
 
-		[Fact]
-		public void AStoryPlaysItsDialogAndAtItsEndIsDoneAndTheLevelSelectionFollows()
+		// Reads the story screen's dialog and answers it with its button, which ends the story.
+		void AnswerStory()
 		{
-			Progress("Level01", "Level02");
-			Play.ClickMenu("LevelSelectionButton");
 			Assert.True(LayerManager.instance.IsSet("Screens", "Story"));
 			EngineHost.RunFrames(10);
 			Assert.True(Office().GetCurrentAnimatorStateInfo(0).IsName("Story01"));
-			StoryDialog dialog = UnityEngine.Object.FindObjectOfType<StoryDialogRootBinding>().Data;
-			Assert.True(dialog.active);
-			Assert.Equal("LC_STORY_01_TEXT", dialog.lokaString);
+			Assert.Equal("The first bridges are built. The office wants more.", Shown("StoryText"));
+			Assert.Equal("On to the next chapter", Shown("StoryAnswerButton0"));
+			Assert.Equal("MonitorStory", Play.MenuObject("Monitor").GetComponent<Renderer>().sharedMaterial.name);
 
-			dialog.Answer(0);
+			Play.ClickMenu("StoryAnswerButton0");
 			EngineHost.RunFrames(10);
 			Assert.True(Play.Target("Story01").IsTargetDone(SerializedLevel.Mode.NORMAL));
+		}
+
+		[Fact]
+		public void AStoryAnsweredWithItsButtonIsDoneAndTheLevelSelectionFollows()
+		{
+			Progress("Level01", "Level02");
+			Play.ClickMenu("LevelSelectionButton");
+			AnswerStory();
 			Assert.True(LayerManager.instance.IsSet("Screens", "LevelSelection"));
 			Assert.Equal("Level03", LevelPackages.instance.lastUnlockedTarget.name);
+		}
+
+		[Fact]
+		public void AStoryContinuedToAndAnsweredLoadsTheNextLevel()
+		{
+			Progress("Level01", "Level02");
+			Play.ClickMenu("ContinueButton");
+			AnswerStory();
+			Play.WaitFor("Level");
+			Assert.Equal(new[] { "QuickLoadingScene", "Level" }, loadedScenes);
+			Assert.Equal("Level03", TargetManager.instance.SelectedTarget.name);
+		}
+
+		// Holds a key or pad button down for a frame and lets it go.
+		static void Press(Action<bool> button)
+		{
+			button(true);
+			EngineHost.RunFrames(2);
+			button(false);
+			EngineHost.RunFrames(2);
+		}
+
+		[Fact]
+		public void TheBackButtonCancelAndThePadsBReturnFromTheLevelSelectionToTheStart()
+		{
+			foreach (Action back in new Action[] { () => Play.ClickMenu("LevelSelectionBackButton"), () => Press(down => Input.SetButton("Cancel", down)), () => Press(down => Input.SetKey(KeyCode.JoystickButton1, down)) })
+			{
+				Play.ClickMenu("LevelSelectionButton");
+				Assert.True(LayerManager.instance.IsSet("Screens", "LevelSelection"));
+				back();
+				Assert.True(LayerManager.instance.IsSet("Screens", "Start"));
+				Assert.False(LayerManager.instance.HasSomethingOnStack("Screens"));
+				Assert.True(Play.MenuObject("StartContent").activeInHierarchy);
+			}
+		}
+
+		[Fact]
+		public void ThePadWalksTheOptionsListAndItsACyclesTheSelectedDropdown()
+		{
+			Play.ClickMenu("OptionsButton");
+			EngineHost.RunFrames(5);
+			TMPro.TMP_Dropdown frameRate = UnityEngine.Object.FindObjectOfType<FPSOptionEntry>().selectable;
+			int value = frameRate.value;
+			// Taking up the pad selects the list's first entry; down moves on to the frame rate.
+			Press(down => Input.SetAxis("DPadY", down ? -1f : 0f));
+			Press(down => Input.SetKey(KeyCode.JoystickButton0, down));
+			Assert.Equal((value + 1) % frameRate.options.Count, frameRate.value);
+			Assert.True(Play.MenuObject("ApplyButton").activeInHierarchy);
 		}
 
 		[Fact]
@@ -268,10 +322,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheScreensSetTheOfficeBackgroundScene()
+		public void TheOfficeIsBuiltBehindTheFaderAndTheScreensSetItsBackgroundScene()
 		{
-			EngineHost.RunFrames(30);
+			Assert.True(LayerManager.instance.IsSet("OfficeFader", "Fading"));
+			Transform plant = Play.MenuObject("Plant-Left-1").transform;
+			for (int i = 0; i < 60 && plant.position == Vector3.zero; i++)
+				EngineHost.RunFrame();
+			Assert.NotEqual(Vector3.zero, plant.position);
+			EngineHost.RunFrames(60);
+			Assert.Equal(Vector3.zero, plant.position);
 			Assert.True(Office().GetCurrentAnimatorStateInfo(0).IsName("Scene00"));
+			Assert.All(UnityEngine.Object.FindObjectsOfType<OfficeAssembler>(), assembler => Assert.True(assembler.isAssembled));
+			Assert.True(Play.MenuObject("DeskModel").GetComponent<Renderer>().enabled);
+			Assert.Equal("MonitorDefault", Play.MenuObject("Monitor").GetComponent<Renderer>().sharedMaterial.name);
 			Play.ClickMenu("LevelSelectionButton");
 			EngineHost.RunFrames(30);
 			Assert.True(Office().GetCurrentAnimatorStateInfo(0).IsName("Scene02"));
