@@ -71,6 +71,7 @@ namespace Player
 			view.AddComponent<CameraPerspectiveEditor>();
 			view.AddComponent<CameraProjection>();
 			view.AddComponent<ViewCamera>();
+			view.AddComponent<PostFxManagerPostProcessingBehaviour>().mappingName = "Level";
 
 			GameObject movement = Child(root, "CameraMovement");
 			CameraMovement cameraMovement = movement.AddComponent<CameraMovement>();
