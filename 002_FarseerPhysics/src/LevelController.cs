@@ -5,7 +5,8 @@ using TordeRel;
 // Runs the rules of a level: holds the difficulty being driven, tells when pausing is possible and
 // ends a drive. A drive is won once every mandatory checkpoint has been passed by all vehicles of
 // the run, and failed once all of them have spawned and none can still reach a checkpoint. On a
-// win the selected level is marked done for the difficulty and onLevelFinished is raised.
+// win the selected level is marked done for the difficulty, the target after it is selected for
+// the next scene load and onLevelFinished is raised.
 public class LevelController : SingletonInitializationBehaviour<LevelController>
 {
     public static event Action onLevelFinished;
@@ -122,7 +123,12 @@ public class LevelController : SingletonInitializationBehaviour<LevelController>
             return;
 
         if (selectedLevelBinding.Data != null)
+        {
             selectedLevelBinding.Data.SetDone(currentDifficulty);
+            TargetInfo next = LevelPackages.instance.GetNextTarget(selectedLevelBinding.Data);
+            if (next != null)
+                LevelPackages.instance.SelectTargetOnNextSceneLoad(next);
+        }
 
         if (onLevelFinished != null)
             onLevelFinished();

@@ -164,6 +164,11 @@ namespace Game.Tests
 			Assert.Equal(1, StatisticsProfile.instance.vehicleDeliveries);
 			Assert.Contains("Audio item 'VehicleReachedGoal' does not exist.", logs);
 			Assert.Contains("Audio item 'LevelSuccess' does not exist.", logs);
+
+			Click("RetryButton");
+			Click("ExitLevelButton");
+			Play.WaitFor("MainMenu");
+			Assert.Same(Play.Target("Level02"), TargetManager.instance.SelectedTarget);
 		}
 
 		[Fact]
