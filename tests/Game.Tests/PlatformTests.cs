@@ -5,7 +5,6 @@ using System.Reflection;
 using Facebook.Unity;
 using TMPro;
 using TordeRel;
-using TordeRel.AdProvider;
 using TordeRel.GamersNetwork;
 using TordeRel.InAppStore;
 using TordeRel.Tracker;
@@ -35,16 +34,6 @@ namespace Game.Tests
 			public void TrackResourceSpent(string resourceType, float amount, string purchasedItemID) { }
 			public void TrackProgress(ProgressionStatus status, string progressionContext1, string progressionContext2) { }
 			public void TrackScore(int score, string progressionContext1, string progressionContext2) { }
-		}
-
-		// An ad network reached through the ad provider that has no ad to show and keeps what it was asked.
-		public class RecordingAdNetwork : AdProviderImplementation_Chartboost
-		{
-			public readonly List<string> calls = new List<string>();
-			public override bool HasCachedFullscreenAd(AdLocation location) { calls.Add("Ad " + location); return false; }
-			public override bool IsOfferwallAvailable() { calls.Add("Offerwall"); return false; }
-			public override void ShowBanner() { calls.Add("ShowBanner"); }
-			public override void HideBanner() { calls.Add("HideBanner"); }
 		}
 
 		// The buttons here must be shown and usable when clicked.
@@ -138,29 +127,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AdRequestsReachTheProviderWhichHasNoAdAndTheBannerStaysHiddenForPremium()
+		public void AdRequestsReachTheAdNetworksWhichHaveNoAdAndTheBannerStaysHiddenForPremium()
 		{
-			Play.Boot();
-			var ads = UnityEngine.Object.FindObjectOfType<GameAdProvider>();
-			var network = ads.gameObject.AddComponent<RecordingAdNetwork>();
-			ads.adProvider_Mediation1 = GameAdProvider.Provider.Chartboost;
-			AdProvider.Initialize();
-			var level = new GameObject("Level");
-			level.AddComponent<LevelStartInterstitialAd>();
-			Player.PlatformUi.BuildLevelAds(level);
-			EngineHost.RunFrames(200);
-
-			Click(level.transform.Find("DriveToBuildModeButton").gameObject);
+			Play.Boot(thenFrames: 200);
 			Click("OfferWallButton");
-			Assert.Equal(new[] { "Ad LevelStart", "ShowBanner", "Ad Custom1", "Offerwall" }, network.calls);
-			Assert.Contains("No FullscreenAd shown at LevelStart", logs);
+			string[] answers = { "Ogury: no banner", "Vungle: no banner", "Ogury: no offer wall", "Vungle: no offer wall" };
+			Assert.Equal(answers, logs.Where(l => l.Contains(": no ")));
 
-			network.calls.Clear();
 			global::Profile.instance.premiumUpgradePurchased = true;
 			Play.MenuObject("AdBanner").SetActive(false);
 			Play.MenuObject("AdBanner").SetActive(true);
 			EngineHost.RunFrames(2);
-			Assert.Equal(new[] { "HideBanner" }, network.calls);
+			Assert.Equal(answers, logs.Where(l => l.Contains(": no ")));
+
+			Play.Enter("Level01");
+			Assert.Contains("Chartboost: no ad at LevelStart", logs);
+			Assert.Contains("No FullscreenAd shown at LevelStart", logs);
 		}
 
 		[Fact]

@@ -47,6 +47,12 @@ namespace TordeRel.AdProvider
 			}
 		}
 
+		// Initializes itself at its start unless it is disabled; whoever enables a disabled provider initializes it.
+		protected virtual void Start()
+		{
+			Initialize();
+		}
+
 		public static void Initialize()
 		{
 			AdProvider provider = DoesInstanceExist();

@@ -1,0 +1,7 @@
+// Stand-in for the Ogury ad SDK, which can't be had here: it has no ad, no banner and no offer wall.
+namespace TordeRel.AdProvider
+{
+	public class AdProviderImplementation_Ogury : AdNetworkStandIn
+	{
+	}
+}
