@@ -5,7 +5,8 @@ using UnityEngine.UI;
 
 namespace Player
 {
-	// The cheat and debug tools: the global ones beside the cheat services, the rest with the tips in the main menu.
+	// The cheat and debug tools: the global ones beside the cheat services, with the cheat savegame to restart with, the rest
+	// with the tips in the main menu.
 	public static class DebugObjects
 	{
 		static readonly string[] Tips = { "TipBuild", "TipStress", "TipPortals" };
@@ -14,7 +15,7 @@ namespace Player
 		{
 			cheats.AddComponent<DisplayFPS>();
 			cheats.AddComponent<disablecamera>();
-			cheats.AddComponent<CheatSavegames>();
+			Services.Set(cheats.AddComponent<CheatSavegames>(), "savegames", new List<TextAsset> { Services.Data("Savegames/TwoLevelsDone.bytes") });
 		}
 
 		public static void AddToMainMenu(GameObject root)

@@ -101,19 +101,17 @@ namespace Game.Tests
 		{
 			BootWithCheatGuiAllowed();
 			Play.ClickMenu("CheatGuiButton");
-			StatisticsProfile.instance.highestSucceededLevel = 7;
-			byte[] bytes;
-			ProfileSerializer.Serialize(Profile.instance.serializedProfile, out bytes);
-			StatisticsProfile.instance.highestSucceededLevel = 0;
-			Player.Services.Set(Object.FindObjectOfType<CheatSavegames>(), "savegames", new List<TextAsset> { new TextAsset(bytes) { name = "Progress7" } });
+			Assert.False(Play.Level("Level02").IsTargetDone(SerializedLevel.Mode.NORMAL));
 			Cheat oldCheat = Cheat.instance;
 
-			ClickGui("Progress7");
+			ClickGui("TwoLevelsDone");
 			Assert.True(oldCheat == null);
 			Play.WaitFor("MainMenu", 60, 300);
 
 			Assert.Null(Profile.profileToLoadOnRestart);
-			Assert.Equal(7, StatisticsProfile.instance.highestSucceededLevel);
+			Assert.True(Play.Level("Level02").IsTargetDone(SerializedLevel.Mode.NORMAL));
+			Assert.True(Play.Target("Story01").IsTargetUnlocked());
+			Assert.Equal(Play.Level("Level02").id, StatisticsProfile.instance.highestSucceededLevel);
 		}
 
 		[Fact]
