@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Facebook.Unity;
@@ -165,20 +166,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheCloudButtonsFindTheCloudUnavailableAndTheGameKeepsItsProfile()
+		public void KeepCloudCopiesTheCloudsFilesAndReloadRestartsWithAChangedCloudProfile()
 		{
 			Play.Boot();
-			var profile = global::Profile.instance;
+			string cloud = System.IO.Path.Combine(dataPath, "Cloud");
+			File.WriteAllText(System.IO.Path.Combine(cloud, "Notes.txt"), "kept in the cloud");
 			Click("KeepCloudButton");
-			Assert.Contains("CloudStorage: cloud unavailable, KeepCloud not done", logs);
+			Assert.Equal("kept in the cloud", File.ReadAllText(System.IO.Path.Combine(dataPath, "Notes.txt")));
 
+			var profile = global::Profile.instance;
+			File.WriteAllBytes(System.IO.Path.Combine(cloud, ProfileStorage.serializedProfileFilename), Player.Services.Data("Savegames/TwoLevelsDone.bytes").bytes);
 			Click("ReloadAfterExternalChangeButton");
 			Assert.True(Play.MenuObject("PleaseWait").activeSelf);
 			Assert.False(Play.MenuObject("CloudOptions").activeSelf);
 			EngineHost.RunFrames(610);
-			Assert.Contains("CloudStorage: cloud unavailable, ReloadAfterExternalChange not done", logs);
-			Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
-			Assert.Same(profile, global::Profile.instance);
+			Play.WaitFor("MainMenu", 60, 300);
+			Assert.NotSame(profile, global::Profile.instance);
+			Assert.True(Play.Level("Level02").IsTargetDone(SerializedLevel.Mode.NORMAL));
 		}
 
 		[Fact]

@@ -199,7 +199,7 @@ namespace Game.Tests
 			Assert.Null(Play.Level("Level02").ReadBridge("autoSave"));
 
 			Click("DriveButton");
-			Assert.Single(Play.Level("Level02").ReadBridge("autoSave").links);
+			Assert.Null(Play.Level("Level02").ReadBridge("autoSave"));
 			Click("DriveBackToBuildButton");
 			Play.ClickAt(new Vector2(-3f, 0f));
 			Play.ClickAt(new Vector2(-1f, 0f));

@@ -1,9 +1,10 @@
 using System.Collections;
+using System.IO;
+using UnityEngine;
 
 namespace TordeRel.CloudStorage
 {
-	// Service holding the cloud the game's files are kept in; no cloud backend is reachable here, so it is
-	// the unavailable one.
+	// Service holding the cloud the game's files are kept in: the folder "Cloud" under the user's data path.
 	public class CloudStorageConfiguration : InitializationBehaviour
 	{
 		public class CloudContext
@@ -15,7 +16,7 @@ namespace TordeRel.CloudStorage
 
 		protected override IEnumerable AwakeEx()
 		{
-			Context = new CloudContext() { cloud = new UnavailableCloud() };
+			Context = new CloudContext() { cloud = new FolderCloud(Path.Combine(Application.persistentDataPath, "Cloud")) };
 			yield return WaitAll(base.AwakeEx(), Context.cloud.Initialize());
 		}
 	}

@@ -67,6 +67,11 @@ namespace TordeRel.CloudStorage
 			}
 			if (mode == Mode.ReloadAfterExternalChange)
 			{
+				// The kept services go too, so the game starts again reading the new files.
+				foreach (GameObject gameObject in Object.FindObjectsOfType<GameObject>())
+				{
+					Object.Destroy(gameObject);
+				}
 				SceneManager.LoadScene(0);
 			}
 		}
