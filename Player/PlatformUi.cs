@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 namespace Player
 {
-	// The main menu's platform objects: gamers network buttons, the shop package with its purchase windows,
+	// The main menu's platform objects: gamers network buttons, the shop packages with their purchase windows,
 	// restore, offer wall and banner, cloud buttons and the unlock-code settings.
 	public static class PlatformUi
 	{
@@ -27,15 +27,9 @@ namespace Player
 			loggedIn.AddComponent<IsGamersNetworkLoggedInVisibility>();
 			Button<GamersNetworkLogOutButton>(Child(loggedIn, "LoggedInContent"), "GamersNetworkLogOutButton");
 
-			GameObject package = Child(root, "IAPPackage");
-			package.AddComponent<IAPPackageConfigurationBinding>();
-			GameObject cost = Child(package, "CostText");
-			cost.AddComponent<TextMeshProUGUI>();
-			cost.AddComponent<IAPPackageCostText>();
-			GameObject amount = Child(package, "AmountText");
-			amount.AddComponent<TextMeshProUGUI>();
-			amount.AddComponent<IAPPackageAmountText>();
-			Button<BuyIAPPackageButton>(package, "BuyIAPPackageButton");
+			// One package with its buy button per row of the package table, numbered from 1 as the binding's index is.
+			int index = 0;
+			Configuration.ReadLines(Services.Data("IAPPackages.csv"), csv => Package(root, ++index));
 			GameObject restore = Child(root, "RestorePurchases");
 			restore.AddComponent<RequiresRestorePurchasesVisibility>();
 			Button<RestorePurchasesButton>(Child(restore, "RestorePurchasesContent"), "RestorePurchasesButton");
@@ -52,6 +46,19 @@ namespace Player
 			reload.optionPanel = cloudOptions;
 			reload.pleaseWaitPanel = Child(cloud, "PleaseWait");
 			reload.pleaseWaitPanel.SetActive(false);
+		}
+
+		static void Package(GameObject root, int index)
+		{
+			GameObject package = Child(root, "IAPPackage" + index);
+			Services.Set(package.AddComponent<IAPPackageConfigurationBinding>(), "index", index);
+			GameObject cost = Child(package, "CostText" + index);
+			cost.AddComponent<TextMeshProUGUI>();
+			cost.AddComponent<IAPPackageCostText>();
+			GameObject amount = Child(package, "AmountText" + index);
+			amount.AddComponent<TextMeshProUGUI>();
+			amount.AddComponent<IAPPackageAmountText>();
+			Button<BuyIAPPackageButton>(package, "BuyIAPPackageButton" + index);
 		}
 
 		// The level's ad button, which asks for an interstitial when the player goes back from driving to building.

@@ -72,12 +72,12 @@ namespace Game.Tests
 		public void BuyingAPackageShowsProgressThenTheErrorUntilConfirmedAndOnlyAPaidPurchaseReachesTheListeners()
 		{
 			Play.Boot();
-			Assert.Equal("D 0.99", Play.MenuObject("CostText").GetComponent<TextMeshProUGUI>().text);
-			Assert.Equal("100", Play.MenuObject("AmountText").GetComponent<TextMeshProUGUI>().text);
+			Assert.Equal("D 0.99", Play.MenuObject("CostText1").GetComponent<TextMeshProUGUI>().text);
+			Assert.Equal("100", Play.MenuObject("AmountText1").GetComponent<TextMeshProUGUI>().text);
 			var purchased = new List<string>();
 			Purchaser.instance.IAPPackagePurchased += (package, cents, id, receipt, signature) => purchased.Add(id);
 
-			Click("BuyIAPPackageButton");
+			Click("BuyIAPPackageButton1");
 			Assert.True(Play.MenuObject("PurchaseInProgressWindowContent").activeInHierarchy);
 			EngineHost.RunFrames(70);
 			Assert.False(Play.MenuObject("PurchaseInProgressWindowContent").activeInHierarchy);
@@ -87,9 +87,9 @@ namespace Game.Tests
 			Assert.Empty(purchased);
 
 			UnityEngine.Object.FindObjectOfType<CsvDebugInAppStoreImplementation>().alwaysFailOnPurchase = false;
-			Click("BuyIAPPackageButton");
+			Click("BuyIAPPackageButton2");
 			EngineHost.RunFrames(70);
-			Assert.Equal(new[] { "coins_small" }, purchased);
+			Assert.Equal(new[] { "unlimited_checkpoints" }, purchased);
 			Assert.False(Purchaser.instance.isPurchasing);
 			Assert.False(Play.MenuObject("PurchaseInProgressWindowContent").activeInHierarchy);
 			Assert.False(Play.MenuObject("PurchaseErrorWindowContent").activeInHierarchy);
