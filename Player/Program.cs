@@ -9,10 +9,19 @@ namespace Player
 
 		public static int Main(string[] args)
 		{
-			Scenes.RegisterAll();
-			EngineHost.LoadScene(0);
+			Start(args);
 			EngineHost.RunUntilQuit(MaxFrames);
 			return EngineHost.QuitRequested ? 0 : 1;
+		}
+
+		// Registers the build's scenes and loads the entry scene, or the debug tools' test scene when started with its name.
+		public static void Start(string[] args)
+		{
+			Scenes.RegisterAll();
+			if (args.Length == 1 && args[0] == Scenes.TestScene)
+				EngineHost.LoadScene(Scenes.TestScene);
+			else
+				EngineHost.LoadScene(0);
 		}
 	}
 }

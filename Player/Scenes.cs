@@ -6,6 +6,9 @@ namespace Player
 	// The build's scenes in their order, each with the code that creates its objects.
 	public static class Scenes
 	{
+		// The debug tools' test scene, loaded only when the Player is started with this name.
+		public const string TestScene = "TestScene";
+
 		public static void RegisterAll()
 		{
 			EngineHost.RegisterScene("StartScene", StartScene);
@@ -13,6 +16,7 @@ namespace Player
 			EngineHost.RegisterScene("QuickLoadingScene", QuickLoadingScene);
 			EngineHost.RegisterScene("Level", Level);
 			EngineHost.RegisterScene("AdjustScreen", AdjustScreen);
+			EngineHost.RegisterScene(TestScene, DebugObjects.BuildTestScene);
 			LevelPrefabs.RegisterBundles();
 		}
 

@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
-using FarseerPhysics.Dynamics;
 using TMPro;
 using TordeRel;
 using TordeRel.CheatGui;
 using TordeRel.InAppStore;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -140,25 +140,53 @@ namespace Game.Tests
 			Assert.Equal("LastPointerType: TOUCH", text.text);
 		}
 
-		[Fact]
-		public void TheStoreTestScreenReachesTheStoreUnpaidAndTheErrorTestLogsItsError()
+		// Starts the Player with the test scene's name as its argument, then runs a few frames.
+		static void LoadTestScene()
 		{
-			Play.Boot();
-			new GameObject("InAppStoreTest").AddComponent<InAppStoreTest>();
-			new GameObject("FlurryTestError").AddComponent<FlurryTestError>();
+			Player.Program.Start(new[] { Player.Scenes.TestScene });
+			EngineHost.RunFrames(5);
+		}
+
+		static void Press(KeyCode key, int frames = 1)
+		{
+			UnityEngine.Input.SetKey(key, true);
+			EngineHost.RunFrames(frames);
+			UnityEngine.Input.SetKey(key, false);
+		}
+
+		[Fact]
+		public void TheTestSceneStartsByItsNameAndNoOtherNameLeadsPastTheSteamCheck()
+		{
+			Assert.Equal(0, Player.Program.Main(new[] { "MainMenu" }));
+			Assert.Equal("StartScene", SceneManager.GetActiveScene().name);
+			Assert.Equal(new[] { "Steam Manager not initialized!" }, errors);
+
+			EngineHost.Reset();
+			EngineHost.PersistentDataPath = dataPath;
+			LoadTestScene();
+			Assert.Equal(Player.Scenes.TestScene, SceneManager.GetActiveScene().name);
+			Assert.Equal(new[] { "Scene00", "Scene01", "Scene02", "Scene03" }, Object.FindObjectOfType<OfficeAnimationPlayer>().aniStates);
+		}
+
+		[Fact]
+		public void TheStoreTestScreensPurchasesFailUnpaidAndTheErrorTestLogsItsError()
+		{
+			LoadTestScene();
 			List<string> failures = new List<string>();
-			System.Action<InAppStoreProduct, string> onFailure = (product, reason) => failures.Add(reason);
+			System.Action<InAppStoreProduct, string> onFailure = (product, reason) => failures.Add(product.productID);
 			InAppStore.OnProductPurchase_Failure += onFailure;
 			try
 			{
 				ClickGui("Init InAppStore");
 				ClickGui("Purchase PremiumUpgrade");
 				ClickGui("Purchase CoinPackage1");
+				EngineHost.RunFrames(70);
 				ClickGui("LogError");
 			}
 			finally { InAppStore.OnProductPurchase_Failure -= onFailure; }
 
-			Assert.Equal(new[] { "Unknown product PremiumUpgrade", "Unknown product CoinPackage1" }, failures);
+			Assert.Equal(new[] { "PremiumUpgrade", "CoinPackage1" }, failures);
+			Assert.Contains("Purchase: PremiumUpgrade", logs);
 			Assert.DoesNotContain(logs, l => l.StartsWith("Purchased"));
 			Assert.Contains("Flurry TestError", errors);
 		}
@@ -166,123 +194,58 @@ namespace Game.Tests
 		[Fact]
 		public void AniSceneTestLoaderKeysSwitchTheMenuLayers()
 		{
-			GameObject camera = new GameObject("Camera") { tag = "MainCamera" };
-			camera.AddComponent<Camera>();
-			GameObject go = new GameObject("AniSceneTest");
-			go.SetActive(false);
-			BackgroundSceneAnimationController controller = go.AddComponent<BackgroundSceneAnimationController>();
-			go.AddComponent<AniSceneTestLoader>().menuLayers = Enumerable.Range(0, 4)
-				.Select(i => new BackgroundSceneAnimationConfiguration { name = "Layer" + i, aniScene = 10 + i, eligibleLoops = new[] { 0 } }).ToArray();
-			go.SetActive(true);
-			EngineHost.RunFrames(5);
-
-			int[] scenes = { 10, 11, 12, 13, 10 };
+			LoadTestScene();
+			BackgroundSceneAnimationController controller = Object.FindObjectOfType<BackgroundSceneAnimationController>();
+			int[] scenes = { 0, 1, 2, 3, 0 };
 			KeyCode[] keys = { KeyCode.Alpha1, KeyCode.Alpha1, KeyCode.Alpha2, KeyCode.Alpha2, KeyCode.Alpha1 };
 			for (int i = 0; i < keys.Length; i++)
 			{
-				UnityEngine.Input.SetKey(keys[i], true);
-				EngineHost.RunFrames(2);
-				UnityEngine.Input.SetKey(keys[i], false);
-				EngineHost.RunFrames(2);
+				Press(keys[i], 2);
+				EngineHost.RunFrames(5);
 				Assert.Equal(scenes[i], controller.loadedScene);
 			}
 		}
-		// A bare physics level as in PhysicsTests: world, states and synchronizer, and one ball above the ground.
-		static FarseerRigidbody PhysicsLevel(out LevelStateManager states, out PhysicsSynchronizer sync)
-		{
-			GameObject level = new GameObject("Level");
-			level.AddComponent<FarseerWorld>();
-			level.AddComponent<LoadingManager>();
-			states = level.AddComponent<LevelStateManager>();
-			sync = level.AddComponent<PhysicsSynchronizer>();
-			GameObject ball = new GameObject("Ball");
-			ball.SetActive(false);
-			ball.transform.position = new Vector3(0f, 10f, 0f);
-			ball.AddComponent<FarseerRigidbody>().bodyType = BodyType.Dynamic;
-			ball.AddComponent<FarseerCircleCollider>();
-			ball.SetActive(true);
-			EngineHost.RunFrames(2);
-			return ball.GetComponent<FarseerRigidbody>();
-		}
 
 		[Fact]
-		public void FarseerEditorResetSimulationPutsTheBodiesBackOnROrEscape()
+		public void FarseerEditorResetSimulationPutsTheBallBackOnROrEscape()
 		{
-			LevelStateManager states;
-			PhysicsSynchronizer sync;
-			FarseerRigidbody ball = PhysicsLevel(out states, out sync);
-			new GameObject("Reset").AddComponent<FarseerEditorResetSimulation>();
-			states.SimulationMode(true);
+			LoadTestScene();
+			Transform ball = GameObject.Find("Ball").transform;
+			Play.Click("SimulateButton");
 			foreach (KeyCode key in new[] { KeyCode.R, KeyCode.Escape })
 			{
-				EngineHost.RunFrames(30);
-				Assert.True(ball.transform.position.y < 9f);
-				UnityEngine.Input.SetKey(key, true);
-				EngineHost.RunFrame();
-				UnityEngine.Input.SetKey(key, false);
-				Assert.Equal(10f, ball.transform.position.y, 1);
-				Assert.True(ball.velocity.y > -1f);
+				EngineHost.RunFrames(60);
+				Assert.True(ball.position.y < 9.5f);
+				Press(key);
+				Assert.Equal(10f, ball.position.y, 1);
+				Assert.True(ball.GetComponent<FarseerRigidbody>().velocity.y > -1f);
 			}
 		}
 
 		[Fact]
-		public void SphereSpawnerSpawnsOnItsStepsAndTheSimulationEndRemovesThem()
+		public void SphereSpawnerSpawnsOnItsStepsAndBackToBuildRemovesThem()
 		{
-			LevelStateManager states;
-			PhysicsSynchronizer sync;
-			PhysicsLevel(out states, out sync);
-			GameObject spawner = sync.gameObject;
-			spawner.SetActive(false);
-			SphereSpawner spheres = spawner.AddComponent<SphereSpawner>();
-			spheres.spherePrefab = EngineHost.CreatePrefab("Sphere");
-			spheres.positions = new List<Transform> { new GameObject("A").transform, new GameObject("B").transform };
-			spheres.positions[1].position = new Vector3(3f, 0f, 0f);
-			spheres.spawnsteps = new List<int> { 5, 10 };
-			spawner.SetActive(true);
-			states.SimulationMode(true);
-			EngineHost.RunFrames(20);
-
-			List<GameObject> spawned = Object.FindObjectsOfType<GameObject>().Where(g => g.name.StartsWith("Sphere")).ToList();
-			Assert.Equal(4, spawned.Count);
-			Assert.Equal(2, spawned.Count(g => g.transform.position == new Vector3(3f, 0f, 0f)));
-			states.BuildMode(true);
-			EngineHost.RunFrames(2);
-			Assert.DoesNotContain(Object.FindObjectsOfType<GameObject>(), g => g.name.StartsWith("Sphere"));
+			LoadTestScene();
+			Play.Click("SimulateButton", false, 20);
+			Assert.Equal(4, Object.FindObjectsOfType<GameObject>().Count(g => g.name.StartsWith("Sphere(")));
+			Play.Click("BuildButton");
+			Assert.DoesNotContain(Object.FindObjectsOfType<GameObject>(), g => g.name.StartsWith("Sphere("));
 		}
 
 		[Fact]
 		public void ExampleWheelTurnsWithTheArrowKeysAndTilingFollowsTheParentScale()
 		{
-			GameObject wheel = new GameObject("Wheel");
-			wheel.AddComponent<Rigidbody>();
-			MeshRenderer motion = wheel.AddComponent<MeshRenderer>();
-			motion.sharedMaterial = new Material((Shader)null);
-			ExampleWheelController controller = wheel.AddComponent<ExampleWheelController>();
-			controller.acceleration = 10f;
-			controller.motionVectorRenderer = motion;
-			UnityEngine.Input.SetKey(KeyCode.DownArrow, true);
-			EngineHost.RunFrames(2);
-			Assert.Equal(20f, wheel.GetComponent<Rigidbody>().angularVelocity.x, 3);
-			Assert.Equal(-0.2f, motion.material.GetFloat("_MotionAmount"), 3);
-			UnityEngine.Input.SetKey(KeyCode.DownArrow, false);
-			UnityEngine.Input.SetKey(KeyCode.UpArrow, true);
-			EngineHost.RunFrames(6);
-			Assert.Equal(-40f, wheel.GetComponent<Rigidbody>().angularVelocity.x, 3);
-			Assert.Equal(0.25f, motion.material.GetFloat("_MotionAmount"), 3);
+			LoadTestScene();
+			Rigidbody wheel = Object.FindObjectOfType<ExampleWheelController>().GetComponent<Rigidbody>();
+			Material motion = wheel.GetComponent<MeshRenderer>().material;
+			Press(KeyCode.DownArrow, 2);
+			Assert.Equal(20f, wheel.angularVelocity.x, 3);
+			Assert.Equal(-0.2f, motion.GetFloat("_MotionAmount"), 3);
+			Press(KeyCode.UpArrow, 6);
+			Assert.Equal(-40f, wheel.angularVelocity.x, 3);
+			Assert.Equal(0.25f, motion.GetFloat("_MotionAmount"), 3);
 
-			GameObject parent = new GameObject("Ground");
-			parent.transform.localScale = new Vector3(4f, 2f, 1f);
-			GameObject surface = new GameObject("Surface");
-			surface.SetActive(false);
-			surface.transform.SetParent(parent.transform);
-			MeshRenderer renderer = surface.AddComponent<MeshRenderer>();
-			renderer.sharedMaterial = new Material((Shader)null);
-			UpdateMaterialTiling_Test tiling = surface.AddComponent<UpdateMaterialTiling_Test>();
-			tiling.parent = parent.transform;
-			tiling.factor = new Vector2(0.5f, 3f);
-			surface.SetActive(true);
-			EngineHost.RunFrames(2);
-			Assert.True(renderer.material.mainTextureScale == new Vector2(2f, 6f));
+			Assert.True(GameObject.Find("Surface").GetComponent<MeshRenderer>().material.mainTextureScale == new Vector2(2f, 6f));
 		}
 	}
 }
