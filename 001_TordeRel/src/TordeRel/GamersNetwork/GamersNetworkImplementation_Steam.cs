@@ -2,8 +2,8 @@ using UnityEngine;
 
 namespace TordeRel.GamersNetwork
 {
-	// Gamers network of the Steam client, reached through SteamManager: without a running client nobody
-	// is signed in. Steam's stats and overlay are not reached through SteamManager, so those calls answer
+	// Stand-in for the gamers network of the Steam client, reached through SteamManager: without a running client
+	// nobody is signed in. Steam's stats and overlay are not reached through SteamManager, so those calls answer
 	// NotAvailable even for a signed-in player.
 	public class GamersNetworkImplementation_Steam : MonoBehaviour, IGamersNetworkImplementation
 	{
