@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using TMPro;
 using TordeRel;
-using TordeRel.AdProvider;
 using TordeRel.GamersNetwork;
 using TordeRel.InAppStore;
 using TordeRel.Tracker;
@@ -34,16 +34,6 @@ namespace Game.Tests
 			public void TrackResourceSpent(string resourceType, float amount, string purchasedItemID) { }
 			public void TrackProgress(ProgressionStatus status, string progressionContext1, string progressionContext2) { }
 			public void TrackScore(int score, string progressionContext1, string progressionContext2) { }
-		}
-
-		// An ad network reached through the ad provider that has no ad to show and keeps what it was asked.
-		public class RecordingAdNetwork : AdProviderImplementation_Chartboost
-		{
-			public readonly List<string> calls = new List<string>();
-			public override bool HasCachedFullscreenAd(AdLocation location) { calls.Add("Ad " + location); return false; }
-			public override bool IsOfferwallAvailable() { calls.Add("Offerwall"); return false; }
-			public override void ShowBanner() { calls.Add("ShowBanner"); }
-			public override void HideBanner() { calls.Add("HideBanner"); }
 		}
 
 		// The buttons here must be shown and usable when clicked.
@@ -81,12 +71,12 @@ namespace Game.Tests
 		public void BuyingAPackageShowsProgressThenTheErrorUntilConfirmedAndOnlyAPaidPurchaseReachesTheListeners()
 		{
 			Play.Boot();
-			Assert.Equal("D 0.99", Play.MenuObject("CostText").GetComponent<TextMeshProUGUI>().text);
-			Assert.Equal("100", Play.MenuObject("AmountText").GetComponent<TextMeshProUGUI>().text);
+			Assert.Equal("D 0.99", Play.MenuObject("CostText1").GetComponent<TextMeshProUGUI>().text);
+			Assert.Equal("100", Play.MenuObject("AmountText1").GetComponent<TextMeshProUGUI>().text);
 			var purchased = new List<string>();
 			Purchaser.instance.IAPPackagePurchased += (package, cents, id, receipt, signature) => purchased.Add(id);
 
-			Click("BuyIAPPackageButton");
+			Click("BuyIAPPackageButton1");
 			Assert.True(Play.MenuObject("PurchaseInProgressWindowContent").activeInHierarchy);
 			EngineHost.RunFrames(70);
 			Assert.False(Play.MenuObject("PurchaseInProgressWindowContent").activeInHierarchy);
@@ -96,9 +86,9 @@ namespace Game.Tests
 			Assert.Empty(purchased);
 
 			UnityEngine.Object.FindObjectOfType<CsvDebugInAppStoreImplementation>().alwaysFailOnPurchase = false;
-			Click("BuyIAPPackageButton");
+			Click("BuyIAPPackageButton2");
 			EngineHost.RunFrames(70);
-			Assert.Equal(new[] { "coins_small" }, purchased);
+			Assert.Equal(new[] { "unlimited_checkpoints" }, purchased);
 			Assert.False(Purchaser.instance.isPurchasing);
 			Assert.False(Play.MenuObject("PurchaseInProgressWindowContent").activeInHierarchy);
 			Assert.False(Play.MenuObject("PurchaseErrorWindowContent").activeInHierarchy);
@@ -137,29 +127,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AdRequestsReachTheProviderWhichHasNoAdAndTheBannerStaysHiddenForPremium()
+		public void AdRequestsReachTheAdNetworksWhichHaveNoAdAndTheBannerStaysHiddenForPremium()
 		{
-			Play.Boot();
-			var ads = UnityEngine.Object.FindObjectOfType<GameAdProvider>();
-			var network = ads.gameObject.AddComponent<RecordingAdNetwork>();
-			ads.adProvider_Mediation1 = GameAdProvider.Provider.Chartboost;
-			AdProvider.Initialize();
-			var level = new GameObject("Level");
-			level.AddComponent<LevelStartInterstitialAd>();
-			Player.PlatformUi.BuildLevelAds(level);
-			EngineHost.RunFrames(200);
-
-			Click(level.transform.Find("DriveToBuildModeButton").gameObject);
+			Play.Boot(thenFrames: 200);
 			Click("OfferWallButton");
-			Assert.Equal(new[] { "Ad LevelStart", "ShowBanner", "Ad Custom1", "Offerwall" }, network.calls);
-			Assert.Contains("No FullscreenAd shown at LevelStart", logs);
+			string[] answers = { "Ogury: no banner", "Vungle: no banner", "Ogury: no offer wall", "Vungle: no offer wall" };
+			Assert.Equal(answers, logs.Where(l => l.Contains(": no ")));
 
-			network.calls.Clear();
 			global::Profile.instance.premiumUpgradePurchased = true;
 			Play.MenuObject("AdBanner").SetActive(false);
 			Play.MenuObject("AdBanner").SetActive(true);
 			EngineHost.RunFrames(2);
-			Assert.Equal(new[] { "HideBanner" }, network.calls);
+			Assert.Equal(answers, logs.Where(l => l.Contains(": no ")));
+
+			Play.Enter("Level01");
+			Assert.Contains("Chartboost: no ad at LevelStart", logs);
+			Assert.Contains("No FullscreenAd shown at LevelStart", logs);
 		}
 
 		[Fact]
@@ -182,20 +165,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheCloudButtonsFindTheCloudUnavailableAndTheGameKeepsItsProfile()
+		public void KeepCloudCopiesTheCloudsFilesAndReloadRestartsWithAChangedCloudProfile()
 		{
 			Play.Boot();
-			var profile = global::Profile.instance;
+			string cloud = System.IO.Path.Combine(dataPath, "Cloud");
+			File.WriteAllText(System.IO.Path.Combine(cloud, "Notes.txt"), "kept in the cloud");
 			Click("KeepCloudButton");
-			Assert.Contains("CloudStorage: cloud unavailable, KeepCloud not done", logs);
+			Assert.Equal("kept in the cloud", File.ReadAllText(System.IO.Path.Combine(dataPath, "Notes.txt")));
 
+			var profile = global::Profile.instance;
+			File.WriteAllBytes(System.IO.Path.Combine(cloud, ProfileStorage.serializedProfileFilename), Player.Services.Data("Savegames/TwoLevelsDone.bytes").bytes);
 			Click("ReloadAfterExternalChangeButton");
 			Assert.True(Play.MenuObject("PleaseWait").activeSelf);
 			Assert.False(Play.MenuObject("CloudOptions").activeSelf);
 			EngineHost.RunFrames(610);
-			Assert.Contains("CloudStorage: cloud unavailable, ReloadAfterExternalChange not done", logs);
-			Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
-			Assert.Same(profile, global::Profile.instance);
+			Play.WaitFor("MainMenu", 60, 300);
+			Assert.NotSame(profile, global::Profile.instance);
+			Assert.True(Play.Level("Level02").IsTargetDone(SerializedLevel.Mode.NORMAL));
 		}
 
 		[Fact]

@@ -184,6 +184,11 @@ namespace Game.Tests
 			Assert.Equal(1, StatisticsProfile.instance.vehicleDeliveries);
 			Assert.Contains("Audio item 'VehicleReachedGoal' does not exist.", logs);
 			Assert.Contains("Audio item 'LevelSuccess' does not exist.", logs);
+
+			Click("RetryButton");
+			Click("ExitLevelButton");
+			Play.WaitFor("MainMenu");
+			Assert.Same(Play.Target("Level02"), TargetManager.instance.SelectedTarget);
 		}
 
 		[Fact]
@@ -214,7 +219,7 @@ namespace Game.Tests
 			Assert.Null(Play.Level("Level02").ReadBridge("autoSave"));
 
 			Click("DriveButton");
-			Assert.Single(Play.Level("Level02").ReadBridge("autoSave").links);
+			Assert.Null(Play.Level("Level02").ReadBridge("autoSave"));
 			Click("DriveBackToBuildButton");
 			Play.ClickAt(new Vector2(-3f, 0f));
 			Play.ClickAt(new Vector2(-1f, 0f));
