@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Player
 {
@@ -14,14 +15,22 @@ namespace Player
 			return EngineHost.QuitRequested ? 0 : 1;
 		}
 
-		// Registers the build's scenes and loads the entry scene, or the debug tools' test scene when started with its name.
+		// Registers the build's scenes and loads the entry scene. Started with the test scene's name, the entry scene
+		// hands on to the debug tools' test scene in place of the main menu.
 		public static void Start(string[] args)
 		{
 			Scenes.RegisterAll();
 			if (args.Length == 1 && args[0] == Scenes.TestScene)
-				EngineHost.LoadScene(Scenes.TestScene);
-			else
-				EngineHost.LoadScene(0);
+				SceneManager.sceneLoaded += OpenTestScene;
+			EngineHost.LoadScene(0);
+		}
+
+		static void OpenTestScene(Scene scene, LoadSceneMode mode)
+		{
+			if (scene.name != "MainMenu")
+				return;
+			SceneManager.sceneLoaded -= OpenTestScene;
+			SceneManager.LoadScene(Scenes.TestScene);
 		}
 	}
 }

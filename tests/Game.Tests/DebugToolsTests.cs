@@ -140,11 +140,12 @@ namespace Game.Tests
 			Assert.Equal("LastPointerType: TOUCH", text.text);
 		}
 
-		// Starts the Player with the test scene's name as its argument, then runs a few frames.
+		// Starts the Player with the test scene's name as its argument and steps past the Steam check until the test scene
+		// is active, then runs a few frames.
 		static void LoadTestScene()
 		{
 			Player.Program.Start(new[] { Player.Scenes.TestScene });
-			EngineHost.RunFrames(5);
+			Play.WaitFor(Player.Scenes.TestScene, 5, 300);
 		}
 
 		static void Press(KeyCode key, int frames = 1)
@@ -155,9 +156,9 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheTestSceneStartsByItsNameAndNoOtherNameLeadsPastTheSteamCheck()
+		public void TheTestSceneFollowsTheEntrySceneWhenStartedByItsNameAndItsStartStopsAtTheSteamCheckToo()
 		{
-			Assert.Equal(0, Player.Program.Main(new[] { "MainMenu" }));
+			Assert.Equal(0, Player.Program.Main(new[] { Player.Scenes.TestScene }));
 			Assert.Equal("StartScene", SceneManager.GetActiveScene().name);
 			Assert.Equal(new[] { "Steam Manager not initialized!" }, errors);
 
