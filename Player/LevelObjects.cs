@@ -35,7 +35,8 @@ namespace Player
 			PauseButton pause = Button<PauseButton>(driving, "DrivePauseButton");
 			pause.listenOnButtonEvent = true;
 			pause.buttonEvent = PortalInputActions.ButtonEvent.START;
-			Button<BuildButton>(driving, "DriveBackToBuildButton");
+			// Going back from driving to building asks for an interstitial ad too.
+			Button<BuildButton>(driving, "DriveBackToBuildButton").gameObject.AddComponent<DriveToBuildModeInterstitialAdButton>();
 
 			Button<BuildButton>(Screen(root, "End", LS.Win, LS.Fail), "RetryButton");
 

@@ -61,12 +61,6 @@ namespace Player
 			Button<BuyIAPPackageButton>(package, "BuyIAPPackageButton" + index);
 		}
 
-		// The level's ad button, which asks for an interstitial when the player goes back from driving to building.
-		public static void BuildLevelAds(GameObject root)
-		{
-			Button<DriveToBuildModeInterstitialAdButton>(root, "DriveToBuildModeButton");
-		}
-
 		// A window of the Windows layer: its content is visible while the layer is in the window's state.
 		static GameObject Window(GameObject root, string state)
 		{

@@ -140,9 +140,12 @@ namespace Game.Tests
 			EngineHost.RunFrames(2);
 			Assert.Equal(answers, logs.Where(l => l.Contains(": no ")));
 
-			Play.Enter("Level01");
+			Play.StartBuilding("Level01");
 			Assert.Contains("Chartboost: no ad at LevelStart", logs);
 			Assert.Contains("No FullscreenAd shown at LevelStart", logs);
+			Click("DriveButton");
+			Click("DriveBackToBuildButton");
+			Assert.Contains("No FullscreenAd shown at Custom1", logs);
 		}
 
 		[Fact]
