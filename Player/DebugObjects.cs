@@ -3,6 +3,7 @@ using TMPro;
 using TordeRel.InAppStore;
 using UnityEngine;
 using UnityEngine.UI;
+using static Player.Parts;
 
 namespace Player
 {
@@ -133,20 +134,6 @@ namespace Player
 			MeshRenderer renderer = go.AddComponent<MeshRenderer>();
 			renderer.sharedMaterial = new Material((Shader)null);
 			return renderer;
-		}
-
-		static T Button<T>(GameObject parent, string name) where T : CSButton
-		{
-			GameObject go = Child(parent, name);
-			go.AddComponent<Button>();
-			return go.AddComponent<T>();
-		}
-
-		static GameObject Child(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent.transform);
-			return go;
 		}
 	}
 }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using TordeRel;
 using UnityEngine;
 using UnityEngine.UI;
+using static Player.Parts;
 
 namespace Player
 {
@@ -263,27 +264,6 @@ namespace Player
 			turret.bullets = turret.particles.gameObject.AddComponent<ParticleSystem>();
 			turret.muzzleFlash = Child(go, "MuzzleFlash").AddComponent<ParticleSystem>();
 			turret.bulletCollisionPlane = Child(go, "BulletCollisionPlane").transform;
-			return go;
-		}
-
-		static GameObject Screen(GameObject root, string name, params LS[] states)
-		{
-			GameObject screen = Child(root, name + "Screen");
-			screen.AddComponent<LevelStateVisibility>().visibleOn = states;
-			return Child(screen, name + "Content");
-		}
-
-		static T Button<T>(GameObject parent, string name) where T : CSButton
-		{
-			GameObject go = Child(parent, name);
-			go.AddComponent<Button>();
-			return go.AddComponent<T>();
-		}
-
-		static GameObject Child(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent.transform);
 			return go;
 		}
 	}

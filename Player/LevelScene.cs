@@ -4,6 +4,7 @@ using TordeRel;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using static Player.Parts;
 
 namespace Player
 {
@@ -196,27 +197,6 @@ namespace Player
 
 			GameObject simulation = Screen(root, "Simulate", LS.Simulate);
 			Button<BuildButton>(simulation, "BackToBuildButton");
-		}
-
-		static GameObject Screen(GameObject root, string name, params LS[] states)
-		{
-			GameObject screen = Child(root, name + "Screen");
-			screen.AddComponent<LevelStateVisibility>().visibleOn = states;
-			return Child(screen, name + "Content");
-		}
-
-		static T Button<T>(GameObject parent, string name) where T : CSButton
-		{
-			GameObject go = Child(parent, name);
-			go.AddComponent<Button>();
-			return go.AddComponent<T>();
-		}
-
-		static GameObject Child(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent.transform);
-			return go;
 		}
 	}
 }

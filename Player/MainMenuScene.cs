@@ -5,6 +5,7 @@ using TordeRel;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using static Player.Parts;
 
 namespace Player
 {
@@ -261,13 +262,6 @@ namespace Player
 			return new BackgroundSceneAnimationConfiguration { name = screen, fromScreenState = "Any", toScreenState = screen, aniScene = aniScene, eligibleLoops = new[] { 1 }, loopProbabilities = new[] { 1f } };
 		}
 
-		static GameObject Child(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent.transform);
-			return go;
-		}
-
 		static GameObject Find(GameObject parent, string name)
 		{
 			return parent.transform.Find(name).gameObject;
@@ -292,14 +286,6 @@ namespace Player
 			GameObject content = new GameObject(state + "Content");
 			content.transform.SetParent(screen.transform);
 			return content;
-		}
-
-		static T Button<T>(GameObject parent, string name) where T : CSButton
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent.transform);
-			go.AddComponent<Button>();
-			return go.AddComponent<T>();
 		}
 
 		// The layer definitions of the LayerManager, as name and start state pairs.

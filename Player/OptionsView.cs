@@ -3,6 +3,7 @@ using TMPro;
 using TordeRel;
 using UnityEngine;
 using UnityEngine.UI;
+using static Player.Parts;
 
 namespace Player
 {
@@ -87,20 +88,6 @@ namespace Player
 			entry.soundType = type;
 			entry.slider = slider;
 			return prefab;
-		}
-
-		static GameObject Child(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent.transform);
-			return go;
-		}
-
-		static T Button<T>(GameObject parent, string name) where T : CSButton
-		{
-			GameObject go = Child(parent, name);
-			go.AddComponent<Button>();
-			return go.AddComponent<T>();
 		}
 	}
 }

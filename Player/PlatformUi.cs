@@ -1,8 +1,8 @@
 using TMPro;
-using TordeRel;
 using TordeRel.CloudStorage;
 using UnityEngine;
 using UnityEngine.UI;
+using static Player.Parts;
 
 namespace Player
 {
@@ -33,8 +33,8 @@ namespace Player
 			GameObject restore = Child(root, "RestorePurchases");
 			restore.AddComponent<RequiresRestorePurchasesVisibility>();
 			Button<RestorePurchasesButton>(Child(restore, "RestorePurchasesContent"), "RestorePurchasesButton");
-			Window(root, "PurchaseInProgressWindow");
-			Button<PurchaserConfirmErrorMessageButton>(Window(root, "PurchaseErrorWindow"), "ConfirmErrorButton");
+			Window(root, "PurchaseInProgressWindow", "PurchaseInProgressWindow");
+			Button<PurchaserConfirmErrorMessageButton>(Window(root, "PurchaseErrorWindow", "PurchaseErrorWindow"), "ConfirmErrorButton");
 
 			Button<OfferWallButton>(root, "OfferWallButton");
 			Child(root, "AdBanner").AddComponent<AdBanner>();
@@ -59,28 +59,6 @@ namespace Player
 			amount.AddComponent<TextMeshProUGUI>();
 			amount.AddComponent<IAPPackageAmountText>();
 			Button<BuyIAPPackageButton>(package, "BuyIAPPackageButton" + index);
-		}
-
-		// A window of the Windows layer: its content is visible while the layer is in the window's state.
-		static GameObject Window(GameObject root, string state)
-		{
-			GameObject window = Child(root, state);
-			Services.Set(window.AddComponent<LayerVisibility>(), "layersOR", new System.Collections.Generic.List<LayerState> { new LayerState("Windows", state) });
-			return Child(window, state + "Content");
-		}
-
-		static GameObject Child(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent.transform);
-			return go;
-		}
-
-		static T Button<T>(GameObject parent, string name) where T : CSButton
-		{
-			GameObject go = Child(parent, name);
-			go.AddComponent<Button>();
-			return go.AddComponent<T>();
 		}
 	}
 }

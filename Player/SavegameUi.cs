@@ -1,7 +1,7 @@
-using System.Collections.Generic;
 using TordeRel;
 using UnityEngine;
 using UnityEngine.UI;
+using static Player.Parts;
 
 namespace Player
 {
@@ -25,13 +25,13 @@ namespace Player
 			Open(content, "RenameMenuButton", "RenameDialog");
 			Open(content, "DeleteMenuButton", "DeleteDialog");
 
-			GameObject save = Child(Window(savegames, "SaveMenu"), "SaveSlots");
+			GameObject save = Child(Window(savegames, "SaveMenu", "SaveMenu"), "SaveSlots");
 			save.AddComponent<SaveBridgeMenuVisibility>();
 			for (int i = 0; i < Slots; i++)
 				Close(Button<SaveBridgeSavegameButton>(Slot(save, "SaveSlot", i), "SaveSlotButton" + i).gameObject);
 			Open(save, "SaveAsButton", "SaveDialog");
 
-			GameObject load = Child(Window(savegames, "LoadMenu"), "LoadSlots");
+			GameObject load = Child(Window(savegames, "LoadMenu", "LoadMenu"), "LoadSlots");
 			load.AddComponent<LoadBridgeMenuVisibility>();
 			for (int i = 0; i < Slots; i++)
 			{
@@ -41,20 +41,20 @@ namespace Player
 			}
 
 			// The save dialog sits on its window, as it offers the default name again each time the window shows.
-			GameObject saveWindow = Window(savegames, "SaveDialog");
+			GameObject saveWindow = Window(savegames, "SaveDialog", "SaveDialog");
 			Dialog(saveWindow.transform.parent.gameObject.AddComponent<BridgeSavegameSaveDialog>(), "stateAfterSave");
 			NameField<SavegameSaveDialogNameBinding>(saveWindow);
 			Button<SavegameSaveDialogSaveButton>(saveWindow, "SaveDialogSaveButton");
 			Button<SavegameSaveDialogCancelButton>(saveWindow, "SaveDialogCancelButton");
 
 			// The rename and delete dialogs sit in their windows' content, so they read the bound savegame when they appear.
-			GameObject rename = Window(savegames, "RenameDialog");
+			GameObject rename = Window(savegames, "RenameDialog", "RenameDialog");
 			Dialog(rename.AddComponent<BridgeSavegameRenameDialog>(), "stateAfterRename");
 			NameField<SavegameRenameDialogNameBinding>(rename);
 			Button<SavegameRenameDialogRenameButton>(rename, "RenameDialogRenameButton");
 			Button<SavegameRenameDialogeCancelButton>(rename, "RenameDialogCancelButton");
 
-			GameObject delete = Window(savegames, "DeleteDialog");
+			GameObject delete = Window(savegames, "DeleteDialog", "DeleteDialog");
 			Dialog(delete.AddComponent<BridgeSavegameDeleteDialog>(), "stateAfterDelete");
 			Button<SavegameDeleteDialogDeleteButton>(delete, "DeleteDialogDeleteButton");
 			Button<SavegameDeleteDialogCancelButton>(delete, "DeleteDialogCancelButton");
@@ -96,28 +96,6 @@ namespace Player
 			LayerButton button = Button<LayerButton>(parent, name);
 			Services.Set(button, "layer", "Windows");
 			Services.Set(button, "state", window);
-		}
-
-		// A window of the Windows layer: its content is visible while the layer is in the window's state.
-		static GameObject Window(GameObject parent, string state)
-		{
-			GameObject window = Child(parent, state);
-			Services.Set(window.AddComponent<LayerVisibility>(), "layersOR", new List<LayerState> { new LayerState("Windows", state) });
-			return Child(window, state + "Content");
-		}
-
-		static GameObject Child(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent.transform);
-			return go;
-		}
-
-		static T Button<T>(GameObject parent, string name) where T : CSButton
-		{
-			GameObject go = Child(parent, name);
-			go.AddComponent<Button>();
-			return go.AddComponent<T>();
 		}
 	}
 }

@@ -1,8 +1,6 @@
-using System.Collections.Generic;
 using TMPro;
-using TordeRel;
 using UnityEngine;
-using UnityEngine.UI;
+using static Player.Parts;
 
 namespace Player
 {
@@ -32,31 +30,6 @@ namespace Player
 			hint.AddComponent<WorldTutorialHighlightable>();
 
 			Child(root, "Cheats").AddComponent<CheatBridgesLoader>();
-		}
-
-		// An object whose content is visible while the Windows layer is in one of the states.
-		static GameObject Window(GameObject parent, string name, params string[] states)
-		{
-			List<LayerState> layers = new List<LayerState>();
-			foreach (string state in states)
-				layers.Add(new LayerState("Windows", state));
-			GameObject window = Child(parent, name);
-			Services.Set(window.AddComponent<LayerVisibility>(), "layersOR", layers);
-			return Child(window, name + "Content");
-		}
-
-		static T Button<T>(GameObject parent, string name) where T : CSButton
-		{
-			GameObject go = Child(parent, name);
-			go.AddComponent<Button>();
-			return go.AddComponent<T>();
-		}
-
-		static GameObject Child(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent.transform);
-			return go;
 		}
 	}
 }

@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using TordeRel;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+	// The pieces the scenes are built of: named children, buttons, and the screens and windows whose content a state shows.
+	public static class Parts
+	{
+		public static GameObject Child(GameObject parent, string name)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent.transform);
+			return go;
+		}
+
+		public static T Button<T>(GameObject parent, string name) where T : CSButton
+		{
+			GameObject go = Child(parent, name);
+			go.AddComponent<Button>();
+			return go.AddComponent<T>();
+		}
+
+		// A screen of the level whose content is visible in the given level states.
+		public static GameObject Screen(GameObject root, string name, params LS[] states)
+		{
+			GameObject screen = Child(root, name + "Screen");
+			screen.AddComponent<LevelStateVisibility>().visibleOn = states;
+			return Child(screen, name + "Content");
+		}
+
+		// An object whose content is visible while the Windows layer is in one of the states.
+		public static GameObject Window(GameObject parent, string name, params string[] states)
+		{
+			List<LayerState> layers = new List<LayerState>();
+			foreach (string state in states)
+				layers.Add(new LayerState("Windows", state));
+			GameObject window = Child(parent, name);
+			Services.Set(window.AddComponent<LayerVisibility>(), "layersOR", layers);
+			return Child(window, name + "Content");
+		}
+	}
+}
