@@ -36,11 +36,9 @@ namespace Player
 			LayerButton back = BackButton(optionsScreen, "BackButton");
 			root.AddComponent<HierarchyUIElementBinding>();
 			Button<HierarchyUIElement>(optionsScreen, "GraphicsButton");
-			GameObject graphics = new GameObject("Graphics");
-			graphics.transform.SetParent(optionsScreen.transform);
+			GameObject graphics = Child(optionsScreen, "Graphics");
 			graphics.AddComponent<HierarchyUIElementSelectedVisibility>().visbleOnElement = "GraphicsButton";
-			GameObject graphicsContent = new GameObject("GraphicsContent");
-			graphicsContent.transform.SetParent(graphics.transform);
+			GameObject graphicsContent = Child(graphics, "GraphicsContent");
 			Button<HierarchyElementBackButton>(graphicsContent, "GraphicsBackButton");
 			Button<AdjustScreenButton>(optionsScreen, "AdjustScreenButton");
 			back.inputActions = OptionsView.Build(optionsScreen);
@@ -280,12 +278,9 @@ namespace Player
 		// A screen object under the root, its content visible while the Screens layer is in the screen's state.
 		static GameObject MenuScreen(GameObject root, string state)
 		{
-			GameObject screen = new GameObject(state);
-			screen.transform.SetParent(root.transform);
-			Services.Set(screen.AddComponent<LayerVisibility>(), "layersOR", new System.Collections.Generic.List<LayerState> { new LayerState("Screens", state) });
-			GameObject content = new GameObject(state + "Content");
-			content.transform.SetParent(screen.transform);
-			return content;
+			GameObject screen = Child(root, state);
+			Services.Set(screen.AddComponent<LayerVisibility>(), "layersOR", new List<LayerState> { new LayerState("Screens", state) });
+			return Child(screen, state + "Content");
 		}
 
 		// The layer definitions of the LayerManager, as name and start state pairs.
