@@ -29,6 +29,7 @@ namespace Player
 			root.AddComponent<SceneStateSetter>().state = SceneState.State.Level;
 			Services.Set(root.AddComponent<LayerManager>(), "layerDefinitions", MainMenuScene.Layers("Screens", "", "Windows", "", "LoadingScreen", "", "SceneFader", ""));
 			root.AddComponent<LoadingManager>();
+			LoadingLayers(root);
 			root.AddComponent<LevelStateManager>();
 			root.AddComponent<LevelDataSerialization>().levelHashes = Hashes();
 			root.AddComponent<EventSystem>();

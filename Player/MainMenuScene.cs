@@ -21,6 +21,7 @@ namespace Player
 			root.AddComponent<SceneStateSetter>().state = SceneState.State.MainMenu;
 			Services.Set(root.AddComponent<LayerManager>(), "layerDefinitions", Layers("Screens", "Start", "Windows", "", "LoadingScreen", "", "SceneFader", "", "OfficeFader", ""));
 			root.AddComponent<LoadingManager>();
+			LoadingLayers(root);
 			root.AddComponent<EventSystem>();
 			root.AddComponent<StoryDialogRootBinding>();
 			root.AddComponent<StoryManager>();

@@ -30,6 +30,21 @@ namespace Player
 			return Child(screen, name + "Content");
 		}
 
+		// The loading layers of a scene's root: LoadingScreen is "Loading" until the loading manager has loaded the scene, and a blank
+		// loading screen shows while it is, vanishing once the manager reports loaded; SceneFader is "Fading" while the scene fader fades out.
+		public static void LoadingLayers(GameObject root)
+		{
+			LoadingScreenLayerSetter loading = root.AddComponent<LoadingScreenLayerSetter>();
+			loading.setWhenLoading = new List<LayerState> { new LayerState("LoadingScreen", "Loading") };
+			loading.setWhenLoaded = new List<LayerState> { new LayerState("LoadingScreen", string.Empty) };
+			root.AddComponent<SceneFaderLayerSetter>();
+			GameObject screen = Child(root, "LoadingScreen");
+			LayerVisibility visibility = screen.AddComponent<LayerVisibility>();
+			Services.Set(visibility, "layersOR", new List<LayerState> { new LayerState("LoadingScreen", "Loading") });
+			visibility.servicesToWaitForBeforeVanishing.Add(new Visibility.SyncIniResetSruct { behaviour = root.AddComponent<WaitForLoadingManager>(), resetAndStart = true });
+			Child(screen, "LoadingScreenContent");
+		}
+
 		// An object whose content is visible while the Windows layer is in one of the states.
 		public static GameObject Window(GameObject parent, string name, params string[] states)
 		{
