@@ -165,7 +165,7 @@ namespace Player
 		}
 
 		// The office behind the menu: a camera with the post effects of the selected preset, the fader and its layer, and one animator whose controller goes to the ani scene the
-		// layer states pick (state "SceneNN" tagged "AssemblyPoseNN") and plays the first story's dialog in scene 1. Its parts, blank placeholders, are a desk and shelves the
+		// layer states pick (state "SceneNN" tagged "AssemblyPoseNN") and plays the first story's dialog in scene 1 once assembled. Its parts, blank placeholders, are a desk and shelves the
 		// assemblers move in when the office is built at the start, the monitor whose screen changes with the ani scene, and a window whose material and effects follow the
 		// post effects preset.
 		static void Office(GameObject root)
@@ -187,9 +187,11 @@ namespace Player
 				animator.SetStateTag("Scene0" + id, "AssemblyPose0" + id);
 				animator.AddTransition("PickAniScene", "Scene0" + id, "AssemblyPose", id);
 			}
+			// The story plays once the office stands assembled in scene 1; an answer leaves it for a state of scene 1 that does not play it again.
 			animator.SetStateTag("Story01", "AssemblyPose01");
-			animator.AddTransition("Scene01", "Story01", "LoopChanged");
-			animator.AddTransition("Story01", "Scene01", "PlayerInput");
+			animator.SetStateTag("Story01Answered", "AssemblyPose01");
+			animator.AddTransition("Scene01", "Story01", "IsAssembled");
+			animator.AddTransition("Story01", "Story01Answered", "PlayerInput");
 			StateMachineShowStoryTextOnEnter text = ScriptableObject.CreateInstance<StateMachineShowStoryTextOnEnter>();
 			text.lokaId = "LC_STORY_01_TEXT";
 			text.answers = StoryAnswers;

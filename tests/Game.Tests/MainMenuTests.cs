@@ -232,6 +232,7 @@ namespace Game.Tests
 			Play.ClickMenu("StoryAnswerButton0");
 			EngineHost.RunFrames(10);
 			Assert.True(Play.Target("Story01").IsTargetDone(SerializedLevel.Mode.NORMAL));
+			Assert.False(Office().GetCurrentAnimatorStateInfo(0).IsName("Story01"));
 		}
 
 		[Fact]
@@ -249,6 +250,33 @@ namespace Game.Tests
 		{
 			Progress("Level01", "Level02");
 			Play.ClickMenu("ContinueButton");
+			AnswerStory();
+			Play.WaitFor("Level");
+			Assert.Equal(new[] { "QuickLoadingScene", "Level" }, loadedScenes);
+			Assert.Equal("Level03", TargetManager.instance.SelectedTarget.name);
+		}
+
+		// Level02, entered by Continue, is won with its vehicle placed through the checkpoints, then retried and left by Exit.
+		[Fact]
+		public void AWonLevelLeftByExitOpensTheStoryWhoseAnswerLoadsTheNextLevel()
+		{
+			Progress("Level01");
+			Play.ClickMenu("ContinueButton");
+			Play.WaitFor("Level", 120);
+			Play.Click("BuildButton", true);
+			Play.Click("DriveButton", true);
+			SimulationTests.RunUntil(0.5f);
+			Vehicle vehicle = Assert.Single(SimulationTests.Spawned());
+			foreach (Checkpoint checkpoint in UnityEngine.Object.FindObjectsOfType<Checkpoint>().OrderBy(c => c.isFinal))
+				SimulationTests.Place(vehicle, checkpoint.transform.position);
+			Assert.Equal(LS.Win, LevelStateManager.instance.state);
+			Play.Click("RetryButton", true);
+			Play.Click("ExitLevelButton", true);
+			Play.WaitFor("MainMenu");
+			loadedScenes.Clear();
+			for (int i = 0; i < 300 && !LayerManager.instance.IsSet("Screens", "Story"); i++)
+				EngineHost.RunFrame();
+
 			AnswerStory();
 			Play.WaitFor("Level");
 			Assert.Equal(new[] { "QuickLoadingScene", "Level" }, loadedScenes);

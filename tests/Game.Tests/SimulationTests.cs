@@ -19,19 +19,19 @@ namespace Game.Tests
 		}
 
 		// Runs frames until the given simulated time has passed.
-		static void RunUntil(float simulatedTime)
+		internal static void RunUntil(float simulatedTime)
 		{
 			for (int i = 0; i < 2000 && PhysicsSynchronizer.instance.simulatedTime < simulatedTime; i++)
 				EngineHost.RunFrame();
 		}
 
-		static Vehicle[] Spawned()
+		internal static Vehicle[] Spawned()
 		{
 			return Object.FindObjectOfType<Vehicles>().spawnedVehicleReferences.Select(r => r.Get()).ToArray();
 		}
 
 		// The stand-in solves no contacts, so the vehicle's way is given: all its bodies are moved to the point, at rest.
-		static void Place(Vehicle vehicle, Vector3 point)
+		internal static void Place(Vehicle vehicle, Vector3 point)
 		{
 			Vector2 offset = (Vector2)point - vehicle.GetComponentInChildren<FarseerRigidbody>().position;
 			foreach (FarseerRigidbody body in vehicle.GetComponentsInChildren<FarseerRigidbody>())
