@@ -152,13 +152,16 @@ namespace Player
 			return input;
 		}
 
-		// The story screen: the text of the dialog the StoryManager binds and one button per answer of the office's story, answering the dialog with its number.
+		// The story screen: the text of the dialog the StoryManager binds and one button per answer of the office's story, answering the dialog with its number; its input
+		// layer lets the pad's A, or Submit, give the first answer.
 		static void Story(GameObject content)
 		{
 			Text<StoryDialogText>(Child(content, "StoryText"), null, null);
+			ButtonInput(content);
 			for (int i = 0; i < StoryAnswers.Length; i++)
 			{
-				StoryDialogAnswerButton button = Button<StoryDialogAnswerButton>(content, "StoryAnswerButton" + i);
+				string name = "StoryAnswerButton" + i;
+				StoryDialogAnswerButton button = i == 0 ? PadButton<StoryDialogAnswerButton>(content, name, PortalInputActions.ButtonEvent.A) : Button<StoryDialogAnswerButton>(content, name);
 				button.answer = i;
 				Text<StoryDialogText>(Child(button.gameObject, "Label"), "answer", i);
 			}

@@ -22,6 +22,28 @@ namespace Player
 			return go.AddComponent<T>();
 		}
 
+		// A button that the pad's button, raised by the input layer above it, also presses.
+		public static T PadButton<T>(GameObject parent, string name, PortalInputActions.ButtonEvent padButton) where T : CSButton
+		{
+			T button = Button<T>(parent, name);
+			button.listenOnButtonEvent = true;
+			button.buttonEvent = padButton;
+			return button;
+		}
+
+		// The input layer of a screen or window without a list, on its content, so that it holds the pad and keys while shown; the
+		// keyboard's Submit counts as the pad's A and Cancel as its B.
+		public static ButtonEventsInputAction ButtonInput(GameObject content)
+		{
+			ButtonEventsInputAction input = content.AddComponent<ButtonEventsInputAction>();
+			Services.Set(input, "keyboardButtonEventMapping", new List<PortalInputActions.KeyBoardButtonEventMapping>
+			{
+				new PortalInputActions.KeyBoardButtonEventMapping { key = "Submit", value = PortalInputActions.ButtonEvent.A },
+				new PortalInputActions.KeyBoardButtonEventMapping { key = "Cancel", value = PortalInputActions.ButtonEvent.B },
+			});
+			return input;
+		}
+
 		// A screen of the level whose content is visible in the given level states.
 		public static GameObject Screen(GameObject root, string name, params LS[] states)
 		{

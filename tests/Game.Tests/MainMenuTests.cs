@@ -219,8 +219,8 @@ namespace Game.Tests
 			Assert.Equal(new[] { "QuickLoadingScene", "Level" }, loadedScenes.Take(2));
 		}
 
-		// Reads the story screen's dialog and answers it with its button, which ends the story.
-		void AnswerStory()
+		// Reads the story screen's dialog and answers it, with its button unless given otherwise, which ends the story.
+		void AnswerStory(Action answer = null)
 		{
 			Assert.True(LayerManager.instance.IsSet("Screens", "Story"));
 			EngineHost.RunFrames(10);
@@ -229,10 +229,10 @@ namespace Game.Tests
 			Assert.Equal("On to the next chapter", Shown("StoryAnswerButton0"));
 			Assert.Equal("MonitorStory", Play.MenuObject("Monitor").GetComponent<Renderer>().sharedMaterial.name);
 
-			Play.ClickMenu("StoryAnswerButton0");
+			(answer ?? (() => Play.ClickMenu("StoryAnswerButton0")))();
+			Assert.False(Office().GetCurrentAnimatorStateInfo(0).IsName("Story01"));
 			EngineHost.RunFrames(10);
 			Assert.True(Play.Target("Story01").IsTargetDone(SerializedLevel.Mode.NORMAL));
-			Assert.False(Office().GetCurrentAnimatorStateInfo(0).IsName("Story01"));
 		}
 
 		[Fact]
@@ -290,6 +290,16 @@ namespace Game.Tests
 			EngineHost.RunFrames(2);
 			button(false);
 			EngineHost.RunFrames(2);
+		}
+
+		[Fact]
+		public void ThePadsAAnswersTheStory()
+		{
+			Progress("Level01", "Level02");
+			Play.ClickMenu("ContinueButton");
+			AnswerStory(() => Press(down => Input.SetKey(KeyCode.JoystickButton0, down)));
+			Play.WaitFor("Level");
+			Assert.Equal("Level03", TargetManager.instance.SelectedTarget.name);
 		}
 
 		[Fact]
