@@ -21,8 +21,13 @@ namespace Player
 			typed.AddComponent<TutorialLocaStringSetter>();
 			Services.Set(Button<ExpediteTextTypeWriterButton>(text, "ExpediteTextTypeWriterButton"), "uiTextTypeWriter", writer);
 
-			Button<TutorialOkButton>(Window(ui, "TutorialOkWindow", "TutorialOkWindow"), "TutorialOkButton");
-			Services.Set(Button<TutorialEventButton>(Window(ui, "TutorialOverlayWindow", "TutorialOverlayWindow"), "TutorialEventButton"), "eventName", "TutorialContinue");
+			// The ok and overlay windows' buttons are also pressed by the pad's A, or Submit, through their windows' input layers.
+			GameObject ok = Window(ui, "TutorialOkWindow", "TutorialOkWindow");
+			ButtonInput(ok);
+			PadButton<TutorialOkButton>(ok, "TutorialOkButton", PortalInputActions.ButtonEvent.A);
+			GameObject overlay = Window(ui, "TutorialOverlayWindow", "TutorialOverlayWindow");
+			ButtonInput(overlay);
+			Services.Set(PadButton<TutorialEventButton>(overlay, "TutorialEventButton", PortalInputActions.ButtonEvent.A), "eventName", "TutorialContinue");
 
 			// The anchor the tutorial level's bridge starts from.
 			GameObject hint = Child(ui, "BuildHint");

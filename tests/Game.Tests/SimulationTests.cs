@@ -123,7 +123,8 @@ namespace Game.Tests
 		[Fact]
 		public void OnePressOfThePauseDriveKeyPausesTheDriveAndTheNextResumesIt()
 		{
-			Play.StartBuilding("Level01");
+			// A level without the tutorial, whose open windows would take the keys.
+			Play.StartBuilding("Level02");
 			Click("DriveButton");
 			int starts = 0;
 			Object.FindObjectOfType<IngameInputActions>().OnButtonEvent += (pad, button, state) => starts += button == PortalInputActions.ButtonEvent.START ? 1 : 0;
