@@ -44,20 +44,17 @@ namespace Player
 			GameObject saveWindow = Window(savegames, "SaveDialog", "SaveDialog");
 			Dialog(saveWindow.transform.parent.gameObject.AddComponent<BridgeSavegameSaveDialog>(), "stateAfterSave");
 			NameField<SavegameSaveDialogNameBinding>(saveWindow);
-			Button<SavegameSaveDialogSaveButton>(saveWindow, "SaveDialogSaveButton");
-			Button<SavegameSaveDialogCancelButton>(saveWindow, "SaveDialogCancelButton");
+			DialogButtons<SavegameSaveDialogSaveButton, SavegameSaveDialogCancelButton>(saveWindow, "SaveDialog", "Save");
 
 			// The rename and delete dialogs sit in their windows' content, so they read the bound savegame when they appear.
 			GameObject rename = Window(savegames, "RenameDialog", "RenameDialog");
 			Dialog(rename.AddComponent<BridgeSavegameRenameDialog>(), "stateAfterRename");
 			NameField<SavegameRenameDialogNameBinding>(rename);
-			Button<SavegameRenameDialogRenameButton>(rename, "RenameDialogRenameButton");
-			Button<SavegameRenameDialogeCancelButton>(rename, "RenameDialogCancelButton");
+			DialogButtons<SavegameRenameDialogRenameButton, SavegameRenameDialogeCancelButton>(rename, "RenameDialog", "Rename");
 
 			GameObject delete = Window(savegames, "DeleteDialog", "DeleteDialog");
 			Dialog(delete.AddComponent<BridgeSavegameDeleteDialog>(), "stateAfterDelete");
-			Button<SavegameDeleteDialogDeleteButton>(delete, "DeleteDialogDeleteButton");
-			Button<SavegameDeleteDialogCancelButton>(delete, "DeleteDialogCancelButton");
+			DialogButtons<SavegameDeleteDialogDeleteButton, SavegameDeleteDialogCancelButton>(delete, "DeleteDialog", "Delete");
 		}
 
 		// A dialog returns the Windows layer to its empty state after its action or a cancel.
@@ -66,6 +63,15 @@ namespace Player
 			Services.Set(dialog, "layer", "Windows");
 			Services.Set(dialog, stateAfterAction, string.Empty);
 			Services.Set(dialog, "stateAfterCancel", string.Empty);
+		}
+
+		// A dialog's action button, also pressed by the pad's A or Submit, and its cancel button, also pressed by the pad's B or Cancel,
+		// through the dialog's input layer.
+		static void DialogButtons<TAction, TCancel>(GameObject dialog, string name, string action) where TAction : CSButton where TCancel : CSButton
+		{
+			ButtonInput(dialog);
+			PadButton<TAction>(dialog, name + action + "Button", PortalInputActions.ButtonEvent.A);
+			PadButton<TCancel>(dialog, name + "CancelButton", PortalInputActions.ButtonEvent.B);
 		}
 
 		// The name the player types: the field writes each change into the dialog's name through the binding.
