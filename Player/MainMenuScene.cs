@@ -21,6 +21,7 @@ namespace Player
 			root.AddComponent<SceneStateSetter>().state = SceneState.State.MainMenu;
 			Services.Set(root.AddComponent<LayerManager>(), "layerDefinitions", Layers("Screens", "Start", "Windows", "", "LoadingScreen", "", "SceneFader", "", "OfficeFader", ""));
 			root.AddComponent<LoadingManager>();
+			LoadingLayers(root);
 			root.AddComponent<EventSystem>();
 			root.AddComponent<StoryDialogRootBinding>();
 			root.AddComponent<StoryManager>();
@@ -151,20 +152,23 @@ namespace Player
 			return input;
 		}
 
-		// The story screen: the text of the dialog the StoryManager binds and one button per answer of the office's story, answering the dialog with its number.
+		// The story screen: the text of the dialog the StoryManager binds and one button per answer of the office's story, answering the dialog with its number; its input
+		// layer lets the pad's A, or Submit, give the first answer.
 		static void Story(GameObject content)
 		{
 			Text<StoryDialogText>(Child(content, "StoryText"), null, null);
+			ButtonInput(content);
 			for (int i = 0; i < StoryAnswers.Length; i++)
 			{
-				StoryDialogAnswerButton button = Button<StoryDialogAnswerButton>(content, "StoryAnswerButton" + i);
+				string name = "StoryAnswerButton" + i;
+				StoryDialogAnswerButton button = i == 0 ? PadButton<StoryDialogAnswerButton>(content, name, PortalInputActions.ButtonEvent.A) : Button<StoryDialogAnswerButton>(content, name);
 				button.answer = i;
 				Text<StoryDialogText>(Child(button.gameObject, "Label"), "answer", i);
 			}
 		}
 
 		// The office behind the menu: a camera with the post effects of the selected preset, the fader and its layer, and one animator whose controller goes to the ani scene the
-		// layer states pick (state "SceneNN" tagged "AssemblyPoseNN") and plays the first story's dialog in scene 1. Its parts, blank placeholders, are a desk and shelves the
+		// layer states pick (state "SceneNN" tagged "AssemblyPoseNN") and plays the first story's dialog in scene 1 once assembled. Its parts, blank placeholders, are a desk and shelves the
 		// assemblers move in when the office is built at the start, the monitor whose screen changes with the ani scene, and a window whose material and effects follow the
 		// post effects preset.
 		static void Office(GameObject root)
@@ -186,9 +190,11 @@ namespace Player
 				animator.SetStateTag("Scene0" + id, "AssemblyPose0" + id);
 				animator.AddTransition("PickAniScene", "Scene0" + id, "AssemblyPose", id);
 			}
+			// The story plays once the office stands assembled in scene 1; an answer leaves it for a state of scene 1 that does not play it again.
 			animator.SetStateTag("Story01", "AssemblyPose01");
-			animator.AddTransition("Scene01", "Story01", "LoopChanged");
-			animator.AddTransition("Story01", "Scene01", "PlayerInput");
+			animator.SetStateTag("Story01Answered", "AssemblyPose01");
+			animator.AddTransition("Scene01", "Story01", "IsAssembled");
+			animator.AddTransition("Story01", "Story01Answered", "PlayerInput");
 			StateMachineShowStoryTextOnEnter text = ScriptableObject.CreateInstance<StateMachineShowStoryTextOnEnter>();
 			text.lokaId = "LC_STORY_01_TEXT";
 			text.answers = StoryAnswers;

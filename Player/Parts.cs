@@ -22,12 +22,49 @@ namespace Player
 			return go.AddComponent<T>();
 		}
 
+		// A button that the pad's button, raised by the input layer above it, also presses.
+		public static T PadButton<T>(GameObject parent, string name, PortalInputActions.ButtonEvent padButton) where T : CSButton
+		{
+			T button = Button<T>(parent, name);
+			button.listenOnButtonEvent = true;
+			button.buttonEvent = padButton;
+			return button;
+		}
+
+		// The input layer of a screen or window without a list, on its content, so that it holds the pad and keys while shown; the
+		// keyboard's Submit counts as the pad's A and Cancel as its B.
+		public static ButtonEventsInputAction ButtonInput(GameObject content)
+		{
+			ButtonEventsInputAction input = content.AddComponent<ButtonEventsInputAction>();
+			Services.Set(input, "keyboardButtonEventMapping", new List<PortalInputActions.KeyBoardButtonEventMapping>
+			{
+				new PortalInputActions.KeyBoardButtonEventMapping { key = "Submit", value = PortalInputActions.ButtonEvent.A },
+				new PortalInputActions.KeyBoardButtonEventMapping { key = "Cancel", value = PortalInputActions.ButtonEvent.B },
+			});
+			return input;
+		}
+
 		// A screen of the level whose content is visible in the given level states.
 		public static GameObject Screen(GameObject root, string name, params LS[] states)
 		{
 			GameObject screen = Child(root, name + "Screen");
 			screen.AddComponent<LevelStateVisibility>().visibleOn = states;
 			return Child(screen, name + "Content");
+		}
+
+		// The loading layers of a scene's root: LoadingScreen is "Loading" until the loading manager has loaded the scene, and a blank
+		// loading screen shows while it is, vanishing once the manager reports loaded; SceneFader is "Fading" while the scene fader fades out.
+		public static void LoadingLayers(GameObject root)
+		{
+			LoadingScreenLayerSetter loading = root.AddComponent<LoadingScreenLayerSetter>();
+			loading.setWhenLoading = new List<LayerState> { new LayerState("LoadingScreen", "Loading") };
+			loading.setWhenLoaded = new List<LayerState> { new LayerState("LoadingScreen", string.Empty) };
+			root.AddComponent<SceneFaderLayerSetter>();
+			GameObject screen = Child(root, "LoadingScreen");
+			LayerVisibility visibility = screen.AddComponent<LayerVisibility>();
+			Services.Set(visibility, "layersOR", new List<LayerState> { new LayerState("LoadingScreen", "Loading") });
+			visibility.servicesToWaitForBeforeVanishing.Add(new Visibility.SyncIniResetSruct { behaviour = root.AddComponent<WaitForLoadingManager>(), resetAndStart = true });
+			Child(screen, "LoadingScreenContent");
 		}
 
 		// An object whose content is visible while the Windows layer is in one of the states.

@@ -219,8 +219,8 @@ namespace Game.Tests
 			Assert.Equal(new[] { "QuickLoadingScene", "Level" }, loadedScenes.Take(2));
 		}
 
-		// Reads the story screen's dialog and answers it with its button, which ends the story.
-		void AnswerStory()
+		// Reads the story screen's dialog and answers it, with its button unless given otherwise, which ends the story.
+		void AnswerStory(Action answer = null)
 		{
 			Assert.True(LayerManager.instance.IsSet("Screens", "Story"));
 			EngineHost.RunFrames(10);
@@ -229,7 +229,8 @@ namespace Game.Tests
 			Assert.Equal("On to the next chapter", Shown("StoryAnswerButton0"));
 			Assert.Equal("MonitorStory", Play.MenuObject("Monitor").GetComponent<Renderer>().sharedMaterial.name);
 
-			Play.ClickMenu("StoryAnswerButton0");
+			(answer ?? (() => Play.ClickMenu("StoryAnswerButton0")))();
+			Assert.False(Office().GetCurrentAnimatorStateInfo(0).IsName("Story01"));
 			EngineHost.RunFrames(10);
 			Assert.True(Play.Target("Story01").IsTargetDone(SerializedLevel.Mode.NORMAL));
 		}
@@ -255,6 +256,33 @@ namespace Game.Tests
 			Assert.Equal("Level03", TargetManager.instance.SelectedTarget.name);
 		}
 
+		// Level02, entered by Continue, is won with its vehicle placed through the checkpoints, then retried and left by Exit.
+		[Fact]
+		public void AWonLevelLeftByExitOpensTheStoryWhoseAnswerLoadsTheNextLevel()
+		{
+			Progress("Level01");
+			Play.ClickMenu("ContinueButton");
+			Play.WaitFor("Level", 120);
+			Play.Click("BuildButton", true);
+			Play.Click("DriveButton", true);
+			SimulationTests.RunUntil(0.5f);
+			Vehicle vehicle = Assert.Single(SimulationTests.Spawned());
+			foreach (Checkpoint checkpoint in UnityEngine.Object.FindObjectsOfType<Checkpoint>().OrderBy(c => c.isFinal))
+				SimulationTests.Place(vehicle, checkpoint.transform.position);
+			Assert.Equal(LS.Win, LevelStateManager.instance.state);
+			Play.Click("RetryButton", true);
+			Play.Click("ExitLevelButton", true);
+			Play.WaitFor("MainMenu");
+			loadedScenes.Clear();
+			for (int i = 0; i < 300 && !LayerManager.instance.IsSet("Screens", "Story"); i++)
+				EngineHost.RunFrame();
+
+			AnswerStory();
+			Play.WaitFor("Level");
+			Assert.Equal(new[] { "QuickLoadingScene", "Level" }, loadedScenes);
+			Assert.Equal("Level03", TargetManager.instance.SelectedTarget.name);
+		}
+
 		// Holds a key or pad button down for a frame and lets it go.
 		static void Press(Action<bool> button)
 		{
@@ -262,6 +290,16 @@ namespace Game.Tests
 			EngineHost.RunFrames(2);
 			button(false);
 			EngineHost.RunFrames(2);
+		}
+
+		[Fact]
+		public void ThePadsAAnswersTheStory()
+		{
+			Progress("Level01", "Level02");
+			Play.ClickMenu("ContinueButton");
+			AnswerStory(() => Press(down => Input.SetKey(KeyCode.JoystickButton0, down)));
+			Play.WaitFor("Level");
+			Assert.Equal("Level03", TargetManager.instance.SelectedTarget.name);
 		}
 
 		[Fact]
