@@ -30,6 +30,14 @@ namespace Player
 			root.AddComponent<EntryScene>();
 			root.AddComponent<MainMenuLoader>().fixedDelay = 0.5f;
 			root.SetActive(true);
+
+			// The fullscreen ad asked for at the game's start, also kept across scene loads; when the entry scene loads again, its second copy goes at once.
+			GameObject ad = new GameObject("FullScreenAdAtStart");
+			ad.SetActive(false);
+			Object.DontDestroyOnLoad(ad);
+			ad.AddComponent<SingleGameObjectWithName>();
+			ad.AddComponent<ShowFullScreenAdAtStart>().location = TordeRel.AdProvider.AdLocation.GameStart;
+			ad.SetActive(true);
 		}
 
 		public static void MainMenu()

@@ -131,7 +131,7 @@ namespace Game.Tests
 		{
 			Play.Boot(thenFrames: 200);
 			Click("OfferWallButton");
-			string[] answers = { "Ogury: no banner", "Vungle: no banner", "Ogury: no offer wall", "Vungle: no offer wall" };
+			string[] answers = { "Chartboost: no ad at GameStart", "Ogury: no banner", "Vungle: no banner", "Ogury: no offer wall", "Vungle: no offer wall" };
 			Assert.Equal(answers, logs.Where(l => l.Contains(": no ")));
 
 			global::Profile.instance.premiumUpgradePurchased = true;
@@ -146,6 +146,22 @@ namespace Game.Tests
 			Click("DriveButton");
 			Click("DriveBackToBuildButton");
 			Assert.Contains("No FullscreenAd shown at Custom1", logs);
+		}
+
+		[Fact]
+		public void TheGameStartAsksOnceForItsFullscreenAdWhichTheNetworksDoNotHave()
+		{
+			Play.Boot();
+			string[] asked = { "ShowFullScreenAdAtStart: GameStart", "Chartboost: no ad at GameStart", "No FullscreenAd shown at GameStart" };
+			Assert.Equal(asked, logs.Where(l => l.Contains("GameStart")));
+
+			// Deleting the progress loads the entry scene again; the game goes on without a second start ad.
+			Click("OptionsButton");
+			Click("DeleteSavegameButton");
+			EngineHost.RunFrames(10);
+			Play.WaitFor("MainMenu", 60, 300);
+			Assert.Equal(asked, logs.Where(l => l.Contains("GameStart")));
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<ShowFullScreenAdAtStart>());
 		}
 
 		[Fact]
