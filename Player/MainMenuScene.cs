@@ -120,11 +120,39 @@ namespace Player
 			{
 				new LevelButtonsCreator.LevelNodePrefab { targetType = TargetInfo.TargetType.LEVEL, prefab = level }
 			});
+			LevelInfo(level, content);
 
-			Button<CycleLevelPackageButton>(content, "PrevPackageButton").direction = CycleLevelPackageButton.NextPrev.Prev;
-			Button<CycleLevelPackageButton>(content, "NextPackageButton").direction = CycleLevelPackageButton.NextPrev.Next;
+			// The package arrows, each shown while there is a package that way to go to.
+			foreach (CycleLevelPackageButton.NextPrev direction in new[] { CycleLevelPackageButton.NextPrev.Prev, CycleLevelPackageButton.NextPrev.Next })
+			{
+				GameObject arrow = Child(content, direction + "Package");
+				arrow.AddComponent<LevelPackageAvailableAndUnlockedVisibility>().direction = (LevelPackageAvailableAndUnlockedVisibility.NextPrev)direction;
+				Button<CycleLevelPackageButton>(arrow, direction + "PackageButton").direction = direction;
+			}
 			Button<CanvasEnterLevelButton>(content, "EnterLevelButton");
 			BackButton(content, "LevelSelectionBackButton").inputActions = ListInput(content, creator.levelPackageParent);
+		}
+
+		// A level node's number, its lock while locked, its mark once done and its frame while selected; over the levels, the
+		// selected level's title and the line of the progress up to it.
+		static void LevelInfo(GameObject level, GameObject content)
+		{
+			Text<LevelInfoSetter>(Child(level, "Number"), "toSet", LevelInfoSetter.TargetInfoToSet.ID);
+			Marker<IsTargetUnlockedVisibility>(level, "Lock").invert = true;
+			Marker<IsTargetDoneVisibility>(level, "DoneMark");
+			Marker<IsTargetSelectedVisibility>(level, "SelectedFrame");
+			Text<LevelInfoSetter>(Child(content, "SelectedLevelTitle"), "toSet", LevelInfoSetter.TargetInfoToSet.NAME);
+			GameObject line = Child(content, "LevelProgressLine");
+			line.AddComponent<Image>();
+			line.AddComponent<LevelProgressLine>().levelCount = 4;
+		}
+
+		// A visibility with its blank image.
+		static T Marker<T>(GameObject parent, string name) where T : Visibility
+		{
+			GameObject go = Child(parent, name);
+			Child(go, name + "Image").AddComponent<Image>();
+			return go.AddComponent<T>();
 		}
 
 		// A button going back to the screen on top of the Screens stack, also on the B of its input layer.

@@ -138,8 +138,8 @@ namespace Game.Tests
 			Func<string> header = () => Play.MenuObject("Headers").GetComponentsInChildren<TMPro.TextMeshProUGUI>().Single().text;
 			Play.ClickMenu("LevelSelectionButton");
 			Assert.Equal("Chapter 1", header());
-			Assert.False(Control("PrevPackageButton").interactable);
-			Assert.False(Control("NextPackageButton").interactable);
+			Assert.False(Play.MenuObject("PrevPackageButton").activeInHierarchy);
+			Assert.False(Play.MenuObject("NextPackageButton").activeInHierarchy);
 
 			Progress("Level01", "Level02", "Story01");
 			Play.ClickMenu("LevelSelectionButton");
@@ -147,7 +147,7 @@ namespace Game.Tests
 			Play.ClickMenu("NextPackageButton");
 			Assert.Equal("LC_PACKAGE_2", LevelPackages.instance.SelectedLevelPackage.name);
 			Assert.Equal("Chapter 2", header());
-			Assert.False(Control("NextPackageButton").interactable);
+			Assert.False(Play.MenuObject("NextPackageButton").activeInHierarchy);
 			Play.ClickMenu("PrevPackageButton");
 			Assert.Equal("Chapter 1", header());
 		}
@@ -163,6 +163,24 @@ namespace Game.Tests
 			Assert.Null(TargetManager.instance.SelectedTarget);
 			Press(first);
 			Assert.Equal("Level01", TargetManager.instance.SelectedTarget.name);
+		}
+
+		[Fact]
+		public void TheLevelSelectionShowsTheLockOfLockedLevelsAndTheMarkOfDoneOnes()
+		{
+			Func<string, string, bool> shown = (level, marker) => Play.MenuObject(level).transform.Find(marker + "/" + marker + "Image").gameObject.activeInHierarchy;
+			Play.ClickMenu("LevelSelectionButton");
+			Assert.False(shown("Level01", "Lock"));
+			Assert.True(shown("Level02", "Lock"));
+			Assert.False(shown("Level01", "DoneMark"));
+
+			Progress("Level01");
+			Play.ClickMenu("LevelSelectionButton");
+			Assert.True(shown("Level01", "DoneMark"));
+			Assert.False(shown("Level02", "Lock"));
+			Assert.False(shown("Level02", "DoneMark"));
+			Assert.True(shown("Level01", "SelectedFrame"));
+			Assert.Equal(new[] { "Steam Manager not initialized!" }, errors);
 		}
 
 		void EnterLevel01()
