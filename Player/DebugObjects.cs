@@ -36,10 +36,22 @@ namespace Player
 			{
 				manager.tipsPrefabs.Add(EngineHost.CreatePrefab(Tips[i]));
 				unlocker.tipUnlockThresholds.Add(new TipsUnlocker.TipUnlockLevel { level = i, tipname = Tips[i] });
+				// The tip's page, shown while it is the selected tip.
+				GameObject tip = Child(tips, Tips[i]);
+				tip.AddComponent<SelectedTipVisibility>();
+				Child(tip, Tips[i] + "Content").AddComponent<Image>();
 			}
 			Services.Set(manager, "initiallyUnlockedTips", new List<GameObject> { manager.tipsPrefabs[0] });
-			Button<SelectNextOrPrevTipButton>(tips, "PrevTipButton").prev = true;
-			Button<SelectNextOrPrevTipButton>(tips, "NextTipButton");
+			// The arrows, each shown while there is an unlocked tip that way, and the selected tip's number among the unlocked ones.
+			foreach (bool prev in new[] { true, false })
+			{
+				GameObject arrow = Child(tips, prev ? "PrevTip" : "NextTip");
+				arrow.AddComponent<HasNextOrPrevTipVisibility>().prev = prev;
+				Button<SelectNextOrPrevTipButton>(arrow, arrow.name + "Button").prev = prev;
+			}
+			GameObject number = Child(tips, "TipNumber");
+			number.AddComponent<TextMeshProUGUI>();
+			number.AddComponent<TipNumberText>();
 		}
 
 		// The debug tools' test scene, started by its name. A bare physics level with the bridge controller the bodies'

@@ -31,13 +31,16 @@ namespace Game.Tests
 			TipsManager tips = TipsManager.instance;
 			Assert.Equal("TipBuild", tips.selectedTip);
 			Assert.Equal(1, tips.TipCount(true));
-			Play.ClickMenu("NextTipButton");
-			Assert.Equal("TipBuild", tips.selectedTip);
+			Assert.False(Play.MenuObject("NextTipButton").activeInHierarchy);
 
 			StatisticsProfile.instance.UpdateHighesSucceededLevel(Play.Level("Level01"));
 			EngineHost.RunFrame();
 			Assert.True(tips.IsUnlocked("TipStress"));
 			Assert.False(tips.IsUnlocked("TipPortals"));
+			// The menu shown next offers the tip unlocked since.
+			EngineHost.LoadScene("MainMenu");
+			EngineHost.RunFrames(150);
+			tips = TipsManager.instance;
 			Play.ClickMenu("NextTipButton");
 			Assert.Equal("TipStress", tips.selectedTip);
 			Play.ClickMenu("PrevTipButton");
