@@ -37,9 +37,7 @@ namespace Player
 				manager.tipsPrefabs.Add(EngineHost.CreatePrefab(Tips[i]));
 				unlocker.tipUnlockThresholds.Add(new TipsUnlocker.TipUnlockLevel { level = i, tipname = Tips[i] });
 				// The tip's page, shown while it is the selected tip.
-				GameObject tip = Child(tips, Tips[i]);
-				tip.AddComponent<SelectedTipVisibility>();
-				Child(tip, Tips[i] + "Content").AddComponent<Image>();
+				Marker<SelectedTipVisibility>(tips, Tips[i]);
 			}
 			Services.Set(manager, "initiallyUnlockedTips", new List<GameObject> { manager.tipsPrefabs[0] });
 			// The arrows, each shown while there is an unlocked tip that way, and the selected tip's number among the unlocked ones.

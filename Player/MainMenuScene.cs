@@ -147,14 +147,6 @@ namespace Player
 			line.AddComponent<LevelProgressLine>().levelCount = 4;
 		}
 
-		// A visibility with its blank image.
-		static T Marker<T>(GameObject parent, string name) where T : Visibility
-		{
-			GameObject go = Child(parent, name);
-			Child(go, name + "Image").AddComponent<Image>();
-			return go.AddComponent<T>();
-		}
-
 		// A button going back to the screen on top of the Screens stack, also on the B of its input layer.
 		static LayerButton BackButton(GameObject parent, string name)
 		{
@@ -163,6 +155,7 @@ namespace Player
 			back.getLayerFromStack = true;
 			back.listenOnButtonEvent = true;
 			back.buttonEvent = PortalInputActions.ButtonEvent.B;
+			PlatformUi.PadShortcut(back);
 			return back;
 		}
 

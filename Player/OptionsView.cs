@@ -7,7 +7,7 @@ using static Player.Parts;
 
 namespace Player
 {
-	// The options view of the Options screen: the entry prefabs the OptionsManager lists for the desktop platforms, the
+	// The options view of the Options screen: its title, the entry prefabs the OptionsManager lists for the desktop platforms, the
 	// OptionsViewCreator that instantiates them into a scrolled list the pad walks, Apply (shown while a change is pending), Cancel and the reset of the progress.
 	public static class OptionsView
 	{
@@ -17,17 +17,17 @@ namespace Player
 		{
 			return new List<OptionEntry>
 			{
-				Entry(Dropdown<AAOptionEntry>("AAOption")),
-				Entry(Dropdown<FPSOptionEntry>("FPSOption")),
-				Entry(Dropdown<ShadowOptionEntry>("ShadowOption")),
-				Entry(Dropdown<PostFXOptionEntry>("PostFXOption")),
-				Entry(Dropdown<ResolutionOptionEntry>("ResolutionOption")),
-				Entry(Dropdown<LanguageOptionEntry>("LanguageOption")),
-				Entry(Fullscreen()),
-				Entry(Slider("MusicOption", SliderOptionEntry.OptionType.Music, 0f, 1f)),
-				Entry(Slider("EffectsOption", SliderOptionEntry.OptionType.Fx, 0f, 1f)),
-				Entry(Slider("VoiceOption", SliderOptionEntry.OptionType.Voice, 0f, 1f)),
-				Entry(Slider("SensitivityOption", SliderOptionEntry.OptionType.Sensitivity, 0.25f, 2f)),
+				Entry(Dropdown<AAOptionEntry>("AAOption"), "LC_OPTION_AA"),
+				Entry(Dropdown<FPSOptionEntry>("FPSOption"), "LC_OPTION_FPS"),
+				Entry(Dropdown<ShadowOptionEntry>("ShadowOption"), "LC_OPTION_SHADOWS"),
+				Entry(Dropdown<PostFXOptionEntry>("PostFXOption"), "LC_OPTION_POSTFX"),
+				Entry(Dropdown<ResolutionOptionEntry>("ResolutionOption"), "LC_OPTION_RESOLUTION"),
+				Entry(Dropdown<LanguageOptionEntry>("LanguageOption"), "LC_OPTION_LANGUAGE"),
+				Entry(Fullscreen(), "LC_OPTION_FULLSCREEN"),
+				Entry(Slider("MusicOption", SliderOptionEntry.OptionType.Music, 0f, 1f), "LC_OPTION_MUSIC"),
+				Entry(Slider("EffectsOption", SliderOptionEntry.OptionType.Fx, 0f, 1f), "LC_OPTION_EFFECTS"),
+				Entry(Slider("VoiceOption", SliderOptionEntry.OptionType.Voice, 0f, 1f), "LC_OPTION_VOICE"),
+				Entry(Slider("SensitivityOption", SliderOptionEntry.OptionType.Sensitivity, 0.25f, 2f), "LC_OPTION_SENSITIVITY"),
 			};
 		}
 
@@ -35,10 +35,20 @@ namespace Player
 		public static PortalInputActions Build(GameObject optionsContent)
 		{
 			GameObject view = Child(optionsContent, "OptionsView");
+			GameObject title = Child(view, "OptionsTitle");
+			title.AddComponent<TextMeshProUGUI>();
+			Services.Set(title.AddComponent<LocalizedTextMeshProText>(), "key", "LC_MENU_OPTIONS");
 			GameObject list = Child(view, "OptionsList");
 			CSScrollRect scroll = list.AddComponent<CSScrollRect>();
 			scroll.viewport = Child(list, "Viewport").AddComponent<RectTransform>();
 			scroll.content = Child(scroll.viewport.gameObject, "Entries").AddComponent<RectTransform>();
+			// The list's scrollbar, shown while the entries are taller than the list's view.
+			GameObject scrollbar = Child(list, "Scrollbar");
+			scroll.verticalScrollbar = scrollbar.AddComponent<CSScrollBar>();
+			VerticalScrollbarVisibility scrollbarVisibility = list.AddComponent<VerticalScrollbarVisibility>();
+			Services.Set(scrollbarVisibility, "scrollbar", scrollbar);
+			Services.Set(scrollbarVisibility, "container", scroll.viewport);
+			Services.Set(scrollbarVisibility, "content", scroll.content);
 			list.AddComponent<ControllerMoveScrollRectVertical>();
 			view.AddComponent<OptionsViewCreator>().parentTransform = scroll.content;
 			ListViewInputActions input = MainMenuScene.ListInput(view, scroll.content);
@@ -52,12 +62,26 @@ namespace Player
 			Services.Set(back, "layer", "Screens");
 			back.getLayerFromStack = true;
 
-			Button<DeleteSavegameButton>(view, "DeleteSavegameButton").inputActions = input;
+			DeleteSavegameButton delete = Button<DeleteSavegameButton>(view, "DeleteSavegameButton");
+			delete.inputActions = input;
+			// With the pad, the button to press next for deleting and the presses made in a row so far.
+			GameObject pattern = Child(delete.gameObject, "PadPattern");
+			pattern.AddComponent<ControllerShortcutVisibility>();
+			GameObject next = Child(pattern, "NextPadButton");
+			next.AddComponent<Image>();
+			next.AddComponent<SetControllerButtonSpriteDeletePattern>();
+			for (int i = 0; i < delete.controllerPatternLength; i++)
+				Marker<DeleteSavegamePatternStateVisibility>(pattern, "PatternStep" + i).onState = i;
 			return input;
 		}
 
-		static OptionEntry Entry(GameObject prefab)
+		// An entry with its label, the localized name of its field.
+		static OptionEntry Entry(GameObject prefab, string fieldName)
 		{
+			prefab.GetComponent<AOptionEntry>().fieldNameLokaString = fieldName;
+			GameObject label = Child(prefab, "FieldName");
+			label.AddComponent<TextMeshProUGUI>();
+			label.AddComponent<OptionFieldNameTextSetter>();
 			return new OptionEntry { optionPrefab = prefab, available = new List<PlatformHelper.Platform>(Desktop) };
 		}
 

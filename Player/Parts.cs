@@ -15,6 +15,14 @@ namespace Player
 			return go;
 		}
 
+		// A visibility showing or hiding its blank image.
+		public static T Marker<T>(GameObject parent, string name) where T : Visibility
+		{
+			GameObject go = Child(parent, name);
+			Child(go, name + "Image").AddComponent<Image>();
+			return go.AddComponent<T>();
+		}
+
 		public static T Button<T>(GameObject parent, string name) where T : CSButton
 		{
 			GameObject go = Child(parent, name);

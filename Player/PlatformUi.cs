@@ -6,8 +6,9 @@ using static Player.Parts;
 
 namespace Player
 {
-	// The main menu's platform objects: gamers network buttons, the shop packages with their purchase windows,
-	// restore, offer wall and banner, cloud buttons and the unlock-code settings.
+	// The main menu's platform objects: the canvas scaled for the screen, gamers network buttons, the shop packages with
+	// their purchase windows, restore, offer wall and banner, cloud buttons, the unlock-code settings and the pad's
+	// shortcuts.
 	public static class PlatformUi
 	{
 		public static void Build(GameObject root)
@@ -19,6 +20,7 @@ namespace Player
 			unlockCodes.appId = 1;
 			unlockCodes.codeVersion = 1;
 
+			ScaledCanvas(root);
 			GameObject network = Child(root, "GamersNetwork");
 			Button<AchievementsButton>(network, "AchievementsButton");
 			Button<LeaderboardsButton>(network, "LeaderboardsButton");
@@ -46,6 +48,38 @@ namespace Player
 			reload.optionPanel = cloudOptions;
 			reload.pleaseWaitPanel = Child(cloud, "PleaseWait");
 			reload.pleaseWaitPanel.SetActive(false);
+		}
+
+		// The menu's canvas, scaled to the main camera's part of the screen and by the screen's UI scale, with a drag
+		// threshold set for the screen, and the canvas's camera, showing a fixed width.
+		static void ScaledCanvas(GameObject root)
+		{
+			root.AddComponent<Canvas>();
+			StuntsCanvasScaler scaler = root.AddComponent<StuntsCanvasScaler>();
+			scaler.uiScaleMode = CanvasScaler.ScaleMode.ScaleWithScreenSize;
+			scaler.referenceResolution = new Vector2(1920f, 1080f);
+			scaler.matchWidthOrHeight = 0.5f;
+			root.AddComponent<SetCanvasScaler>();
+			root.AddComponent<EventSystemPixelDragThresholdSetter>();
+			GameObject camera = Child(root, "UICamera");
+			camera.AddComponent<Camera>().orthographic = true;
+			camera.AddComponent<CameraSize>();
+		}
+
+		// The pad's shortcut of a button listening on a pad button: the pad button's icon, shown while the button listens and
+		// the pad was the last pointer, sized for the screen.
+		internal static void PadShortcut(CSButton button)
+		{
+			GameObject shortcut = Child(button.gameObject, "PadShortcut");
+			shortcut.AddComponent<ButtonControllerShortcutActiveVisibility>();
+			GameObject icon = Child(shortcut, "PadShortcutIcon");
+			icon.AddComponent<ControllerShortcutVisibility>();
+			icon.AddComponent<ScaleTransformForScaledCanvas>();
+			GameObject image = Child(icon, "PadShortcutImage");
+			image.AddComponent<RectTransform>();
+			image.AddComponent<Image>();
+			image.AddComponent<SetControllerButtonSprite>();
+			image.AddComponent<SetUIElementScale>();
 		}
 
 		static void Package(GameObject root, int index)
