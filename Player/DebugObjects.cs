@@ -24,7 +24,10 @@ namespace Player
 		{
 			GameObject cheat = Child(root, "CheatGuiAllowed");
 			cheat.AddComponent<IsCheatGuiAllowedVisibility>();
-			Button<CheatGuiButton>(cheat, "CheatGuiButton");
+			// The button opening the cheat GUI, shown while the GUI is closed.
+			GameObject closed = Child(cheat, "CheatGuiClosed");
+			closed.AddComponent<IsCheatGuiActiveVisibility>().invert = true;
+			Button<CheatGuiButton>(closed, "CheatGuiButton");
 			GameObject pointerText = Child(cheat, "LastPointerTypeDebugText");
 			pointerText.AddComponent<TextMeshProUGUI>();
 			pointerText.AddComponent<LastPointerTypeDebugText>();

@@ -26,7 +26,9 @@ namespace Player
 			root.AddComponent<StoryManager>();
 
 			GameObject start = MenuScreen(root, "Start");
-			Button<ExitGameButton>(start, "ExitGameButton");
+			GameObject exit = Child(start, "Exit");
+			exit.AddComponent<TargetPlatformVisibility>().visibleOn.AddRange(OptionsView.Desktop);
+			Button<ExitGameButton>(exit, "ExitGameButton");
 			LayerButton options = Button<LayerButton>(start, "OptionsButton");
 			Services.Set(options, "layer", "Screens");
 			Services.Set(options, "state", "Options");
@@ -46,7 +48,10 @@ namespace Player
 			StoryButton(start, "ContinueButton", StoryManager.StoryEnterContext.VIACONTINUEBUTTON);
 			Text<LocalizedText>(Child(Find(start, "ContinueButton"), "Label"), "key", "LC_MENU_CONTINUE");
 			StoryButton(start, "LevelSelectionButton", StoryManager.StoryEnterContext.VIALEVELSELECTBUTTON);
-			Button<MoreGamesButton>(start, "MoreGamesButton");
+			GameObject moreGames = Child(start, "MoreGames");
+			moreGames.AddComponent<MoreGamesButtonVisibility>();
+			Button<MoreGamesButton>(moreGames, "MoreGamesButton");
+			Version(start);
 			LevelSelection(root, MenuScreen(root, "LevelSelection"));
 			Story(MenuScreen(root, "Story"));
 			Office(root);
@@ -54,6 +59,17 @@ namespace Player
 			DebugObjects.AddToMainMenu(root);
 			PlatformUi.Build(root);
 			root.SetActive(true);
+		}
+
+		// The game's version, shown once its wrapper is initialized, its size following the canvas's reference height.
+		static void Version(GameObject start)
+		{
+			GameObject version = Child(start, "Version");
+			version.AddComponent<OnEnableVisibility>();
+			GameObject text = Child(version, "VersionText");
+			Text<VersionText>(text, null, null);
+			text.AddComponent<ScaleTextForScaledCanvas>();
+			text.SetActive(false);
 		}
 
 		// The screen adjustment scene: the adjust camera, the quad that previews the viewport, and the manager moving it with keys.

@@ -7,8 +7,8 @@ using static Player.Parts;
 namespace Player
 {
 	// The main menu's platform objects: the canvas scaled for the screen, gamers network buttons, the shop packages with
-	// their purchase windows, restore, offer wall and banner, cloud buttons, the unlock-code settings and the pad's
-	// shortcuts.
+	// their purchase windows, restore, offer wall and banner, cloud buttons, the unlock-code settings, the buttons' click
+	// and the pad's shortcuts.
 	public static class PlatformUi
 	{
 		public static void Build(GameObject root)
@@ -22,6 +22,7 @@ namespace Player
 
 			ScaledCanvas(root);
 			GameObject network = Child(root, "GamersNetwork");
+			network.AddComponent<IsGamersNetworkEnabledVisibility>();
 			Button<AchievementsButton>(network, "AchievementsButton");
 			Button<LeaderboardsButton>(network, "LeaderboardsButton");
 			Button<GamersNetworkLogInButton>(network, "GamersNetworkLogInButton");
@@ -36,7 +37,14 @@ namespace Player
 			restore.AddComponent<RequiresRestorePurchasesVisibility>();
 			Button<RestorePurchasesButton>(Child(restore, "RestorePurchasesContent"), "RestorePurchasesButton");
 			Window(root, "PurchaseInProgressWindow", "PurchaseInProgressWindow");
-			Button<PurchaserConfirmErrorMessageButton>(Window(root, "PurchaseErrorWindow", "PurchaseErrorWindow"), "ConfirmErrorButton");
+			// The error window sounds when it shows and tells the purchaser's error.
+			GameObject error = Window(root, "PurchaseErrorWindow", "PurchaseErrorWindow");
+			error.AddComponent<PurchaserErrorBinding>();
+			Services.Set(error.AddComponent<PlaySound>(), "soundName", "Ui_error");
+			GameObject errorText = Child(error, "ErrorText");
+			errorText.AddComponent<TextMeshProUGUI>();
+			errorText.AddComponent<StringText>();
+			Button<PurchaserConfirmErrorMessageButton>(error, "ConfirmErrorButton");
 
 			Button<OfferWallButton>(root, "OfferWallButton");
 			Child(root, "AdBanner").AddComponent<AdBanner>();
@@ -48,6 +56,10 @@ namespace Player
 			reload.optionPanel = cloudOptions;
 			reload.pleaseWaitPanel = Child(cloud, "PleaseWait");
 			reload.pleaseWaitPanel.SetActive(false);
+
+			// Every button of the menu clicks.
+			foreach (Button button in root.GetComponentsInChildren<Button>(true))
+				button.gameObject.AddComponent<OnButtonSound>().soundFile = "Ui_click";
 		}
 
 		// The menu's canvas, scaled to the main camera's part of the screen and by the screen's UI scale, with a drag

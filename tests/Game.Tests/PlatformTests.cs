@@ -81,6 +81,7 @@ namespace Game.Tests
 			EngineHost.RunFrames(70);
 			Assert.False(Play.MenuObject("PurchaseInProgressWindowContent").activeInHierarchy);
 			Assert.True(Play.MenuObject("PurchaseErrorWindowContent").activeInHierarchy);
+			Assert.Equal("Purchase failed!", Play.MenuObject("ErrorText").GetComponent<TextMeshProUGUI>().text);
 			Click("ConfirmErrorButton");
 			Assert.False(Play.MenuObject("PurchaseErrorWindowContent").activeInHierarchy);
 			Assert.Empty(purchased);
