@@ -55,6 +55,7 @@ namespace Player
 			LevelSelection(root, MenuScreen(root, "LevelSelection"));
 			Story(MenuScreen(root, "Story"));
 			Office(root);
+			OfficeDecoration(root);
 
 			DebugObjects.AddToMainMenu(root);
 			PlatformUi.Build(root);
@@ -137,6 +138,7 @@ namespace Player
 				new LevelButtonsCreator.LevelNodePrefab { targetType = TargetInfo.TargetType.LEVEL, prefab = level }
 			});
 			LevelInfo(level, content);
+			Animated(content);
 
 			// The package arrows, each shown while there is a package that way to go to.
 			foreach (CycleLevelPackageButton.NextPrev direction in new[] { CycleLevelPackageButton.NextPrev.Prev, CycleLevelPackageButton.NextPrev.Next })
@@ -161,6 +163,17 @@ namespace Player
 			GameObject line = Child(content, "LevelProgressLine");
 			line.AddComponent<Image>();
 			line.AddComponent<LevelProgressLine>().levelCount = 4;
+		}
+
+		// A screen's content that emerges and vanishes with its animator; the screen waits for the vanishing before it hides the content.
+		static void Animated(GameObject content)
+		{
+			content.AddComponent<Animator>();
+			RuntimeAnimatorController controller = new RuntimeAnimatorController();
+			content.AddComponent<EmergeVisibilityAnimator>().controller = controller;
+			VanishVisibilityAnimator vanish = content.AddComponent<VanishVisibilityAnimator>();
+			vanish.controller = controller;
+			content.transform.parent.GetComponent<LayerVisibility>().servicesToWaitForBeforeVanishing.Add(new Visibility.SyncIniResetSruct { behaviour = vanish, resetAndStart = true });
 		}
 
 		// A button going back to the screen on top of the Screens stack, also on the B of its input layer.
@@ -266,6 +279,22 @@ namespace Player
 			{
 				build, MenuState("Start", 0), MenuState("LevelSelection", 2), MenuState("Story", 1)
 			};
+		}
+
+		// The office's decoration: a rug's shadow shown with the medium shadow preset, a plant left out at the two lowest quality
+		// levels, and a lamp whose shared material's glow is set each frame.
+		static void OfficeDecoration(GameObject root)
+		{
+			GameObject decoration = Child(root, "OfficeDecoration");
+			GameObject shadow = Child(decoration, "RugShadow");
+			Services.Set(shadow.AddComponent<SelectedShadowPresetVisibility>(), "visibleOn", new List<string> { "Medium" });
+			Art(shadow, "RugShadowModel");
+			Art(decoration, "Plant-Right").AddComponent<DisableGameObjectForQualityLevel>().disableForQualityLevels = new[] { "Fastest", "Fast" };
+			GameObject lamp = Art(decoration, "Lamp");
+			SharedMaterialFloatPropertySetter glow = lamp.AddComponent<SharedMaterialFloatPropertySetter>();
+			glow.propertyName = "_Glow";
+			glow.value = 1f;
+			glow._renderer = lamp.GetComponent<Renderer>();
 		}
 
 		// An assembler of office parts, moving them in over a quarter second.
