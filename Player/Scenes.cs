@@ -20,7 +20,7 @@ namespace Player
 			LevelPrefabs.RegisterBundles();
 		}
 
-		// The entry scene: the global services, kept across scene loads, and the loader of the main menu.
+		// The entry scene: the global services, kept across scene loads, the loader of the main menu, and the ad of the game's start.
 		public static void StartScene()
 		{
 			GameObject root = new GameObject("Services");
