@@ -24,7 +24,10 @@ namespace Player
 		{
 			GameObject cheat = Child(root, "CheatGuiAllowed");
 			cheat.AddComponent<IsCheatGuiAllowedVisibility>();
-			Button<CheatGuiButton>(cheat, "CheatGuiButton");
+			// The button opening the cheat GUI, shown while the GUI is closed.
+			GameObject closed = Child(cheat, "CheatGuiClosed");
+			closed.AddComponent<IsCheatGuiActiveVisibility>().invert = true;
+			Button<CheatGuiButton>(closed, "CheatGuiButton");
 			GameObject pointerText = Child(cheat, "LastPointerTypeDebugText");
 			pointerText.AddComponent<TextMeshProUGUI>();
 			pointerText.AddComponent<LastPointerTypeDebugText>();
@@ -36,10 +39,20 @@ namespace Player
 			{
 				manager.tipsPrefabs.Add(EngineHost.CreatePrefab(Tips[i]));
 				unlocker.tipUnlockThresholds.Add(new TipsUnlocker.TipUnlockLevel { level = i, tipname = Tips[i] });
+				// The tip's page, shown while it is the selected tip.
+				Marker<SelectedTipVisibility>(tips, Tips[i]);
 			}
 			Services.Set(manager, "initiallyUnlockedTips", new List<GameObject> { manager.tipsPrefabs[0] });
-			Button<SelectNextOrPrevTipButton>(tips, "PrevTipButton").prev = true;
-			Button<SelectNextOrPrevTipButton>(tips, "NextTipButton");
+			// The arrows, each shown while there is an unlocked tip that way, and the selected tip's number among the unlocked ones.
+			foreach (bool prev in new[] { true, false })
+			{
+				GameObject arrow = Child(tips, prev ? "PrevTip" : "NextTip");
+				arrow.AddComponent<HasNextOrPrevTipVisibility>().prev = prev;
+				Button<SelectNextOrPrevTipButton>(arrow, arrow.name + "Button").prev = prev;
+			}
+			GameObject number = Child(tips, "TipNumber");
+			number.AddComponent<TextMeshProUGUI>();
+			number.AddComponent<TipNumberText>();
 		}
 
 		// The debug tools' test scene, started by its name. A bare physics level with the bridge controller the bodies'

@@ -27,7 +27,9 @@ namespace Player
 			root.AddComponent<StoryManager>();
 
 			GameObject start = MenuScreen(root, "Start");
-			Button<ExitGameButton>(start, "ExitGameButton");
+			GameObject exit = Child(start, "Exit");
+			exit.AddComponent<TargetPlatformVisibility>().visibleOn.AddRange(OptionsView.Desktop);
+			Button<ExitGameButton>(exit, "ExitGameButton");
 			LayerButton options = Button<LayerButton>(start, "OptionsButton");
 			Services.Set(options, "layer", "Screens");
 			Services.Set(options, "state", "Options");
@@ -47,14 +49,29 @@ namespace Player
 			StoryButton(start, "ContinueButton", StoryManager.StoryEnterContext.VIACONTINUEBUTTON);
 			Text<LocalizedText>(Child(Find(start, "ContinueButton"), "Label"), "key", "LC_MENU_CONTINUE");
 			StoryButton(start, "LevelSelectionButton", StoryManager.StoryEnterContext.VIALEVELSELECTBUTTON);
-			Button<MoreGamesButton>(start, "MoreGamesButton");
+			GameObject moreGames = Child(start, "MoreGames");
+			moreGames.AddComponent<MoreGamesButtonVisibility>();
+			Button<MoreGamesButton>(moreGames, "MoreGamesButton");
+			Version(start);
 			LevelSelection(root, MenuScreen(root, "LevelSelection"));
 			Story(MenuScreen(root, "Story"));
 			Office(root);
+			OfficeDecoration(root);
 
 			DebugObjects.AddToMainMenu(root);
 			PlatformUi.Build(root);
 			root.SetActive(true);
+		}
+
+		// The game's version, shown once its wrapper is initialized, its size following the canvas's reference height.
+		static void Version(GameObject start)
+		{
+			GameObject version = Child(start, "Version");
+			version.AddComponent<OnEnableVisibility>();
+			GameObject text = Child(version, "VersionText");
+			Text<VersionText>(text, null, null);
+			text.AddComponent<ScaleTextForScaledCanvas>();
+			text.SetActive(false);
 		}
 
 		// The screen adjustment scene: the adjust camera, the quad that previews the viewport, and the manager moving it with keys.
@@ -121,11 +138,43 @@ namespace Player
 			{
 				new LevelButtonsCreator.LevelNodePrefab { targetType = TargetInfo.TargetType.LEVEL, prefab = level }
 			});
+			LevelInfo(level, content);
+			Animated(content);
 
-			Button<CycleLevelPackageButton>(content, "PrevPackageButton").direction = CycleLevelPackageButton.NextPrev.Prev;
-			Button<CycleLevelPackageButton>(content, "NextPackageButton").direction = CycleLevelPackageButton.NextPrev.Next;
+			// The package arrows, each shown while there is a package that way to go to.
+			foreach (CycleLevelPackageButton.NextPrev direction in new[] { CycleLevelPackageButton.NextPrev.Prev, CycleLevelPackageButton.NextPrev.Next })
+			{
+				GameObject arrow = Child(content, direction + "Package");
+				arrow.AddComponent<LevelPackageAvailableAndUnlockedVisibility>().direction = (LevelPackageAvailableAndUnlockedVisibility.NextPrev)direction;
+				Button<CycleLevelPackageButton>(arrow, direction + "PackageButton").direction = direction;
+			}
 			Button<CanvasEnterLevelButton>(content, "EnterLevelButton");
 			BackButton(content, "LevelSelectionBackButton").inputActions = ListInput(content, creator.levelPackageParent);
+		}
+
+		// A level node's number, its lock while locked, its mark once done and its frame while selected; over the levels, the
+		// selected level's title and the line of the progress up to it.
+		static void LevelInfo(GameObject level, GameObject content)
+		{
+			Text<LevelInfoSetter>(Child(level, "Number"), "toSet", LevelInfoSetter.TargetInfoToSet.ID);
+			Marker<IsTargetUnlockedVisibility>(level, "Lock").invert = true;
+			Marker<IsTargetDoneVisibility>(level, "DoneMark");
+			Marker<IsTargetSelectedVisibility>(level, "SelectedFrame");
+			Text<LevelInfoSetter>(Child(content, "SelectedLevelTitle"), "toSet", LevelInfoSetter.TargetInfoToSet.NAME);
+			GameObject line = Child(content, "LevelProgressLine");
+			line.AddComponent<Image>();
+			line.AddComponent<LevelProgressLine>().levelCount = 4;
+		}
+
+		// A screen's content that emerges and vanishes with its animator; the screen waits for the vanishing before it hides the content.
+		static void Animated(GameObject content)
+		{
+			content.AddComponent<Animator>();
+			RuntimeAnimatorController controller = new RuntimeAnimatorController();
+			content.AddComponent<EmergeVisibilityAnimator>().controller = controller;
+			VanishVisibilityAnimator vanish = content.AddComponent<VanishVisibilityAnimator>();
+			vanish.controller = controller;
+			content.transform.parent.GetComponent<LayerVisibility>().servicesToWaitForBeforeVanishing.Add(new Visibility.SyncIniResetSruct { behaviour = vanish, resetAndStart = true });
 		}
 
 		// A button going back to the screen on top of the Screens stack, also on the B of its input layer.
@@ -136,6 +185,7 @@ namespace Player
 			back.getLayerFromStack = true;
 			back.listenOnButtonEvent = true;
 			back.buttonEvent = PortalInputActions.ButtonEvent.B;
+			PlatformUi.PadShortcut(back);
 			return back;
 		}
 
@@ -235,6 +285,22 @@ namespace Player
 			{
 				build, MenuState("Start", 0), MenuState("LevelSelection", 2), MenuState("Story", 1)
 			};
+		}
+
+		// The office's decoration: a rug's shadow shown with the medium shadow preset, a plant left out at the two lowest quality
+		// levels, and a lamp whose shared material's glow is set each frame.
+		static void OfficeDecoration(GameObject root)
+		{
+			GameObject decoration = Child(root, "OfficeDecoration");
+			GameObject shadow = Child(decoration, "RugShadow");
+			Services.Set(shadow.AddComponent<SelectedShadowPresetVisibility>(), "visibleOn", new List<string> { "Medium" });
+			Art(shadow, "RugShadowModel");
+			Art(decoration, "Plant-Right").AddComponent<DisableGameObjectForQualityLevel>().disableForQualityLevels = new[] { "Fastest", "Fast" };
+			GameObject lamp = Art(decoration, "Lamp");
+			SharedMaterialFloatPropertySetter glow = lamp.AddComponent<SharedMaterialFloatPropertySetter>();
+			glow.propertyName = "_Glow";
+			glow.value = 1f;
+			glow._renderer = lamp.GetComponent<Renderer>();
 		}
 
 		// An assembler of office parts, moving them in over a quarter second.
