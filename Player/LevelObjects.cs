@@ -18,6 +18,11 @@ namespace Player
 			root.AddComponent<Portal2DConfiguration>();
 			GameObject play = Child(root, "Drive");
 			play.AddComponent<LevelVehiclesConfiguration>().vehiclePrefab = Vehicle();
+			// Each car starts with a sound and draws a trail.
+			Services.Set(play.AddComponent<VehicleSpawnSound>(), "audioItem", "VehicleSpawn");
+			GameObject trail = EngineHost.CreatePrefab("VehicleTrail");
+			trail.AddComponent<TrailRenderer>().material = Blank();
+			play.AddComponent<VehicleTrailManager>().prefab = trail;
 			play.AddComponent<Pauser>();
 			play.AddComponent<TimeScalePauser>();
 			play.AddComponent<FarseerPauser>();
@@ -68,7 +73,8 @@ namespace Player
 			return new List<LevelAudio.LevelMusicPacket> { packet };
 		}
 
-		// A car: a chassis 2 by 0.6 on two wheels of radius 0.4, each held by a wheel joint; it drives towards +x.
+		// A car: a chassis 2 by 0.6 on two wheels of radius 0.4, each held by a wheel joint; it drives towards +x. The chassis is
+		// the entity's master and the car's only child, so every part sits below it and goes along into its clone at a portal.
 		static GameObject Vehicle()
 		{
 			GameObject car = EngineHost.CreatePrefab("Car");
@@ -76,22 +82,55 @@ namespace Player
 			car.AddComponent<Vehicle>();
 			car.AddComponent<VehicleHealth>().health = 3;
 			car.AddComponent<Portal2DEntityDissolver>();
+			car.AddComponent<VehicleBendies>();
+			// The seat of the bendy, one of three, stays the same for the car's life.
+			car.AddComponent<VehicleRandomValues>().randomConfigs.Add(new VehicleRandomValues.VehicleRandomConfig { identifier = "Seat", possibleNumberCount = 4, probabilities = new List<float> { 0f, 1f, 1f, 1f } });
+			VehicleSounds sounds = car.AddComponent<VehicleSounds>();
+			sounds.startingSound = "VehicleEngineStart";
+			sounds.runningSound = "VehicleEngineRunning";
+			sounds.fallbackDestructionReasonAudioID = "VehicleExplosion";
+			sounds.destructionReasonSounds.Add(new VehicleSounds.DestructionReasonSound { reason = Portal2DEntityDestructionMeta.DestructionReason.FinishReached });
+			Services.Set(sounds, "collisionSoundIntervals", new List<VehicleSounds.CollisionSoundInterval>
+			{
+				new VehicleSounds.CollisionSoundInterval { deltaSpeedThreshold = 2f, vehicleAudioItem = "VehicleCollision", bendyAudioItem = "BendyCollision", bendyAudioProbability = 0.5f },
+			});
+			car.AddComponent<Portal2DEntitySounds>();
+			car.AddComponent<PortalTeleportable>().clonePrefab = EngineHost.CreatePrefab("CarClone");
+			car.AddComponent<Portal2DEntityMaterialPropertyManager>().materials.Add(new MaterialContainer { name = "main", materialToSet = Blank() });
+			car.AddComponent<Portal2DEntityRendererDissolver>();
 
 			GameObject chassis = new GameObject("Chassis");
 			chassis.transform.SetParent(car.transform);
 			chassis.transform.localPosition = new Vector3(0f, 0.7f, 0f);
+			chassis.layer = LayerMask.NameToLayer("Vehicle");
 			FarseerRigidbody body = chassis.AddComponent<FarseerRigidbody>();
 			body.bodyType = FarseerPhysics.Dynamics.BodyType.Dynamic;
 			chassis.AddComponent<FarseerBoxCollider>().size = new Vector2(2f, 0.6f);
 			Portal2DEntity entity = chassis.AddComponent<Portal2DEntity>();
 			entity.rigidBodies = new List<FarseerRigidbody> { body };
+			chassis.AddComponent<Portal2DEntityRendererClipper>();
+			chassis.AddComponent<Portal2DEntityDissolveInitiation>().destructionPrefabMapping.Add(new Portal2DEntityDissolveInitiation.DestructionReasonDissolveInstantiationPrefab
+			{
+				reason = Portal2DEntityDestructionMeta.DestructionReason.HeavyDamage, prefab = EngineHost.CreatePrefab("VehicleWreck"), asChild = true,
+				position = Portal2DEntityDissolveInitiation.DestructionReasonDissolveInstantiationPrefab.InstantiationPosition.LocalCenter, onlyEntityMaster = true,
+			});
+			// The chassis holds the wheel joints.
+			chassis.AddComponent<Axle>();
 			Child(chassis, "VisualCenter").AddComponent<VisualCenter>();
+			// The art: the body, squashed by hard impacts, and a copy of each wheel that follows it and raises dust.
+			GameObject visual = Child(chassis, "Visual");
+			EntitySquash squash = visual.AddComponent<EntitySquash>();
+			squash.squashNormal = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.1f, 1f), new Keyframe(0.3f, 0f));
+			squash.squashParallelFactor = new AnimationCurve(new Keyframe(0f, 0.5f), new Keyframe(0.3f, 0.5f));
+			MeshRenderer art = Art(visual, "Body");
+			art.gameObject.AddComponent<Portal2DEntityRendererBase>().renderers = new List<Renderer> { art };
 
 			foreach (float x in new[] { -0.7f, 0.7f })
 			{
 				GameObject wheel = new GameObject(x < 0f ? "FrontWheel" : "BackWheel");
 				wheel.transform.SetParent(chassis.transform);
 				wheel.transform.localPosition = new Vector3(x, -0.4f, 0f);
+				wheel.layer = LayerMask.NameToLayer("VehicleWheel");
 				FarseerRigidbody wheelBody = wheel.AddComponent<FarseerRigidbody>();
 				wheelBody.bodyType = FarseerPhysics.Dynamics.BodyType.Dynamic;
 				wheel.AddComponent<FarseerCircleCollider>().radius = 0.4f;
@@ -103,8 +142,91 @@ namespace Player
 				joint.farseerRigidbodyB = wheelBody;
 				joint.anchor = new Vector2(x, -0.4f);
 				joint.axis = Vector2.up;
+				// The rim turns with the car's speed.
+				GameObject rim = Child(wheel, "Rim");
+				rim.AddComponent<Animator>();
+				rim.AddComponent<AnimateWheel>();
+				GameObject copy = Child(visual, wheel.name + "Art");
+				copy.AddComponent<MirrorTransform>().mirrorFromChildName = wheel.name;
+				copy.AddComponent<AxleBreakageEffect>();
+				GameObject dust = Child(copy, "Dust");
+				dust.AddComponent<ParticleSystem>();
+				dust.AddComponent<WheelEffect>();
 			}
+			Child(chassis, "TrailAnchor").AddComponent<VehicleTrailAnchor>();
+			Bendy(chassis);
+			PortalPart(chassis);
 			return car;
+		}
+
+		// The bendy on its seat: the seat's animator state registers it with the car's bendies and picks the seat; it jumps
+		// out falling when the car turns over or explodes, and drowns where the car sinks. A trigger on the roof makes it jump
+		// when the roof hits something.
+		static void Bendy(GameObject chassis)
+		{
+			IngameBendyEscapeAnimator seat = Child(chassis, "Bendy").AddComponent<IngameBendyEscapeAnimator>();
+			seat.bendyRoot = Child(seat.gameObject, "BendyRoot").transform;
+			Animator animator = seat.bendyRoot.gameObject.AddComponent<Animator>();
+			animator.AddStateBehaviour("Seated", ScriptableObject.CreateInstance<RegisterBendy>());
+			StateMachineConsistentRandomAnimationSetter position = ScriptableObject.CreateInstance<StateMachineConsistentRandomAnimationSetter>();
+			position.intParameterName = "position";
+			position.consistentRandomNumberIdentifier = "Seat";
+			animator.AddStateBehaviour("Seated", position);
+			seat.frontInsideOffset = new Vector3(-0.5f, 0f, 0f);
+			seat.frontOnTopOffset = new Vector3(-0.5f, 0.5f, 0f);
+			seat.backOnTopOffset = new Vector3(0.5f, 0.5f, 0f);
+
+			IngameBendyFallingAnimator falling = EngineHost.CreatePrefab("FallingBendy").AddComponent<IngameBendyFallingAnimator>();
+			falling.bendyRoot = Child(falling.gameObject, "BendyRoot").transform;
+			falling.bendyRoot.gameObject.AddComponent<Animator>();
+			falling.fireParticles = Child(falling.gameObject, "Fire").AddComponent<ParticleSystem>();
+			falling.gravity = new Vector3(0f, -30f, 0f);
+			seat.fallingBendyPrefab = falling.gameObject;
+			IngameBendyDrowningAnimator drowning = EngineHost.CreatePrefab("DrowningBendy").AddComponent<IngameBendyDrowningAnimator>();
+			drowning.dissolveRenderer = Art(drowning.gameObject, "BendyRoot");
+			drowning.bendyRoot = drowning.dissolveRenderer.transform;
+			seat.drowningBendyPrefab = drowning.gameObject;
+
+			GameObject roof = Child(chassis, "BendyTrigger");
+			roof.transform.localPosition = new Vector3(0f, 0.4f, 0f);
+			FarseerCircleCollider trigger = roof.AddComponent<FarseerCircleCollider>();
+			trigger.radius = 0.2f;
+			trigger.density = 0f;
+			trigger.isTrigger = true;
+			roof.AddComponent<VehicleBendyTrigger>();
+		}
+
+		// The master part of an entity that passes portals: behind a portal its colliders collide with nothing while it passes,
+		// and its impacts are reported to the entity's sounds.
+		static void PortalPart(GameObject master)
+		{
+			foreach (FarseerCollider collider in master.GetComponentsInChildren<FarseerCollider>(true))
+				collider.usedByEffector = true;
+			master.AddComponent<FarseerPortalEffector>();
+			master.AddComponent<DetectCollision>();
+		}
+
+		// An object whose content, a blank child, the visibility shows or hides.
+		public static T Shows<T>(GameObject parent, string name) where T : Visibility
+		{
+			GameObject go = Child(parent, name);
+			Child(go, name + "Content");
+			return go.AddComponent<T>();
+		}
+
+		// A blank material, and a blank mesh drawn with it.
+		static Material Blank()
+		{
+			return new Material(Shader.Find("Standard"));
+		}
+
+		public static MeshRenderer Art(GameObject parent, string name)
+		{
+			GameObject go = Child(parent, name);
+			go.AddComponent<MeshFilter>();
+			MeshRenderer renderer = go.AddComponent<MeshRenderer>();
+			renderer.material = Blank();
+			return renderer;
 		}
 
 		// The level objects the level files name: a pressure plate on switch OFF1 and the destroy grid it switches on,

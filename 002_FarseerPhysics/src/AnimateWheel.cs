@@ -18,9 +18,7 @@ public class AnimateWheel : MonoBehaviour
 	{
 		_animator = GetComponent<Animator>();
 		_wheel = GetComponentInParent<VehicleWheel>();
-		// Assumes the wheel has a parent whose children include the Vehicle; otherwise this
-		// throws.
-		_vehicle = _wheel.transform.parent.GetComponentInChildren<Vehicle>();
+		_vehicle = _wheel.GetComponentInParent<Vehicle>();
 
 		if (!_animator) {
 			Debug.LogError("AnimateWheel requires Animator");

@@ -30,11 +30,11 @@ namespace Game.Tests
 			return Object.FindObjectOfType<Vehicles>().spawnedVehicleReferences.Select(r => r.Get()).ToArray();
 		}
 
-		// The stand-in solves no contacts, so the vehicle's way is given: all its bodies are moved to the point, at rest.
-		static void Place(Vehicle vehicle, Vector3 point)
+		// The stand-in solves no contacts, so the way of a vehicle or cube is given: all its bodies are moved to the point, at rest.
+		static void Place(Component entity, Vector3 point)
 		{
-			Vector2 offset = (Vector2)point - vehicle.GetComponentInChildren<FarseerRigidbody>().position;
-			foreach (FarseerRigidbody body in vehicle.GetComponentsInChildren<FarseerRigidbody>())
+			Vector2 offset = (Vector2)point - entity.GetComponentInChildren<FarseerRigidbody>().position;
+			foreach (FarseerRigidbody body in entity.GetComponentsInChildren<FarseerRigidbody>())
 			{
 				body.position += offset;
 				body.velocity = Vector2.zero;
@@ -408,6 +408,25 @@ namespace Game.Tests
 			Assert.True(Vector2.Distance(chassis.position, portals[1].transform.position) < 5f);
 			Assert.True(chassis.velocity.y > 5f && Mathf.Abs(chassis.velocity.x) < 1f);
 			Assert.Equal(1, StatisticsProfile.instance.portalDriveThroughs);
+		}
+
+		[Fact]
+		public void WhileAVehiclePassesAPortalItsCollisionsBehindThePortalAreIgnored()
+		{
+			Vehicle vehicle = DriveLevelObjects();
+			RunUntil(2f);
+			Portal2DEntityParent cube = Object.FindObjectsOfType<Portal2DEntityParent>().Single(p => p.entityType == Portal2DEntityParent.EntityType.WeightedCube);
+			Vector3 portal = Object.FindObjectsOfType<Portal2D>().OrderBy(p => p.transform.position.x).First().transform.position;
+			int impacts = 0;
+			vehicle.GetComponentInChildren<DetectCollision>().OnImpact += (entity, delta, point) => impacts++;
+
+			// The chassis reaches half a unit through the portal: a cube just behind the portal is not hit, one in front of it is.
+			Place(vehicle, portal - new Vector3(0.5f, 0f, 0f));
+			Assert.True(vehicle.GetComponent<Portal2DEntityParent>().IsTeleporting());
+			Place(cube, portal + new Vector3(0.6f, 0f, 0f));
+			Assert.Equal(0, impacts);
+			Place(cube, portal - new Vector3(1.2f, 0f, 0f));
+			Assert.True(impacts > 0);
 		}
 	}
 }
