@@ -52,7 +52,7 @@ namespace Player
 			unPause.buttonEvent = PortalInputActions.ButtonEvent.START;
 		}
 
-		// Each link kind shows its stress in the vertex colours of a quad.
+		// Each link kind shows its stress in the vertex colours of a quad, which its mesh filter draws.
 		static void StressColors(BridgeController bridge)
 		{
 			Mesh quad = new Mesh { name = "LinkQuad" };
@@ -62,6 +62,7 @@ namespace Player
 			foreach (GameObject link in links)
 			{
 				link.AddComponent<Portal2DEntityMeshPropertyManager>().meshes.Add(new MeshInstance { name = "main", meshToSet = quad });
+				link.AddComponent<Portal2DEntityMeshFilterBase>().filter = new List<MeshFilter> { link.GetComponent<MeshFilter>() };
 				link.AddComponent<BridgeLinkColor>();
 			}
 		}
@@ -236,12 +237,25 @@ namespace Player
 		{
 			GameObject plate = Static("PressurePlate", new Vector2(2f, 0.5f), true);
 			plate.AddComponent<SwitchOverlay>().switchName = SwitchSystem.SwitchName.OFF1;
+			Shows<SwitchPressableVisibility>(plate, "Pressable");
+			Shows<SwitchBrokenVisibility>(plate, "Broken");
 
 			GameObject grid = Static("DestroyGrid", new Vector2(0.5f, 4f), true);
 			Portal2DEntityDestroyTrigger trigger = grid.AddComponent<Portal2DEntityDestroyTrigger>();
 			trigger.switches = new List<SwitchSystem.SwitchName> { SwitchSystem.SwitchName.OFF1 };
 			trigger.destroys = new List<Portal2DEntityParent.EntityType> { Portal2DEntityParent.EntityType.Vehicle, Portal2DEntityParent.EntityType.WeightedCube };
 			trigger.destructionReason = Portal2DEntityDestructionMeta.DestructionReason.LaserGrid;
+			// The laser sounds as it switches and shows its beams while on; the switch's light and the cable's colour follow OFF1;
+			// a decoration beside it shakes at explosions.
+			grid.AddComponent<LaserGridSound>();
+			Shows<AObjectActivatorActiveVisibility>(grid, "Beams");
+			Shows<IsSwitchOnVisibility>(grid, "SwitchLight").switchName = SwitchSystem.SwitchName.OFF1;
+			Cable3DColorLerpOnSwitch cable = Art(grid, "Cable").gameObject.AddComponent<Cable3DColorLerpOnSwitch>();
+			cable.switchName = SwitchSystem.SwitchName.OFF1;
+			cable.lerpTime = 0.5f;
+			GameObject decoration = Child(grid, "Decoration");
+			decoration.AddComponent<Animator>();
+			decoration.AddComponent<ExplosionAnimationTrigger>();
 
 			GameObject catcher = Static("PelletCatcher", new Vector2(1f, 1f), false);
 			catcher.AddComponent<EnergyPelletCatcherSwitch>().switchName = SwitchSystem.SwitchName.OFF2;
@@ -252,15 +266,25 @@ namespace Player
 			body.transform.parent.gameObject.AddComponent<EnergyPellet>().moveSpeed = 10f;
 			body.gameObject.AddComponent<FarseerCircleCollider>().radius = 0.25f;
 			body.gameObject.AddComponent<EnergyPelletCollider>();
+			body.gameObject.AddComponent<Animator>();
+			body.gameObject.AddComponent<TriggerNova>();
 			EnergyPelletLauncher launcher = EngineHost.CreatePrefab("PelletLauncher").AddComponent<EnergyPelletLauncher>();
 			launcher.prefab = pellet;
 			launcher.switches = new List<SwitchSystem.SwitchName>();
 
 			GameObject cube = Entity("WeightedCube", Portal2DEntityParent.EntityType.WeightedCube, out body);
 			body.gameObject.AddComponent<FarseerBoxCollider>().size = Vector2.one;
+			PortalPart(body.gameObject);
+			cube.AddComponent<WeightedCubeSound>().fallbackDestructionReasonAudioID = "CubeDestroyed";
 			WeightedCubeDispenser dispenser = EngineHost.CreatePrefab("CubeDispenser").AddComponent<WeightedCubeDispenser>();
 			dispenser.prefab = cube;
 			dispenser.switches = new List<SwitchSystem.SwitchName>();
+			// The dispenser's animation plays at each drop and starts over with the level.
+			dispenser.triggerAnimatorOnLaunch = dispenser.gameObject.AddComponent<Animator>();
+			dispenser.triggerName = "Drop";
+			LevelStateAnimatorResetTrigger reset = dispenser.gameObject.AddComponent<LevelStateAnimatorResetTrigger>();
+			reset.animator = dispenser.triggerAnimatorOnLaunch;
+			reset.resetTriggerName = "Reset";
 
 			AerialFaithPlate faithPlate = Static("FaithPlate", new Vector2(2f, 0.5f), true).AddComponent<AerialFaithPlate>();
 			faithPlate.launchAngle = -30f;
@@ -276,6 +300,7 @@ namespace Player
 		static GameObject Portal2DPair()
 		{
 			GameObject go = EngineHost.CreatePrefab("Portal2DPair");
+			GameObject glow = EngineHost.CreatePrefab("Portal2DGlow");
 			foreach (float x in new[] { 0f, 10f })
 			{
 				GameObject portal = Child(go, x == 0f ? "Portal2DA" : "Portal2DB");
@@ -287,6 +312,12 @@ namespace Player
 				box.size = new Vector2(0.2f, 4f);
 				box.isTrigger = true;
 				portal.AddComponent<Portal2D>().colorIndex = x == 0f ? Portal2D.ColorIndex.A : Portal2D.ColorIndex.B;
+				// Its sign stays upright, its frame is clipped at its plane, and it lights its glow.
+				Child(portal, "Sign").AddComponent<EnsureYWorldUp>();
+				SetClipPlaneShaderParameter clip = Art(portal, "Frame").gameObject.AddComponent<SetClipPlaneShaderParameter>();
+				clip.plane = portal.transform;
+				clip.planeAxis = SetClipPlaneShaderParameter.PlaneAxis.YZ;
+				Services.Set(portal.AddComponent<InstantiatePrefab>(), "prefab", glow);
 			}
 			return go;
 		}
@@ -346,6 +377,9 @@ namespace Player
 			PathMover mover = go.AddComponent<PathMover>();
 			mover.path = path;
 			mover.curve = new AnimationCurve(new Keyframe(0f, 0f, 0.5f, 0.5f), new Keyframe(2f, 1f, 0.5f, 0.5f));
+			GameObject line = Child(go, "PathLine");
+			line.AddComponent<LineRenderer>();
+			line.AddComponent<PathToLineRenderer>();
 			Platform(go);
 			return go;
 		}
@@ -374,6 +408,18 @@ namespace Player
 			GameObject go = Entity("Turret", Portal2DEntityParent.EntityType.Turret, out body);
 			body.bodyType = FarseerPhysics.Dynamics.BodyType.Kinematic;
 			body.gameObject.AddComponent<FarseerBoxCollider>().size = new Vector2(1f, 2f);
+			// A dying turret moves to a layer that does not collide with the vehicles' layers.
+			body.gameObject.AddComponent<TurretCollision>();
+			Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("DyingTurret"), LayerMask.NameToLayer("Vehicle"));
+			Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("DyingTurret"), LayerMask.NameToLayer("VehicleWheel"));
+			body.gameObject.AddComponent<DetectCollision>();
+			go.AddComponent<TurretSound>().fallbackDestructionReasonAudioID = "TurretDestroyed";
+			// The cone it sees in, drawn while building.
+			TurretVisionCone cone = Child(body.gameObject, "VisionCone").AddComponent<TurretVisionCone>();
+			cone.viewMeshFilter = Art(cone.gameObject, "ViewMesh").GetComponent<MeshFilter>();
+			cone.meshResolution = 1f;
+			cone.edgeResolveIterations = 4;
+			cone.edgeDstThreshold = 0.5f;
 			Turret turret = go.AddComponent<global::Turret>();
 			turret.viewRadius = 10f;
 			turret.viewAngle = 60f;

@@ -53,7 +53,7 @@ namespace Game.Tests
 			Assert.Equal(LS.Simulate, LevelStateManager.instance.state);
 			BridgeLink middle = bridge._brLinks.Single(l => l.GetJointPosition(0) == new Vector2(-2f, 0f));
 			BridgeJoint joint = middle.GetJoint(1);
-			Mesh mesh = middle.GetComponent<Portal2DEntityMeshPropertyManager>().GetMesh("main");
+			Mesh mesh = middle.GetComponent<MeshFilter>().sharedMesh;
 			float lowest = 0f, stressColour = 0f;
 			for (int i = 0; i < 300 && !middle.isBroken; i++)
 			{
