@@ -1,5 +1,7 @@
 using System.Linq;
+using Dreamteck.Splines;
 using UnityEngine;
+using static Player.Parts;
 
 namespace Player
 {
@@ -46,6 +48,23 @@ namespace Player
 		{
 			GameObject go = EngineHost.CreatePrefab("VehicleStart");
 			go.AddComponent<VehicleStartPosition>();
+			// The arrow keeps its size and mirrors its depth with the start; a second one shows when the start is flipped.
+			GameObject arrow = Child(go, "Arrow");
+			arrow.transform.localPosition = new Vector3(0f, 0f, -1f);
+			arrow.AddComponent<ZPositionOnZFlip>();
+			arrow.AddComponent<resetScale>();
+			LevelObjects.Shows<VehicleStartPositionFlippedVisibility>(go, "Flipped");
+			// The next car and its bendy wait on the start's spline and step forward as the cars start.
+			GameObject spline = Child(go, "StartSpline");
+			spline.tag = "StartSpline";
+			spline.AddComponent<SplineComputer>();
+			GameObject queued = Child(go, "QueuedVehicle");
+			queued.AddComponent<MeshRenderer>();
+			queued.AddComponent<SplinePositioner>();
+			Services.Set(queued.AddComponent<VehicleSpawnStepAnimation>(), "position", 1);
+			GameObject bendy = Child(go, "QueuedBendy");
+			bendy.AddComponent<Animator>();
+			Services.Set(bendy.AddComponent<BendySpawnStepAnimation>(), "position", 1);
 			return go;
 		}
 
@@ -57,7 +76,29 @@ namespace Player
 			box.size = new Vector2(1f, 4f);
 			box.isTrigger = true;
 			Services.Set(go.AddComponent<global::Checkpoint>(), "type", type);
+			// Its flags, kept at their size, show once a car has reached it and once every run has passed it.
+			GameObject flags = Child(go, "Flags");
+			flags.AddComponent<ResetTransform>();
+			LevelObjects.Shows<CheckpointReachedVisibility>(flags, "Reached");
+			LevelObjects.Shows<CheckpointPassedVisibility>(flags, "Passed");
+			if (type == global::Checkpoint.Type.Final)
+				Finish(go);
 			return go;
+		}
+
+		// The finish lets the bendies still in a car out one by one, and sends an exit car off along its spline.
+		static void Finish(GameObject finish)
+		{
+			Services.Set(Child(finish, "BendyExit").AddComponent<InstantiateBendyOnFinishReached>(), "bendyPrefab", EngineHost.CreatePrefab("FinishBendy"));
+			GameObject spline = Child(finish, "ExitSpline");
+			spline.tag = "ExitSpline";
+			spline.AddComponent<SplineComputer>();
+			GameObject exitVehicle = EngineHost.CreatePrefab("ExitVehicle");
+			exitVehicle.AddComponent<SplineFollower>();
+			exitVehicle.AddComponent<SetSplineFollowerComputer>().tagName = spline.tag;
+			InstantiateExitVehicle exit = Child(finish, "VehicleExit").AddComponent<InstantiateExitVehicle>();
+			Services.Set(exit, "exitVehiclePrefab", exitVehicle);
+			Services.Set(exit, "exitSplineTag", spline.tag);
 		}
 
 		// A corner of the region the camera may show.

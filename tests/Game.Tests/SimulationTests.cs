@@ -157,7 +157,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AVehicleThroughTheCheckpointToTheFinishWinsTheLevel()
+		public void AVehicleThroughTheCheckpointToTheFinishWinsTheLevelAndTheExitVehicleLeavesOnItsSpline()
 		{
 			Play.StartBuilding("Level01");
 			Assert.False(Play.Level("Level02").IsTargetUnlocked());
@@ -182,6 +182,8 @@ namespace Game.Tests
 			Assert.True(Play.Level("Level02").IsTargetUnlocked());
 			Assert.True(Play.Level("Level01").DifficultyUnlocked(SerializedLevel.Mode.HARD));
 			Assert.Equal(1, StatisticsProfile.instance.vehicleDeliveries);
+			Dreamteck.Splines.SplineFollower exitVehicle = Assert.Single(Object.FindObjectsOfType<Dreamteck.Splines.SplineFollower>());
+			Assert.Same(finish.transform.Find("ExitSpline").GetComponent<Dreamteck.Splines.SplineComputer>(), exitVehicle.computer);
 			Assert.Contains("Audio item 'VehicleReachedGoal' does not exist.", logs);
 			Assert.Contains("Audio item 'LevelSuccess' does not exist.", logs);
 
