@@ -18,6 +18,11 @@ namespace Player
 			root.AddComponent<Portal2DConfiguration>();
 			GameObject play = Child(root, "Drive");
 			play.AddComponent<LevelVehiclesConfiguration>().vehiclePrefab = Vehicle();
+			// Each car starts with a sound and draws a trail.
+			Services.Set(play.AddComponent<VehicleSpawnSound>(), "audioItem", "VehicleSpawn");
+			GameObject trail = EngineHost.CreatePrefab("VehicleTrail");
+			trail.AddComponent<TrailRenderer>().material = Blank();
+			play.AddComponent<VehicleTrailManager>().prefab = trail;
 			play.AddComponent<Pauser>();
 			play.AddComponent<TimeScalePauser>();
 			play.AddComponent<FarseerPauser>();
@@ -47,7 +52,7 @@ namespace Player
 			unPause.buttonEvent = PortalInputActions.ButtonEvent.START;
 		}
 
-		// Each link kind shows its stress in the vertex colours of a quad.
+		// Each link kind shows its stress in the vertex colours of a quad, which its mesh filter draws.
 		static void StressColors(BridgeController bridge)
 		{
 			Mesh quad = new Mesh { name = "LinkQuad" };
@@ -57,6 +62,7 @@ namespace Player
 			foreach (GameObject link in links)
 			{
 				link.AddComponent<Portal2DEntityMeshPropertyManager>().meshes.Add(new MeshInstance { name = "main", meshToSet = quad });
+				link.AddComponent<Portal2DEntityMeshFilterBase>().filter = new List<MeshFilter> { link.GetComponent<MeshFilter>() };
 				link.AddComponent<BridgeLinkColor>();
 			}
 		}
@@ -68,7 +74,8 @@ namespace Player
 			return new List<LevelAudio.LevelMusicPacket> { packet };
 		}
 
-		// A car: a chassis 2 by 0.6 on two wheels of radius 0.4, each held by a wheel joint; it drives towards +x.
+		// A car: a chassis 2 by 0.6 on two wheels of radius 0.4, each held by a wheel joint; it drives towards +x. The chassis is
+		// the entity's master and the car's only child, so every part sits below it and goes along into its clone at a portal.
 		static GameObject Vehicle()
 		{
 			GameObject car = EngineHost.CreatePrefab("Car");
@@ -76,22 +83,55 @@ namespace Player
 			car.AddComponent<Vehicle>();
 			car.AddComponent<VehicleHealth>().health = 3;
 			car.AddComponent<Portal2DEntityDissolver>();
+			car.AddComponent<VehicleBendies>();
+			// The seat of the bendy, one of three, stays the same for the car's life.
+			car.AddComponent<VehicleRandomValues>().randomConfigs.Add(new VehicleRandomValues.VehicleRandomConfig { identifier = "Seat", possibleNumberCount = 4, probabilities = new List<float> { 0f, 1f, 1f, 1f } });
+			VehicleSounds sounds = car.AddComponent<VehicleSounds>();
+			sounds.startingSound = "VehicleEngineStart";
+			sounds.runningSound = "VehicleEngineRunning";
+			sounds.fallbackDestructionReasonAudioID = "VehicleExplosion";
+			sounds.destructionReasonSounds.Add(new VehicleSounds.DestructionReasonSound { reason = Portal2DEntityDestructionMeta.DestructionReason.FinishReached });
+			Services.Set(sounds, "collisionSoundIntervals", new List<VehicleSounds.CollisionSoundInterval>
+			{
+				new VehicleSounds.CollisionSoundInterval { deltaSpeedThreshold = 2f, vehicleAudioItem = "VehicleCollision", bendyAudioItem = "BendyCollision", bendyAudioProbability = 0.5f },
+			});
+			car.AddComponent<Portal2DEntitySounds>();
+			car.AddComponent<PortalTeleportable>().clonePrefab = EngineHost.CreatePrefab("CarClone");
+			car.AddComponent<Portal2DEntityMaterialPropertyManager>().materials.Add(new MaterialContainer { name = "main", materialToSet = Blank() });
+			car.AddComponent<Portal2DEntityRendererDissolver>();
 
 			GameObject chassis = new GameObject("Chassis");
 			chassis.transform.SetParent(car.transform);
 			chassis.transform.localPosition = new Vector3(0f, 0.7f, 0f);
+			chassis.layer = LayerMask.NameToLayer("Vehicle");
 			FarseerRigidbody body = chassis.AddComponent<FarseerRigidbody>();
 			body.bodyType = FarseerPhysics.Dynamics.BodyType.Dynamic;
 			chassis.AddComponent<FarseerBoxCollider>().size = new Vector2(2f, 0.6f);
 			Portal2DEntity entity = chassis.AddComponent<Portal2DEntity>();
 			entity.rigidBodies = new List<FarseerRigidbody> { body };
+			chassis.AddComponent<Portal2DEntityRendererClipper>();
+			chassis.AddComponent<Portal2DEntityDissolveInitiation>().destructionPrefabMapping.Add(new Portal2DEntityDissolveInitiation.DestructionReasonDissolveInstantiationPrefab
+			{
+				reason = Portal2DEntityDestructionMeta.DestructionReason.HeavyDamage, prefab = EngineHost.CreatePrefab("VehicleWreck"), asChild = true,
+				position = Portal2DEntityDissolveInitiation.DestructionReasonDissolveInstantiationPrefab.InstantiationPosition.LocalCenter, onlyEntityMaster = true,
+			});
+			// The chassis holds the wheel joints.
+			chassis.AddComponent<Axle>();
 			Child(chassis, "VisualCenter").AddComponent<VisualCenter>();
+			// The art: the body, squashed by hard impacts, and a copy of each wheel that follows it and raises dust.
+			GameObject visual = Child(chassis, "Visual");
+			EntitySquash squash = visual.AddComponent<EntitySquash>();
+			squash.squashNormal = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.1f, 1f), new Keyframe(0.3f, 0f));
+			squash.squashParallelFactor = new AnimationCurve(new Keyframe(0f, 0.5f), new Keyframe(0.3f, 0.5f));
+			MeshRenderer art = Art(visual, "Body");
+			art.gameObject.AddComponent<Portal2DEntityRendererBase>().renderers = new List<Renderer> { art };
 
 			foreach (float x in new[] { -0.7f, 0.7f })
 			{
 				GameObject wheel = new GameObject(x < 0f ? "FrontWheel" : "BackWheel");
 				wheel.transform.SetParent(chassis.transform);
 				wheel.transform.localPosition = new Vector3(x, -0.4f, 0f);
+				wheel.layer = LayerMask.NameToLayer("VehicleWheel");
 				FarseerRigidbody wheelBody = wheel.AddComponent<FarseerRigidbody>();
 				wheelBody.bodyType = FarseerPhysics.Dynamics.BodyType.Dynamic;
 				wheel.AddComponent<FarseerCircleCollider>().radius = 0.4f;
@@ -103,8 +143,91 @@ namespace Player
 				joint.farseerRigidbodyB = wheelBody;
 				joint.anchor = new Vector2(x, -0.4f);
 				joint.axis = Vector2.up;
+				// The rim turns with the car's speed.
+				GameObject rim = Child(wheel, "Rim");
+				rim.AddComponent<Animator>();
+				rim.AddComponent<AnimateWheel>();
+				GameObject copy = Child(visual, wheel.name + "Art");
+				copy.AddComponent<MirrorTransform>().mirrorFromChildName = wheel.name;
+				copy.AddComponent<AxleBreakageEffect>();
+				GameObject dust = Child(copy, "Dust");
+				dust.AddComponent<ParticleSystem>();
+				dust.AddComponent<WheelEffect>();
 			}
+			Child(chassis, "TrailAnchor").AddComponent<VehicleTrailAnchor>();
+			Bendy(chassis);
+			PortalPart(chassis);
 			return car;
+		}
+
+		// The bendy on its seat: the seat's animator state registers it with the car's bendies and picks the seat; it jumps
+		// out falling when the car turns over or explodes, and drowns where the car sinks. A trigger on the roof makes it jump
+		// when the roof hits something.
+		static void Bendy(GameObject chassis)
+		{
+			IngameBendyEscapeAnimator seat = Child(chassis, "Bendy").AddComponent<IngameBendyEscapeAnimator>();
+			seat.bendyRoot = Child(seat.gameObject, "BendyRoot").transform;
+			Animator animator = seat.bendyRoot.gameObject.AddComponent<Animator>();
+			animator.AddStateBehaviour("Seated", ScriptableObject.CreateInstance<RegisterBendy>());
+			StateMachineConsistentRandomAnimationSetter position = ScriptableObject.CreateInstance<StateMachineConsistentRandomAnimationSetter>();
+			position.intParameterName = "position";
+			position.consistentRandomNumberIdentifier = "Seat";
+			animator.AddStateBehaviour("Seated", position);
+			seat.frontInsideOffset = new Vector3(-0.5f, 0f, 0f);
+			seat.frontOnTopOffset = new Vector3(-0.5f, 0.5f, 0f);
+			seat.backOnTopOffset = new Vector3(0.5f, 0.5f, 0f);
+
+			IngameBendyFallingAnimator falling = EngineHost.CreatePrefab("FallingBendy").AddComponent<IngameBendyFallingAnimator>();
+			falling.bendyRoot = Child(falling.gameObject, "BendyRoot").transform;
+			falling.bendyRoot.gameObject.AddComponent<Animator>();
+			falling.fireParticles = Child(falling.gameObject, "Fire").AddComponent<ParticleSystem>();
+			falling.gravity = new Vector3(0f, -30f, 0f);
+			seat.fallingBendyPrefab = falling.gameObject;
+			IngameBendyDrowningAnimator drowning = EngineHost.CreatePrefab("DrowningBendy").AddComponent<IngameBendyDrowningAnimator>();
+			drowning.dissolveRenderer = Art(drowning.gameObject, "BendyRoot");
+			drowning.bendyRoot = drowning.dissolveRenderer.transform;
+			seat.drowningBendyPrefab = drowning.gameObject;
+
+			GameObject roof = Child(chassis, "BendyTrigger");
+			roof.transform.localPosition = new Vector3(0f, 0.4f, 0f);
+			FarseerCircleCollider trigger = roof.AddComponent<FarseerCircleCollider>();
+			trigger.radius = 0.2f;
+			trigger.density = 0f;
+			trigger.isTrigger = true;
+			roof.AddComponent<VehicleBendyTrigger>();
+		}
+
+		// The master part of an entity that passes portals: behind a portal its colliders collide with nothing while it passes,
+		// and its impacts are reported to the entity's sounds.
+		static void PortalPart(GameObject master)
+		{
+			foreach (FarseerCollider collider in master.GetComponentsInChildren<FarseerCollider>(true))
+				collider.usedByEffector = true;
+			master.AddComponent<FarseerPortalEffector>();
+			master.AddComponent<DetectCollision>();
+		}
+
+		// An object whose content, a blank child, the visibility shows or hides.
+		public static T Shows<T>(GameObject parent, string name) where T : Visibility
+		{
+			GameObject go = Child(parent, name);
+			Child(go, name + "Content");
+			return go.AddComponent<T>();
+		}
+
+		// A blank material, and a blank mesh drawn with it.
+		static Material Blank()
+		{
+			return new Material(Shader.Find("Standard"));
+		}
+
+		public static MeshRenderer Art(GameObject parent, string name)
+		{
+			GameObject go = Child(parent, name);
+			go.AddComponent<MeshFilter>();
+			MeshRenderer renderer = go.AddComponent<MeshRenderer>();
+			renderer.material = Blank();
+			return renderer;
 		}
 
 		// The level objects the level files name: a pressure plate on switch OFF1 and the destroy grid it switches on,
@@ -114,12 +237,25 @@ namespace Player
 		{
 			GameObject plate = Static("PressurePlate", new Vector2(2f, 0.5f), true);
 			plate.AddComponent<SwitchOverlay>().switchName = SwitchSystem.SwitchName.OFF1;
+			Shows<SwitchPressableVisibility>(plate, "Pressable");
+			Shows<SwitchBrokenVisibility>(plate, "Broken");
 
 			GameObject grid = Static("DestroyGrid", new Vector2(0.5f, 4f), true);
 			Portal2DEntityDestroyTrigger trigger = grid.AddComponent<Portal2DEntityDestroyTrigger>();
 			trigger.switches = new List<SwitchSystem.SwitchName> { SwitchSystem.SwitchName.OFF1 };
 			trigger.destroys = new List<Portal2DEntityParent.EntityType> { Portal2DEntityParent.EntityType.Vehicle, Portal2DEntityParent.EntityType.WeightedCube };
 			trigger.destructionReason = Portal2DEntityDestructionMeta.DestructionReason.LaserGrid;
+			// The laser sounds as it switches and shows its beams while on; the switch's light and the cable's colour follow OFF1;
+			// a decoration beside it shakes at explosions.
+			grid.AddComponent<LaserGridSound>();
+			Shows<AObjectActivatorActiveVisibility>(grid, "Beams");
+			Shows<IsSwitchOnVisibility>(grid, "SwitchLight").switchName = SwitchSystem.SwitchName.OFF1;
+			Cable3DColorLerpOnSwitch cable = Art(grid, "Cable").gameObject.AddComponent<Cable3DColorLerpOnSwitch>();
+			cable.switchName = SwitchSystem.SwitchName.OFF1;
+			cable.lerpTime = 0.5f;
+			GameObject decoration = Child(grid, "Decoration");
+			decoration.AddComponent<Animator>();
+			decoration.AddComponent<ExplosionAnimationTrigger>();
 
 			GameObject catcher = Static("PelletCatcher", new Vector2(1f, 1f), false);
 			catcher.AddComponent<EnergyPelletCatcherSwitch>().switchName = SwitchSystem.SwitchName.OFF2;
@@ -130,15 +266,25 @@ namespace Player
 			body.transform.parent.gameObject.AddComponent<EnergyPellet>().moveSpeed = 10f;
 			body.gameObject.AddComponent<FarseerCircleCollider>().radius = 0.25f;
 			body.gameObject.AddComponent<EnergyPelletCollider>();
+			body.gameObject.AddComponent<Animator>();
+			body.gameObject.AddComponent<TriggerNova>();
 			EnergyPelletLauncher launcher = EngineHost.CreatePrefab("PelletLauncher").AddComponent<EnergyPelletLauncher>();
 			launcher.prefab = pellet;
 			launcher.switches = new List<SwitchSystem.SwitchName>();
 
 			GameObject cube = Entity("WeightedCube", Portal2DEntityParent.EntityType.WeightedCube, out body);
 			body.gameObject.AddComponent<FarseerBoxCollider>().size = Vector2.one;
+			PortalPart(body.gameObject);
+			cube.AddComponent<WeightedCubeSound>().fallbackDestructionReasonAudioID = "CubeDestroyed";
 			WeightedCubeDispenser dispenser = EngineHost.CreatePrefab("CubeDispenser").AddComponent<WeightedCubeDispenser>();
 			dispenser.prefab = cube;
 			dispenser.switches = new List<SwitchSystem.SwitchName>();
+			// The dispenser's animation plays at each drop and starts over with the level.
+			dispenser.triggerAnimatorOnLaunch = dispenser.gameObject.AddComponent<Animator>();
+			dispenser.triggerName = "Drop";
+			LevelStateAnimatorResetTrigger reset = dispenser.gameObject.AddComponent<LevelStateAnimatorResetTrigger>();
+			reset.animator = dispenser.triggerAnimatorOnLaunch;
+			reset.resetTriggerName = "Reset";
 
 			AerialFaithPlate faithPlate = Static("FaithPlate", new Vector2(2f, 0.5f), true).AddComponent<AerialFaithPlate>();
 			faithPlate.launchAngle = -30f;
@@ -154,6 +300,7 @@ namespace Player
 		static GameObject Portal2DPair()
 		{
 			GameObject go = EngineHost.CreatePrefab("Portal2DPair");
+			GameObject glow = EngineHost.CreatePrefab("Portal2DGlow");
 			foreach (float x in new[] { 0f, 10f })
 			{
 				GameObject portal = Child(go, x == 0f ? "Portal2DA" : "Portal2DB");
@@ -165,6 +312,12 @@ namespace Player
 				box.size = new Vector2(0.2f, 4f);
 				box.isTrigger = true;
 				portal.AddComponent<Portal2D>().colorIndex = x == 0f ? Portal2D.ColorIndex.A : Portal2D.ColorIndex.B;
+				// Its sign stays upright, its frame is clipped at its plane, and it lights its glow.
+				Child(portal, "Sign").AddComponent<EnsureYWorldUp>();
+				SetClipPlaneShaderParameter clip = Art(portal, "Frame").gameObject.AddComponent<SetClipPlaneShaderParameter>();
+				clip.plane = portal.transform;
+				clip.planeAxis = SetClipPlaneShaderParameter.PlaneAxis.YZ;
+				Services.Set(portal.AddComponent<InstantiatePrefab>(), "prefab", glow);
 			}
 			return go;
 		}
@@ -224,6 +377,9 @@ namespace Player
 			PathMover mover = go.AddComponent<PathMover>();
 			mover.path = path;
 			mover.curve = new AnimationCurve(new Keyframe(0f, 0f, 0.5f, 0.5f), new Keyframe(2f, 1f, 0.5f, 0.5f));
+			GameObject line = Child(go, "PathLine");
+			line.AddComponent<LineRenderer>();
+			line.AddComponent<PathToLineRenderer>();
 			Platform(go);
 			return go;
 		}
@@ -252,6 +408,18 @@ namespace Player
 			GameObject go = Entity("Turret", Portal2DEntityParent.EntityType.Turret, out body);
 			body.bodyType = FarseerPhysics.Dynamics.BodyType.Kinematic;
 			body.gameObject.AddComponent<FarseerBoxCollider>().size = new Vector2(1f, 2f);
+			// A dying turret moves to a layer that does not collide with the vehicles' layers.
+			body.gameObject.AddComponent<TurretCollision>();
+			Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("DyingTurret"), LayerMask.NameToLayer("Vehicle"));
+			Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("DyingTurret"), LayerMask.NameToLayer("VehicleWheel"));
+			body.gameObject.AddComponent<DetectCollision>();
+			go.AddComponent<TurretSound>().fallbackDestructionReasonAudioID = "TurretDestroyed";
+			// The cone it sees in, drawn while building.
+			TurretVisionCone cone = Child(body.gameObject, "VisionCone").AddComponent<TurretVisionCone>();
+			cone.viewMeshFilter = Art(cone.gameObject, "ViewMesh").GetComponent<MeshFilter>();
+			cone.meshResolution = 1f;
+			cone.edgeResolveIterations = 4;
+			cone.edgeDstThreshold = 0.5f;
 			Turret turret = go.AddComponent<global::Turret>();
 			turret.viewRadius = 10f;
 			turret.viewAngle = 60f;
