@@ -266,5 +266,16 @@ namespace Player
 			turret.bulletCollisionPlane = Child(go, "BulletCollisionPlane").transform;
 			return go;
 		}
+
+		// The level objects of the switched platforms, movement surfaces and fields, hazards, joints and terrain: a crate
+		// that comes back each run.
+		public static GameObject[] SwitchedJointedAndTerrainPrefabs()
+		{
+			GameObject crate = Static("Crate", Vector2.one, false);
+			crate.GetComponent<FarseerRigidbody>().bodyType = FarseerPhysics.Dynamics.BodyType.Dynamic;
+			crate.AddComponent<DynamicObject>();
+
+			return new[] { crate };
+		}
 	}
 }

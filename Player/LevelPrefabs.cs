@@ -12,7 +12,7 @@ namespace Player
 		public static void RegisterBundles()
 		{
 			EngineHost.RegisterAssetBundle(LevelDataSerialization.prefabBundleName, new[] { Ground(), Anchor(), BridgeStore(), VehicleStart(),
-				Checkpoint("Checkpoint", global::Checkpoint.Type.Normal), Checkpoint("Finish", global::Checkpoint.Type.Final), PortalPair(), Corner() }.Concat(LevelObjects.Prefabs()).ToArray());
+				Checkpoint("Checkpoint", global::Checkpoint.Type.Normal), Checkpoint("Finish", global::Checkpoint.Type.Final), PortalPair(), Corner() }.Concat(LevelObjects.Prefabs()).Concat(LevelObjects.SwitchedJointedAndTerrainPrefabs()).ToArray());
 			EngineHost.RegisterAssetBundle("themesbundle." + Theme);
 		}
 

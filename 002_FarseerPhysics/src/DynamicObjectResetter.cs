@@ -20,6 +20,7 @@ public class DynamicObjectResetter : LevelStateListeningInitializationBehaviour
 
     protected override void OnEnableEx()
     {
+        base.OnEnableEx();
         // A reset happens on enable only in Build or Drive state.
         if (levelStateManager.state == LS.Build)
         {

@@ -13,25 +13,25 @@ namespace Game.Tests
 		}
 
 		// The level's buttons must be shown and usable when clicked.
-		static void Click(string name)
+		internal static void Click(string name)
 		{
 			Play.Click(name, true);
 		}
 
 		// Runs frames until the given simulated time has passed.
-		static void RunUntil(float simulatedTime)
+		internal static void RunUntil(float simulatedTime)
 		{
 			for (int i = 0; i < 2000 && PhysicsSynchronizer.instance.simulatedTime < simulatedTime; i++)
 				EngineHost.RunFrame();
 		}
 
-		static Vehicle[] Spawned()
+		internal static Vehicle[] Spawned()
 		{
 			return Object.FindObjectOfType<Vehicles>().spawnedVehicleReferences.Select(r => r.Get()).ToArray();
 		}
 
 		// The stand-in solves no contacts, so the vehicle's way is given: all its bodies are moved to the point, at rest.
-		static void Place(Vehicle vehicle, Vector3 point)
+		internal static void Place(Vehicle vehicle, Vector3 point)
 		{
 			Vector2 offset = (Vector2)point - vehicle.GetComponentInChildren<FarseerRigidbody>().position;
 			foreach (FarseerRigidbody body in vehicle.GetComponentsInChildren<FarseerRigidbody>())
@@ -268,12 +268,12 @@ namespace Game.Tests
 			Assert.Contains("Audio item 'LevelFail' does not exist.", logs);
 		}
 	
-		static T Find<T>() where T : Object
+		internal static T Find<T>() where T : Object
 		{
 			return Object.FindObjectOfType<T>();
 		}
 
-		static FarseerRigidbody Body(Component part)
+		internal static FarseerRigidbody Body(Component part)
 		{
 			return part.GetComponentInChildren<FarseerRigidbody>();
 		}
