@@ -267,15 +267,29 @@ namespace Player
 			return go;
 		}
 
-		// The level objects of the switched platforms, movement surfaces and fields, hazards, joints and terrain: a crate
-		// that comes back each run.
+		// The level objects of the switched platforms, movement surfaces and fields, hazards, joints and terrain: a switch
+		// button on switch OFF3 and the platform it starts, and a crate that comes back each run.
 		public static GameObject[] SwitchedJointedAndTerrainPrefabs()
 		{
+			GameObject button = Static("SwitchButton", new Vector2(2f, 0.5f), true);
+			button.AddComponent<SwitchButton>().switchName = SwitchSystem.SwitchName.OFF3;
+
 			GameObject crate = Static("Crate", Vector2.one, false);
 			crate.GetComponent<FarseerRigidbody>().bodyType = FarseerPhysics.Dynamics.BodyType.Dynamic;
 			crate.AddComponent<DynamicObject>();
 
-			return new[] { crate };
+			return new[] { button, SwitchedPlatform(), crate };
+		}
+
+		// A platform as the moving one that stays until switch OFF3 turns on; the level file sets its start offset.
+		static GameObject SwitchedPlatform()
+		{
+			GameObject go = MovingPlatform();
+			go.name = "SwitchedPlatform";
+			go.GetComponent<AnimationTimer>().AutoStart = false;
+			go.transform.Find("Platform").gameObject.AddComponent<AnimationTimerStartOffset>();
+			Child(go, "SwitchController").AddComponent<StartAnimationTimerOnSwitch>().switches = new List<SwitchSystem.SwitchName> { SwitchSystem.SwitchName.OFF3 };
+			return go;
 		}
 	}
 }

@@ -34,5 +34,24 @@ namespace Game.Tests
 			Click("DriveBackToBuildButton");
 			Assert.Equal(start, Crate().position);
 		}
+
+		[Fact]
+		public void ASwitchButtonPressedByAVehicleStartsItsPlatform()
+		{
+			Play.StartBuilding("Level04");
+			Click("DriveButton");
+			SwitchSystem switches = Find<SwitchSystem>();
+			Transform platform = Find<StartAnimationTimerOnSwitch>().transform.parent;
+			// The platform waits a quarter of its 10 units ahead, as its start offset in the level file puts it.
+			float start = platform.position.x + 2.5f;
+			RunUntil(1f);
+			Assert.Equal(start, Body(platform).position.x, 1);
+			Assert.False(switches.IsSwitchOn(SwitchSystem.SwitchName.OFF3));
+
+			Place(Spawned()[0], Find<SwitchButton>().transform.position);
+			Assert.True(switches.IsSwitchOn(SwitchSystem.SwitchName.OFF3));
+			RunUntil(PhysicsSynchronizer.instance.simulatedTime + 0.5f);
+			Assert.True(Body(platform).position.x > start + 1f);
+		}
 	}
 }
