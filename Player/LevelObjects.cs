@@ -268,17 +268,20 @@ namespace Player
 		}
 
 		// The level objects of the switched platforms, movement surfaces and fields, hazards, joints and terrain: a switch
-		// button on switch OFF3 and the platform it starts, and a crate that comes back each run.
+		// button on switch OFF3 and the platform it starts, a propulsion gel, and a crate that comes back each run.
 		public static GameObject[] SwitchedJointedAndTerrainPrefabs()
 		{
 			GameObject button = Static("SwitchButton", new Vector2(2f, 0.5f), true);
 			button.AddComponent<SwitchButton>().switchName = SwitchSystem.SwitchName.OFF3;
 
+			GameObject gel = Static("PropulsionGel", new Vector2(4f, 0.5f), true);
+			gel.AddComponent<PropulsionGelSurface>();
+
 			GameObject crate = Static("Crate", Vector2.one, false);
 			crate.GetComponent<FarseerRigidbody>().bodyType = FarseerPhysics.Dynamics.BodyType.Dynamic;
 			crate.AddComponent<DynamicObject>();
 
-			return new[] { button, SwitchedPlatform(), crate };
+			return new[] { button, SwitchedPlatform(), gel, crate };
 		}
 
 		// A platform as the moving one that stays until switch OFF3 turns on; the level file sets its start offset.

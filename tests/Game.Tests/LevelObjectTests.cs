@@ -53,5 +53,28 @@ namespace Game.Tests
 			RunUntil(PhysicsSynchronizer.instance.simulatedTime + 0.5f);
 			Assert.True(Body(platform).position.x > start + 1f);
 		}
+
+		[Fact]
+		public void APropulsionGelDoublesTheSpeedLimitAndAccelerationOfAVehicleOnItUntilItLeaves()
+		{
+			Play.StartBuilding("Level04");
+			Click("DriveButton");
+			RunUntil(1f);
+			Vehicle vehicle = Spawned()[0];
+			float maxSpeed = vehicle.currentMaxSpeed, acceleration = vehicle.currentAcceleration;
+			// The chassis 0.8 above the ground under the gel, whose centre is 0.25 above the ground, puts the wheels on the ground within the gel.
+			Vector2 gel = Find<PropulsionGelSurface>().transform.position;
+			Vector2 onGround = new Vector2(0f, 0.55f);
+
+			Place(vehicle, gel + onGround);
+			Assert.Equal(2f * maxSpeed, vehicle.currentMaxSpeed);
+			Assert.Equal(2f * acceleration, vehicle.currentAcceleration);
+			Assert.All(vehicle.GetComponentsInChildren<VehicleWheel>(), wheel => Assert.True(wheel.infiniteFriction));
+			Assert.Contains("Audio item 'CarOnPropulsion' does not exist.", logs);
+
+			Place(vehicle, gel + onGround + new Vector2(3.5f, 0f));
+			Assert.Equal(maxSpeed, vehicle.currentMaxSpeed);
+			Assert.Equal(acceleration, vehicle.currentAcceleration);
+		}
 	}
 }
