@@ -268,7 +268,8 @@ namespace Player
 		}
 
 		// The level objects of the switched platforms, movement surfaces and fields, hazards, joints and terrain: a switch
-		// button on switch OFF3 and the platform it starts, a propulsion gel, and a crate that comes back each run.
+		// button on switch OFF3 and the platform it starts, a propulsion gel, a one-way platform, and a crate that comes
+		// back each run.
 		public static GameObject[] SwitchedJointedAndTerrainPrefabs()
 		{
 			GameObject button = Static("SwitchButton", new Vector2(2f, 0.5f), true);
@@ -277,11 +278,15 @@ namespace Player
 			GameObject gel = Static("PropulsionGel", new Vector2(4f, 0.5f), true);
 			gel.AddComponent<PropulsionGelSurface>();
 
+			GameObject oneWay = Static("OneWayPlatform", new Vector2(3f, 0.5f), false);
+			oneWay.GetComponent<FarseerBoxCollider>().usedByEffector = true;
+			oneWay.AddComponent<FarseerPlatformEffector>();
+
 			GameObject crate = Static("Crate", Vector2.one, false);
 			crate.GetComponent<FarseerRigidbody>().bodyType = FarseerPhysics.Dynamics.BodyType.Dynamic;
 			crate.AddComponent<DynamicObject>();
 
-			return new[] { button, SwitchedPlatform(), gel, crate };
+			return new[] { button, SwitchedPlatform(), gel, oneWay, crate };
 		}
 
 		// A platform as the moving one that stays until switch OFF3 turns on; the level file sets its start offset.

@@ -76,5 +76,21 @@ namespace Game.Tests
 			Assert.Equal(maxSpeed, vehicle.currentMaxSpeed);
 			Assert.Equal(acceleration, vehicle.currentAcceleration);
 		}
+
+		[Fact]
+		public void AOneWayPlatformLetsAVehicleComingUpPassWithoutContactAndTouchesOneComingDown()
+		{
+			Play.StartBuilding("Level04");
+			Click("DriveButton");
+			RunUntil(1f);
+			Vehicle vehicle = Spawned()[0];
+			// The chassis 0.4 above the platform's middle puts the wheels' centres in it.
+			Vector3 inPlatform = Find<FarseerPlatformEffector>().transform.position + new Vector3(0f, 0.4f, 0f);
+
+			Place(vehicle, inPlatform, Vector2.up);
+			Assert.False(vehicle.hasGroundContact);
+			Place(vehicle, inPlatform, Vector2.down);
+			Assert.True(vehicle.hasGroundContact);
+		}
 	}
 }

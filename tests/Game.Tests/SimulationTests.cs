@@ -30,14 +30,15 @@ namespace Game.Tests
 			return Object.FindObjectOfType<Vehicles>().spawnedVehicleReferences.Select(r => r.Get()).ToArray();
 		}
 
-		// The stand-in solves no contacts, so the vehicle's way is given: all its bodies are moved to the point, at rest.
-		internal static void Place(Vehicle vehicle, Vector3 point)
+		// The stand-in solves no contacts, so the vehicle's way is given: all its bodies are moved to the point, at rest
+		// or at the given velocity.
+		internal static void Place(Vehicle vehicle, Vector3 point, Vector2 velocity = default(Vector2))
 		{
 			Vector2 offset = (Vector2)point - vehicle.GetComponentInChildren<FarseerRigidbody>().position;
 			foreach (FarseerRigidbody body in vehicle.GetComponentsInChildren<FarseerRigidbody>())
 			{
 				body.position += offset;
-				body.velocity = Vector2.zero;
+				body.velocity = velocity;
 			}
 			EngineHost.RunFrames(3);
 		}
