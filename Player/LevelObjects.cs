@@ -268,8 +268,8 @@ namespace Player
 		}
 
 		// The level objects of the switched platforms, movement surfaces and fields, hazards, joints and terrain: a switch
-		// button on switch OFF3 and the platform it starts, a propulsion gel, a one-way platform, and a crate that comes
-		// back each run.
+		// button on switch OFF3 and the platform it starts, a propulsion gel, a one-way platform, a crate that comes back
+		// each run, and a dispenser of an explosion.
 		public static GameObject[] SwitchedJointedAndTerrainPrefabs()
 		{
 			GameObject button = Static("SwitchButton", new Vector2(2f, 0.5f), true);
@@ -286,7 +286,16 @@ namespace Player
 			crate.GetComponent<FarseerRigidbody>().bodyType = FarseerPhysics.Dynamics.BodyType.Dynamic;
 			crate.AddComponent<DynamicObject>();
 
-			return new[] { button, SwitchedPlatform(), gel, oneWay, crate };
+			// An explosion pushing what lies within 3 units, half a second after the dispenser drops it at the start of a run.
+			FarseerExplosionForce explosion = EngineHost.CreatePrefab("Explosion").AddComponent<FarseerExplosionForce>();
+			explosion.delay = 0.5f;
+			explosion.explosionRadius = 3f;
+			explosion.explosionPower = 500f;
+			WeightedCubeDispenser dispenser = EngineHost.CreatePrefab("ExplosionDispenser").AddComponent<WeightedCubeDispenser>();
+			dispenser.prefab = explosion.gameObject;
+			dispenser.switches = new List<SwitchSystem.SwitchName>();
+
+			return new[] { button, SwitchedPlatform(), gel, oneWay, crate, dispenser.gameObject };
 		}
 
 		// A platform as the moving one that stays until switch OFF3 turns on; the level file sets its start offset.

@@ -29,7 +29,7 @@ namespace Game.Tests
 
 			Click("DriveButton");
 			RunUntil(1f);
-			Assert.True(Crate().position.y < start.y - 0.5f);
+			Assert.True(Vector2.Distance(Crate().position, start) > 0.5f);
 
 			Click("DriveBackToBuildButton");
 			Assert.Equal(start, Crate().position);
@@ -91,6 +91,20 @@ namespace Game.Tests
 			Assert.False(vehicle.hasGroundContact);
 			Place(vehicle, inPlatform, Vector2.down);
 			Assert.True(vehicle.hasGroundContact);
+		}
+
+		[Fact]
+		public void TheExplosionDispensedAtTheStartOfARunPushesTheCrateBesideIt()
+		{
+			Play.StartBuilding("Level04");
+			Click("DriveButton");
+			RunUntil(0.45f);
+			Vector2 falling = Crate().velocity;
+			Assert.True(falling.magnitude < 1f);
+
+			RunUntil(0.6f);
+			// A push of 500 on the crate's mass of 1 for one step of 0.02 s, beside a little more fall.
+			Assert.InRange((Crate().velocity - falling).magnitude, 9.5f, 10.5f);
 		}
 	}
 }
