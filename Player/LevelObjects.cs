@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using TordeRel;
 using UnityEngine;
 using UnityEngine.UI;
@@ -269,7 +270,7 @@ namespace Player
 
 		// The level objects of the switched platforms, movement surfaces and fields, hazards, joints and terrain: a switch
 		// button on switch OFF3 and the platform it starts, a propulsion gel, a one-way platform, a crate that comes back
-		// each run, and a dispenser of an explosion.
+		// each run, a dispenser of an explosion, and parts held by each kind of joint.
 		public static GameObject[] SwitchedJointedAndTerrainPrefabs()
 		{
 			GameObject button = Static("SwitchButton", new Vector2(2f, 0.5f), true);
@@ -295,7 +296,28 @@ namespace Player
 			dispenser.prefab = explosion.gameObject;
 			dispenser.switches = new List<SwitchSystem.SwitchName>();
 
-			return new[] { button, SwitchedPlatform(), gel, oneWay, crate, dispenser.gameObject };
+			// The hinged block's place, which the level file sets, puts its hinge on the post's edge.
+			FarseerRevoluteJoint hinge = Jointed<FarseerRevoluteJoint>("HingedBlock", new Vector2(0.75f, 0f));
+			hinge.anchor = new Vector2(-0.5f, 0f);
+			hinge.gameObject.AddComponent<ChildTransformSerialize>();
+			FarseerWeldJoint weld = Jointed<FarseerWeldJoint>("WeldedBlock", new Vector2(0.75f, 0f));
+			weld.anchor = new Vector2(-0.5f, 0f);
+			FarseerPrismaticJoint slider = Jointed<FarseerPrismaticJoint>("SlidingBlock", new Vector2(0f, -0.75f));
+			slider.anchor = new Vector2(0f, 0.5f);
+			slider.axis = Vector2.up;
+			slider.limitEnabled = true;
+			slider.lowerLimit = -2f;
+			FarseerDistanceJoint spring = Jointed<FarseerDistanceJoint>("SpringBlock", new Vector2(0f, -2f));
+			spring.anchor = new Vector2(0f, 0.5f);
+			spring.connectedAnchor = new Vector2(0f, 2f);
+			spring.length = 1.5f;
+			FarseerRopeJoint rope = Jointed<FarseerRopeJoint>("HangingBlock", new Vector2(0f, -2f));
+			rope.anchor = new Vector2(0f, 0.5f);
+			rope.connectedAnchor = new Vector2(0f, 2f);
+			rope.maxLength = 1.5f;
+
+			FarseerJoint[] joints = { hinge, weld, slider, spring, rope };
+			return new[] { button, SwitchedPlatform(), gel, oneWay, crate, dispenser.gameObject }.Concat(joints.Select(j => j.transform.parent.gameObject)).ToArray();
 		}
 
 		// A platform as the moving one that stays until switch OFF3 turns on; the level file sets its start offset.
@@ -307,6 +329,20 @@ namespace Player
 			go.transform.Find("Platform").gameObject.AddComponent<AnimationTimerStartOffset>();
 			Child(go, "SwitchController").AddComponent<StartAnimationTimerOnSwitch>().switches = new List<SwitchSystem.SwitchName> { SwitchSystem.SwitchName.OFF3 };
 			return go;
+		}
+
+		// A static post holding a block of one unit at the given place by a joint of the given kind; both come back each run.
+		static T Jointed<T>(string name, Vector2 partPosition) where T : FarseerJoint
+		{
+			GameObject go = Static(name, new Vector2(0.5f, 0.5f), false);
+			go.AddComponent<DynamicObject>();
+			GameObject part = Child(go, "Block");
+			part.transform.localPosition = partPosition;
+			part.AddComponent<FarseerRigidbody>().bodyType = FarseerPhysics.Dynamics.BodyType.Dynamic;
+			part.AddComponent<FarseerBoxCollider>().size = Vector2.one;
+			T joint = part.AddComponent<T>();
+			Services.Set(joint, "farseerRigidbodyB", go.GetComponent<FarseerRigidbody>());
+			return joint;
 		}
 	}
 }

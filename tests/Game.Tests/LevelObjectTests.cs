@@ -106,5 +106,20 @@ namespace Game.Tests
 			// A push of 500 on the crate's mass of 1 for one step of 0.02 s, beside a little more fall.
 			Assert.InRange((Crate().velocity - falling).magnitude, 9.5f, 10.5f);
 		}
+
+		[Fact]
+		public void EachJointedBlockIsJoinedToItsPostAndTheHingeSitsWhereTheLevelPutsTheBlock()
+		{
+			Play.StartBuilding("Level04");
+			Assert.Equal(5, Object.FindObjectsOfType<FarseerJoint>().Count(j => j.isInitialized));
+
+			// The level file turns the hinged block a quarter round below its post, so the hinge at the block's left edge
+			// lies on the post's bottom edge, for the block and the post alike.
+			FarseerRevoluteJoint hinge = Find<FarseerRevoluteJoint>();
+			Transform post = hinge.transform.parent;
+			Vector2 edge = post.position + new Vector3(0f, -0.25f, 0f);
+			Assert.True(Vector2.Distance(edge, hinge.transform.TransformPoint(hinge.anchorAUnflipped)) < 0.001f);
+			Assert.True(Vector2.Distance(edge, post.TransformPoint(hinge.anchorBUnflipped)) < 0.001f);
+		}
 	}
 }
