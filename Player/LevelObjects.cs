@@ -269,8 +269,8 @@ namespace Player
 		}
 
 		// The level objects of the switched platforms, movement surfaces and fields, hazards, joints and terrain: a switch
-		// button on switch OFF3 and the platform it starts, a propulsion gel, a one-way platform, a crate that comes back
-		// each run, a dispenser of an explosion, and parts held by each kind of joint.
+		// button on switch OFF3 and the platform it starts, a propulsion gel, an angular velocity field, a one-way platform,
+		// a crate that comes back each run, a dispenser of an explosion, and parts held by each kind of joint.
 		public static GameObject[] SwitchedJointedAndTerrainPrefabs()
 		{
 			GameObject button = Static("SwitchButton", new Vector2(2f, 0.5f), true);
@@ -278,6 +278,11 @@ namespace Player
 
 			GameObject gel = Static("PropulsionGel", new Vector2(4f, 0.5f), true);
 			gel.AddComponent<PropulsionGelSurface>();
+
+			// The field senses vehicles by the engine's 3D trigger messages.
+			GameObject field = EngineHost.CreatePrefab("AngularVelocityField");
+			field.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 10f);
+			field.AddComponent<AngularVelocityField>().angularVelocity = 3f;
 
 			GameObject oneWay = Static("OneWayPlatform", new Vector2(3f, 0.5f), false);
 			oneWay.GetComponent<FarseerBoxCollider>().usedByEffector = true;
@@ -317,7 +322,7 @@ namespace Player
 			rope.maxLength = 1.5f;
 
 			FarseerJoint[] joints = { hinge, weld, slider, spring, rope };
-			return new[] { button, SwitchedPlatform(), gel, oneWay, crate, dispenser.gameObject }.Concat(joints.Select(j => j.transform.parent.gameObject)).ToArray();
+			return new[] { button, SwitchedPlatform(), gel, field, oneWay, crate, dispenser.gameObject }.Concat(joints.Select(j => j.transform.parent.gameObject)).ToArray();
 		}
 
 		// A platform as the moving one that stays until switch OFF3 turns on; the level file sets its start offset.
