@@ -270,7 +270,8 @@ namespace Player
 
 		// The level objects of the switched platforms, movement surfaces and fields, hazards, joints and terrain: a switch
 		// button on switch OFF3 and the platform it starts, a propulsion gel, an angular velocity field, a one-way platform,
-		// a crate that comes back each run, a dispenser of an explosion, and parts held by each kind of joint.
+		// a crate that comes back each run, a dispenser of an explosion, parts held by each kind of joint, and terrain along
+		// a chain or a path with the palette of its surface patches.
 		public static GameObject[] SwitchedJointedAndTerrainPrefabs()
 		{
 			GameObject button = Static("SwitchButton", new Vector2(2f, 0.5f), true);
@@ -321,8 +322,14 @@ namespace Player
 			rope.connectedAnchor = new Vector2(0f, 2f);
 			rope.maxLength = 1.5f;
 
+			// The chain's vertices come from the level file.
+			GameObject chain = EngineHost.CreatePrefab("ChainTerrain");
+			chain.AddComponent<FarseerRigidbody>().bodyType = FarseerPhysics.Dynamics.BodyType.Static;
+			chain.AddComponent<ChainColliderCreator>();
+
 			FarseerJoint[] joints = { hinge, weld, slider, spring, rope };
-			return new[] { button, SwitchedPlatform(), gel, field, oneWay, crate, dispenser.gameObject }.Concat(joints.Select(j => j.transform.parent.gameObject)).ToArray();
+			return new[] { button, SwitchedPlatform(), gel, field, oneWay, crate, dispenser.gameObject, chain, PathTerrain(), Palette() }
+				.Concat(joints.Select(j => j.transform.parent.gameObject)).ToArray();
 		}
 
 		// A platform as the moving one that stays until switch OFF3 turns on; the level file sets its start offset.
@@ -348,6 +355,34 @@ namespace Player
 			T joint = part.AddComponent<T>();
 			Services.Set(joint, "farseerRigidbodyB", go.GetComponent<FarseerRigidbody>());
 			return joint;
+		}
+
+		// Terrain along a closed path, whose nodes and surface segments come from the level file: its chain collider, its
+		// strip mesh and the patches of its normal surface.
+		static GameObject PathTerrain()
+		{
+			GameObject go = EngineHost.CreatePrefab("PathTerrain");
+			go.AddComponent<FarseerRigidbody>().bodyType = FarseerPhysics.Dynamics.BodyType.Static;
+			go.AddComponent<Game.Path>();
+			go.AddComponent<PathSegmentSetter>();
+			go.AddComponent<PathSegmentSurfacePrefabInstantiator>().segmentPrefabDefinitions.Add(new SegmentPrefabDefinition
+				{ surfaceType = PathSegment.SurfaceType.Normal, patchCollectionName = "Grass", settingsName = "Grass" });
+			GameObject strip = Child(go, "Mesh");
+			strip.AddComponent<MeshFilter>();
+			strip.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Standard"));
+			strip.AddComponent<PathMeshCreator>();
+			return go;
+		}
+
+		// The surface patches of path terrain: a blank grass patch every unit.
+		static GameObject Palette()
+		{
+			GameObject patch = EngineHost.CreatePrefab("GrassPatch");
+			patch.AddComponent<PrefabShadow>().prefab = patch;
+			PatchPalette palette = EngineHost.CreatePrefab("PatchPalette").AddComponent<PatchPalette>();
+			palette.collections.Add(new PatchCollection { name = "Grass", patches = { patch } });
+			palette.settings.Add(new SegmentSettings { name = "Grass", objectsPerUnitOnSpline = 1f, FixedScaleMultiplier = 1f });
+			return palette.gameObject;
 		}
 	}
 }

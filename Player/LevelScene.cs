@@ -18,7 +18,7 @@ namespace Player
 			new KeyValuePair<string, int>("Level01", -1841791788),
 			new KeyValuePair<string, int>("Level02", 820567450),
 			new KeyValuePair<string, int>("Level03", 1292664628),
-			new KeyValuePair<string, int>("Level04", -1407974732),
+			new KeyValuePair<string, int>("Level04", -1201038760),
 		};
 
 		public static void Build()
