@@ -20,6 +20,15 @@ namespace Game.Tests
 			return Find<DynamicObjectResetter>().GetComponentsInChildren<FarseerRigidbody>().Single(b => b.name.Contains("Crate"));
 		}
 
+		// Enters Level04, starts driving and takes the vehicle once a second has passed.
+		static Vehicle Drive()
+		{
+			Play.StartBuilding("Level04");
+			Click("DriveButton");
+			RunUntil(1f);
+			return Spawned()[0];
+		}
+
 		[Fact]
 		public void ADynamicObjectMovedWhileDrivingIsBackInItsPlaceAfterTheReset()
 		{
@@ -57,12 +66,10 @@ namespace Game.Tests
 		[Fact]
 		public void APropulsionGelDoublesTheSpeedLimitAndAccelerationOfAVehicleOnItUntilItLeaves()
 		{
-			Play.StartBuilding("Level04");
-			Click("DriveButton");
-			RunUntil(1f);
-			Vehicle vehicle = Spawned()[0];
+			Vehicle vehicle = Drive();
 			float maxSpeed = vehicle.currentMaxSpeed, acceleration = vehicle.currentAcceleration;
-			// The chassis 0.8 above the ground under the gel, whose centre is 0.25 above the ground, puts the wheels on the ground within the gel.
+			// The chassis 0.8 above the ground under the gel, whose middle is 0.25 above the ground, puts the wheels on the
+			// ground within the gel.
 			Vector2 gel = Find<PropulsionGelSurface>().transform.position;
 			Vector2 onGround = new Vector2(0f, 0.55f);
 
@@ -80,10 +87,7 @@ namespace Game.Tests
 		[Fact]
 		public void AOneWayPlatformLetsAVehicleComingUpPassWithoutContactAndTouchesOneComingDown()
 		{
-			Play.StartBuilding("Level04");
-			Click("DriveButton");
-			RunUntil(1f);
-			Vehicle vehicle = Spawned()[0];
+			Vehicle vehicle = Drive();
 			// The chassis 0.4 above the platform's middle puts the wheels' centres in it.
 			Vector3 inPlatform = Find<FarseerPlatformEffector>().transform.position + new Vector3(0f, 0.4f, 0f);
 
