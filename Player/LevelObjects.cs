@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using TordeRel;
 using UnityEngine;
 using UnityEngine.UI;
@@ -433,6 +434,123 @@ namespace Player
 			turret.muzzleFlash = Child(go, "MuzzleFlash").AddComponent<ParticleSystem>();
 			turret.bulletCollisionPlane = Child(go, "BulletCollisionPlane").transform;
 			return go;
+		}
+
+		// The level objects of the switched platforms, movement surfaces and fields, hazards, joints and terrain: a switch
+		// button on switch OFF3 and the platform it starts, a propulsion gel, an angular velocity field, a one-way platform,
+		// a crate that comes back each run, a dispenser of an explosion, parts held by each kind of joint, and terrain along
+		// a chain or a path with the palette of its surface patches.
+		public static GameObject[] SwitchedJointedAndTerrainPrefabs()
+		{
+			GameObject button = Static("SwitchButton", new Vector2(2f, 0.5f), true);
+			button.AddComponent<SwitchButton>().switchName = SwitchSystem.SwitchName.OFF3;
+
+			GameObject gel = Static("PropulsionGel", new Vector2(4f, 0.5f), true);
+			gel.AddComponent<PropulsionGelSurface>();
+
+			// The field senses vehicles by the engine's 3D trigger messages.
+			GameObject field = EngineHost.CreatePrefab("AngularVelocityField");
+			field.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 10f);
+			field.AddComponent<AngularVelocityField>().angularVelocity = 3f;
+
+			GameObject oneWay = Static("OneWayPlatform", new Vector2(3f, 0.5f), false);
+			oneWay.GetComponent<FarseerBoxCollider>().usedByEffector = true;
+			oneWay.AddComponent<FarseerPlatformEffector>();
+
+			GameObject crate = Static("Crate", Vector2.one, false);
+			crate.GetComponent<FarseerRigidbody>().bodyType = FarseerPhysics.Dynamics.BodyType.Dynamic;
+			crate.AddComponent<DynamicObject>();
+
+			// An explosion pushing what lies within 3 units, half a second after the dispenser drops it at the start of a run.
+			FarseerExplosionForce explosion = EngineHost.CreatePrefab("Explosion").AddComponent<FarseerExplosionForce>();
+			explosion.delay = 0.5f;
+			explosion.explosionRadius = 3f;
+			explosion.explosionPower = 500f;
+			WeightedCubeDispenser dispenser = EngineHost.CreatePrefab("ExplosionDispenser").AddComponent<WeightedCubeDispenser>();
+			dispenser.prefab = explosion.gameObject;
+			dispenser.switches = new List<SwitchSystem.SwitchName>();
+
+			// The hinged block's place, which the level file sets, puts its hinge on the post's edge.
+			FarseerRevoluteJoint hinge = Jointed<FarseerRevoluteJoint>("HingedBlock", new Vector2(0.75f, 0f));
+			hinge.anchor = new Vector2(-0.5f, 0f);
+			hinge.gameObject.AddComponent<ChildTransformSerialize>();
+			FarseerWeldJoint weld = Jointed<FarseerWeldJoint>("WeldedBlock", new Vector2(0.75f, 0f));
+			weld.anchor = new Vector2(-0.5f, 0f);
+			FarseerPrismaticJoint slider = Jointed<FarseerPrismaticJoint>("SlidingBlock", new Vector2(0f, -0.75f));
+			slider.anchor = new Vector2(0f, 0.5f);
+			slider.axis = Vector2.up;
+			slider.limitEnabled = true;
+			slider.lowerLimit = -2f;
+			FarseerDistanceJoint spring = Jointed<FarseerDistanceJoint>("SpringBlock", new Vector2(0f, -2f));
+			spring.anchor = new Vector2(0f, 0.5f);
+			spring.connectedAnchor = new Vector2(0f, 2f);
+			spring.length = 1.5f;
+			FarseerRopeJoint rope = Jointed<FarseerRopeJoint>("HangingBlock", new Vector2(0f, -2f));
+			rope.anchor = new Vector2(0f, 0.5f);
+			rope.connectedAnchor = new Vector2(0f, 2f);
+			rope.maxLength = 1.5f;
+
+			// The chain's vertices come from the level file.
+			GameObject chain = EngineHost.CreatePrefab("ChainTerrain");
+			chain.AddComponent<FarseerRigidbody>().bodyType = FarseerPhysics.Dynamics.BodyType.Static;
+			chain.AddComponent<ChainColliderCreator>();
+
+			FarseerJoint[] joints = { hinge, weld, slider, spring, rope };
+			return new[] { button, SwitchedPlatform(), gel, field, oneWay, crate, dispenser.gameObject, chain, PathTerrain(), Palette() }
+				.Concat(joints.Select(j => j.transform.parent.gameObject)).ToArray();
+		}
+
+		// A platform as the moving one that stays until switch OFF3 turns on; the level file sets its start offset.
+		static GameObject SwitchedPlatform()
+		{
+			GameObject go = MovingPlatform();
+			go.name = "SwitchedPlatform";
+			go.GetComponent<AnimationTimer>().AutoStart = false;
+			go.transform.Find("Platform").gameObject.AddComponent<AnimationTimerStartOffset>();
+			Child(go, "SwitchController").AddComponent<StartAnimationTimerOnSwitch>().switches = new List<SwitchSystem.SwitchName> { SwitchSystem.SwitchName.OFF3 };
+			return go;
+		}
+
+		// A static post holding a block of one unit at the given place by a joint of the given kind; both come back each run.
+		static T Jointed<T>(string name, Vector2 partPosition) where T : FarseerJoint
+		{
+			GameObject go = Static(name, new Vector2(0.5f, 0.5f), false);
+			go.AddComponent<DynamicObject>();
+			GameObject part = Child(go, "Block");
+			part.transform.localPosition = partPosition;
+			part.AddComponent<FarseerRigidbody>().bodyType = FarseerPhysics.Dynamics.BodyType.Dynamic;
+			part.AddComponent<FarseerBoxCollider>().size = Vector2.one;
+			T joint = part.AddComponent<T>();
+			Services.Set(joint, "farseerRigidbodyB", go.GetComponent<FarseerRigidbody>());
+			return joint;
+		}
+
+		// Terrain along a closed path, whose nodes and surface segments come from the level file: its chain collider, its
+		// strip mesh and the patches of its normal surface.
+		static GameObject PathTerrain()
+		{
+			GameObject go = EngineHost.CreatePrefab("PathTerrain");
+			go.AddComponent<FarseerRigidbody>().bodyType = FarseerPhysics.Dynamics.BodyType.Static;
+			go.AddComponent<Game.Path>();
+			go.AddComponent<PathSegmentSetter>();
+			go.AddComponent<PathSegmentSurfacePrefabInstantiator>().segmentPrefabDefinitions.Add(new SegmentPrefabDefinition
+				{ surfaceType = PathSegment.SurfaceType.Normal, patchCollectionName = "Grass", settingsName = "Grass" });
+			GameObject strip = Child(go, "Mesh");
+			strip.AddComponent<MeshFilter>();
+			strip.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Standard"));
+			strip.AddComponent<PathMeshCreator>();
+			return go;
+		}
+
+		// The surface patches of path terrain: a blank grass patch every unit.
+		static GameObject Palette()
+		{
+			GameObject patch = EngineHost.CreatePrefab("GrassPatch");
+			patch.AddComponent<PrefabShadow>().prefab = patch;
+			PatchPalette palette = EngineHost.CreatePrefab("PatchPalette").AddComponent<PatchPalette>();
+			palette.collections.Add(new PatchCollection { name = "Grass", patches = { patch } });
+			palette.settings.Add(new SegmentSettings { name = "Grass", objectsPerUnitOnSpline = 1f, FixedScaleMultiplier = 1f });
+			return palette.gameObject;
 		}
 	}
 }

@@ -13,7 +13,7 @@ namespace Game.Tests
 		}
 
 		// The level's buttons must be shown and usable when clicked.
-		static void Click(string name)
+		internal static void Click(string name)
 		{
 			Play.Click(name, true);
 		}
@@ -30,14 +30,15 @@ namespace Game.Tests
 			return Object.FindObjectOfType<Vehicles>().spawnedVehicleReferences.Select(r => r.Get()).ToArray();
 		}
 
-		// The stand-in solves no contacts, so the way of a vehicle or cube is given: all its bodies are moved to the point, at rest.
-		internal static void Place(Component entity, Vector3 point)
+		// The stand-in solves no contacts, so the way of a vehicle or cube is given: all its bodies are moved to the point, at rest
+		// or at the given velocity.
+		internal static void Place(Component entity, Vector3 point, Vector2 velocity = default(Vector2))
 		{
 			Vector2 offset = (Vector2)point - entity.GetComponentInChildren<FarseerRigidbody>().position;
 			foreach (FarseerRigidbody body in entity.GetComponentsInChildren<FarseerRigidbody>())
 			{
 				body.position += offset;
-				body.velocity = Vector2.zero;
+				body.velocity = velocity;
 			}
 			EngineHost.RunFrames(3);
 		}
@@ -271,12 +272,12 @@ namespace Game.Tests
 			Assert.Contains("Audio item 'LevelFail' does not exist.", logs);
 		}
 	
-		static T Find<T>() where T : Object
+		internal static T Find<T>() where T : Object
 		{
 			return Object.FindObjectOfType<T>();
 		}
 
-		static FarseerRigidbody Body(Component part)
+		internal static FarseerRigidbody Body(Component part)
 		{
 			return part.GetComponentInChildren<FarseerRigidbody>();
 		}
