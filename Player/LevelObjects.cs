@@ -3,6 +3,7 @@ using TordeRel;
 using UnityEngine;
 using UnityEngine.UI;
 using static Player.Parts;
+using uibt = TutorialButtonInteractible.uibt;
 
 namespace Player
 {
@@ -28,18 +29,18 @@ namespace Player
 			Services.Set(audio, "driveMusic", Music("DriveMusic"));
 
 			GameObject building = root.transform.Find("BuildScreen/BuildContent").gameObject;
-			Button<DriveButton>(building, "DriveButton").driveType = SerializedLevel.Mode.NORMAL;
-			Button<DriveButton>(building, "DriveHardButton").driveType = SerializedLevel.Mode.HARD;
-			Button<PauseButton>(building, "PauseButton");
+			Button<DriveButton>(building, "DriveButton", uibt.DriveMode).driveType = SerializedLevel.Mode.NORMAL;
+			Button<DriveButton>(building, "DriveHardButton", uibt.DriveMode).driveType = SerializedLevel.Mode.HARD;
+			Button<PauseButton>(building, "PauseButton", uibt.Pause);
 
 			GameObject driving = Screen(root, "Drive", LS.Drive);
-			PauseButton pause = Button<PauseButton>(driving, "DrivePauseButton");
+			PauseButton pause = Button<PauseButton>(driving, "DrivePauseButton", uibt.Pause);
 			pause.listenOnButtonEvent = true;
 			pause.buttonEvent = PortalInputActions.ButtonEvent.START;
 			// Going back from driving to building asks for an interstitial ad too.
-			Button<BuildButton>(driving, "DriveBackToBuildButton").gameObject.AddComponent<DriveToBuildModeInterstitialAdButton>();
+			Button<BuildButton>(driving, "DriveBackToBuildButton", uibt.BuildMode).gameObject.AddComponent<DriveToBuildModeInterstitialAdButton>();
 
-			Button<BuildButton>(Screen(root, "End", LS.Win, LS.Fail), "RetryButton");
+			Button<BuildButton>(Screen(root, "End", LS.Win, LS.Fail), "RetryButton", uibt.Retry);
 
 			GameObject paused = Screen(root, "Pause", LS.Pause);
 			UnPauseButton unPause = Button<UnPauseButton>(paused, "UnPauseButton");

@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static Player.Parts;
+using uibt = TutorialButtonInteractible.uibt;
 
 namespace Player
 {
@@ -166,17 +167,17 @@ namespace Player
 		static void Screens(GameObject root)
 		{
 			GameObject intro = Screen(root, "Intro", LS.Intro);
-			BuildButton build = Button<BuildButton>(intro, "BuildButton");
+			BuildButton build = Button<BuildButton>(intro, "BuildButton", uibt.BuildMode);
 			build.listenOnButtonEvent = true;
 			build.buttonEvent = PortalInputActions.ButtonEvent.A;
 
 			GameObject building = Screen(root, "Build", LS.Build);
-			Button<SimulateButton>(building, "SimulateButton");
-			UndoButton undo = Button<UndoButton>(building, "UndoButton");
+			Button<SimulateButton>(building, "SimulateButton", uibt.SimulateMode);
+			UndoButton undo = Button<UndoButton>(building, "UndoButton", uibt.Undo);
 			undo.listenOnButtonEvent = true;
 			undo.buttonEvent = PortalInputActions.ButtonEvent.Y;
-			Button<ClearConstructionButton>(building, "ClearConstructionButton");
-			Button<ExitLevelButton>(building, "ExitLevelButton");
+			Button<ClearConstructionButton>(building, "ClearConstructionButton", uibt.Clear);
+			Button<ExitLevelButton>(building, "ExitLevelButton", uibt.ExitButton);
 			// One button per material, shown only where the level allows that material, with a toggle of one group
 			// that the pad's UP and DOWN turn on in turn; a toggle turned on clicks its button.
 			ToggleGroup group = building.AddComponent<ToggleGroup>();
@@ -186,7 +187,8 @@ namespace Player
 				GameObject material = Child(building, type + "Material");
 				material.AddComponent<MaterialBinding>().material = type;
 				material.AddComponent<IsMaterialAvailableVisibility>();
-				Button button = Button<SelectMaterialButton>(material, "Select" + type + "Button").GetComponent<Button>();
+				// The tutorial switches each material's button by the material's name.
+				Button button = Button<SelectMaterialButton>(material, "Select" + type + "Button", (uibt)System.Enum.Parse(typeof(uibt), type.ToString())).GetComponent<Button>();
 				Toggle toggle = button.gameObject.AddComponent<Toggle>();
 				toggle.group = group;
 				toggle.onValueChanged.AddListener(on => { if (on) button.onClick.Invoke(); });
@@ -196,7 +198,7 @@ namespace Player
 			Services.Set(Child(building, "ToggleFirstMaterialButton").AddComponent<ToggleFirstMaterialButton>(), "toggles", toggles);
 
 			GameObject simulation = Screen(root, "Simulate", LS.Simulate);
-			Button<BuildButton>(simulation, "BackToBuildButton");
+			Button<BuildButton>(simulation, "BackToBuildButton", uibt.BuildMode);
 		}
 	}
 }

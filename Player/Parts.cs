@@ -22,6 +22,14 @@ namespace Player
 			return go.AddComponent<T>();
 		}
 
+		// A button of the level that the tutorial greys out while its switch for that button is off.
+		public static T Button<T>(GameObject parent, string name, TutorialButtonInteractible.uibt tutorialSwitch) where T : CSButton
+		{
+			T button = Button<T>(parent, name);
+			button.gameObject.AddComponent<TutorialButtonInteractible>().button = tutorialSwitch;
+			return button;
+		}
+
 		// A screen of the level whose content is visible in the given level states.
 		public static GameObject Screen(GameObject root, string name, params LS[] states)
 		{

@@ -2,6 +2,7 @@ using TordeRel;
 using UnityEngine;
 using UnityEngine.UI;
 using static Player.Parts;
+using uibt = TutorialButtonInteractible.uibt;
 
 namespace Player
 {
@@ -20,8 +21,9 @@ namespace Player
 			GameObject buttons = Child(savegames, "SavegameButtons");
 			buttons.AddComponent<LevelStateVisibility>().visibleOn = new[] { LS.Build };
 			GameObject content = Child(buttons, "SavegameButtonsContent");
-			Open(content, "SaveMenuButton", "SaveMenu");
-			Open(content, "LoadMenuButton", "LoadMenu");
+			// The tutorial greys out the save and load menus' buttons while its switches for them are off.
+			Open(content, "SaveMenuButton", "SaveMenu").gameObject.AddComponent<TutorialButtonInteractible>().button = uibt.SaveConstruction;
+			Open(content, "LoadMenuButton", "LoadMenu").gameObject.AddComponent<TutorialButtonInteractible>().button = uibt.LoadConstruction;
 			Open(content, "RenameMenuButton", "RenameDialog");
 			Open(content, "DeleteMenuButton", "DeleteDialog");
 
@@ -91,11 +93,12 @@ namespace Player
 			return slot;
 		}
 
-		static void Open(GameObject parent, string name, string window)
+		static LayerButton Open(GameObject parent, string name, string window)
 		{
 			LayerButton button = Button<LayerButton>(parent, name);
 			Services.Set(button, "layer", "Windows");
 			Services.Set(button, "state", window);
+			return button;
 		}
 	}
 }

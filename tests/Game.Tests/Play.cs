@@ -56,9 +56,11 @@ namespace Game.Tests
 			WaitFor("Level", 120);
 		}
 
-		// Enters the level and clicks the build button, which must be shown and usable.
+		// Enters the level as a player who has done its tutorial, which greys out the level's buttons while it runs, and
+		// clicks the build button, which must be shown and usable.
 		public static void StartBuilding(string level, int frames = 2)
 		{
+			TutorialProfile.instance.SetTutorialState(level, true);
 			Enter(level);
 			Click("BuildButton", true, frames);
 		}

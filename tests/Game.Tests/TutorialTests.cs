@@ -35,27 +35,33 @@ namespace Game.Tests
 			Assert.Equal(Tutorial.TutorialState.Running, tutorial.tutorialState);
 			Assert.True(LayerManager.instance.IsSet("Windows", "TutorialOkWindow"));
 			Assert.Equal("Build a bridge from joint to joint, then drive the car across.", text.text);
+			// Each step turns on the buttons its stage needs; the others stay greyed out until the tutorial ends.
+			Assert.False(Play.Button("BuildButton").interactable);
 
 			Play.Click("TutorialOkButton");
 			TutorialHighlight highlight = Object.FindObjectOfType<TutorialHighlight>();
 			Assert.True(LayerManager.instance.IsSet("Windows", "") && !highlight.isHighlightEnabled);
-			Play.Click("BuildButton");
+			Play.Click("BuildButton", true);
 			Assert.True(LayerManager.instance.IsSet("Windows", "TutorialOkWindow") && highlight.isHighlightEnabled);
+			Assert.False(Play.Button("SimulateButton").interactable || Play.Button("SelectWoodButton").interactable);
 			Assert.False(inputs.buildEnabled || inputs.deleteEnabled || inputs.trackToggleEnabled);
 			Play.ClickAt(new Vector2(-4f, 0f));
 			Play.ClickAt(new Vector2(-3f, 1f));
 			Assert.Equal(4, Links());
 
 			Play.Click("TutorialOkButton");
-			Assert.True(inputs.buildEnabled && highlight.isHighlightEnabled);
-			Assert.False(inputs.deleteEnabled || inputs.trackToggleEnabled);
+			Assert.True(inputs.buildEnabled && highlight.isHighlightEnabled && Play.Button("SelectWoodButton").interactable);
+			Assert.False(inputs.deleteEnabled || inputs.trackToggleEnabled || Play.Button("SimulateButton").interactable);
 			Play.ClickAt(new Vector2(-4f, 0f));
 			Play.ClickAt(new Vector2(-3f, 1f));
 			Assert.Equal(5, Links());
 			Assert.False(highlight.isHighlightEnabled);
 			Assert.True(LayerManager.instance.IsSet("Windows", "TutorialSubtitleWindow"));
+			Assert.True(Play.Button("SimulateButton").interactable);
+			Assert.False(Play.Button("DriveButton").interactable);
 			Play.Click("ExpediteTextTypeWriterButton");
-			Assert.True(LayerManager.instance.IsSet("Windows", "TutorialOverlayWindow"));
+			Assert.True(LayerManager.instance.IsSet("Windows", "TutorialOverlayWindow") && Play.Button("DriveButton").interactable);
+			Assert.False(Play.Button("ExitLevelButton").interactable || Play.Button("UndoButton").interactable);
 			Assert.Equal(UITextTypeWriter.State.Running, text.state);
 			Play.Click("ExpediteTextTypeWriterButton");
 			Assert.Equal(UITextTypeWriter.State.Complete, text.state);
@@ -65,6 +71,7 @@ namespace Game.Tests
 			Assert.Equal(Tutorial.TutorialState.Ended, tutorial.tutorialState);
 			Assert.True(LayerManager.instance.IsSet("Windows", ""));
 			Assert.True(inputs.deleteEnabled && inputs.trackToggleEnabled);
+			Assert.True(Play.Button("ExitLevelButton").interactable && Play.Button("UndoButton").interactable);
 			Assert.False(TutorialProfile.instance.IsTutorialFinished("Level01"));
 			LevelStateManager.instance.FinishReached();
 			Assert.True(TutorialProfile.instance.IsTutorialFinished("Level01"));
