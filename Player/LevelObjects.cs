@@ -29,12 +29,23 @@ namespace Player
 			Services.Set(audio, "driveMusic", Music("DriveMusic"));
 
 			GameObject building = root.transform.Find("BuildScreen/BuildContent").gameObject;
-			Button<DriveButton>(building, "DriveButton", uibt.DriveMode).driveType = SerializedLevel.Mode.NORMAL;
-			Button<DriveButton>(building, "DriveHardButton", uibt.DriveMode).driveType = SerializedLevel.Mode.HARD;
-			Button<PauseButton>(building, "PauseButton", uibt.Pause);
+			Drive(building, "DriveButton", SerializedLevel.Mode.NORMAL);
+			// The Hard drive is offered once the level's Normal drive is done.
+			DriveModeUnlockedVisibility hardUnlocked;
+			Drive(Visible(building, "DriveHardUnlocked", out hardUnlocked), "DriveHardButton", SerializedLevel.Mode.HARD);
+			hardUnlocked.mode = SerializedLevel.Mode.HARD;
+			// The pause buttons show while the level may be paused.
+			Button<PauseButton>(Visible<PauseableVisibility>(building, "Pauseable"), "PauseButton", uibt.Pause);
 
 			GameObject driving = Screen(root, "Drive", LS.Drive);
-			PauseButton pause = Button<PauseButton>(driving, "DrivePauseButton", uibt.Pause);
+			// A label of the difficulty being driven.
+			foreach (SerializedLevel.Mode mode in new[] { SerializedLevel.Mode.NORMAL, SerializedLevel.Mode.HARD })
+			{
+				DriveModeDifficultyVisibility difficulty;
+				Text<LocalizedText>(Child(Visible(driving, mode + "Difficulty", out difficulty), "Label"), "key", "LC_DRIVE_" + mode);
+				difficulty.mode = mode;
+			}
+			PauseButton pause = Button<PauseButton>(Visible<PauseableVisibility>(driving, "DrivePauseable"), "DrivePauseButton", uibt.Pause);
 			pause.listenOnButtonEvent = true;
 			pause.buttonEvent = PortalInputActions.ButtonEvent.START;
 			// Going back from driving to building asks for an interstitial ad too.
@@ -46,6 +57,16 @@ namespace Player
 			UnPauseButton unPause = Button<UnPauseButton>(paused, "UnPauseButton");
 			unPause.listenOnButtonEvent = true;
 			unPause.buttonEvent = PortalInputActions.ButtonEvent.START;
+		}
+
+		// A drive button of the difficulty, with the number of cars that the difficulty of the level sends.
+		static void Drive(GameObject parent, string name, SerializedLevel.Mode mode)
+		{
+			DriveButton button = Button<DriveButton>(parent, name, uibt.DriveMode);
+			button.driveType = mode;
+			GameObject count = Child(button.gameObject, "VehicleCount");
+			count.AddComponent<DriveConfigurationBinding>().mode = mode;
+			Text<DriveConfigurationVehicleCount>(count);
 		}
 
 		// Each link kind shows its stress in the vertex colours of a quad.

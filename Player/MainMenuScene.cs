@@ -265,16 +265,6 @@ namespace Player
 			return parent.transform.Find(name).gameObject;
 		}
 
-		// A text label shown by a UIText, with a serialized field set (e.g. the localization key).
-		static T Text<T>(GameObject go, string field, object value) where T : Component
-		{
-			go.AddComponent<TMPro.TextMeshProUGUI>();
-			T text = go.AddComponent<T>();
-			if (field != null)
-				Services.Set(text, field, value);
-			return text;
-		}
-
 		// A screen object under the root, its content visible while the Screens layer is in the screen's state.
 		static GameObject MenuScreen(GameObject root, string state)
 		{

@@ -30,6 +30,30 @@ namespace Player
 			return button;
 		}
 
+		// A text label shown by a UIText, with a serialized field set (e.g. the localization key).
+		public static T Text<T>(GameObject go, string field = null, object value = null) where T : Component
+		{
+			go.AddComponent<TMPro.TextMeshProUGUI>();
+			T text = go.AddComponent<T>();
+			if (field != null)
+				Services.Set(text, field, value);
+			return text;
+		}
+
+		// An object whose content the visibility shows or hides.
+		public static GameObject Visible<T>(GameObject parent, string name, out T visibility) where T : Visibility
+		{
+			GameObject go = Child(parent, name);
+			visibility = go.AddComponent<T>();
+			return Child(go, name + "Content");
+		}
+
+		public static GameObject Visible<T>(GameObject parent, string name) where T : Visibility
+		{
+			T visibility;
+			return Visible(parent, name, out visibility);
+		}
+
 		// A screen of the level whose content is visible in the given level states.
 		public static GameObject Screen(GameObject root, string name, params LS[] states)
 		{

@@ -25,6 +25,12 @@ namespace Game.Tests
 				EngineHost.RunFrame();
 		}
 
+		// The number of cars shown on the drive button.
+		static string VehicleCount(string driveButton)
+		{
+			return Play.Button(driveButton).GetComponentInChildren<TMPro.TextMeshProUGUI>().text;
+		}
+
 		static Vehicle[] Spawned()
 		{
 			return Object.FindObjectOfType<Vehicles>().spawnedVehicleReferences.Select(r => r.Get()).ToArray();
@@ -78,8 +84,8 @@ namespace Game.Tests
 		public void DrivingSpawnsTheLevelsVehiclesOneEveryTimeBetweenSpawnsAndHardWaitsForNormal()
 		{
 			Play.StartBuilding("Level03");
-			Click("DriveHardButton");
-			Assert.Equal(LS.Build, LevelStateManager.instance.state);
+			Assert.False(Play.Button("DriveHardButton").isActiveAndEnabled);
+			Assert.Equal("2", VehicleCount("DriveButton"));
 
 			Click("DriveButton");
 			Assert.Equal(LS.Drive, LevelStateManager.instance.state);
@@ -186,6 +192,11 @@ namespace Game.Tests
 			Assert.Contains("Audio item 'LevelSuccess' does not exist.", logs);
 
 			Click("RetryButton");
+			Assert.Equal("3", VehicleCount("DriveHardButton"));
+			Click("DriveHardButton");
+			Assert.Equal(SerializedLevel.Mode.HARD, LevelController.instance.currentDifficulty);
+			Click("DriveBackToBuildButton");
+			Assert.Equal(new[] { "Steam Manager not initialized!" }, errors);
 			Click("ExitLevelButton");
 			Play.WaitFor("MainMenu");
 			Assert.Same(Play.Target("Level02"), TargetManager.instance.SelectedTarget);
