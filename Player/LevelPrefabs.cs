@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using static Player.Parts;
 
 namespace Player
 {
@@ -114,8 +115,17 @@ namespace Player
 			box.center = new Vector2(0.5f, 0f);
 			box._allowRescale = true;
 			go.AddComponent<MeshFilter>();
-			go.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Standard"));
+			Material material = new Material(Shader.Find("Standard"));
+			go.AddComponent<MeshRenderer>().material = material;
 			go.AddComponent<BridgeLink>();
+			// A link that breaks dissolves, its material's dissolve value rising, and is removed.
+			go.AddComponent<BridgeConstructionElementDissolver>();
+			go.AddComponent<Portal2DEntityMaterialPropertyManager>().materials.Add(new MaterialContainer { name = "main", materialToSet = material });
+			go.AddComponent<BridgeConstructionElementRendererDissolver>();
+			// Markers shown while the link is valid, while it is built or moved, and while the cursor is on it.
+			Visible<BridgeLinkValidVisibility>(go, "ValidMarker");
+			Visible<CurrentlyManipulatedObjectVisibility>(go, "ManipulatedMarker");
+			Visible<BridgeConstructionElementSelectedVisibility>(go, "SelectedMarker");
 			return go;
 		}
 	}

@@ -380,6 +380,26 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ALinkBrokenInTheDriveDissolvesAndIsRemoved()
+		{
+			DriveLevelObjects();
+			BridgeLink middle = BridgeController.instance._brLinks.Single(l => l.GetJoint(0).GetOriginalPos() == new Vector2(-2f, 0f));
+			Material material = middle.GetComponent<Portal2DEntityMaterialPropertyManager>().GetMaterialInstance("main");
+			for (int i = 0; i < 600 && !middle.isBroken; i++)
+				EngineHost.RunFrame();
+			float broken = PhysicsSynchronizer.instance.simulatedTime;
+
+			RunUntil(broken + 0.75f);
+			Assert.InRange(material.GetFloat("_Dissolve"), 0.4f, 0.6f);
+			Assert.True(middle.gameObject.activeInHierarchy);
+			RunUntil(broken + 1.6f);
+			EngineHost.RunFrame();
+			// Removed: out of the bridge, and back in the pool of links.
+			Assert.False(middle.gameObject.activeInHierarchy);
+			Assert.DoesNotContain(middle, BridgeController.instance._brLinks);
+		}
+
+		[Fact]
 		public void TheFaithPlateAndTheGelChangeAVehiclesVelocityAndPlatformsFollowTheirPaths()
 		{
 			Vehicle vehicle = DriveLevelObjects();
