@@ -102,6 +102,21 @@ namespace Player
 			go.AddComponent<FarseerRigidbody>();
 			go.AddComponent<FarseerCircleCollider>().radius = 0.25f;
 			go.AddComponent<BridgeJoint>();
+			// The handle grows as the camera zooms out.
+			Child(go, "Handle").AddComponent<JointHandleScaler>();
+			// Markers shown on the joint a link is built from, in the colour of building or of moving a joint, on the joint it
+			// is built to, on the joints in reach, on the moved joint, while the cursor is on the joint and on a long press.
+			IsBuildStartJointVisibility start;
+			MeshRenderer startMarker = Visible(go, "BuildStartMarker", out start).AddComponent<MeshRenderer>();
+			startMarker.sharedMaterial = new Material(Shader.Find("Standard"));
+			start.rend = startMarker;
+			start.buildModeColor = Color.green;
+			start.moveModeColor = Color.yellow;
+			Visible<IsBuildEndJointVisibility>(go, "BuildEndMarker");
+			Visible<IsJointInBuildRangeVisibility>(go, "BuildRangeMarker");
+			Visible<IsMovedJointVisibility>(go, "MovedMarker");
+			Visible<BridgeConstructionElementSelectedVisibility>(go, "SelectedMarker");
+			Visible<BridgeConstructionElementLongPressIndicatorVisibility>(go, "LongPressMarker");
 			return go;
 		}
 
