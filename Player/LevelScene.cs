@@ -101,15 +101,32 @@ namespace Player
 			controller.BridgeLinkPrefab_Steel_noStrutting = controller.BridgeLinkPrefab_LQ_Steel_noStrutting = LevelPrefabs.Link("Steel_noStrutting");
 			controller.BridgeLinkPrefab_Steel_Track = controller.BridgeLinkPrefab_LQ_Steel_Track = LevelPrefabs.Link("Steel_Track");
 			controller.BridgeLinkPrefab_Cable = controller.BridgeLinkPrefab_LQ_Cable = LevelPrefabs.Link("Cable");
+			// The effect where a link snaps to a joint goes after a second of simulated time or when the level's state changes.
 			controller.jointSnapEffect = EngineHost.CreatePrefab("JointSnapEffect");
+			controller.jointSnapEffect.AddComponent<TordeRel.FarseerDestroyInSeconds>().seconds = 1f;
 			bridge.AddComponent<BridgeBuilder>().autoTrackBuildConstraints = new BridgeBuilder.AutoTrackBuildConstraints();
 			bridge.AddComponent<JointMover>();
+			// A joint selected for moving shows an effect there until the level's state changes; its links follow the drag.
+			GameObject selection = EngineHost.CreatePrefab("JointSelectionEffect");
+			selection.AddComponent<DestroyEffect>();
+			Services.Set(bridge.AddComponent<JointMovementVisualizer>(), "selectionEffect", selection);
 			bridge.AddComponent<PortalMover>();
 			bridge.AddComponent<BridgeLinkToggler>();
 			bridge.AddComponent<CursorPosition>();
 			bridge.AddComponent<CursorPositionSnapper>();
 			bridge.AddComponent<AutomaticBridgeSavegameLoader>();
 			bridge.AddComponent<AutomaticBridgeSavegameSaver>();
+
+			// The cursor's marker follows the snapped cursor, its visual hidden on touch, with the guide line to it from the
+			// joint a link is built from or from the moved joint.
+			GameObject cursor = Child(bridge, "Cursor");
+			cursor.AddComponent<CursorMover>();
+			Visible<CursorEnabledVisibility>(cursor, "CursorVisual");
+			GameObject line = Child(cursor, "GhostLine");
+			LineRenderer renderer = line.AddComponent<LineRenderer>();
+			renderer.positionCount = 2;
+			renderer.sharedMaterial = new Material(Shader.Find("Standard"));
+			line.AddComponent<PrecedingBridgeLinkGhostLinePositions>();
 		}
 
 		static void Input(GameObject root)
@@ -178,6 +195,10 @@ namespace Player
 			undo.buttonEvent = PortalInputActions.ButtonEvent.Y;
 			Button<ClearConstructionButton>(building, "ClearConstructionButton", uibt.Clear);
 			Button<ExitLevelButton>(building, "ExitLevelButton", uibt.ExitButton);
+			// The bridge's cost, and hints shown while a link is placed and while a joint is moved.
+			Text<BridgeValueLabel>(Child(building, "BridgeValue"));
+			Visible<BridgeElementBuildingVisibility>(building, "BuildingHint");
+			Visible<BridgeElementMovingVisibility>(building, "MovingHint");
 			// One button per material, shown only where the level allows that material, with a toggle of one group
 			// that the pad's UP and DOWN turn on in turn; a toggle turned on clicks its button.
 			ToggleGroup group = building.AddComponent<ToggleGroup>();
@@ -187,6 +208,7 @@ namespace Player
 				GameObject material = Child(building, type + "Material");
 				material.AddComponent<MaterialBinding>().material = type;
 				material.AddComponent<IsMaterialAvailableVisibility>();
+				Visible<IsMaterialSelectedVisibility>(material, "Selected");
 				// The tutorial switches each material's button by the material's name.
 				Button button = Button<SelectMaterialButton>(material, "Select" + type + "Button", (uibt)System.Enum.Parse(typeof(uibt), type.ToString())).GetComponent<Button>();
 				Toggle toggle = button.gameObject.AddComponent<Toggle>();
