@@ -149,9 +149,19 @@ namespace Player
 			input.AddComponent<FingerGesturesInputMask>();
 			input.AddComponent<BuildLimitMessageLayerSetter>();
 			input.AddComponent<TouchScreenGesturesWithNativeInput>();
-			Child(input, "GestureRecognizer").AddComponent<DragGestureRecognizer>();
-			Child(input, "AdditionalTwoFingerDragGestureRecognizer").AddComponent<DragGestureRecognizer>().RequiredFingerCount = 2;
-			Child(input, "LongPressGestureRecognizer").AddComponent<LongPressGestureRecognizer>().Duration = 0.3f;
+			// The gestures' move tolerance and long-press duration come from the input settings.
+			InputSettings settings = input.AddComponent<InputSettings>();
+			Services.Set(settings, "_moveTolerance", new InputSettings.MoveTolerance());
+			Services.Set(settings, "_longPressDuration", new InputSettings.LongPressDuration());
+			GameObject drag = Child(input, "GestureRecognizer");
+			drag.AddComponent<DragGestureRecognizer>();
+			drag.AddComponent<SetDragGestureInputSettings>();
+			GameObject twoFingerDrag = Child(input, "AdditionalTwoFingerDragGestureRecognizer");
+			twoFingerDrag.AddComponent<DragGestureRecognizer>().RequiredFingerCount = 2;
+			twoFingerDrag.AddComponent<SetDragGestureInputSettings>();
+			GameObject longPress = Child(input, "LongPressGestureRecognizer");
+			longPress.AddComponent<LongPressGestureRecognizer>();
+			longPress.AddComponent<SetLongPressGestureInputSettings>();
 			GameObject handlerText = Child(input, "CurrentInputHandlerDebugText");
 			handlerText.AddComponent<TMPro.TextMeshProUGUI>();
 			handlerText.AddComponent<CurrentInputHandlerDebugText>();
