@@ -22,8 +22,10 @@ namespace Player
 			play.AddComponent<Pauser>();
 			play.AddComponent<TimeScalePauser>();
 			play.AddComponent<FarseerPauser>();
+			// Not paused while the level loads either, so that the fade back to the menu from a refused level file runs while
+			// the geometry batcher still holds the loading.
 			Services.Set(play.AddComponent<LevelStatesPauser>(), "unPausedLevelStates",
-				new List<LS> { LS.Intro, LS.Build, LS.Simulate, LS.Drive, LS.Win, LS.Fail });
+				new List<LS> { LS.Unloaded, LS.Intro, LS.Build, LS.Simulate, LS.Drive, LS.Win, LS.Fail });
 			LevelAudio audio = play.AddComponent<LevelAudio>();
 			Services.Set(audio, "buildMusic", Music("BuildMusic"));
 			Services.Set(audio, "driveMusic", Music("DriveMusic"));

@@ -13,7 +13,7 @@ namespace Player
 		public static void RegisterBundles()
 		{
 			EngineHost.RegisterAssetBundle(LevelDataSerialization.prefabBundleName, new[] { Ground(), Anchor(), BridgeStore(), VehicleStart(),
-				Checkpoint("Checkpoint", global::Checkpoint.Type.Normal), Checkpoint("Finish", global::Checkpoint.Type.Final), PortalPair(), Corner() }.Concat(LevelObjects.Prefabs()).ToArray());
+				Checkpoint("Checkpoint", global::Checkpoint.Type.Normal), Checkpoint("Finish", global::Checkpoint.Type.Final), PortalPair(), Corner(), CameraView() }.Concat(LevelObjects.Prefabs()).ToArray());
 			EngineHost.RegisterAssetBundle("themesbundle." + Theme);
 		}
 
@@ -21,6 +21,7 @@ namespace Player
 		static GameObject Ground()
 		{
 			GameObject go = EngineHost.CreatePrefab("Ground");
+			go.tag = "batch_at_runtime";
 			go.AddComponent<FarseerRigidbody>().bodyType = FarseerPhysics.Dynamics.BodyType.Static;
 			FarseerBoxCollider box = go.AddComponent<FarseerBoxCollider>();
 			box.size = new Vector2(10f, 4f);
@@ -47,6 +48,16 @@ namespace Player
 		{
 			GameObject go = EngineHost.CreatePrefab("VehicleStart");
 			go.AddComponent<VehicleStartPosition>();
+			// The camera looks at the start once the level is loaded.
+			go.AddComponent<CameraFocusLevelObjectStart>();
+			return go;
+		}
+
+		// A view of the level the camera moves to, the first on entering, others when a tutorial step names them.
+		static GameObject CameraView()
+		{
+			GameObject go = EngineHost.CreatePrefab("CameraPosition");
+			go.AddComponent<CameraPosition>();
 			return go;
 		}
 

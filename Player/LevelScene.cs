@@ -30,6 +30,8 @@ namespace Player
 			root.AddComponent<SceneStateSetter>().state = SceneState.State.Level;
 			Services.Set(root.AddComponent<LayerManager>(), "layerDefinitions", MainMenuScene.Layers("Screens", "", "Windows", "", "LoadingScreen", "", "SceneFader", ""));
 			root.AddComponent<LoadingManager>();
+			// Holds the loading until the level's objects are placed, then batches the static geometry.
+			root.AddComponent<LevelGeometryBatcher>();
 			root.AddComponent<LevelStateManager>();
 			root.AddComponent<LevelDataSerialization>().levelHashes = Hashes();
 			root.AddComponent<EventSystem>();
@@ -72,6 +74,7 @@ namespace Player
 			view.AddComponent<UnityEngine.Camera>();
 			view.AddComponent<CameraPerspectiveEditor>();
 			view.AddComponent<CameraProjection>();
+			view.AddComponent<LevelCameraConfiguration>();
 			view.AddComponent<ViewCamera>();
 			view.AddComponent<PostFxManagerPostProcessingBehaviour>().mappingName = "Level";
 
@@ -80,6 +83,8 @@ namespace Player
 			movement.AddComponent<SmoothCameraPan>();
 			cameraMovement.buildCameraMover = movement.AddComponent<BuildCameraMover>();
 			cameraMovement.driveCameraMover = movement.AddComponent<DriveCameraMover>();
+			// On touch screens the view moves up while a joint is held, so that the finger leaves it in sight.
+			movement.AddComponent<FingerOffsetCamera>();
 		}
 
 		static void Bridge(GameObject root)
@@ -89,6 +94,15 @@ namespace Player
 			plane.layer = LayerMask.NameToLayer("Construction Plane");
 			plane.AddComponent<ConstructionPlane>();
 			plane.AddComponent<BoxCollider>().size = new Vector3(1000f, 1000f, 0f);
+			// The plane's material takes the level's lightmap and is dithered while the plane is less than fully visible.
+			plane.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+			plane.AddComponent<ConstructionPlaneLightmap>();
+			plane.AddComponent<EnableConstructionPlaneDithering>().visibility = 1f;
+			// A grid shown while the camera is fully orthographic, and a backdrop shown while it is not.
+			Visible<CameraProjectionOrthoVisibility>(plane, "Grid");
+			CameraProjectionVisibility backdrop;
+			Visible(plane, "Backdrop", out backdrop);
+			backdrop.visibleOnOrtho = false;
 
 			GameObject bridge = Child(root, "Bridge");
 			BridgeController controller = bridge.AddComponent<BridgeController>();
