@@ -24,10 +24,40 @@ namespace Player
 			Button<TutorialOkButton>(Window(ui, "TutorialOkWindow", "TutorialOkWindow"), "TutorialOkButton");
 			Services.Set(Button<TutorialEventButton>(Window(ui, "TutorialOverlayWindow", "TutorialOverlayWindow"), "TutorialEventButton"), "eventName", "TutorialContinue");
 
-			// The anchor the tutorial level's bridge starts from.
+			// The anchor the tutorial level's bridge starts from, with a label kept over it.
 			GameObject hint = Child(ui, "BuildHint");
 			hint.transform.position = BridgeController.PlaneToWorldCoord(new Vector2(-4f, 0f));
 			hint.AddComponent<WorldTutorialHighlightable>();
+			Camera view = root.GetComponentInChildren<Camera>(true);
+			UIWorldObjectFollower label = Child(ui, "BuildHintLabel").AddComponent<UIWorldObjectFollower>();
+			label.target = hint.transform;
+			label.SetCameras(view, view);
+
+			// The level's buttons that the steps turn on, which a step may highlight by name.
+			foreach (Transform button in root.GetComponentsInChildren<Transform>(true))
+			{
+				if (button.name == "BuildButton" || button.name == "SimulateButton" || button.name == "DriveButton")
+				{
+					button.gameObject.AddComponent<RectTransform>();
+					button.gameObject.AddComponent<UITutorialHighlightable>();
+				}
+			}
+
+			// The hints a step shows, and the hint bridge a step names, each of its links a ghost line between the link's ends.
+			Visible<TutorialHintsVisibility>(ui, "Hints");
+			GameObject hintBridge = Child(ui, "HintBridge");
+			hintBridge.AddComponent<BridgeSaveDataRootBinding>().bridgeName = "Hint";
+			GameObject ghost = Child(Visible<TutorialBridgeHintVisibility>(hintBridge, "HintBridgeLinks"), "GhostLine");
+			ghost.AddComponent<BridgeLinkSaveDataRootBinding>();
+			LineRenderer line = ghost.AddComponent<LineRenderer>();
+			line.positionCount = 2;
+			line.sharedMaterial = new Material(Shader.Find("Standard"));
+			ghost.AddComponent<SetGhostLinePositions>();
+			ghost.AddComponent<GhostlineUV>();
+			Child(ghost, "End");
+
+			// A mark shown once the level's tutorial is done.
+			Visible<TutorialDoneForLevelVisibility>(ui, "TutorialDone");
 
 			Child(root, "Cheats").AddComponent<CheatBridgesLoader>();
 		}
