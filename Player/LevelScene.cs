@@ -22,6 +22,16 @@ namespace Player
 			new KeyValuePair<string, int>("Level04", -501464777),
 		};
 
+		// The kinds of level object the levels' signs show, and the kinds each shipped level holds, whose signs are lit.
+		static readonly string[] SignKinds = { "Portal", "Cube", "Turret" };
+		static readonly KeyValuePair<string, string[]>[] LitSigns =
+		{
+			new KeyValuePair<string, string[]>("Level01", new string[0]),
+			new KeyValuePair<string, string[]>("Level02", new string[0]),
+			new KeyValuePair<string, string[]>("Level03", new[] { "Portal", "Cube", "Turret" }),
+			new KeyValuePair<string, string[]>("Level04", new[] { "Portal" }),
+		};
+
 		public static void Build()
 		{
 			GameObject root = new GameObject("Level");
@@ -204,6 +214,32 @@ namespace Player
 			play.AddComponent<LevelAnalytic>();
 		}
 
+		// The level's signs: one image per kind of level object, lit where the level holds that kind.
+		static void Signs(GameObject parent)
+		{
+			GameObject panel = Child(parent, "LevelSigns");
+			PortalSigns signs = panel.AddComponent<PortalSigns>();
+			Sprite blank = Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), Vector2.zero);
+			for (int i = 0; i < SignKinds.Length; i++)
+			{
+				PortalSign sign = ScriptableObject.CreateInstance<PortalSign>();
+				sign.name = SignKinds[i];
+				sign.sprite = blank;
+				signs.signs.Add(sign);
+				GameObject image = Child(panel, SignKinds[i] + "Sign");
+				image.AddComponent<Image>();
+				image.AddComponent<LevelSign>().id = i;
+			}
+			foreach (KeyValuePair<string, string[]> level in LitSigns)
+			{
+				PortalSigns.LevelSign[] lit = new PortalSigns.LevelSign[SignKinds.Length];
+				for (int i = 0; i < lit.Length; i++)
+					lit[i] = new PortalSigns.LevelSign { sign = signs.signs[i], on = System.Array.IndexOf(level.Value, SignKinds[i]) >= 0 };
+				signs.levelSigns.Add(new PortalSigns.LevelSigns { name = level.Key, signs = lit });
+			}
+			panel.AddComponent<PortalLevelSigns>();
+		}
+
 		// The screen content shown in each level state, with its buttons.
 		static void Screens(GameObject root)
 		{
@@ -211,6 +247,7 @@ namespace Player
 			BuildButton build = Button<BuildButton>(intro, "BuildButton", uibt.BuildMode);
 			build.listenOnButtonEvent = true;
 			build.buttonEvent = PortalInputActions.ButtonEvent.A;
+			Signs(intro);
 
 			GameObject building = Screen(root, "Build", LS.Build);
 			Button<SimulateButton>(building, "SimulateButton", uibt.SimulateMode);
