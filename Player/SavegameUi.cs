@@ -45,6 +45,7 @@ namespace Player
 			// The save dialog sits on its window, as it offers the default name again each time the window shows.
 			GameObject saveWindow = Window(savegames, "SaveDialog", "SaveDialog");
 			Dialog(saveWindow.transform.parent.gameObject.AddComponent<BridgeSavegameSaveDialog>(), "stateAfterSave");
+			Text<SavegameSaveDialogHeaderText>(Child(saveWindow, "Header"));
 			NameField<SavegameSaveDialogNameBinding>(saveWindow);
 			Button<SavegameSaveDialogSaveButton>(saveWindow, "SaveDialogSaveButton");
 			Button<SavegameSaveDialogCancelButton>(saveWindow, "SaveDialogCancelButton");
@@ -52,6 +53,7 @@ namespace Player
 			// The rename and delete dialogs sit in their windows' content, so they read the bound savegame when they appear.
 			GameObject rename = Window(savegames, "RenameDialog", "RenameDialog");
 			Dialog(rename.AddComponent<BridgeSavegameRenameDialog>(), "stateAfterRename");
+			Text<SavegameRenameDialogHeaderText>(Child(rename, "Header"));
 			NameField<SavegameRenameDialogNameBinding>(rename);
 			Button<SavegameRenameDialogRenameButton>(rename, "RenameDialogRenameButton");
 			Button<SavegameRenameDialogeCancelButton>(rename, "RenameDialogCancelButton");
@@ -90,6 +92,8 @@ namespace Player
 		{
 			GameObject slot = Child(parent, name + index);
 			Services.Set(slot.AddComponent<LevelBridgeSavegame>(), "savegameIndex", index);
+			// The slot's number, and the time it was saved at once it holds a savegame.
+			Services.Set(Text<LevelBridgeSavegameNameTokenReplacingText>(Child(slot, "Name"), "key", "LC_SaveConstruction_Slot"), "token", "[slot]");
 			return slot;
 		}
 
