@@ -146,11 +146,7 @@ namespace Player
 			GameObject cursor = Child(bridge, "Cursor");
 			cursor.AddComponent<CursorMover>();
 			Visible<CursorEnabledVisibility>(cursor, "CursorVisual");
-			GameObject line = Child(cursor, "GhostLine");
-			LineRenderer renderer = line.AddComponent<LineRenderer>();
-			renderer.positionCount = 2;
-			renderer.sharedMaterial = new Material(Shader.Find("Standard"));
-			line.AddComponent<PrecedingBridgeLinkGhostLinePositions>();
+			Line(cursor, "GhostLine").gameObject.AddComponent<PrecedingBridgeLinkGhostLinePositions>();
 		}
 
 		static void Input(GameObject root)

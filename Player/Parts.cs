@@ -54,6 +54,15 @@ namespace Player
 			return Visible(parent, name, out visibility);
 		}
 
+		// A line of two points, drawn with a blank material.
+		public static LineRenderer Line(GameObject parent, string name)
+		{
+			LineRenderer line = Child(parent, name).AddComponent<LineRenderer>();
+			line.positionCount = 2;
+			line.sharedMaterial = new Material(Shader.Find("Standard"));
+			return line;
+		}
+
 		// A screen of the level whose content is visible in the given level states.
 		public static GameObject Screen(GameObject root, string name, params LS[] states)
 		{

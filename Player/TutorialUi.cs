@@ -47,11 +47,8 @@ namespace Player
 			Visible<TutorialHintsVisibility>(ui, "Hints");
 			GameObject hintBridge = Child(ui, "HintBridge");
 			hintBridge.AddComponent<BridgeSaveDataRootBinding>().bridgeName = "Hint";
-			GameObject ghost = Child(Visible<TutorialBridgeHintVisibility>(hintBridge, "HintBridgeLinks"), "GhostLine");
+			GameObject ghost = Line(Visible<TutorialBridgeHintVisibility>(hintBridge, "HintBridgeLinks"), "GhostLine").gameObject;
 			ghost.AddComponent<BridgeLinkSaveDataRootBinding>();
-			LineRenderer line = ghost.AddComponent<LineRenderer>();
-			line.positionCount = 2;
-			line.sharedMaterial = new Material(Shader.Find("Standard"));
 			ghost.AddComponent<SetGhostLinePositions>();
 			ghost.AddComponent<GhostlineUV>();
 			Child(ghost, "End");
