@@ -4,6 +4,7 @@ using TordeRel;
 using UnityEngine;
 using UnityEngine.UI;
 using static Player.Parts;
+using uibt = TutorialButtonInteractible.uibt;
 
 namespace Player
 {
@@ -27,25 +28,38 @@ namespace Player
 			play.AddComponent<Pauser>();
 			play.AddComponent<TimeScalePauser>();
 			play.AddComponent<FarseerPauser>();
+			// Not paused while the level loads either, so that the fade back to the menu from a refused level file runs while
+			// the geometry batcher still holds the loading.
 			Services.Set(play.AddComponent<LevelStatesPauser>(), "unPausedLevelStates",
-				new List<LS> { LS.Intro, LS.Build, LS.Simulate, LS.Drive, LS.Win, LS.Fail });
+				new List<LS> { LS.Unloaded, LS.Intro, LS.Build, LS.Simulate, LS.Drive, LS.Win, LS.Fail });
 			LevelAudio audio = play.AddComponent<LevelAudio>();
 			Services.Set(audio, "buildMusic", Music("BuildMusic"));
 			Services.Set(audio, "driveMusic", Music("DriveMusic"));
 
 			GameObject building = root.transform.Find("BuildScreen/BuildContent").gameObject;
-			Button<DriveButton>(building, "DriveButton").driveType = SerializedLevel.Mode.NORMAL;
-			Button<DriveButton>(building, "DriveHardButton").driveType = SerializedLevel.Mode.HARD;
-			Button<PauseButton>(building, "PauseButton");
+			Drive(building, "DriveButton", SerializedLevel.Mode.NORMAL);
+			// The Hard drive is offered once the level's Normal drive is done.
+			DriveModeUnlockedVisibility hardUnlocked;
+			Drive(Visible(building, "DriveHardUnlocked", out hardUnlocked), "DriveHardButton", SerializedLevel.Mode.HARD);
+			hardUnlocked.mode = SerializedLevel.Mode.HARD;
+			// The pause buttons show while the level may be paused.
+			Button<PauseButton>(Visible<PauseableVisibility>(building, "Pauseable"), "PauseButton", uibt.Pause);
 
 			GameObject driving = Screen(root, "Drive", LS.Drive);
-			PauseButton pause = Button<PauseButton>(driving, "DrivePauseButton");
+			// A label of the difficulty being driven.
+			foreach (SerializedLevel.Mode mode in new[] { SerializedLevel.Mode.NORMAL, SerializedLevel.Mode.HARD })
+			{
+				DriveModeDifficultyVisibility difficulty;
+				Text<LocalizedText>(Child(Visible(driving, mode + "Difficulty", out difficulty), "Label"), "key", "LC_DRIVE_" + mode);
+				difficulty.mode = mode;
+			}
+			PauseButton pause = Button<PauseButton>(Visible<PauseableVisibility>(driving, "DrivePauseable"), "DrivePauseButton", uibt.Pause);
 			pause.listenOnButtonEvent = true;
 			pause.buttonEvent = PortalInputActions.ButtonEvent.START;
 			// Going back from driving to building asks for an interstitial ad too.
-			Button<BuildButton>(driving, "DriveBackToBuildButton").gameObject.AddComponent<DriveToBuildModeInterstitialAdButton>();
+			Button<BuildButton>(driving, "DriveBackToBuildButton", uibt.BuildMode).gameObject.AddComponent<DriveToBuildModeInterstitialAdButton>();
 
-			Button<BuildButton>(Screen(root, "End", LS.Win, LS.Fail), "RetryButton");
+			Button<BuildButton>(Screen(root, "End", LS.Win, LS.Fail), "RetryButton", uibt.Retry);
 
 			GameObject paused = Screen(root, "Pause", LS.Pause);
 			UnPauseButton unPause = Button<UnPauseButton>(paused, "UnPauseButton");
@@ -53,7 +67,17 @@ namespace Player
 			unPause.buttonEvent = PortalInputActions.ButtonEvent.START;
 		}
 
-		// Each link kind shows its stress in the vertex colours of a quad, which its mesh filter draws.
+		// A drive button of the difficulty, with the number of cars that the difficulty of the level sends.
+		static void Drive(GameObject parent, string name, SerializedLevel.Mode mode)
+		{
+			DriveButton button = Button<DriveButton>(parent, name, uibt.DriveMode);
+			button.driveType = mode;
+			GameObject count = Child(button.gameObject, "VehicleCount");
+			count.AddComponent<DriveConfigurationBinding>().mode = mode;
+			Text<DriveConfigurationVehicleCount>(count);
+		}
+
+				// Each link kind shows its stress in the vertex colours of a quad, which its mesh filter draws.
 		static void StressColors(BridgeController bridge)
 		{
 			Mesh quad = new Mesh { name = "LinkQuad" };

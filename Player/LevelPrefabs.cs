@@ -14,7 +14,7 @@ namespace Player
 		public static void RegisterBundles()
 		{
 			EngineHost.RegisterAssetBundle(LevelDataSerialization.prefabBundleName, new[] { Ground(), Anchor(), BridgeStore(), VehicleStart(),
-				Checkpoint("Checkpoint", global::Checkpoint.Type.Normal), Checkpoint("Finish", global::Checkpoint.Type.Final), PortalPair(), Corner() }.Concat(LevelObjects.Prefabs()).Concat(LevelObjects.SwitchedJointedAndTerrainPrefabs()).ToArray());
+				Checkpoint("Checkpoint", global::Checkpoint.Type.Normal), Checkpoint("Finish", global::Checkpoint.Type.Final), PortalPair(), Corner(), CameraView() }.Concat(LevelObjects.Prefabs()).Concat(LevelObjects.SwitchedJointedAndTerrainPrefabs()).ToArray());
 			EngineHost.RegisterAssetBundle("themesbundle." + Theme);
 		}
 
@@ -22,6 +22,7 @@ namespace Player
 		static GameObject Ground()
 		{
 			GameObject go = EngineHost.CreatePrefab("Ground");
+			go.tag = "batch_at_runtime";
 			go.AddComponent<FarseerRigidbody>().bodyType = FarseerPhysics.Dynamics.BodyType.Static;
 			FarseerBoxCollider box = go.AddComponent<FarseerBoxCollider>();
 			box.size = new Vector2(10f, 4f);
@@ -65,6 +66,16 @@ namespace Player
 			GameObject bendy = Child(go, "QueuedBendy");
 			bendy.AddComponent<Animator>();
 			Services.Set(bendy.AddComponent<BendySpawnStepAnimation>(), "position", 1);
+			// The camera looks at the start once the level is loaded.
+			go.AddComponent<CameraFocusLevelObjectStart>();
+			return go;
+		}
+
+		// A view of the level the camera moves to, the first on entering, others when a tutorial step names them.
+		static GameObject CameraView()
+		{
+			GameObject go = EngineHost.CreatePrefab("CameraPosition");
+			go.AddComponent<CameraPosition>();
 			return go;
 		}
 
@@ -142,6 +153,21 @@ namespace Player
 			go.AddComponent<FarseerRigidbody>();
 			go.AddComponent<FarseerCircleCollider>().radius = 0.25f;
 			go.AddComponent<BridgeJoint>();
+			// The handle grows as the camera zooms out.
+			Child(go, "Handle").AddComponent<JointHandleScaler>();
+			// Markers shown on the joint a link is built from, in the colour of building or of moving a joint, on the joint it
+			// is built to, on the joints in reach, on the moved joint, while the cursor is on the joint and on a long press.
+			IsBuildStartJointVisibility start;
+			MeshRenderer startMarker = Visible(go, "BuildStartMarker", out start).AddComponent<MeshRenderer>();
+			startMarker.sharedMaterial = new Material(Shader.Find("Standard"));
+			start.rend = startMarker;
+			start.buildModeColor = Color.green;
+			start.moveModeColor = Color.yellow;
+			Visible<IsBuildEndJointVisibility>(go, "BuildEndMarker");
+			Visible<IsJointInBuildRangeVisibility>(go, "BuildRangeMarker");
+			Visible<IsMovedJointVisibility>(go, "MovedMarker");
+			Visible<BridgeConstructionElementSelectedVisibility>(go, "SelectedMarker");
+			Visible<BridgeConstructionElementLongPressIndicatorVisibility>(go, "LongPressMarker");
 			return go;
 		}
 
@@ -155,8 +181,17 @@ namespace Player
 			box.center = new Vector2(0.5f, 0f);
 			box._allowRescale = true;
 			go.AddComponent<MeshFilter>();
-			go.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Standard"));
+			Material material = new Material(Shader.Find("Standard"));
+			go.AddComponent<MeshRenderer>().material = material;
 			go.AddComponent<BridgeLink>();
+			// A link that breaks dissolves, its material's dissolve value rising, and is removed.
+			go.AddComponent<BridgeConstructionElementDissolver>();
+			go.AddComponent<Portal2DEntityMaterialPropertyManager>().materials.Add(new MaterialContainer { name = "main", materialToSet = material });
+			go.AddComponent<BridgeConstructionElementRendererDissolver>();
+			// Markers shown while the link is valid, while it is built or moved, and while the cursor is on it.
+			Visible<BridgeLinkValidVisibility>(go, "ValidMarker");
+			Visible<CurrentlyManipulatedObjectVisibility>(go, "ManipulatedMarker");
+			Visible<BridgeConstructionElementSelectedVisibility>(go, "SelectedMarker");
 			return go;
 		}
 	}

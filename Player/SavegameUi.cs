@@ -2,6 +2,7 @@ using TordeRel;
 using UnityEngine;
 using UnityEngine.UI;
 using static Player.Parts;
+using uibt = TutorialButtonInteractible.uibt;
 
 namespace Player
 {
@@ -20,8 +21,9 @@ namespace Player
 			GameObject buttons = Child(savegames, "SavegameButtons");
 			buttons.AddComponent<LevelStateVisibility>().visibleOn = new[] { LS.Build };
 			GameObject content = Child(buttons, "SavegameButtonsContent");
-			Open(content, "SaveMenuButton", "SaveMenu");
-			Open(content, "LoadMenuButton", "LoadMenu");
+			// The tutorial greys out the save and load menus' buttons while its switches for them are off.
+			Open(content, "SaveMenuButton", "SaveMenu").gameObject.AddComponent<TutorialButtonInteractible>().button = uibt.SaveConstruction;
+			Open(content, "LoadMenuButton", "LoadMenu").gameObject.AddComponent<TutorialButtonInteractible>().button = uibt.LoadConstruction;
 			Open(content, "RenameMenuButton", "RenameDialog");
 			Open(content, "DeleteMenuButton", "DeleteDialog");
 
@@ -43,12 +45,14 @@ namespace Player
 			// The save dialog sits on its window, as it offers the default name again each time the window shows.
 			GameObject saveWindow = Window(savegames, "SaveDialog", "SaveDialog");
 			Dialog(saveWindow.transform.parent.gameObject.AddComponent<BridgeSavegameSaveDialog>(), "stateAfterSave");
+			Text<SavegameSaveDialogHeaderText>(Child(saveWindow, "Header"));
 			NameField<SavegameSaveDialogNameBinding>(saveWindow);
 			DialogButtons<SavegameSaveDialogSaveButton, SavegameSaveDialogCancelButton>(saveWindow, "SaveDialog", "Save");
 
 			// The rename and delete dialogs sit in their windows' content, so they read the bound savegame when they appear.
 			GameObject rename = Window(savegames, "RenameDialog", "RenameDialog");
 			Dialog(rename.AddComponent<BridgeSavegameRenameDialog>(), "stateAfterRename");
+			Text<SavegameRenameDialogHeaderText>(Child(rename, "Header"));
 			NameField<SavegameRenameDialogNameBinding>(rename);
 			DialogButtons<SavegameRenameDialogRenameButton, SavegameRenameDialogeCancelButton>(rename, "RenameDialog", "Rename");
 
@@ -94,14 +98,17 @@ namespace Player
 		{
 			GameObject slot = Child(parent, name + index);
 			Services.Set(slot.AddComponent<LevelBridgeSavegame>(), "savegameIndex", index);
+			// The slot's number, and the time it was saved at once it holds a savegame.
+			Services.Set(Text<LevelBridgeSavegameNameTokenReplacingText>(Child(slot, "Name"), "key", "LC_SaveConstruction_Slot"), "token", "[slot]");
 			return slot;
 		}
 
-		static void Open(GameObject parent, string name, string window)
+		static LayerButton Open(GameObject parent, string name, string window)
 		{
 			LayerButton button = Button<LayerButton>(parent, name);
 			Services.Set(button, "layer", "Windows");
 			Services.Set(button, "state", window);
+			return button;
 		}
 	}
 }

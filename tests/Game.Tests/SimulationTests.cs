@@ -25,6 +25,12 @@ namespace Game.Tests
 				EngineHost.RunFrame();
 		}
 
+		// The number of cars shown on the drive button.
+		static string VehicleCount(string driveButton)
+		{
+			return Play.Button(driveButton).GetComponentInChildren<TMPro.TextMeshProUGUI>().text;
+		}
+
 		internal static Vehicle[] Spawned()
 		{
 			return Object.FindObjectOfType<Vehicles>().spawnedVehicleReferences.Select(r => r.Get()).ToArray();
@@ -79,8 +85,8 @@ namespace Game.Tests
 		public void DrivingSpawnsTheLevelsVehiclesOneEveryTimeBetweenSpawnsAndHardWaitsForNormal()
 		{
 			Play.StartBuilding("Level03");
-			Click("DriveHardButton");
-			Assert.Equal(LS.Build, LevelStateManager.instance.state);
+			Assert.False(Play.Button("DriveHardButton").isActiveAndEnabled);
+			Assert.Equal("2", VehicleCount("DriveButton"));
 
 			Click("DriveButton");
 			Assert.Equal(LS.Drive, LevelStateManager.instance.state);
@@ -190,6 +196,11 @@ namespace Game.Tests
 			Assert.Contains("Audio item 'LevelSuccess' does not exist.", logs);
 
 			Click("RetryButton");
+			Assert.Equal("3", VehicleCount("DriveHardButton"));
+			Click("DriveHardButton");
+			Assert.Equal(SerializedLevel.Mode.HARD, LevelController.instance.currentDifficulty);
+			Click("DriveBackToBuildButton");
+			Assert.Equal(new[] { "Steam Manager not initialized!" }, errors);
 			Click("ExitLevelButton");
 			Play.WaitFor("MainMenu");
 			Assert.Same(Play.Target("Level02"), TargetManager.instance.SelectedTarget);
@@ -370,6 +381,26 @@ namespace Game.Tests
 
 			Portal2DEntityParent cube = Object.FindObjectsOfType<Portal2DEntityParent>().Single(p => p.entityType == Portal2DEntityParent.EntityType.WeightedCube);
 			Assert.True(Body(cube).position.y < Find<WeightedCubeDispenser>().transform.position.y - 1f);
+		}
+
+		[Fact]
+		public void ALinkBrokenInTheDriveDissolvesAndIsRemoved()
+		{
+			DriveLevelObjects();
+			BridgeLink middle = BridgeController.instance._brLinks.Single(l => l.GetJoint(0).GetOriginalPos() == new Vector2(-2f, 0f));
+			Material material = middle.GetComponent<Portal2DEntityMaterialPropertyManager>().GetMaterialInstance("main");
+			for (int i = 0; i < 600 && !middle.isBroken; i++)
+				EngineHost.RunFrame();
+			float broken = PhysicsSynchronizer.instance.simulatedTime;
+
+			RunUntil(broken + 0.75f);
+			Assert.InRange(material.GetFloat("_Dissolve"), 0.4f, 0.6f);
+			Assert.True(middle.gameObject.activeInHierarchy);
+			RunUntil(broken + 1.6f);
+			EngineHost.RunFrame();
+			// Removed: out of the bridge, and back in the pool of links.
+			Assert.False(middle.gameObject.activeInHierarchy);
+			Assert.DoesNotContain(middle, BridgeController.instance._brLinks);
 		}
 
 		[Fact]
