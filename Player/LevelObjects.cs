@@ -105,7 +105,8 @@ namespace Player
 		{
 			GameObject car = EngineHost.CreatePrefab("Car");
 			car.AddComponent<Portal2DEntityParent>().destroyGameobjectOnDeactivate = true;
-			car.AddComponent<Vehicle>();
+			// Its mass, about that of its bodies, is what its engine pushes and its wheels weigh on the bridge with.
+			Services.Set(car.AddComponent<Vehicle>(), "mass", 2f);
 			car.AddComponent<VehicleHealth>().health = 3;
 			car.AddComponent<Portal2DEntityDissolver>();
 			car.AddComponent<VehicleBendies>();
