@@ -64,7 +64,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void APropulsionGelDoublesTheSpeedLimitAndAccelerationOfAVehicleOnItUntilItLeaves()
+		public void APropulsionGelSpeedsAVehicleOnItUpAndDoublesItsSpeedLimitAndAccelerationUntilItLeaves()
 		{
 			Vehicle vehicle = Drive();
 			float maxSpeed = vehicle.currentMaxSpeed, acceleration = vehicle.currentAcceleration;
@@ -73,6 +73,10 @@ namespace Game.Tests
 			Vector2 gel = Find<PropulsionGelSurface>().transform.position;
 			Vector2 onGround = new Vector2(0f, 0.55f);
 
+			Place(vehicle, gel + onGround + new Vector2(3.5f, 0f));
+			float speedOff = WheelSpeedAfterTenFrames(vehicle);
+			Place(vehicle, gel + onGround);
+			Assert.True(WheelSpeedAfterTenFrames(vehicle) > speedOff && speedOff > 0f);
 			Place(vehicle, gel + onGround);
 			Assert.Equal(2f * maxSpeed, vehicle.currentMaxSpeed);
 			Assert.Equal(2f * acceleration, vehicle.currentAcceleration);
@@ -82,6 +86,13 @@ namespace Game.Tests
 			Place(vehicle, gel + onGround + new Vector2(3.5f, 0f));
 			Assert.Equal(maxSpeed, vehicle.currentMaxSpeed);
 			Assert.Equal(acceleration, vehicle.currentAcceleration);
+		}
+
+		// The speed the engine gives the wheels, which the stand-in's joints don't pass on to the chassis.
+		static float WheelSpeedAfterTenFrames(Vehicle vehicle)
+		{
+			EngineHost.RunFrames(10);
+			return vehicle.GetComponentsInChildren<VehicleWheel>().Min(wheel => Body(wheel).velocity.x);
 		}
 
 		[Fact]
