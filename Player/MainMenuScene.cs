@@ -219,8 +219,8 @@ namespace Player
 
 		// The office behind the menu: a camera with the post effects of the selected preset, the fader and its layer, and one animator whose controller goes to the ani scene the
 		// layer states pick (state "SceneNN" tagged "AssemblyPoseNN") and plays the first story's dialog in scene 1 once assembled. Its parts, blank placeholders, are a desk and shelves the
-		// assemblers move in when the office is built at the start, the monitor whose screen changes with the ani scene, and a window whose material and effects follow the
-		// post effects preset.
+		// assemblers move in when the office is built at the start, the monitor whose screen changes with the ani scene and which is outlined during the story, Bendy with
+		// his arms, and a window whose material and effects follow the post effects preset.
 		static void Office(GameObject root)
 		{
 			GameObject camera = Child(root, "Main Camera");
@@ -251,6 +251,7 @@ namespace Player
 			text.formatType = StoryDialog.StoryDialofFormatType.SHORT1BUTTON;
 			animator.AddStateBehaviour("Story01", text);
 			animator.AddStateBehaviour("Story01", ScriptableObject.CreateInstance<StateMachineEndStoryOnExit>());
+			OfficeStates(animator);
 			office.AddComponent<OfficeAnimator>().fxConfigurations = new FxConfiguration[0];
 			OfficeSoundEvents sounds = ScriptableObject.CreateInstance<OfficeSoundEvents>();
 			sounds.animations = new OfficeSoundAnimation[0];
@@ -265,10 +266,17 @@ namespace Player
 			Assembler<MultiObjectOfficeAssembler>(shelves).layerToLayerDelay = 0.1f;
 
 			MonitorMaterialChanger monitor = office.AddComponent<MonitorMaterialChanger>();
-			monitor.screenRenderer = Art(office, "Monitor").GetComponent<Renderer>();
+			GameObject screen = Art(office, "Monitor");
+			monitor.screenRenderer = screen.GetComponent<Renderer>();
+			screen.AddComponent<HighlighterConstant>().enabled = false;
+			screen.AddComponent<HighlightingSystem.Highlighter>().enabled = false;
 			monitor.defaultMaterial = Blank("MonitorDefault");
 			monitor.aniSceneConfigurations = new[] { new AniSceneMaterialConfiguration { aniScene = 1, startMaterial = Blank("MonitorStory") } };
 			monitor.monitorMaterials = new MonitorMaterial[0];
+
+			GameObject bendy = Child(office, "Bendy");
+			Art(bendy, "RArmMesh");
+			Art(bendy, "LArmMesh");
 
 			FxSettingsMaterialReplacer window = Art(office, "Window").AddComponent<FxSettingsMaterialReplacer>();
 			window.fallback = Blank("WindowLow");
@@ -285,6 +293,64 @@ namespace Player
 			{
 				build, MenuState("Start", 0), MenuState("LevelSelection", 2), MenuState("Story", 1)
 			};
+		}
+
+		// What the office's states do on entering: picking an ani scene puts the camera and the office back where they stood and stops the
+		// background's random animations; each scene sounds its assembly while the office is being built, lets the background animate and
+		// picks one of two idles at normal speed. The story sounds the dialog's arrival, stops the background, moves the camera towards the
+		// outlined monitor, hides Bendy's right arm and clears the last answer; the answer shows the arm again, takes the outline off and
+		// fades the office over to scene 2, the level selection's, where the answer leads on.
+		static void OfficeStates(Animator animator)
+		{
+			OnEnter<StateMachineAllowRandomBackgroundAnimationsOnEnter>(animator, "PickAniScene");
+			OnEnter<StateMachineOffsetBackgroundSceneOnEnter>(animator, "PickAniScene");
+			for (int id = 0; id < 3; id++)
+			{
+				string scene = "Scene0" + id;
+				OnEnter<StateMachinePlayAssemblySoundOnEnter>(animator, scene).soundId = "Office_assembly";
+				OnEnter<StateMachineAllowRandomBackgroundAnimationsOnEnter>(animator, scene).allowAnimations = true;
+				StateMachineRandomAnimationSetter idle = OnEnter<StateMachineRandomAnimationSetter>(animator, scene);
+				idle.intParameterName = "Idle";
+				idle.count = 2;
+				idle.probabilities = new List<double>();
+				OnEnter<StateMachineIntervalRandomizer>(animator, scene).intervals = new[] { new AnimationInterval { startNormalizedTime = 0.2f, endNormalizedTime = 0.6f, minSpeed = 0.8f, maxSpeed = 1.2f } };
+			}
+
+			OnEnter<AnimatorPlaySound>(animator, "Story01");
+			OnEnter<StateMachineAllowRandomBackgroundAnimationsOnEnter>(animator, "Story01");
+			OnEnter<StateMachineOffsetBackgroundSceneOnEnter>(animator, "Story01").cameraOffset = new Vector3(0f, 0f, 1f);
+			Outline(animator, "Story01", true);
+			BendyArm(animator, "Story01", StateMachineHideOrShowOnEnter.VisibilityFunctions.Hide);
+			StateMachineIntParameterSetter answer = OnEnter<StateMachineIntParameterSetter>(animator, "Story01");
+			answer.parameterName = "PlayerInputType";
+			answer.value = -1;
+
+			BendyArm(animator, "Story01Answered", StateMachineHideOrShowOnEnter.VisibilityFunctions.Show);
+			Outline(animator, "Story01Answered", false);
+			OnEnter<StateMachineFadeOnEnter>(animator, "Story01Answered").waitDuration = 0.5f;
+			OnEnter<StateMachineLoadAniSceneOnEnter>(animator, "Story01Answered").aniScene = 2;
+		}
+
+		static void Outline(Animator animator, string state, bool visible)
+		{
+			StateMachineSetOutlineOnEnter outline = OnEnter<StateMachineSetOutlineOnEnter>(animator, state);
+			outline.target = "Monitor";
+			outline.outlineVisible = visible;
+		}
+
+		static void BendyArm(Animator animator, string state, StateMachineHideOrShowOnEnter.VisibilityFunctions function)
+		{
+			StateMachineHideOrShowOnEnter arm = OnEnter<StateMachineHideOrShowOnEnter>(animator, state);
+			arm.function = function;
+			arm.objects = new[] { "RBendyArm" };
+		}
+
+		// A state machine behaviour of the state, as the controller asset holds one per state.
+		static T OnEnter<T>(Animator animator, string state) where T : StateMachineBehaviour
+		{
+			T behaviour = ScriptableObject.CreateInstance<T>();
+			animator.AddStateBehaviour(state, behaviour);
+			return behaviour;
 		}
 
 		// The office's decoration: a rug's shadow shown with the medium shadow preset, a plant left out at the two lowest quality
