@@ -220,7 +220,7 @@ namespace Player
 		// The office behind the menu: a camera with the post effects of the selected preset, the fader and its layer, and one animator whose controller goes to the ani scene the
 		// layer states pick (state "SceneNN" tagged "AssemblyPoseNN") and plays the first story's dialog in scene 1 once assembled. Its parts, blank placeholders, are a desk and shelves the
 		// assemblers move in when the office is built at the start, the monitor whose screen changes with the ani scene and which is outlined during the story, Bendy with
-		// his arms, and a window whose material and effects follow the post effects preset.
+		// his arms, a bird at the window, and a window whose material and effects follow the post effects preset.
 		static void Office(GameObject root)
 		{
 			GameObject camera = Child(root, "Main Camera");
@@ -277,6 +277,10 @@ namespace Player
 			GameObject bendy = Child(office, "Bendy");
 			Art(bendy, "RArmMesh");
 			Art(bendy, "LArmMesh");
+			// The receivers of the office clips' animation events: background animations to play, Bendy's arms and cables to hide or show.
+			office.AddComponent<OfficeBackgroundAnimator>();
+			office.AddComponent<AnimationHider>();
+			Bird(office);
 
 			FxSettingsMaterialReplacer window = Art(office, "Window").AddComponent<FxSettingsMaterialReplacer>();
 			window.fallback = Blank("WindowLow");
@@ -329,6 +333,26 @@ namespace Player
 			Outline(animator, "Story01Answered", false);
 			OnEnter<StateMachineFadeOnEnter>(animator, "Story01Answered").waitDuration = 0.5f;
 			OnEnter<StateMachineLoadAniSceneOnEnter>(animator, "Story01Answered").aniScene = 2;
+		}
+
+		// A bird at the window, a background object of the office: hidden until the office's scene allows its random animation, then it
+		// shows and flies at a random speed and height, its wings sounding at it.
+		static void Bird(GameObject office)
+		{
+			GameObject bird = Art(office, "Bird");
+			bird.GetComponent<Renderer>().enabled = false;
+			Animator animator = bird.AddComponent<Animator>();
+			animator.AddTransition(null, "BirdFly", "RandomAnimationAllowed");
+			OnEnter<StateMachineEnableMeshRendererOnEnter>(animator, "BirdFly");
+			OnEnter<StateMachineSetRandomSpeedOnEnter>(animator, "BirdFly").minSpeed = 0.8f;
+			StateMachineRandomFloatSetter height = OnEnter<StateMachineRandomFloatSetter>(animator, "BirdFly");
+			height.parameterName = "FlightHeight";
+			height.max = 1f;
+			StateMachinePlaySoundOnEnter sound = OnEnter<StateMachinePlaySoundOnEnter>(animator, "BirdFly");
+			sound.soundId = "Bird_flap";
+			sound.parentToObject = true;
+			sound.delay = 0.2f;
+			bird.AddComponent<OfficeBackgroundObject>().playableAniStates = new[] { "BirdFly" };
 		}
 
 		static void Outline(Animator animator, string state, bool visible)
