@@ -378,7 +378,8 @@ namespace Player
 		}
 
 		// The office's decoration: a rug's shadow shown with the medium shadow preset, a plant left out at the two lowest quality
-		// levels, and a lamp whose shared material's glow is set each frame.
+		// levels, a lamp whose shared material's glow is set each frame, a ceiling fan spinning at a random speed, and a trophy
+		// that drops in from above once a target is selected, standing there from the first chapter's story on (targets 3 to 5).
 		static void OfficeDecoration(GameObject root)
 		{
 			GameObject decoration = Child(root, "OfficeDecoration");
@@ -391,6 +392,19 @@ namespace Player
 			glow.propertyName = "_Glow";
 			glow.value = 1f;
 			glow._renderer = lamp.GetComponent<Renderer>();
+			GameObject fan = Art(decoration, "Fan");
+			fan.AddComponent<Animation>().AddClip(new AnimationClip { name = "Spin" }, "Spin");
+			fan.AddComponent<AnimationRandomizer>().speedRange = new Vector2(0.5f, 1.5f);
+
+			GameObject trophy = Child(decoration, "Trophy");
+			DecorationAssembler assembler = trophy.AddComponent<DecorationAssembler>();
+			assembler.assemblyRoot = Art(trophy, "TrophyModel").transform;
+			assembler.assemblyAxis = Vector3.up;
+			assembler.assemblySpeed = 4f;
+			assembler.verticalDisplacementDistance = 10f;
+			assembler.verticalAssemblyCurve = Linear();
+			assembler.minProgress = 3;
+			assembler.maxProgress = 5;
 		}
 
 		// An assembler of office parts, moving them in over a quarter second.
@@ -399,9 +413,14 @@ namespace Player
 			T assembler = go.AddComponent<T>();
 			assembler.assemblySpeed = 4f;
 			assembler.verticalDisplacementDistance = assembler.horizontalDisplacementDistance = 10f;
-			assembler.verticalAssemblyCurve = assembler.horizontalAssemblyCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+			assembler.verticalAssemblyCurve = assembler.horizontalAssemblyCurve = Linear();
 			assembler.specialAssemblyConfigurations = new List<AniSceneAssemblyConfiguration>();
 			return assembler;
+		}
+
+		static AnimationCurve Linear()
+		{
+			return new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
 		}
 
 		// A placeholder part of the office: a renderer with a blank material.
