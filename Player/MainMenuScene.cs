@@ -290,6 +290,12 @@ namespace Player
 			Art(effects, "Dust");
 
 			office.AddComponent<BackgroundSceneAnimationController>();
+			// The office's animator knows the screen shown, in its own parameter beside the ani scene and loop the controller sets.
+			LayerStateAnimatorIntSetter screens = office.AddComponent<LayerStateAnimatorIntSetter>();
+			screens.animatorConfigs.Add(new LayerStateAnimatorIntSetter.LayerStateAnimatorConfig { animator = animator, configs = new List<LayerStateAnimatorIntSetter.LayerStateAnimatorConfigEntry>() });
+			string[] shown = { "Start", "Options", "LevelSelection", "Story" };
+			for (int i = 0; i < shown.Length; i++)
+				screens.animatorConfigs[0].configs.Add(new LayerStateAnimatorIntSetter.LayerStateAnimatorConfigEntry { layerState = new LayerState("Screens", shown[i]), key = "MenuScreen", value = i });
 			BackgroundSceneAnimationConfiguration build = MenuState("Start", 0);
 			build.fromScreenState = string.Empty;
 			build.assemble = true;
