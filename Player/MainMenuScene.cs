@@ -152,15 +152,15 @@ namespace Player
 			BackButton(content, "LevelSelectionBackButton").inputActions = ListInput(content, creator.levelPackageParent);
 		}
 
-		// A level node's number, its lock while locked, its mark once done and its frame while selected; over the levels, the
-		// selected level's title and the line of the progress up to it.
+		// A level node's number and title, its lock while locked, its mark once done and its frame while selected; over the
+		// levels, the line of the progress up to the selected one.
 		static void LevelInfo(GameObject level, GameObject content)
 		{
 			Text<LevelInfoSetter>(Child(level, "Number"), "toSet", LevelInfoSetter.TargetInfoToSet.ID);
+			Text<LevelInfoSetter>(Child(level, "Title"), "toSet", LevelInfoSetter.TargetInfoToSet.NAME);
 			Marker<IsTargetUnlockedVisibility>(level, "Lock").invert = true;
 			Marker<IsTargetDoneVisibility>(level, "DoneMark");
 			Marker<IsTargetSelectedVisibility>(level, "SelectedFrame");
-			Text<LevelInfoSetter>(Child(content, "SelectedLevelTitle"), "toSet", LevelInfoSetter.TargetInfoToSet.NAME);
 			GameObject line = Child(content, "LevelProgressLine");
 			line.AddComponent<Image>();
 			line.AddComponent<LevelProgressLine>().levelCount = 4;

@@ -261,6 +261,7 @@ namespace Game.Tests
 			AnswerStory();
 			Assert.True(LayerManager.instance.IsSet("Screens", "LevelSelection"));
 			Assert.Equal("Level03", LevelPackages.instance.lastUnlockedTarget.name);
+	Assert.Equal(new[] { "Steam Manager not initialized!" }, errors);
 		}
 
 		[Fact]
