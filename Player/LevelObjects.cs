@@ -233,14 +233,6 @@ namespace Player
 			master.AddComponent<DetectCollision>();
 		}
 
-		// An object whose content, a blank child, the visibility shows or hides.
-		public static T Shows<T>(GameObject parent, string name) where T : Visibility
-		{
-			GameObject go = Child(parent, name);
-			Child(go, name + "Content");
-			return go.AddComponent<T>();
-		}
-
 		// A blank material, and a blank mesh drawn with it.
 		static Material Blank()
 		{
@@ -263,8 +255,8 @@ namespace Player
 		{
 			GameObject plate = Static("PressurePlate", new Vector2(2f, 0.5f), true);
 			plate.AddComponent<SwitchOverlay>().switchName = SwitchSystem.SwitchName.OFF1;
-			Shows<SwitchPressableVisibility>(plate, "Pressable");
-			Shows<SwitchBrokenVisibility>(plate, "Broken");
+			Visible<SwitchPressableVisibility>(plate, "Pressable");
+			Visible<SwitchBrokenVisibility>(plate, "Broken");
 
 			GameObject grid = Static("DestroyGrid", new Vector2(0.5f, 4f), true);
 			Portal2DEntityDestroyTrigger trigger = grid.AddComponent<Portal2DEntityDestroyTrigger>();
@@ -274,8 +266,10 @@ namespace Player
 			// The laser sounds as it switches and shows its beams while on; the switch's light and the cable's colour follow OFF1;
 			// a decoration beside it shakes at explosions.
 			grid.AddComponent<LaserGridSound>();
-			Shows<AObjectActivatorActiveVisibility>(grid, "Beams");
-			Shows<IsSwitchOnVisibility>(grid, "SwitchLight").switchName = SwitchSystem.SwitchName.OFF1;
+			Visible<AObjectActivatorActiveVisibility>(grid, "Beams");
+			IsSwitchOnVisibility light;
+			Visible(grid, "SwitchLight", out light);
+			light.switchName = SwitchSystem.SwitchName.OFF1;
 			Cable3DColorLerpOnSwitch cable = Art(grid, "Cable").gameObject.AddComponent<Cable3DColorLerpOnSwitch>();
 			cable.switchName = SwitchSystem.SwitchName.OFF1;
 			cable.lerpTime = 0.5f;

@@ -54,7 +54,7 @@ namespace Player
 			arrow.transform.localPosition = new Vector3(0f, 0f, -1f);
 			arrow.AddComponent<ZPositionOnZFlip>();
 			arrow.AddComponent<resetScale>();
-			LevelObjects.Shows<VehicleStartPositionFlippedVisibility>(go, "Flipped");
+			Visible<VehicleStartPositionFlippedVisibility>(go, "Flipped");
 			// The next car and its bendy wait on the start's spline and step forward as the cars start.
 			GameObject spline = Child(go, "StartSpline");
 			spline.tag = "StartSpline";
@@ -90,8 +90,8 @@ namespace Player
 			// Its flags, kept at their size, show once a car has reached it and once every run has passed it.
 			GameObject flags = Child(go, "Flags");
 			flags.AddComponent<ResetTransform>();
-			LevelObjects.Shows<CheckpointReachedVisibility>(flags, "Reached");
-			LevelObjects.Shows<CheckpointPassedVisibility>(flags, "Passed");
+			Visible<CheckpointReachedVisibility>(flags, "Reached");
+			Visible<CheckpointPassedVisibility>(flags, "Passed");
 			if (type == global::Checkpoint.Type.Final)
 				Finish(go);
 			return go;

@@ -18,9 +18,9 @@ namespace Player
 		// A visibility showing or hiding its blank image.
 		public static T Marker<T>(GameObject parent, string name) where T : Visibility
 		{
-			GameObject go = Child(parent, name);
-			Child(go, name + "Image").AddComponent<Image>();
-			return go.AddComponent<T>();
+			T visibility;
+			Visible(parent, name, out visibility).AddComponent<Image>();
+			return visibility;
 		}
 
 		public static T Button<T>(GameObject parent, string name) where T : CSButton

@@ -168,7 +168,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheLevelSelectionShowsTheLockOfLockedLevelsAndTheMarkOfDoneOnes()
 		{
-			Func<string, string, bool> shown = (level, marker) => Play.MenuObject(level).transform.Find(marker + "/" + marker + "Image").gameObject.activeInHierarchy;
+			Func<string, string, bool> shown = (level, marker) => Play.MenuObject(level).transform.Find(marker + "/" + marker + "Content").gameObject.activeInHierarchy;
 			Play.ClickMenu("LevelSelectionButton");
 			Assert.False(shown("Level01", "Lock"));
 			Assert.True(shown("Level02", "Lock"));
