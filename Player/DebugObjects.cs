@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using TMPro;
 using TordeRel.InAppStore;
 using UnityEngine;
 using UnityEngine.UI;
@@ -28,9 +27,7 @@ namespace Player
 			GameObject closed = Child(cheat, "CheatGuiClosed");
 			closed.AddComponent<IsCheatGuiActiveVisibility>().invert = true;
 			Button<CheatGuiButton>(closed, "CheatGuiButton");
-			GameObject pointerText = Child(cheat, "LastPointerTypeDebugText");
-			pointerText.AddComponent<TextMeshProUGUI>();
-			pointerText.AddComponent<LastPointerTypeDebugText>();
+			Text<LastPointerTypeDebugText>(Child(cheat, "LastPointerTypeDebugText"));
 
 			GameObject tips = Child(root, "Tips");
 			TipsManager manager = tips.AddComponent<TipsManager>();
@@ -50,9 +47,7 @@ namespace Player
 				arrow.AddComponent<HasNextOrPrevTipVisibility>().prev = prev;
 				Button<SelectNextOrPrevTipButton>(arrow, arrow.name + "Button").prev = prev;
 			}
-			GameObject number = Child(tips, "TipNumber");
-			number.AddComponent<TextMeshProUGUI>();
-			number.AddComponent<TipNumberText>();
+			Text<TipNumberText>(Child(tips, "TipNumber"));
 		}
 
 		// The debug tools' test scene, started by its name. A bare physics level with the bridge controller the bodies'

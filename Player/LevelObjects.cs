@@ -62,9 +62,7 @@ namespace Player
 			Button<BuildButton>(Screen(root, "End", LS.Win, LS.Fail), "RetryButton", uibt.Retry);
 
 			GameObject paused = Screen(root, "Pause", LS.Pause);
-			UnPauseButton unPause = Button<UnPauseButton>(paused, "UnPauseButton");
-			unPause.listenOnButtonEvent = true;
-			unPause.buttonEvent = PortalInputActions.ButtonEvent.START;
+			PadButton<UnPauseButton>(paused, "UnPauseButton", PortalInputActions.ButtonEvent.START);
 		}
 
 		// A drive button of the difficulty, with the number of cars that the difficulty of the level sends.
@@ -233,12 +231,7 @@ namespace Player
 			master.AddComponent<DetectCollision>();
 		}
 
-		// A blank material, and a blank mesh drawn with it.
-		static Material Blank()
-		{
-			return new Material(Shader.Find("Standard"));
-		}
-
+		// A blank mesh drawn with a blank material.
 		public static MeshRenderer Art(GameObject parent, string name)
 		{
 			GameObject go = Child(parent, name);
@@ -556,7 +549,7 @@ namespace Player
 				{ surfaceType = PathSegment.SurfaceType.Normal, patchCollectionName = "Grass", settingsName = "Grass" });
 			GameObject strip = Child(go, "Mesh");
 			strip.AddComponent<MeshFilter>();
-			strip.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Standard"));
+			strip.AddComponent<MeshRenderer>().material = Blank();
 			strip.AddComponent<PathMeshCreator>();
 			return go;
 		}

@@ -159,7 +159,7 @@ namespace Player
 			// is built to, on the joints in reach, on the moved joint, while the cursor is on the joint and on a long press.
 			IsBuildStartJointVisibility start;
 			MeshRenderer startMarker = Visible(go, "BuildStartMarker", out start).AddComponent<MeshRenderer>();
-			startMarker.sharedMaterial = new Material(Shader.Find("Standard"));
+			startMarker.sharedMaterial = Blank();
 			start.rend = startMarker;
 			start.buildModeColor = Color.green;
 			start.moveModeColor = Color.yellow;
@@ -181,7 +181,7 @@ namespace Player
 			box.center = new Vector2(0.5f, 0f);
 			box._allowRescale = true;
 			go.AddComponent<MeshFilter>();
-			Material material = new Material(Shader.Find("Standard"));
+			Material material = Blank();
 			go.AddComponent<MeshRenderer>().material = material;
 			go.AddComponent<BridgeLink>();
 			// A link that breaks dissolves, its material's dissolve value rising, and is removed.

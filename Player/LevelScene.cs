@@ -106,7 +106,7 @@ namespace Player
 			plane.AddComponent<ConstructionPlane>();
 			plane.AddComponent<BoxCollider>().size = new Vector3(1000f, 1000f, 0f);
 			// The plane's material takes the level's lightmap and is dithered while the plane is less than fully visible.
-			plane.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+			plane.AddComponent<MeshRenderer>().sharedMaterial = Blank();
 			plane.AddComponent<ConstructionPlaneLightmap>();
 			plane.AddComponent<EnableConstructionPlaneDithering>().visibility = 1f;
 			// A grid shown while the camera is fully orthographic, and a backdrop shown while it is not.
@@ -183,9 +183,7 @@ namespace Player
 			GameObject longPress = Child(input, "LongPressGestureRecognizer");
 			longPress.AddComponent<LongPressGestureRecognizer>();
 			longPress.AddComponent<SetLongPressGestureInputSettings>();
-			GameObject handlerText = Child(input, "CurrentInputHandlerDebugText");
-			handlerText.AddComponent<TMPro.TextMeshProUGUI>();
-			handlerText.AddComponent<CurrentInputHandlerDebugText>();
+			Text<CurrentInputHandlerDebugText>(Child(input, "CurrentInputHandlerDebugText"));
 		}
 
 		static PortalInputActions.KeyBoardButtonEventMapping Key(string key, PortalInputActions.ButtonEvent value, bool dontHandleAutomatically = false)

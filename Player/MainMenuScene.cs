@@ -180,11 +180,9 @@ namespace Player
 		// A button going back to the screen on top of the Screens stack, also on the B of its input layer.
 		static LayerButton BackButton(GameObject parent, string name)
 		{
-			LayerButton back = Button<LayerButton>(parent, name);
+			LayerButton back = PadButton<LayerButton>(parent, name, PortalInputActions.ButtonEvent.B);
 			Services.Set(back, "layer", "Screens");
 			back.getLayerFromStack = true;
-			back.listenOnButtonEvent = true;
-			back.buttonEvent = PortalInputActions.ButtonEvent.B;
 			PlatformUi.PadShortcut(back);
 			return back;
 		}
@@ -435,11 +433,6 @@ namespace Player
 			GameObject go = Child(parent, name);
 			go.AddComponent<MeshRenderer>().sharedMaterial = Blank(name);
 			return go;
-		}
-
-		static Material Blank(string name)
-		{
-			return new Material(Shader.Find("Standard")) { name = name };
 		}
 
 		static BackgroundSceneAnimationConfiguration MenuState(string screen, int aniScene)

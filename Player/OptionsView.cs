@@ -35,9 +35,7 @@ namespace Player
 		public static PortalInputActions Build(GameObject optionsContent)
 		{
 			GameObject view = Child(optionsContent, "OptionsView");
-			GameObject title = Child(view, "OptionsTitle");
-			title.AddComponent<TextMeshProUGUI>();
-			Services.Set(title.AddComponent<LocalizedTextMeshProText>(), "key", "LC_MENU_OPTIONS");
+			Text<LocalizedTextMeshProText>(Child(view, "OptionsTitle"), "key", "LC_MENU_OPTIONS");
 			GameObject list = Child(view, "OptionsList");
 			CSScrollRect scroll = list.AddComponent<CSScrollRect>();
 			scroll.viewport = Child(list, "Viewport").AddComponent<RectTransform>();
@@ -79,9 +77,7 @@ namespace Player
 		static OptionEntry Entry(GameObject prefab, string fieldName)
 		{
 			prefab.GetComponent<AOptionEntry>().fieldNameLokaString = fieldName;
-			GameObject label = Child(prefab, "FieldName");
-			label.AddComponent<TextMeshProUGUI>();
-			label.AddComponent<OptionFieldNameTextSetter>();
+			Text<OptionFieldNameTextSetter>(Child(prefab, "FieldName"));
 			return new OptionEntry { optionPrefab = prefab, available = new List<PlatformHelper.Platform>(Desktop) };
 		}
 

@@ -84,12 +84,18 @@ namespace Player
 			return Visible(parent, name, out visibility);
 		}
 
+		// A blank material, with the name given.
+		public static Material Blank(string name = "")
+		{
+			return new Material(Shader.Find("Standard")) { name = name };
+		}
+
 		// A line of two points, drawn with a blank material.
 		public static LineRenderer Line(GameObject parent, string name)
 		{
 			LineRenderer line = Child(parent, name).AddComponent<LineRenderer>();
 			line.positionCount = 2;
-			line.sharedMaterial = new Material(Shader.Find("Standard"));
+			line.sharedMaterial = Blank();
 			return line;
 		}
 

@@ -1,4 +1,3 @@
-using TMPro;
 using TordeRel.CloudStorage;
 using UnityEngine;
 using UnityEngine.UI;
@@ -41,9 +40,7 @@ namespace Player
 			GameObject error = Window(root, "PurchaseErrorWindow", "PurchaseErrorWindow");
 			error.AddComponent<PurchaserErrorBinding>();
 			Services.Set(error.AddComponent<PlaySound>(), "soundName", "Ui_error");
-			GameObject errorText = Child(error, "ErrorText");
-			errorText.AddComponent<TextMeshProUGUI>();
-			errorText.AddComponent<StringText>();
+			Text<StringText>(Child(error, "ErrorText"));
 			Button<PurchaserConfirmErrorMessageButton>(error, "ConfirmErrorButton");
 
 			Button<OfferWallButton>(root, "OfferWallButton");
@@ -98,12 +95,8 @@ namespace Player
 		{
 			GameObject package = Child(root, "IAPPackage" + index);
 			Services.Set(package.AddComponent<IAPPackageConfigurationBinding>(), "index", index);
-			GameObject cost = Child(package, "CostText" + index);
-			cost.AddComponent<TextMeshProUGUI>();
-			cost.AddComponent<IAPPackageCostText>();
-			GameObject amount = Child(package, "AmountText" + index);
-			amount.AddComponent<TextMeshProUGUI>();
-			amount.AddComponent<IAPPackageAmountText>();
+			Text<IAPPackageCostText>(Child(package, "CostText" + index));
+			Text<IAPPackageAmountText>(Child(package, "AmountText" + index));
 			Button<BuyIAPPackageButton>(package, "BuyIAPPackageButton" + index);
 		}
 	}
