@@ -75,7 +75,7 @@ namespace Player
 			Text<DriveConfigurationVehicleCount>(count);
 		}
 
-				// Each link kind shows its stress in the vertex colours of a quad, which its mesh filter draws.
+		// Each link kind shows its stress in the vertex colours of a quad, which its mesh filter draws.
 		static void StressColors(BridgeController bridge)
 		{
 			Mesh quad = new Mesh { name = "LinkQuad" };
