@@ -184,7 +184,7 @@ namespace Player
 			return car;
 		}
 
-		// The bendy on its seat: the seat's animator state registers it with the car's bendies and picks the seat; it jumps
+		// The bendy on its seat: the seat's animator starts in the state that registers it with the car's bendies and picks the seat; it jumps
 		// out falling when the car turns over or explodes, and drowns where the car sinks. A trigger on the roof makes it jump
 		// when the roof hits something.
 		static void Bendy(GameObject chassis)
@@ -192,6 +192,7 @@ namespace Player
 			IngameBendyEscapeAnimator seat = Child(chassis, "Bendy").AddComponent<IngameBendyEscapeAnimator>();
 			seat.bendyRoot = Child(seat.gameObject, "BendyRoot").transform;
 			Animator animator = seat.bendyRoot.gameObject.AddComponent<Animator>();
+			animator.SetDefaultState("Seated");
 			animator.AddStateBehaviour("Seated", ScriptableObject.CreateInstance<RegisterBendy>());
 			StateMachineConsistentRandomAnimationSetter position = ScriptableObject.CreateInstance<StateMachineConsistentRandomAnimationSetter>();
 			position.intParameterName = "position";

@@ -165,13 +165,14 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AVehicleThroughTheCheckpointToTheFinishWinsTheLevelAndTheExitVehicleLeavesOnItsSpline()
+		public void AVehicleThroughTheCheckpointToTheFinishWinsTheLevelLetsItsBendyOutAndTheExitVehicleLeavesOnItsSpline()
 		{
 			Play.StartBuilding("Level01");
 			Assert.False(Play.Level("Level02").IsTargetUnlocked());
 			Click("DriveButton");
 			RunUntil(0.5f);
 			Vehicle vehicle = Assert.Single(Spawned());
+			Assert.Equal(1, vehicle.GetComponent<VehicleBendies>().remainingBendies);
 			Checkpoint[] checkpoints = Object.FindObjectsOfType<Checkpoint>();
 			Checkpoint normal = checkpoints.Single(c => !c.isFinal), finish = checkpoints.Single(c => c.isFinal);
 			Portal2DEntityDestructionMeta.DestructionReason? destruction = null;
@@ -192,6 +193,8 @@ namespace Game.Tests
 			Assert.Equal(1, StatisticsProfile.instance.vehicleDeliveries);
 			Dreamteck.Splines.SplineFollower exitVehicle = Assert.Single(Object.FindObjectsOfType<Dreamteck.Splines.SplineFollower>());
 			Assert.Same(finish.transform.Find("ExitSpline").GetComponent<Dreamteck.Splines.SplineComputer>(), exitVehicle.computer);
+			EngineHost.RunFrames(60);
+			Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == "[FinishBendy]");
 			Assert.Contains("Audio item 'VehicleReachedGoal' does not exist.", logs);
 			Assert.Contains("Audio item 'LevelSuccess' does not exist.", logs);
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's animation types (UnityEngine): Animator keeps its parameters and current state, takes the transitions the host gives its controller once a frame and calls the state machine behaviours the host attaches to states; nothing is played back.
+// Stand-in for the Unity engine's animation types (UnityEngine): Animator keeps its parameters and current state, enters the default state the host names, takes the transitions the host gives its controller once a frame and calls the state machine behaviours the host attaches to states; nothing is played back.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -43,8 +43,10 @@ namespace UnityEngine
 		[SerializeField] Dictionary<string, List<StateMachineBehaviour>> m_StateBehaviours = new Dictionary<string, List<StateMachineBehaviour>>();
 		[SerializeField] Dictionary<string, string> m_StateTags = new Dictionary<string, string>();
 		[SerializeField] List<Transition> m_Transitions = new List<Transition>();
+		[SerializeField] string m_DefaultState;
 		readonly HashSet<string> m_Triggers = new HashSet<string>();
-		AnimatorStateInfo m_State;
+		// A clone starts again in no state, and enters the default one on its first update.
+		[System.NonSerialized] AnimatorStateInfo m_State;
 
 		public Animator() { EngineHost.FrameHooks.Add(UpdateState); }
 
@@ -73,6 +75,9 @@ namespace UnityEngine
 
 		public void SetStateTag(string stateName, string tag) { m_StateTags[stateName] = tag; }
 
+		// Host side: the state the controller starts in, entered on the first update while active and enabled.
+		public void SetDefaultState(string stateName) { m_DefaultState = stateName; }
+
 		// Host side: a transition from a state (null: from any other state) to another, taken when the parameter is an int equal to
 		// the value or a set bool or trigger (a trigger is used up).
 		public void AddTransition(string fromState, string toState, string parameter, int value = 1)
@@ -80,20 +85,24 @@ namespace UnityEngine
 			m_Transitions.Add(new Transition { from = fromState, to = toState, parameter = parameter, value = value });
 		}
 
-		// Once a frame, while active and enabled: the first transition of the current state whose condition holds.
+		// Once a frame, while active and enabled: the default state if none is entered yet, else the first transition of the
+		// current state whose condition holds; then the current state's update (OnStateUpdate).
 		void UpdateState()
 		{
 			if (this == null) { EngineHost.FrameHooks.Remove(UpdateState); return; }
 			if (!isActiveAndEnabled) return;
-			foreach (Transition t in m_Transitions)
-			{
-				if (t.to == m_State.m_Name || (t.from != null && t.from != m_State.m_Name)) continue;
-				int i;
-				if (m_Ints.TryGetValue(t.parameter, out i) ? i != t.value : !GetBool(t.parameter)) continue;
-				if (m_Triggers.Contains(t.parameter)) ResetTrigger(t.parameter);
-				Play(t.to);
-				return;
-			}
+			if (m_State.m_Name == null && m_DefaultState != null) Play(m_DefaultState);
+			else
+				foreach (Transition t in m_Transitions)
+				{
+					if (t.to == m_State.m_Name || (t.from != null && t.from != m_State.m_Name)) continue;
+					int i;
+					if (m_Ints.TryGetValue(t.parameter, out i) ? i != t.value : !GetBool(t.parameter)) continue;
+					if (m_Triggers.Contains(t.parameter)) ResetTrigger(t.parameter);
+					Play(t.to);
+					break;
+				}
+			if (m_State.m_Name != null) Notify(m_State, (b, s) => b.OnStateUpdate(this, s, 0));
 		}
 
 		sealed class Transition
@@ -107,11 +116,11 @@ namespace UnityEngine
 		{
 			if (stateName == m_State.m_Name && float.IsNegativeInfinity(normalizedTime)) return;
 			AnimatorStateInfo previous = m_State;
-			if (previous.m_Name != null) Notify(previous, false);
+			if (previous.m_Name != null) Notify(previous, (b, s) => b.OnStateExit(this, s, 0));
 			string tag;
 			m_StateTags.TryGetValue(stateName, out tag);
 			m_State = new AnimatorStateInfo { m_Name = stateName, m_Tag = tag, m_NormalizedTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime, m_Length = ClipLength(stateName) };
-			Notify(m_State, true);
+			Notify(m_State, (b, s) => b.OnStateEnter(this, s, 0));
 		}
 
 		float ClipLength(string stateName)
@@ -122,17 +131,13 @@ namespace UnityEngine
 			return 1f;
 		}
 
-		void Notify(AnimatorStateInfo state, bool enter)
+		void Notify(AnimatorStateInfo state, System.Action<StateMachineBehaviour, AnimatorStateInfo> call)
 		{
 			List<StateMachineBehaviour> list;
 			if (!m_StateBehaviours.TryGetValue(state.m_Name, out list)) return;
 			foreach (StateMachineBehaviour behaviour in list.ToArray())
 			{
-				try
-				{
-					if (enter) behaviour.OnStateEnter(this, state, 0);
-					else behaviour.OnStateExit(this, state, 0);
-				}
+				try { call(behaviour, state); }
 				catch (System.Exception e) { Debug.LogException(e); }
 			}
 		}
