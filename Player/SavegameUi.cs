@@ -8,15 +8,16 @@ namespace Player
 {
 	// The level's bridge savegames: the buttons that open the save and load menus with their seven slots, and the save,
 	// rename and delete dialogs, each a window of the Windows layer. The rename and delete dialogs act on the savegame held
-	// by the root's binding.
+	// by the root's binding, which loading a slot or an entry of the load menu's list binds; their buttons show only while it is bound.
 	public static class SavegameUi
 	{
-		const int Slots = 7;
+		public const int Slots = 7;
 
 		public static void Build(GameObject root)
 		{
 			GameObject savegames = Child(root, "Savegames");
 			savegames.AddComponent<RootBinding<SerializedBridgeSavegame>>();
+			BridgeSavegameList list = savegames.AddComponent<BridgeSavegameList>();
 
 			GameObject buttons = Child(savegames, "SavegameButtons");
 			buttons.AddComponent<LevelStateVisibility>().visibleOn = new[] { LS.Build };
@@ -24,8 +25,14 @@ namespace Player
 			// The tutorial greys out the save and load menus' buttons while its switches for them are off.
 			Open(content, "SaveMenuButton", "SaveMenu").gameObject.AddComponent<TutorialButtonInteractible>().button = uibt.SaveConstruction;
 			Open(content, "LoadMenuButton", "LoadMenu").gameObject.AddComponent<TutorialButtonInteractible>().button = uibt.LoadConstruction;
-			Open(content, "RenameMenuButton", "RenameDialog");
-			Open(content, "DeleteMenuButton", "DeleteDialog");
+			// Rename and Delete show only while a savegame is bound: bound, the binding visibility hides, which the invert turns to
+			// shown; unbound, it decides nothing, so they start hidden, and hides once a savegame was bound.
+			BindingVisibility<SerializedBridgeSavegame> bound;
+			GameObject boundContent = Visible(content, "BoundSavegame", out bound);
+			bound.invert = true;
+			boundContent.SetActive(false);
+			Open(boundContent, "RenameMenuButton", "RenameDialog");
+			Open(boundContent, "DeleteMenuButton", "DeleteDialog");
 
 			GameObject save = Child(Window(savegames, "SaveMenu", "SaveMenu"), "SaveSlots");
 			save.AddComponent<SaveBridgeMenuVisibility>();
@@ -33,14 +40,27 @@ namespace Player
 				Close(Button<SaveBridgeSavegameButton>(Slot(save, "SaveSlot", i), "SaveSlotButton" + i).gameObject);
 			Open(save, "SaveAsButton", "SaveDialog");
 
-			GameObject load = Child(Window(savegames, "LoadMenu", "LoadMenu"), "LoadSlots");
+			GameObject loadMenu = Window(savegames, "LoadMenu", "LoadMenu");
+			GameObject load = Child(loadMenu, "LoadSlots");
 			load.AddComponent<LoadBridgeMenuVisibility>();
 			for (int i = 0; i < Slots; i++)
 			{
-				GameObject button = Button<LoadBridgeSavegameButton>(Slot(load, "LoadSlot", i), "LoadSlotButton" + i).gameObject;
+				GameObject slot = Slot(load, "LoadSlot", i);
+				slot.AddComponent<RootBinding<string>>().SetImmediate("slot" + i);
+				GameObject button = Button<LoadBridgeSavegameButton>(slot, "LoadSlotButton" + i).gameObject;
 				button.AddComponent<SavegameSlotInteractability>();
+				button.AddComponent<ChooseBridgeSavegameButton>();
 				Close(button);
 			}
+			// Beside the slots, which show only while one holds a savegame: an entry, named and showing its name, per savegame saved
+			// under a typed name.
+			list.entries = Child(loadMenu, "LoadList").transform;
+			list.entry = EngineHost.CreatePrefab("LoadListEntry");
+			list.entry.AddComponent<Button>();
+			list.entry.AddComponent<RootBinding<string>>();
+			list.entry.AddComponent<ChooseBridgeSavegameButton>().loadBridge = true;
+			Close(list.entry);
+			Text<StringText>(Child(list.entry, "Name"));
 
 			// The save dialog sits on its window, as it offers the default name again each time the window shows.
 			GameObject saveWindow = Window(savegames, "SaveDialog", "SaveDialog");

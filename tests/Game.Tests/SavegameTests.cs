@@ -43,12 +43,6 @@ namespace Game.Tests
 			return data.links.Select(l => l.linkType + " " + l.posFrom + " " + l.posTo).OrderBy(s => s).ToArray();
 		}
 
-		// Selects a stored savegame for the rename and delete dialogs, as an entry of a savegame list would.
-		void Select(string name)
-		{
-			Object.FindObjectOfType<RootBinding<SerializedBridgeSavegame>>().SetImmediate(TargetProfile.instance.GetBridge(name, level));
-		}
-
 		[Fact]
 		public void ASlotSavesTheBuiltBridgeAndAnEmptyBridgeOffersNoSlot()
 		{
@@ -78,11 +72,14 @@ namespace Game.Tests
 
 			Click("LoadMenuButton");
 			Assert.False(Play.Button("LoadSlotButton0").interactable);
+			Assert.Empty(Entries());
+			Assert.False(Play.Button("RenameMenuButton").isActiveAndEnabled);
 			Click("LoadSlotButton4");
 
 			Assert.Equal(2, saved.Length);
 			Assert.Equal(saved, Links(BridgeController.instance.GetBridgeSaveData()));
 			Assert.True(LayerManager.instance.IsSet("Windows", string.Empty));
+			Assert.True(Play.Button("RenameMenuButton").isActiveAndEnabled);
 		}
 
 		[Fact]
@@ -106,44 +103,48 @@ namespace Game.Tests
 			Assert.Equal(new[] { "My bridge" }, TargetProfile.instance.GetOrCreateSerializedTarget(level).serializedBridgeSavegames.Select(b => b.name));
 		}
 
-		static BridgeSaveData OneLink()
-		{
-			BridgeSaveData data = new BridgeSaveData();
-			data.links.Add(new BridgeLinkSaveData(BridgeLinkType.Steel, new Vector2(-5f, 0f), new Vector2(-3f, 0f), BuildTrackMode.no));
-			return data;
-		}
-
+		// Only a savegame picked in the load menu can be renamed or deleted: the list offers the one saved under a typed name, loads
+		// and binds it, lists it under its new name after a rename, and after a delete neither lists nor binds it.
 		[Fact]
-		public void TheRenameDialogOffersTheNameAndStoresTheSavegameUnderTheTypedOne()
+		public void TheLoadMenuListsASavegameSavedUnderATypedNameForTheRenameAndDeleteDialogs()
 		{
-			BridgeSaveData data = OneLink();
-			level.SaveBridge(data, "Old");
-			Select("Old");
+			BuildTwoLinks();
+			Click("SaveMenuButton");
+			Click("SaveAsButton");
+			Field().text = "Mine";
+			Click("SaveDialogSaveButton");
+			string[] saved = Links(level.ReadBridge("Mine"));
+			Click("ClearConstructionButton");
+			Assert.False(Play.Button("RenameMenuButton").isActiveAndEnabled);
+			Assert.False(Play.Button("DeleteMenuButton").isActiveAndEnabled);
+
+			Click("LoadMenuButton");
+			Click("Mine");
+			Assert.Equal(saved, Links(BridgeController.instance.GetBridgeSaveData()));
+			Assert.True(LayerManager.instance.IsSet("Windows", string.Empty));
+
 			Click("RenameMenuButton");
-			Assert.Equal("Old", Field().text);
-			Field().text = "New";
+			Assert.Equal("Mine", Field().text);
+			Field().text = "Renamed";
 			Click("RenameDialogRenameButton");
+			Assert.Equal(saved, Links(level.ReadBridge("Renamed")));
+			Assert.False(level.HasBridgeSavegame("Mine"));
+			Click("LoadMenuButton");
+			Assert.Equal(new[] { "Renamed" }, Entries());
 
-			Assert.True(LayerManager.instance.IsSet("Windows", string.Empty));
-			Assert.Same(data, level.ReadBridge("New"));
-			Assert.False(level.HasBridgeSavegame("Old"));
+			Click("DeleteMenuButton");
+			Click("DeleteDialogDeleteButton");
+			Assert.False(level.HasBridgeSavegame("Renamed"));
+			Assert.False(Play.Button("DeleteMenuButton").isActiveAndEnabled);
+			Click("LoadMenuButton");
+			Assert.Empty(Entries());
 		}
 
-		[Fact]
-		public void TheDeleteDialogDeletesTheSavegameButNotTheAutosave()
+		// The texts of the load menu's list's entries that are shown.
+		static string[] Entries()
 		{
-			level.SaveBridge(OneLink(), "Mine");
-			level.SaveBridge(OneLink());
-			Select("Mine");
-			Click("DeleteMenuButton");
-			Click("DeleteDialogDeleteButton");
-			Assert.False(level.HasBridgeSavegame("Mine"));
-
-			Select("autoSave");
-			Click("DeleteMenuButton");
-			Click("DeleteDialogDeleteButton");
-			Assert.True(level.HasBridgeSavegame("autoSave"));
-			Assert.True(LayerManager.instance.IsSet("Windows", string.Empty));
+			return Object.FindObjectOfType<Player.BridgeSavegameList>().entries.Cast<Transform>().Where(t => t.gameObject.activeInHierarchy)
+				.Select(t => t.GetComponentInChildren<TMPro.TextMeshProUGUI>().text).ToArray();
 		}
 	}
 }
