@@ -25,7 +25,7 @@ namespace Player
 		{
 			base.OnServiceChanged();
 			LevelTargetInfo level = selectedLevelBinding.Data;
-			if (!HasChanged(layerManager) || level == null)
+			if (!HasChanged(layerManager))
 				return;
 			if (bridgeSavegameBinding.Data != null && !level.HasBridgeSavegame(bridgeSavegameBinding.Data.name))
 				bridgeSavegameBinding.SetImmediate(null);

@@ -25,8 +25,8 @@ namespace Player
 			// The tutorial greys out the save and load menus' buttons while its switches for them are off.
 			Open(content, "SaveMenuButton", "SaveMenu").gameObject.AddComponent<TutorialButtonInteractible>().button = uibt.SaveConstruction;
 			Open(content, "LoadMenuButton", "LoadMenu").gameObject.AddComponent<TutorialButtonInteractible>().button = uibt.LoadConstruction;
-			// Rename and Delete show only while a savegame is bound: bound, the binding visibility hides, which the invert turns to
-			// shown; unbound, it decides nothing, so they start hidden, and hides once a savegame was bound.
+			// Rename and Delete show only while a savegame is bound: the binding visibility hides its content while its savegame is
+			// bound, turned round by invert, and hides it once none is; as it decides nothing before any was bound, they start hidden.
 			BindingVisibility<SerializedBridgeSavegame> bound;
 			GameObject boundContent = Visible(content, "BoundSavegame", out bound);
 			bound.invert = true;
@@ -45,6 +45,7 @@ namespace Player
 			load.AddComponent<LoadBridgeMenuVisibility>();
 			for (int i = 0; i < Slots; i++)
 			{
+				// The slot's button also binds the savegame named by the slot's binding.
 				GameObject slot = Slot(load, "LoadSlot", i);
 				slot.AddComponent<RootBinding<string>>().SetImmediate("slot" + i);
 				GameObject button = Button<LoadBridgeSavegameButton>(slot, "LoadSlotButton" + i).gameObject;

@@ -103,22 +103,26 @@ namespace Game.Tests
 			Assert.Equal(new[] { "My bridge" }, TargetProfile.instance.GetOrCreateSerializedTarget(level).serializedBridgeSavegames.Select(b => b.name));
 		}
 
-		// Only a savegame picked in the load menu can be renamed or deleted: the list offers the one saved under a typed name, loads
-		// and binds it, lists it under its new name after a rename, and after a delete neither lists nor binds it.
+		// Only a savegame picked in the load menu can be renamed or deleted: the list offers the one saved under a typed name (not
+		// the autosave), loads and binds it, lists it under its new name after a rename, and after a delete neither lists nor binds it.
 		[Fact]
 		public void TheLoadMenuListsASavegameSavedUnderATypedNameForTheRenameAndDeleteDialogs()
 		{
 			BuildTwoLinks();
-			Click("SaveMenuButton");
-			Click("SaveAsButton");
-			Field().text = "Mine";
-			Click("SaveDialogSaveButton");
+			foreach (string name in new[] { "autoSave", "Mine" })
+			{
+				Click("SaveMenuButton");
+				Click("SaveAsButton");
+				Field().text = name;
+				Click("SaveDialogSaveButton");
+			}
 			string[] saved = Links(level.ReadBridge("Mine"));
 			Click("ClearConstructionButton");
 			Assert.False(Play.Button("RenameMenuButton").isActiveAndEnabled);
 			Assert.False(Play.Button("DeleteMenuButton").isActiveAndEnabled);
 
 			Click("LoadMenuButton");
+			Assert.Equal(new[] { "Mine" }, Entries());
 			Click("Mine");
 			Assert.Equal(saved, Links(BridgeController.instance.GetBridgeSaveData()));
 			Assert.True(LayerManager.instance.IsSet("Windows", string.Empty));
