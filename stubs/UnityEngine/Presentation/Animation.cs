@@ -102,7 +102,7 @@ namespace UnityEngine
 					Play(t.to);
 					break;
 				}
-			if (m_State.m_Name != null) Notify(m_State, (b, s) => b.OnStateUpdate(this, s, 0));
+			if (m_State.m_Name != null) Notify(m_State, (b, a, s) => b.OnStateUpdate(a, s, 0));
 		}
 
 		sealed class Transition
@@ -116,11 +116,11 @@ namespace UnityEngine
 		{
 			if (stateName == m_State.m_Name && float.IsNegativeInfinity(normalizedTime)) return;
 			AnimatorStateInfo previous = m_State;
-			if (previous.m_Name != null) Notify(previous, (b, s) => b.OnStateExit(this, s, 0));
+			if (previous.m_Name != null) Notify(previous, (b, a, s) => b.OnStateExit(a, s, 0));
 			string tag;
 			m_StateTags.TryGetValue(stateName, out tag);
 			m_State = new AnimatorStateInfo { m_Name = stateName, m_Tag = tag, m_NormalizedTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime, m_Length = ClipLength(stateName) };
-			Notify(m_State, (b, s) => b.OnStateEnter(this, s, 0));
+			Notify(m_State, (b, a, s) => b.OnStateEnter(a, s, 0));
 		}
 
 		float ClipLength(string stateName)
@@ -131,13 +131,14 @@ namespace UnityEngine
 			return 1f;
 		}
 
-		void Notify(AnimatorStateInfo state, System.Action<StateMachineBehaviour, AnimatorStateInfo> call)
+		// The calls take the animator, so they capture nothing and the update made each frame allocates no delegate.
+		void Notify(AnimatorStateInfo state, System.Action<StateMachineBehaviour, Animator, AnimatorStateInfo> call)
 		{
 			List<StateMachineBehaviour> list;
 			if (!m_StateBehaviours.TryGetValue(state.m_Name, out list)) return;
 			foreach (StateMachineBehaviour behaviour in list.ToArray())
 			{
-				try { call(behaviour, state); }
+				try { call(behaviour, this, state); }
 				catch (System.Exception e) { Debug.LogException(e); }
 			}
 		}
