@@ -56,9 +56,10 @@ namespace Player
 
 		protected override void OnClicked()
 		{
+			SerializedBridgeSavegame savegame = TargetProfile.instance.GetBridge(savegameName.Data, selectedLevelBinding.Data);
 			if (loadBridge)
-				bridgeController.SetBridgeFromSaveData(selectedLevelBinding.Data.ReadBridge(savegameName.Data));
-			bridgeSavegameBinding.SetImmediate(TargetProfile.instance.GetBridge(savegameName.Data, selectedLevelBinding.Data));
+				bridgeController.SetBridgeFromSaveData(savegame.data);
+			bridgeSavegameBinding.SetImmediate(savegame);
 		}
 	}
 }
