@@ -202,6 +202,10 @@ namespace Game.Tests
 			Assert.Equal("3", VehicleCount("DriveHardButton"));
 			Click("DriveHardButton");
 			Assert.Equal(SerializedLevel.Mode.HARD, LevelController.instance.currentDifficulty);
+			// The first car of this drive is the finished one, taken again from the pool.
+			RunUntil(PhysicsSynchronizer.instance.simulatedTime + 0.5f);
+			Assert.Contains(vehicle, Spawned());
+			Assert.All(Spawned(), v => Assert.Equal(1, v.GetComponent<VehicleBendies>().remainingBendies));
 			Click("DriveBackToBuildButton");
 			Assert.Equal(new[] { "Steam Manager not initialized!" }, errors);
 			Click("ExitLevelButton");

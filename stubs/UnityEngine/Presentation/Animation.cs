@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's animation types (UnityEngine): Animator keeps its parameters and current state, enters the default state the host names, takes the transitions the host gives its controller once a frame and calls the state machine behaviours the host attaches to states; nothing is played back.
+// Stand-in for the Unity engine's animation types (UnityEngine): Animator keeps its parameters and current state, enters the default state the host names (again after it was inactive or disabled), takes the transitions the host gives its controller once a frame and calls the state machine behaviours the host attaches to states; nothing is played back.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -75,7 +75,8 @@ namespace UnityEngine
 
 		public void SetStateTag(string stateName, string tag) { m_StateTags[stateName] = tag; }
 
-		// Host side: the state the controller starts in, entered on the first update while active and enabled.
+		// Host side: the state the controller starts in, entered on the first update while active and enabled, and on the first one after
+		// the animator was inactive or disabled.
 		public void SetDefaultState(string stateName) { m_DefaultState = stateName; }
 
 		// Host side: a transition from a state (null: from any other state) to another, taken when the parameter is an int equal to
@@ -85,12 +86,13 @@ namespace UnityEngine
 			m_Transitions.Add(new Transition { from = fromState, to = toState, parameter = parameter, value = value });
 		}
 
-		// Once a frame, while active and enabled: the default state if none is entered yet, else the first transition of the
-		// current state whose condition holds; then the current state's update (OnStateUpdate).
+		// Once a frame, while active and enabled: the default state if none is entered, else the first transition of the
+		// current state whose condition holds; then the current state's update (OnStateUpdate). Inactive or disabled, an animator
+		// that has a default state leaves its state, as the engine resets it.
 		void UpdateState()
 		{
 			if (this == null) { EngineHost.FrameHooks.Remove(UpdateState); return; }
-			if (!isActiveAndEnabled) return;
+			if (!isActiveAndEnabled) { if (m_DefaultState != null) m_State = default(AnimatorStateInfo); return; }
 			if (m_State.m_Name == null && m_DefaultState != null) Play(m_DefaultState);
 			else
 				foreach (Transition t in m_Transitions)
