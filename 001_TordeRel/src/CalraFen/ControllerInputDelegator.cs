@@ -622,10 +622,9 @@ namespace CalraFen
             {
                 registeredInputHandlersTable.Remove(key);
             }
-            // The handler list is stored as the same object, not a copy, so later Add or Remove
-            // calls on that list are visible in the saved entry until registeredInputHandlers is
-            // replaced.
-            registeredInputHandlersTable.Add(key, registeredInputHandlers);
+            // The handler list is stored as a copy, so later Add or Remove calls on the current
+            // list do not change the saved entry.
+            registeredInputHandlersTable.Add(key, new List<IInputHandler>(registeredInputHandlers));
         }
 
         /// <summary>
@@ -813,8 +812,8 @@ namespace CalraFen
 
             if (registeredInputHandlersTable.Contains(key))
             {
-                // Stored as the object saved earlier, so the restored list is the very list that
-                // was current at save time.
+                // Stored as a copy taken earlier, so the restored list holds the handlers that
+                // were registered at save time.
                 registeredInputHandlers = (List<IInputHandler>)registeredInputHandlersTable[key];
             }
             else
