@@ -193,7 +193,7 @@ public class FacebookAuthorizerController : SingletonMonoBehaviour<FacebookAutho
 
     void LoginCallback2(IGraphResult result)
     {
-        if (!FB.IsLoggedIn)
+        if (!FB.IsLoggedIn || result.Error != null || result.ResultDictionary == null || !result.ResultDictionary.ContainsKey("first_name"))
         {
             Debug.Log("Facebook Login cancelled by Player");
             if(OnFailCommunication != null)
