@@ -65,7 +65,7 @@ namespace TordeRel
 					initializeAfterUnlock.Add(initializingBehaviour);
 				}
 			}
-			else if(initializingBehaviour.State == YieldState.Yielding && initializeAfterUnlock.Contains(initializingBehaviour))
+			else if(forceStartWhenLock && initializingBehaviour.State == YieldState.Yielding && initializeAfterUnlock.Contains(initializingBehaviour))
 			{
 				initializeAfterUnlock.Remove(initializingBehaviour);
 				_Initialize(initializingBehaviour);
