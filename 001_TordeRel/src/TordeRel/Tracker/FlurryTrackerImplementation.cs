@@ -170,6 +170,7 @@ namespace TordeRel.Tracker
 			((ITrackerImplementation)this).TrackEvent("Score",
 				new Dictionary<string, string>()
 				{
+					{"score", score.ToString()},
 					{"context1", progressionContext1},
 					{"context2", progressionContext2}
 				});
