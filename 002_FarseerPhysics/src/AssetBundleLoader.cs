@@ -54,7 +54,7 @@ public class AssetBundleLoader : SyncInitializationBehaviour {
 			// at once without reloading.
 			if (!currentlyLoadedVariantOfBundle.bundleName.Substring(currentlyLoadedVariantOfBundle.bundleName.LastIndexOf('.') + 1, currentlyLoadedVariantOfBundle.bundleName.Length - (currentlyLoadedVariantOfBundle.bundleName.LastIndexOf('.') + 1)).Equals(variant)) {
 				if (showDebugLog)
-					Debug.Log("Unloading Bundle-Variant " + currentlyLoadedVariantOfBundle.bundle.name);
+					Debug.Log("Unloading Bundle-Variant " + currentlyLoadedVariantOfBundle.bundleName);
 				currentlyLoadedVariantOfBundle.Unload();
 			} else {
 				if (showDebugLog)
