@@ -110,7 +110,7 @@ public class BackgroundSceneAnimationController : SingletonInitializationBehavio
 			animator.SetLoop(id);
 			// The loop-changed trigger fires only once the scene's visible assemblers are all
 			// assembled; otherwise the animators only store the loop id.
-			if (IsSceneAssembled(id))
+			if (IsSceneAssembled(loadedScene))
 			{
 				animator.TriggerLoopChanged();
 			}
@@ -338,10 +338,12 @@ public class BackgroundSceneAnimationController : SingletonInitializationBehavio
 		if (assembleCoroutine != null)
 		{
 			assembleCoroutine.Stop();
+			assembleCoroutine = null;
 		}
 		if (loadCoroutine != null)
 		{
 			loadCoroutine.Stop();
+			loadCoroutine = null;
 		}
 	}
 

@@ -397,5 +397,25 @@ namespace Game.Tests
 			Assert.True(Office().GetCurrentAnimatorStateInfo(0).IsName("Scene02"));
 			Assert.Equal(1, Office().GetInteger("Loop"));
 		}
+
+		// A screen change while the office is still being built stops the building; the screen changes after it keep the office shown.
+		[Fact]
+		public void AfterTheOfficesBuildingIsCutShortLaterScreenChangesKeepTheOfficeShown()
+		{
+			Transform plant = Play.MenuObject("Plant-Left-1").transform;
+			for (int i = 0; i < 60 && plant.position == Vector3.zero; i++)
+				EngineHost.RunFrame();
+			Play.ClickMenu("LevelSelectionButton");
+			EngineHost.RunFrames(60);
+			Assert.True(Office().GetCurrentAnimatorStateInfo(0).IsName("Scene02"));
+			Renderer desk = Play.MenuObject("DeskModel").GetComponent<Renderer>();
+			Play.ClickMenu("LevelSelectionBackButton");
+			for (int i = 0; i < 30; i++)
+			{
+				Assert.True(desk.enabled);
+				EngineHost.RunFrame();
+			}
+			Assert.True(Office().GetCurrentAnimatorStateInfo(0).IsName("Scene00"));
+		}
 	}
 }
