@@ -506,17 +506,17 @@ public class BridgeBuilder : LevelStateListeningInitializationBehaviour, CalraFe
 					if (bridgeController.allowAutoBuildStruttings && alsoBuildStruttings) {
 						for (var i = 0; i < buildMeta.inRangeOfEndJoints.Count; i++) {
 							var joint = buildMeta.inRangeOfEndJoints[i];
-							buildingResult = bridgeController.CanAddLink(
+							var struttingResult = bridgeController.CanAddLink(
 								currentBridgeLinkType,
 								joint.GetCurrentPos(),
 								buildMeta.buildingEndPosition_PC,
 								null,
 								false);
 							
-							// Stops at the first strutting that cannot be built; struttings later
-							// in the list are skipped even if valid.
-							if (buildingResult != BuildingResult.Ok)
-								break;
+							// Skips a strutting that cannot be built; struttings later
+							// in the list are still tried.
+							if (struttingResult != BuildingResult.Ok)
+								continue;
 							
 							bridgeController.AddLink(
 								currentBridgeLinkType,

@@ -230,6 +230,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AMiddleClickEndsASteelLinkWithItsStrutsAndLeavesOutOnlyAnOverlappingOne()
+		{
+			Play.StartBuilding("Level04");
+			BuildChain(Anchor, new Vector2(-3f, 0f));
+			BuildChain(Anchor, new Vector2(-3f, 1f));
+			BuildChain(new Vector2(-3f, 0f), new Vector2(-1f, 1f));
+
+			// The strut to (-3, 1) would lie along the one to (-3, 0); the one to (-1, 1) is built all the same.
+			Play.ClickAt(Anchor);
+			MoveMouse(new Vector2(-3f, 2f));
+			Mouse(2, true, 2);
+			Mouse(2, false, 20);
+
+			Assert.NotNull(LinkBetween(-5f, 0f, -3f, 2f));
+			Assert.NotNull(LinkBetween(-3f, 0f, -3f, 2f));
+			Assert.Null(LinkBetween(-3f, 1f, -3f, 2f));
+			Assert.NotNull(LinkBetween(-3f, 2f, -1f, 1f));
+			Assert.Equal(6, BridgeController.instance._brLinks.Count);
+		}
+
+		[Fact]
 		public void OnlyTheLevelsMaterialsAreOfferedAndTheSwapKeyChangesBetweenThem()
 		{
 			Play.StartBuilding("Level04");
