@@ -1504,12 +1504,12 @@ public class BridgeController : SingletonInitializationBehaviour<BridgeControlle
         var joints = this._GetJointList(true);
         var links = this._GetLinkList(true);
 
-        for (int i = 0; i < links.Count; i++)
+        for (int i = links.Count - 1; i >= 0; i--)
         {
             RemoveElement(links[i]);
         }
 
-        for (int i = 0; i < joints.Count; i++)
+        for (int i = joints.Count - 1; i >= 0; i--)
         {
             RemoveElement(joints[i]);
         }
