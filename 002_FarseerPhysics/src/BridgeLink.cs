@@ -638,7 +638,7 @@ public class BridgeLink : BridgeConstructionElement {
     }
 
     private void FixIntersection(FarseerRigidbody wheelRigidbody, Vector2 linkNormal, Vector2 localWheelPosition, Vector2 linkVelocity, float minimumDistance) {
-        var valueToLinkThickness = minimumDistance - localWheelPosition.y;
+        var valueToLinkThickness = minimumDistance - Mathf.Abs(localWheelPosition.y);
         var normal3d = BridgeController.PlaneToWorldCoord(linkNormal) * Mathf.Sign(localWheelPosition.y);
         // The added 0.01 leaves the wheel just outside the minimum distance, so the next step does
         // not detect the same intersection again.

@@ -82,6 +82,31 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AWheelSunkDeepIntoATrackFromAboveIsSetBackJustOutsideItsMinimumDistance()
+		{
+			Play.StartBuilding("Level01");
+			Click("DriveButton");
+			RunUntil(0.5f);
+			Vehicle vehicle = Assert.Single(Spawned());
+			Place(vehicle, new Vector3(0f, 30f, 0f));
+			BridgeController bridge = BridgeController.instance;
+			BridgeLink link = bridge._brLinks.Single(l => l.GetJoint(0).GetOriginalPos() == new Vector2(0f, 0f));
+			VehicleWheel wheel = vehicle.GetComponentsInChildren<VehicleWheel>()[0];
+			FarseerRigidbody body = wheel.GetComponent<FarseerRigidbody>();
+
+			// At rest over the middle of the link, half the minimum distance above it.
+			float minimum = (1 - bridge.maxPassThroughRadiusRatio) * wheel.Radius;
+			Vector2 middle = (link.GetJointPosition(0) + link.GetJointPosition(1)) / 2f;
+			body.position = (Vector2)BridgeController.PlaneToWorldCoord(middle + new Vector2(0f, minimum / 2f));
+			body.velocity = Vector2.zero;
+			wheel.previousPosition = body.position;
+			EngineHost.RunFrame();
+
+			middle = (link.GetJointPosition(0) + link.GetJointPosition(1)) / 2f;
+			Assert.Equal(minimum + 0.01f, BridgeController.WorldToPlaneCoord(body.position).y - middle.y, 2);
+		}
+
+		[Fact]
 		public void DrivingSpawnsTheLevelsVehiclesOneEveryTimeBetweenSpawnsAndHardWaitsForNormal()
 		{
 			Play.StartBuilding("Level03");
