@@ -49,9 +49,11 @@ public class BridgeSerializer
         catch (System.Exception ex)
         {
             Debug.LogError("Exception during SerializeBridge: " + ex);
+            bytes = null;
+            return false;
         }
 
-        // Returns true even after a caught exception, and bytes may then be null.
+        // Reached only when serialization completed without an exception.
         return true;
     }
 
