@@ -29,6 +29,7 @@ public class ConsolePlayerPrefsProfile : SingletonInitializationBehaviour<Consol
         );
 
         ppProfile = profile.serializedProfile.serializedPlayerPrefs;
+        isLoaded = true;
     }
 
     public void SetBool(string key, bool val)
