@@ -61,6 +61,7 @@ public class Crusher : LevelStateListeningInitializationBehaviour {
 
     public void ResetCrusher() {
         if (crushCoroutine != null) crushCoroutine.Stop();
+        isCrushing = false;
         panel.MovePosition(transform.position);
     }
 
