@@ -14,7 +14,7 @@ public class FarseerCircleCollider : FarseerCollider
         Vector3 ls = transform.lossyScale;
         // The largest scale axis is used, so non-uniform scaling grows the circle to cover the
         // widest axis rather than turning it into an ellipse.
-        return Mathf.Max(ls.x, ls.y, ls.z);
+        return Mathf.Max(ls.x, ls.y);
     }
 
     void UpdateCenter(FarseerRigidbody farseerRigidbody)
@@ -29,13 +29,12 @@ public class FarseerCircleCollider : FarseerCollider
 
             Matrix4x4 RBWorldM = farseerRigidbody.GetTranformationMatrix().inverse;
             _center = RBWorldM.MultiplyPoint(v1).XY();
+        }
 
-            // Position is pushed to the live shape only in body space; the world-space branch
-            // leaves an existing shape unchanged.
-            if (_shapeInstance != null)
-            {
-                _shapeInstance.Position = _center.ToXnaVector();
-            }
+        // Position is pushed to the live shape in both world space and body space.
+        if (_shapeInstance != null)
+        {
+            _shapeInstance.Position = _center.ToXnaVector();
         }
     }
 
