@@ -73,14 +73,14 @@ public class FarseerPrismaticJoint : FarseerJoint
 			this.anchorBUnflipped = tranformationMatrix2.inverse.MultiplyPoint(worldAnchor).XY();
 			this.anchorBUnflipped.x /= this.farseerRigidbodyB.transform.ZFlipValue();
 		}
-		// The axis field is changed in place, so each Create multiplies it by the flip value
-		// again.
-		this.axis.x *= num;
+		// The axis is mirrored on a copy, so the stored field keeps its original direction.
+		Vector2 unityAxis = this.axis;
+		unityAxis.x *= num;
 		Vector2 unityAnchorA = this.anchorAUnflipped;
 		unityAnchorA.x *= num;
 		Vector2 unityAnchorB = this.anchorBUnflipped;
 		unityAnchorB.x *= this.farseerRigidbodyB.transform.ZFlipValue();
-		this.prismaticJoint = new PrismaticJoint(this.farseerRigidbodyA.body, this.farseerRigidbodyB.body, unityAnchorA.ToXnaVector(), unityAnchorB.ToXnaVector(), this.axis.ToXnaVector(), this.useWorldCoordinates);
+		this.prismaticJoint = new PrismaticJoint(this.farseerRigidbodyA.body, this.farseerRigidbodyB.body, unityAnchorA.ToXnaVector(), unityAnchorB.ToXnaVector(), unityAxis.ToXnaVector(), false);
 		this.prismaticJoint.LimitEnabled = this.limitEnabled;
 		this.prismaticJoint.SetLimits(this.lowerLimit, this.upperLimit);
 		this.prismaticJoint.MotorEnabled = this.motorEnabled;
