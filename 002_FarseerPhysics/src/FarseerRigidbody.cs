@@ -71,7 +71,7 @@ public class FarseerRigidbody : MonoBehaviour
         get { return body.SleepingAllowed; }
         set
         {
-            if (value == body.SleepingAllowed)
+            if (body == null || value == body.SleepingAllowed)
             {
                 return;
             }
