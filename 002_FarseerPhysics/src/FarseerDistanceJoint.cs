@@ -73,7 +73,7 @@ public class FarseerDistanceJoint : FarseerJoint
 		Vector2 unityAnchorB = this.anchorBUnflipped;
 		unityAnchorB.x *= num2;
 		
-		this.distanceJoint = new DistanceJoint(this.farseerRigidbodyA.body, this.farseerRigidbodyB.body, unityAnchorA.ToXnaVector(), unityAnchorB.ToXnaVector(), this.useWorldCoordinates);
+		this.distanceJoint = new DistanceJoint(this.farseerRigidbodyA.body, this.farseerRigidbodyB.body, unityAnchorA.ToXnaVector(), unityAnchorB.ToXnaVector(), false);
 		// The length is kept positive, so a length of 0 becomes 0.0001.
 		this.distanceJoint.Length = Mathf.Max(0.0001f, this.length);
 		distanceJoint.DampingRatio = dampingRatio;

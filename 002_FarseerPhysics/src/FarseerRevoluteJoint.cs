@@ -73,7 +73,7 @@ public class FarseerRevoluteJoint : FarseerJoint
 		unityAnchorA.x *= num;
 		Vector2 unityAnchorB = this.anchorBUnflipped;
 		unityAnchorB.x *= num2;
-		this.revoluteJoint = new RevoluteJoint(this.farseerRigidbodyA.body, this.farseerRigidbodyB.body, unityAnchorA.ToXnaVector(), unityAnchorB.ToXnaVector(), this.useWorldCoordinates);
+		this.revoluteJoint = new RevoluteJoint(this.farseerRigidbodyA.body, this.farseerRigidbodyB.body, unityAnchorA.ToXnaVector(), unityAnchorB.ToXnaVector(), false);
 		this.revoluteJoint.LimitEnabled = this.limitEnabled;
 		// Limits are entered in degrees; 0.017453292 converts to radians, so 90 becomes about
 		// 1.5708.

@@ -78,7 +78,7 @@ public class FarseerRopeJoint : FarseerJoint
             farseerRigidbodyB.body,
             anchorA.ToXnaVector(),
             anchorB.ToXnaVector(),
-            useWorldCoordinates);
+            false);
 
         ropeJoint.MaxLength = maxLength;
 

@@ -62,7 +62,7 @@ public class FarseerWeldJoint : FarseerJoint
 		var anchorB = anchorBUnflipped;
 		anchorB.x *= farseerRigidbodyBFlip;
 
-        weldJoint = new FarseerPhysics.Dynamics.Joints.WeldJoint(farseerRigidbodyA.body, farseerRigidbodyB.body, anchorA.ToXnaVector(), anchorB.ToXnaVector(), useWorldCoordinates);
+        weldJoint = new FarseerPhysics.Dynamics.Joints.WeldJoint(farseerRigidbodyA.body, farseerRigidbodyB.body, anchorA.ToXnaVector(), anchorB.ToXnaVector(), false);
         weldJoint.FrequencyHz = frequency;
         weldJoint.DampingRatio = dampingRatio;
         weldJoint.UserData = this;

@@ -40,7 +40,8 @@ public class FarseerWheelJoint : FarseerJoint
 		float farseerRigidbodyBFlip = farseerRigidbodyB.transform.ZFlipValue();
 
         Vector3 anchorGlobal = transform.TransformPoint(anchor);
-        axis.x *= farseerRigidbodyAFlip;
+        Vector2 axisFlipped = axis;
+        axisFlipped.x *= farseerRigidbodyAFlip;
 
 		if(!anchorsInitialized)
 		{
@@ -70,12 +71,11 @@ public class FarseerWheelJoint : FarseerJoint
         // The bodies are assigned before the anchors and the axis, which are derived from them.
         wheelJoint.BodyA = bodyA;
         wheelJoint.BodyB = bodyB;
-        // The anchors are converted to body-local space only when they were given in world
-        // coordinates.
-        wheelJoint.LocalAnchorA = useWorldCoordinates ? bodyA.GetLocalPoint(anchorA.ToXnaVector()) : anchorA.ToXnaVector();
-        wheelJoint.LocalAnchorB = useWorldCoordinates ? bodyB.GetLocalPoint(anchorB.ToXnaVector()) : anchorB.ToXnaVector();
+        // The anchors have already been computed in body-local space above.
+        wheelJoint.LocalAnchorA = anchorA.ToXnaVector();
+        wheelJoint.LocalAnchorB = anchorB.ToXnaVector();
         // Axis takes a world-space vector, so A's local axis is rotated into world space here.
-        wheelJoint.Axis = bodyA.GetWorldVector(axis.ToXnaVector());
+        wheelJoint.Axis = bodyA.GetWorldVector(axisFlipped.ToXnaVector());
         wheelJoint.MotorEnabled = motorEnabled;
         wheelJoint.MotorSpeed = motorSpeed;
         wheelJoint.MaxMotorTorque = maxMotorTorque;
