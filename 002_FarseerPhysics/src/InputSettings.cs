@@ -30,9 +30,9 @@ public  class InputSettings : InitializationBehaviour
     {
         get
         {
-            // A positive mouse duration always wins, so touch is used only when mouse is zero or
-            // negative.
-            if (_longPressDuration.mouse > 0)
+            // On devices without touch support a positive mouse duration is used; otherwise the
+            // touch duration applies.
+            if (!Input.touchSupported && _longPressDuration.mouse > 0)
                 return _longPressDuration.mouse;
             else
                 return _longPressDuration.touch;
