@@ -14,9 +14,9 @@ public class InstantiatePrefab : InitializationBehaviour
   {
     base.OnEnableEx();
 
-    if (this.prefab != null)
+    if (this.prefab != null && this.instance == null)
     {
-      // Each enable creates a new instance; only the most recent one is kept and destroyed.
+      // The instance is created on the first enable and kept across later enables.
       this.instance = GameObjectHelper.Instantiate(this.prefab, this.transform, activationType: ActivationType.AlwaysActivate);
     }
   }
