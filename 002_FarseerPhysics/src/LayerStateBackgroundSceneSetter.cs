@@ -210,7 +210,10 @@ public class LayerStateBackgroundSceneSetter : InitializationBehaviour
 			}
 			// Falls back to the first match and writes the id into that shared configuration; with
 			// no match config is null here.
-			config.aniScene = id;
+			if (config != null)
+			{
+				config.aniScene = id;
+			}
 		}
 		else
 		{
@@ -283,6 +286,11 @@ public class LayerStateBackgroundSceneSetter : InitializationBehaviour
 		if(layerManager != null)
         {
 			layerManager.LayerChanged -= OnLayerChanged;
+        }
+
+		if(loadingManager != null)
+        {
+			loadingManager.OnLoadComplete -= OnLoadComplete;
         }
     }
 }
