@@ -9,11 +9,10 @@ public class LevelSign : InitializationBehaviour {
 	[Range(0,10)]
 	public int id;
 	/// <summary>
-	/// Color takes components in 0 to 1, so values like 200 are clamped to full intensity on
-	/// display.
+	/// Color takes components in 0 to 1, so the byte values below are divided by 255.
 	/// </summary>
-	public Color offColor = new Color(200f, 206f, 207f, 80f);
-	public Color onColor = new Color(200f, 206f, 207f, 255f);
+	public Color offColor = new Color(200f / 255f, 206f / 255f, 207f / 255f, 80f / 255f);
+	public Color onColor = new Color(200f / 255f, 206f / 255f, 207f / 255f, 255f / 255f);
 
 	PortalLevelSigns pls;
 	Image img;
