@@ -55,7 +55,7 @@ public class LocalizedTextWriterPostProcessor : LocalizedText
 
 				TimedText timedText;
 				timedText.duration = 0;
-				timedText.startIndex = remove;
+				timedText.startIndex = sb.Length - tmp.Length;
 				timedText.length = localizedText.Length - remove;
 				timedTexts.Add(timedText);
 				break;
@@ -75,7 +75,7 @@ public class LocalizedTextWriterPostProcessor : LocalizedText
 
 			TimedText t;
 			t.duration = duration;
-			t.startIndex = remove;
+			t.startIndex = sb.Length - tmp.Length;
 			t.length = tmp.Length;
 			timedTexts.Add(t);
 
