@@ -184,9 +184,11 @@ public class MultiObjectOfficeAssembler : OfficeAssembler
                 }
             }
 
-            // Waits one full curve duration plus a margin, then snaps everything home. With
-            // assemblySpeed 2 that is 0.6 seconds after the last layer starts.
-            yield return new WaitForSeconds(1.0f / assemblySpeed + 0.1f);
+            // Waits for the longest layer's full run, including its within-layer spread, plus a
+            // margin, then snaps everything home. With assemblySpeed 2 and no within-layer delay
+            // that is 0.6 seconds after the last layer starts.
+            int maxSpread = assemblyDict.Count > 0 ? assemblyDict.Values.Max(parts => parts.Count) : 0;
+            yield return new WaitForSeconds((1.0f + maxSpread * withinLayerDelay) / assemblySpeed + 0.1f);
 
             for (int i = 0; i <= highestLayer; i++)
             {
