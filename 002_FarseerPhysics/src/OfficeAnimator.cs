@@ -133,7 +133,7 @@ public class OfficeAnimator : InitializationBehaviour
 				}
 				else
 				{
-					GameObjectHelper.Instantiate(fxConfig.prefab, null, fxConfig.position);
+					spawnedFx.Add(GameObjectHelper.Instantiate(fxConfig.prefab, null, fxConfig.position));
 				}
 			}
 		}
