@@ -44,6 +44,7 @@ public class OfficeFader: SingletonInitializationBehaviour<OfficeFader>
         if (fadeOutCoroutine != null)
         {
             fadeOutCoroutine.Stop();
+            fadingOut = false;
         }
 
         float curFadeDuration = 0;
