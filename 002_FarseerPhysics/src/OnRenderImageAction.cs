@@ -44,9 +44,10 @@ public class OnRenderImageAction : MonoBehaviour
         if (onRenderImage == null) return;
 
         RenderTexture targetTex = camera.targetTexture;
-        // Cleared before the blit so the result is drawn to the screen; the same texture is passed
-        // as source and destination.
-        camera.targetTexture = null;
+        // The shared texture is cleared before the blit so the result is drawn to the screen; the same
+        // texture is passed as source and destination.
+        if (targetTex == targetTexture)
+            camera.targetTexture = null;
         onRenderImage(targetTex, targetTex);
         Graphics.Blit(targetTex, null);
     }
