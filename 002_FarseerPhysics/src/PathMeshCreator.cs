@@ -170,7 +170,7 @@ public class PathMeshCreator : SyncInitializationBehaviour, ILevelDeserializatio
                         sortedPoints.Add(new PathPoint2D(path.GetPathPointWorldPosition(path.nodes.Last().localPosition), pathLength));
                     }
                 }
-                else if(path.nodes[i].distanceFromStart + startOffset > 0 && path.nodes[i].distanceFromStart + startOffset != sRect && path.nodes[i].distanceFromStart + startOffset < path.lengthOfPath && path.nodes[i].distanceFromStart + startOffset != path.lengthOfPath - eRect)
+                else if(path.nodes[i].distanceFromStart + startOffset > 0 && path.nodes[i].distanceFromStart + startOffset != sRect && path.nodes[i].distanceFromStart + startOffset < pathLength && path.nodes[i].distanceFromStart + startOffset != pathLength - eRect)
                 {
                     sortedPoints.Add(new PathPoint2D(path.GetPathPointWorldPosition(path.nodes[i].localPosition), path.nodes[i].distanceFromStart + startOffset));
                 }
@@ -186,18 +186,21 @@ public class PathMeshCreator : SyncInitializationBehaviour, ILevelDeserializatio
         for (int i = 0; i < sortedPoints.Count; i++)
         {
             var p1 = sortedPoints[i].localPosition;
-            Vector2 p2;
+            Vector2 p2 = p1;
             int next = i;
+            bool backward = i == sortedPoints.Count - 1;
             // Searches for the next point that is not at the same position, so the direction used
             // for the normal is never zero length.
             do
             {
-                p2 = sortedPoints[next == sortedPoints.Count - 1 ? next - 1 : next + 1].localPosition;
-                next++;
+                if (!backward && next == sortedPoints.Count - 1) { backward = true; next = i; }
+                if (backward && next == 0) break;
+                next = backward ? next - 1 : next + 1;
+                p2 = sortedPoints[next].localPosition;
             } while (Mathf.Approximately(Vector2.Distance(p1, p2), 0));
-            // The last point has no successor, so its direction comes from the point before it,
+            // When no later point differs in position, the direction comes from an earlier point,
             // with the order swapped to keep the same side.
-            var perp = i == sortedPoints.Count - 1 ? getNormal(p2, p1) : getNormal(p1, p2);
+            var perp = backward ? getNormal(p2, p1) : getNormal(p1, p2);
 
             var avgPerp = perp;
 
@@ -275,8 +278,8 @@ public class PathMeshCreator : SyncInitializationBehaviour, ILevelDeserializatio
             triangles.Add(2 * i + 1);
         }
 
-        // Offsets are applied only when yOffset is non-zero, so a zOffset alone has no effect.
-        if (yOffset != 0)
+        // Offsets are applied only when at least one of them is non-zero.
+        if (yOffset != 0 || zOffset != 0)
         {
             for (int i = 0; i < vertices.Count; i++)
             {
