@@ -33,7 +33,7 @@ public class PathSegmentSurfacePrefabInstantiator : LoadingManagerSyncIniBehavio
     }
 
     /// <summary>
-    /// Builds one fresh "_P" holder per call and fills it; it never removes an earlier holder.
+    /// Removes earlier "_P" holders, then builds one fresh "_P" holder per call and fills it.
     /// </summary>
     public void RecreateButton()
     {
@@ -49,6 +49,18 @@ public class PathSegmentSurfacePrefabInstantiator : LoadingManagerSyncIniBehavio
             return;
         }
 
+        for (var c = transform.childCount - 1; c >= 0; c--)
+        {
+            var child = transform.GetChild(c);
+            if (child.name == "_P")
+            {
+                if (Application.isPlaying)
+                    Destroy(child.gameObject);
+                else
+                    DestroyImmediate(child.gameObject);
+            }
+        }
+
         Transform holder = null;
 
         // A single segment with no matching definition or no prefabs returns before any holder is
@@ -56,7 +68,7 @@ public class PathSegmentSurfacePrefabInstantiator : LoadingManagerSyncIniBehavio
         if (pss.segments.Count == 1)
         {
             var spd = segmentPrefabDefinitions.FirstOrDefault(s => s.surfaceType == pss.segments[0].type);
-            if( spd == null || spd.prefabs.Count == 0 )
+            if( spd == null || spd.prefabs == null || spd.prefabs.Count == 0 )
             return;
         }
 
@@ -67,9 +79,9 @@ public class PathSegmentSurfacePrefabInstantiator : LoadingManagerSyncIniBehavio
         // lossyScale gives infinity.
         holder.localScale = new Vector3(1f / transform.lossyScale.x, 1f / transform.lossyScale.y, 1f / transform.lossyScale.z);
 
-        // When the last segment has the same type as the first, it is merged into segment 0 and is
-        // not processed again.
-        var connectedLoop = pss.segments.Count > 1 && (pss.segments[pss.segments.Count - 1].type == pss.segments[0].type);
+        // On a closed path, when the last segment has the same type as the first, it is merged into
+        // segment 0 and is not processed again.
+        var connectedLoop = pt.pathClosed && pss.segments.Count > 1 && (pss.segments[pss.segments.Count - 1].type == pss.segments[0].type);
         for (var i = 0; i < pss.segments.Count - (connectedLoop ? 1 : 0); i++)
         {
             var currentS = pss.segments[i];
