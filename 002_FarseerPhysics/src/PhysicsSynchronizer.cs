@@ -142,8 +142,13 @@ public class PhysicsSynchronizer : TordeRel.SingletonInitializationBehaviour<Phy
 		if ( !doStep || paused ) return;
 		if ( !running ) return;
 
-		while ( steps < fastForwardSteps )
+		while ( steps < fastForwardSteps ) {
+			if ( steps == 0 ) {
+				farseerWorld.ProcessChanges();
+				FireEvent( CreateChecksum );
+			}
 			FixedStep();
+		}
 
 		// If we haven't stepped in a while, we should skip a couple steps - and try again next frame.
 		if ( Time.frameCount > counterFrame ) {
