@@ -150,8 +150,8 @@ public class Portal : InitializationBehaviour {
     private void ResetTrigger() {
         triggered = false;
         connectedPortal.triggered = false;
-        FarseerBoxCollider[] cs = connectedPortal.transform.GetComponentsInChildren<FarseerBoxCollider>();
-        foreach (FarseerBoxCollider c in cs) {
+        BoxCollider[] cs = connectedPortal.transform.GetComponentsInChildren<BoxCollider>();
+        foreach (BoxCollider c in cs) {
             if (c.name == "PortalEdge") {
                 c.enabled = true;
             }
