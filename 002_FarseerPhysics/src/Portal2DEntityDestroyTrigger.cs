@@ -64,7 +64,7 @@ public class Portal2DEntityDestroyTrigger : AObjectActivator
         {
             BridgeLink bl = otherEntityFarseerCollider.GetComponent<BridgeLink>();
             // Already broken links are skipped so the event fires only once per link.
-            if (bl != null && !bl.isBroken)
+            if (destroyBridgeLinks && bl != null && !bl.isBroken)
             {
                 bl.BreakAfterCollision();
                 FireDestructionEvent();
