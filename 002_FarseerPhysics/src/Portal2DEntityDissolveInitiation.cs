@@ -32,6 +32,7 @@ public class Portal2DEntityDissolveInitiation : MonoBehaviour
     private Portal2DEntityDissolver entityDissolver;
     private LevelStateManager levelStateManager;
     private List<GameObject> instantiatedObjects = new List<GameObject>();
+    private int abortGeneration;
 
 
     private void Awake()
@@ -96,6 +97,7 @@ public class Portal2DEntityDissolveInitiation : MonoBehaviour
 
     private System.Collections.IEnumerator InstantiateDestructionPrefab(DestructionReasonDissolveInstantiationPrefab prefabMapping, Portal2DEntityDestructionMeta meta)
     {
+        int generation = abortGeneration;
         // Sound plays at once; the prefab only appears after the delay.
         if (!string.IsNullOrEmpty(prefabMapping.audioItemBeforeDelay)) {
             AudioController.Play(prefabMapping.audioItemBeforeDelay, transform);
@@ -106,6 +108,9 @@ public class Portal2DEntityDissolveInitiation : MonoBehaviour
             yield return new FarseerWaitForSeconds(prefabMapping.delay);
 
         }
+
+        if (prefabMapping.asChild && generation != abortGeneration)
+            yield break;
 
         Vector2 instantiationPosition = Vector2.zero;
         switch (prefabMapping.position)
@@ -135,6 +140,7 @@ public class Portal2DEntityDissolveInitiation : MonoBehaviour
 
     private void Abort()
     {
+        abortGeneration++;
         for (int i = 0; i < instantiatedObjects.Count; i++)
         {
             GameObject obj = instantiatedObjects[i];
