@@ -151,7 +151,8 @@ public class Portal2DEntityParent : LevelStateListeningInitializationBehaviour
 		}
 
 		// Raised before isDestroyed is set, so handlers still see the entity as alive.
-		OnDestroyed(meta);
+		if (OnDestroyed != null)
+			OnDestroyed(meta);
 
 		isDestroyed = true;
 
