@@ -42,7 +42,7 @@ public class PortalLevelSigns : InitializationBehaviour {
 		base.OnServiceChanged();
 
 		if (HasChanged (selectedLevelBinding)) {
-			_levelSigns = portalSigns.GetLevelSigns (selectedLevelBinding.Data.name);
+			_levelSigns = selectedLevelBinding.Data != null ? portalSigns.GetLevelSigns (selectedLevelBinding.Data.name) : null;
 		}
 	}
 }
