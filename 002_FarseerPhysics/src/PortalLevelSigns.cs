@@ -23,10 +23,10 @@ public class PortalLevelSigns : InitializationBehaviour {
 	}
 
 	/// <summary>
-	/// id must be inside the level's sign array or this throws; null when no level is selected.
+	/// null when no level is selected or the level has no sign of that id.
 	/// </summary>
 	public PortalSigns.LevelSign GetSign(int id) {
-		if (selectedLevelBinding.Data != null) {
+		if (selectedLevelBinding.Data != null && id < levelSigns.Length) {
 			return levelSigns[id];
 		}
 		return null;

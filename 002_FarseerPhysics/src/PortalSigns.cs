@@ -38,6 +38,6 @@ public class PortalSigns : TordeRel.InitializationBehaviour
 				break;
 			}
 		}	
-		return ls.signs;
+		return ls != null ? ls.signs : new LevelSign[0];
 	}
 }
