@@ -20,6 +20,7 @@ public class PropulsionGelSurface : LevelStateListeningInitializationBehaviour
     /// </summary>
     Dictionary<int, int> collisions = new Dictionary<int, int>();
     Dictionary<int, PoolableReference<AudioObject>> collisionSounds = new Dictionary<int, PoolableReference<AudioObject>>();
+    Dictionary<int, Vehicle> collisionVehicles = new Dictionary<int, Vehicle>();
 
 
     /// <summary>
@@ -28,6 +29,18 @@ public class PropulsionGelSurface : LevelStateListeningInitializationBehaviour
     protected override void OnLevelStateReset(LS lastState, LS state)
     {
         base.OnLevelStateReset(lastState, state);
+        foreach (KeyValuePair<int, Vehicle> pair in collisionVehicles)
+        {
+            pair.Value.currentMaxSpeed /= maxSpeedMultiplier;
+            pair.Value.currentAcceleration /= accelerationMultiplier;
+            pair.Value.currentMaxHorizontalAcceleration /= horizontalAccelerationMultiplier;
+            AudioObject resetSoundObject = collisionSounds[pair.Key].Get();
+            if (resetSoundObject != null)
+            {
+                resetSoundObject.Stop();
+            }
+        }
+        collisionVehicles.Clear();
         collisions.Clear();
         collisionSounds.Clear();
     }
@@ -66,6 +79,7 @@ public class PropulsionGelSurface : LevelStateListeningInitializationBehaviour
         if (!collisions.ContainsKey(colliderID))
         {
             collisions.Add(colliderID, 1);
+            collisionVehicles[colliderID] = veh;
             // Multiplying here and dividing on the last exit restores the original values, e.g. 10
             // * 2 = 20, then 20 / 2 = 10, provided the multipliers stay unchanged and nonzero.
             veh.currentMaxSpeed *= maxSpeedMultiplier;
@@ -93,13 +107,18 @@ public class PropulsionGelSurface : LevelStateListeningInitializationBehaviour
         wheel.infiniteFriction = false;
         Vehicle veh = wheel.GetComponentInParent<Vehicle>();
         int colliderID = veh.GetInstanceID();
-        // Assumes a matching enter was recorded; an exit for an unknown vehicle id throws, as it
-        // does after a level reset cleared the counts.
+        // An exit for an unknown vehicle id, as after a level reset cleared the counts, is
+        // ignored; the reset already undid its boost and sound.
+        if (!collisions.ContainsKey(colliderID))
+        {
+            return;
+        }
         collisions[colliderID] -= 1;
         if (collisions[colliderID] == 0)
         {
             // The last wheel leaving undoes the speed boost and stops the surface sound.
             collisions.Remove(colliderID);
+            collisionVehicles.Remove(colliderID);
             veh.currentMaxSpeed /= maxSpeedMultiplier;
             veh.currentAcceleration /= accelerationMultiplier;
             veh.currentMaxHorizontalAcceleration /= horizontalAccelerationMultiplier;
