@@ -89,7 +89,7 @@ internal static class AutoTrackBuildMode
 
             // The flags are opposite for the two ends, and on equal x only the start end counts
             // the link as running right.
-            bool isGeneralDirectionToStartUnoccupied = IsGeneralDirectionUnoccupied(start, startTracks, end.x >= start.x, linkDir);
+            bool isGeneralDirectionToStartUnoccupied = IsGeneralDirectionUnoccupied(start, startTracks, end.x >= start.x, -linkDir);
             bool isGeneralDirectionToEndUnoccupied = IsGeneralDirectionUnoccupied(end, endTracks, start.x > end.x, linkDir);
 
             return isGeneralDirectionToStartUnoccupied && isGeneralDirectionToEndUnoccupied;
@@ -133,8 +133,7 @@ internal static class AutoTrackBuildMode
             if (BridgeController.AreJointPositionsTheSame(track.start, jointPosition))
             {
                 canOverlap = IsOnSameSide(track.start, track.end, trackExtendsRightFromJoint);
-                // Flipping trackDir has no effect on the dot product below, which recomputes the
-                // direction from the track.
+                // Flipping makes trackDir point towards the joint, as it does in the other case.
                 trackDir *= -1;
             }
             else
@@ -144,7 +143,7 @@ internal static class AutoTrackBuildMode
 
             if (canOverlap)
             {
-                float dot = Vector2.Dot(track.GetLengthVector().normalized, normalizedLinkVector);
+                float dot = Vector2.Dot(trackDir, normalizedLinkVector);
                 // A dot above 0.8 means under about 37 degrees between the two directions.
                 if (dot > 0.8f)
                 {
