@@ -129,7 +129,10 @@ public class Turret : LevelStateListeningInitializationBehaviour
 	protected override void OnDestroyEx()
 	{
 		base.OnDestroyEx();
-		EnableFiringEffectAndSound(false);
+		if (bullets != null && muzzleFlash != null)
+		{
+			EnableFiringEffectAndSound(false);
+		}
 		if (SingletonInitializationBehaviour<PhysicsSynchronizer>.DoesSingletonInstanceExist())
 		{
 			PhysicsSynchronizer.instance.HandleFixedUpdate -= Instance_HandleFixedUpdate;
