@@ -123,10 +123,12 @@ public class UITextTypeWriter : LocalizedTextWriterPostProcessor
 				// rest finishes in the same frame.
 				while (wait >= Time.deltaTime)
 				{
-					if (!expedite)
+					if (expedite)
 					{
-						yield return null;
+						wait = 0;
+						break;
 					}
+					yield return null;
 					wait = Mathf.Max(0, wait - Time.deltaTime);
 				}
 				// The leftover wait is carried over, so frame rounding does not add up over many
@@ -136,10 +138,12 @@ public class UITextTypeWriter : LocalizedTextWriterPostProcessor
 
 			while (wait >= Time.deltaTime)
 			{
-				if (!expedite)
+				if (expedite)
 				{
-					yield return null;
+					wait = 0;
+					break;
 				}
+				yield return null;
 				wait = Mathf.Max(0, wait - Time.deltaTime);
 			}
 
