@@ -250,8 +250,12 @@ public class UnitySerializer
     {
         var str = DeserializeString();
         // Type.GetType returns null when the name cannot be resolved from the current assembly or
-        // mscorlib.
-        return System.Type.GetType(str);
+        // mscorlib, so the other loaded assemblies are searched by the same name.
+        var type = System.Type.GetType(str);
+        if (type == null)
+            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+                if ((type = asm.GetType(str)) != null) break;
+        return type;
     }
 
     /// <summary> Serializes any string using a DataStream instance.</summary>
