@@ -123,7 +123,7 @@ public class ViewCamera : InitializationBehaviour {
     }
 
     public float ScreenToWorldFactor() {
-        var heigh = -_camera.transform.position.z + Mathf.Tan(_camera.fieldOfView / 2 * Mathf.Deg2Rad);
+        var heigh = -_camera.transform.position.z * Mathf.Tan(_camera.fieldOfView / 2 * Mathf.Deg2Rad);
         float scale = cameraPerspectiveEditor.aspectScale.y;
         // World units per screen pixel, divided by the aspect scale so that zooming is taken into
         // account.
