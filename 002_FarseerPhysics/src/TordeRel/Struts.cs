@@ -41,17 +41,17 @@ namespace TordeRel
         /// than either track end.
         /// </summary>
         static bool IsAttachedUpward(BridgeLinkSaveData existing, BridgeLinkSaveData link) {
-            var bussie = existing.posFrom;
-            var bussie2 = existing.posTo;
-            var vector = link.posFrom;
-            var vector2 = link.posTo;
-            var isUpwardFromFirstExisting = vector.y > bussie.y || vector.y > bussie2.y;
-            var isUpwardFromSecondExisting = vector2.y > bussie.y || vector2.y > bussie2.y;
+            var existingFrom = existing.posFrom;
+            var existingTo = existing.posTo;
+            var linkFrom = link.posFrom;
+            var linkTo = link.posTo;
+            var isUpwardFromFirstExisting = linkFrom.y > existingFrom.y || linkFrom.y > existingTo.y;
+            var isUpwardFromSecondExisting = linkTo.y > existingFrom.y || linkTo.y > existingTo.y;
             return 
-                BridgeController.AreJointPositionsTheSame(vector, bussie) && isUpwardFromSecondExisting
-                || BridgeController.AreJointPositionsTheSame(vector2, bussie) && isUpwardFromFirstExisting
-                || BridgeController.AreJointPositionsTheSame(vector, bussie2) && isUpwardFromSecondExisting
-                || BridgeController.AreJointPositionsTheSame(vector2, bussie2) && isUpwardFromFirstExisting;
+                BridgeController.AreJointPositionsTheSame(linkFrom, existingFrom) && isUpwardFromSecondExisting
+                || BridgeController.AreJointPositionsTheSame(linkTo, existingFrom) && isUpwardFromFirstExisting
+                || BridgeController.AreJointPositionsTheSame(linkFrom, existingTo) && isUpwardFromSecondExisting
+                || BridgeController.AreJointPositionsTheSame(linkTo, existingTo) && isUpwardFromFirstExisting;
         }
 
         /// <summary>
