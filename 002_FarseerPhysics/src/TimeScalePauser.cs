@@ -9,10 +9,10 @@ using UnityEngine;
 public class TimeScalePauser : InitializationBehaviour
 {
 	/// <summary>
-	/// Despite the name, this is the scale used while paused: near zero rather than zero, so time
+	/// This is the scale used while paused: near zero rather than zero, so time
 	/// still advances by a tiny amount.
 	/// </summary>
-	const float unPausedTimeScale = 1e-6f;
+	const float pausedTimeScale = 1e-6f;
 
     Pauser pauser;
 
@@ -32,7 +32,7 @@ public class TimeScalePauser : InitializationBehaviour
         {
             if (pauser.isPaused)
             {
-                Time.timeScale = unPausedTimeScale;
+                Time.timeScale = pausedTimeScale;
             }
             else
             {
