@@ -174,7 +174,7 @@ public class Vehicles : LevelStateListeningInitializationBehaviour
     Vector3 spawnForward;
     Vector3 spawnRight;
     this.vehicleStartPosition.GetSpawn(out spawnForward, out spawnRight);
-    Vector3 zero = Vector3.zero;
+    Vector3 spawnOffset = Vector3.zero;
     Vector3 vector3 = BridgeController.PlaneToWorldCoord(Vector2.zero);
     Vector3 offset = BridgeController.PlaneToWorldCoord(this.baseSpawnOffset) - vector3;
     Vector3 offsetBetween = BridgeController.PlaneToWorldCoord(new Vector2(this.vehicleSpecs.offsetBetweenVehicles, 0.0f)) - vector3;
@@ -211,7 +211,7 @@ public class Vehicles : LevelStateListeningInitializationBehaviour
       Vehicles.VehicleToSpawn vehicleToSpawn = new Vehicles.VehicleToSpawn()
       {
         vehicleSpecs = this.vehicleSpecs,
-        position = spawnForward + zero,
+        position = spawnForward + spawnOffset,
         rotation = rotation,
         startSpeed = this.vehicleSpecs.startSpeed
       };
@@ -224,7 +224,7 @@ public class Vehicles : LevelStateListeningInitializationBehaviour
       this.spawnActions.Add(spawnAction1);
       this.spawnActions.Add(spawnAction2);
       // Each next vehicle is placed further along spawnRight by the configured gap.
-      zero += num1 * spawnRight;
+      spawnOffset += num1 * spawnRight;
     }
     if (this.ResetSpawnAnimation != null)
       this.ResetSpawnAnimation(num3);
