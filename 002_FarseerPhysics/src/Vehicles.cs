@@ -131,7 +131,7 @@ public class Vehicles : LevelStateListeningInitializationBehaviour
       return;
     if (!this.spawnsCalculated)
       this.CalculateVehiclesSpawnPositions();
-    bool flag = false;
+    bool spawnedVehicle = false;
     while (this.spawnActions.Count > 0)
     {
       Vehicles.SpawnAction spawnAction = this.spawnActions[0];
@@ -145,7 +145,7 @@ public class Vehicles : LevelStateListeningInitializationBehaviour
       }
       else
       {
-        flag = true;
+        spawnedVehicle = true;
         Vehicles.VehicleToSpawn vehicleToSpawn = spawnAction.vehicleToSpawn;
         this.SpawnVehicleGameObject(vehicleToSpawn.vehicleSpecs, vehicleToSpawn.position, vehicleToSpawn.rotation, this.vehicleSpawnCounter);
         ++this.vehicleSpawnCounter;
@@ -155,7 +155,7 @@ public class Vehicles : LevelStateListeningInitializationBehaviour
       this.spawnActions.RemoveAt(0);
     }
     // A drive attempt is tracked once, on the step that spawns the last queued vehicle.
-    if (!flag || this.spawnActions.Count != 0)
+    if (!spawnedVehicle || this.spawnActions.Count != 0)
       return;
     this.gameTracker.TrackDriveAttempt(this.selectedLevelBinding.Data);
   }
@@ -175,10 +175,10 @@ public class Vehicles : LevelStateListeningInitializationBehaviour
     Vector3 spawnRight;
     this.vehicleStartPosition.GetSpawn(out spawnForward, out spawnRight);
     Vector3 spawnOffset = Vector3.zero;
-    Vector3 vector3 = BridgeController.PlaneToWorldCoord(Vector2.zero);
-    Vector3 offset = BridgeController.PlaneToWorldCoord(this.baseSpawnOffset) - vector3;
-    Vector3 offsetBetween = BridgeController.PlaneToWorldCoord(new Vector2(this.vehicleSpecs.offsetBetweenVehicles, 0.0f)) - vector3;
-    float num1 = offsetBetween.x;
+    Vector3 planeOrigin = BridgeController.PlaneToWorldCoord(Vector2.zero);
+    Vector3 offset = BridgeController.PlaneToWorldCoord(this.baseSpawnOffset) - planeOrigin;
+    Vector3 offsetBetween = BridgeController.PlaneToWorldCoord(new Vector2(this.vehicleSpecs.offsetBetweenVehicles, 0.0f)) - planeOrigin;
+    float gapX = offsetBetween.x;
     spawnForward += offset;
     // Turns vehicles to face along the spawn direction; when spawnRight points toward negative x a
     // different rotation is used instead.
@@ -187,24 +187,24 @@ public class Vehicles : LevelStateListeningInitializationBehaviour
       rotation = Quaternion.FromToRotation(Vector3.right, -spawnRight);
     // A zero interval is replaced by one time unit between vehicles, and the animation speed falls
     // back to 1.
-    float f1 = this.vehicleSpecs.timeOffsetBetweenVehicles;
-    if ((double) f1 == 0.0)
-      f1 = 1f;
-    float num2 = 1f;
+    float interval = this.vehicleSpecs.timeOffsetBetweenVehicles;
+    if ((double) interval == 0.0)
+      interval = 1f;
+    float spawnRate = 1f;
     if ((double) this.vehicleSpecs.timeOffsetBetweenVehicles != 0.0)
-      num2 = 1f / this.vehicleSpecs.timeOffsetBetweenVehicles;
+      spawnRate = 1f / this.vehicleSpecs.timeOffsetBetweenVehicles;
     // The queue animation runs at least minSpawnAnimationSpeed; e.g. interval 0.5 gives speed
     // max(2, 4) = 4.
-    float num3 = Mathf.Max(num2, (float) this.minSpawnAnimationSpeed);
+    float animationSpeed = Mathf.Max(spawnRate, (float) this.minSpawnAnimationSpeed);
     for (int index = 0; index < this.vehicleSpecs.runCount; ++index)
     {
       // Each vehicle gets an animation trigger at index*interval and its spawn 1/speed later, when
       // the step finishes; e.g. index 2, interval 0.5, speed 4 gives 1.0 and 1.25.
-      float num4 = (float) index * f1;
-      float num5 = num4 + 1f / num3;
+      float triggerTime = (float) index * interval;
+      float spawnTime = triggerTime + 1f / animationSpeed;
       Vehicles.SpawnAction spawnAction1 = new Vehicles.SpawnAction()
       {
-        time = num4,
+        time = triggerTime,
         isAnimationTrigger = true,
         vehicleToSpawn = (Vehicles.VehicleToSpawn) null
       };
@@ -217,17 +217,17 @@ public class Vehicles : LevelStateListeningInitializationBehaviour
       };
       Vehicles.SpawnAction spawnAction2 = new Vehicles.SpawnAction()
       {
-        time = num5,
+        time = spawnTime,
         isAnimationTrigger = false,
         vehicleToSpawn = vehicleToSpawn
       };
       this.spawnActions.Add(spawnAction1);
       this.spawnActions.Add(spawnAction2);
       // Each next vehicle is placed further along spawnRight by the configured gap.
-      spawnOffset += num1 * spawnRight;
+      spawnOffset += gapX * spawnRight;
     }
     if (this.ResetSpawnAnimation != null)
-      this.ResetSpawnAnimation(num3);
+      this.ResetSpawnAnimation(animationSpeed);
     this.SetChanged();
   }
 
