@@ -182,26 +182,26 @@ public class IngameBendyEscapeAnimator : MonoBehaviour
 		}
 		case EscapeReason.VehicleDissolvedInGoo:
 		{
-			Vector3 zero = Vector3.zero;
+			Vector3 seatOffset = Vector3.zero;
 			switch (@integer)
 			{
 			case 1:
 				// Offsets spread the three seats from +2 to -2 on x around the hit point, one unit
 				// lower and pushed back 1 to 5 in z.
-				zero = new Vector3(2f, -1f, 1f);
+				seatOffset = new Vector3(2f, -1f, 1f);
 				break;
 			case 2:
-				zero = new Vector3(0f, -1f, 1f);
+				seatOffset = new Vector3(0f, -1f, 1f);
 				break;
 			case 3:
-				zero = new Vector3(-2f, -1f, 1f);
+				seatOffset = new Vector3(-2f, -1f, 1f);
 				break;
 			}
-			zero.x += Random.Range(-1f, 1f);
-			zero.z += Random.Range(0f, 4f);
+			seatOffset.x += Random.Range(-1f, 1f);
+			seatOffset.z += Random.Range(0f, 4f);
 			// Spawned at the hit point, not the seat, so the crew appear where the vehicle touched
 			// the goo.
-			GameObject obj = Object.Instantiate(drowningBendyPrefab, (Vector3)locationOfReason + zero, Quaternion.Euler(0f, 0f, Random.Range(-30f, 30f)));
+			GameObject obj = Object.Instantiate(drowningBendyPrefab, (Vector3)locationOfReason + seatOffset, Quaternion.Euler(0f, 0f, Random.Range(-30f, 30f)));
 			IngameBendyDrowningAnimator component = obj.GetComponent<IngameBendyDrowningAnimator>();
 			component.SetDrowning(locationOfReason);
 			// Random sign picks the spin direction; magnitude is 0 to 15 degrees per second.
