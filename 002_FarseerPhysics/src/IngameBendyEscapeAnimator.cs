@@ -100,8 +100,8 @@ public class IngameBendyEscapeAnimator : MonoBehaviour
 		// every other reason sinks in goo.
 		if (portal2DEntityDestruction.reason != Portal2DEntityDestructionMeta.DestructionReason.FinishReached)
 		{
-			bool flag = portal2DEntityDestruction.reason == Portal2DEntityDestructionMeta.DestructionReason.HitByPellet || portal2DEntityDestruction.reason == Portal2DEntityDestructionMeta.DestructionReason.KilledByTurret || portal2DEntityDestruction.reason == Portal2DEntityDestructionMeta.DestructionReason.LaserGrid;
-			if (flag)
+			bool explodes = portal2DEntityDestruction.reason == Portal2DEntityDestructionMeta.DestructionReason.HitByPellet || portal2DEntityDestruction.reason == Portal2DEntityDestructionMeta.DestructionReason.KilledByTurret || portal2DEntityDestruction.reason == Portal2DEntityDestructionMeta.DestructionReason.LaserGrid;
+			if (explodes)
 			{
 				Jump(EscapeReason.VehicleExploded, portal2DEntityDestruction.hitPoint);
 			}
@@ -155,23 +155,23 @@ public class IngameBendyEscapeAnimator : MonoBehaviour
 		{
 		case EscapeReason.Normal:
 		{
-			float num6 = Random.Range(-45f, 45f);
-			GameObject obj = Object.Instantiate(fallingBendyPrefab, pos + zOffset, Quaternion.Euler(0f, 0f, num6));
+			float tiltAngle = Random.Range(-45f, 45f);
+			GameObject obj = Object.Instantiate(fallingBendyPrefab, pos + zOffset, Quaternion.Euler(0f, 0f, tiltAngle));
 			IngameBendyFallingAnimator component = obj.GetComponent<IngameBendyFallingAnimator>();
 			component.SetSafeExit();
 			// Sideways push opposes the tilt: at +45 degrees, -sin(45)*10 gives about -7.07.
-			float num7 = (0f - Mathf.Sin(num6 * ((float)System.Math.PI / 180f))) * 10f;
+			float sidewaysSpeed = (0f - Mathf.Sin(tiltAngle * ((float)System.Math.PI / 180f))) * 10f;
 			// Inherits half the vehicle's x speed and a fifth of its y speed, plus a fixed upward
 			// 20 and -10 toward the camera in z.
-			Vector3 velocity = new Vector3(entityParent.masterLinearVelocity.x * 0.5f + num7, entityParent.masterLinearVelocity.y * 0.2f + 20f, -10f);
+			Vector3 velocity = new Vector3(entityParent.masterLinearVelocity.x * 0.5f + sidewaysSpeed, entityParent.masterLinearVelocity.y * 0.2f + 20f, -10f);
 			float angularVelocity = Random.Range(-45f, 45f);
 			component.SetVelocity(velocity, angularVelocity);
 			break;
 		}
 		case EscapeReason.VehicleExploded:
 		{
-			float num = Random.Range(-45f, 45f);
-			GameObject obj = Object.Instantiate(fallingBendyPrefab, pos + zOffset, Quaternion.Euler(0f, 0f, num));
+			float tiltAngle = Random.Range(-45f, 45f);
+			GameObject obj = Object.Instantiate(fallingBendyPrefab, pos + zOffset, Quaternion.Euler(0f, 0f, tiltAngle));
 			IngameBendyFallingAnimator component = obj.GetComponent<IngameBendyFallingAnimator>();
 			Vector3 velocity = new Vector3(entityParent.masterLinearVelocity.x * 0.5f, entityParent.masterLinearVelocity.y * 0.2f, -10f);
 			// Adds a random direction of length 20 to 40, so exploded crew scatter any way
@@ -205,9 +205,9 @@ public class IngameBendyEscapeAnimator : MonoBehaviour
 			IngameBendyDrowningAnimator component = obj.GetComponent<IngameBendyDrowningAnimator>();
 			component.SetDrowning(locationOfReason);
 			// Random sign picks the spin direction; magnitude is 0 to 15 degrees per second.
-			float num3 = ((Random.value > 0.5f) ? 1 : (-1));
-			float num4 = num3 * Random.Range(0f, 15f);
-			component.SetAngularVelocity(num4);
+			float spinSign = ((Random.value > 0.5f) ? 1 : (-1));
+			float spinSpeed = spinSign * Random.Range(0f, 15f);
+			component.SetAngularVelocity(spinSpeed);
 			break;
 		}
 		}
@@ -238,11 +238,11 @@ public class IngameBendyEscapeAnimator : MonoBehaviour
 		}
 		// Cos(110 degrees) is about -0.342, so the check passes once the vehicle's up points more
 		// than 110 degrees from world up.
-		float num = 110f;
+		float flipAngle = 110f;
 		Transform transform = entityParent.farseerRigidbody.transform;
 		Vector3 up = transform.up;
-		float num2 = Vector2.Dot(up, Vector2.up);
-		float num3 = Mathf.Cos(num * ((float)System.Math.PI / 180f));
+		float upDot = Vector2.Dot(up, Vector2.up);
+		float flipCos = Mathf.Cos(flipAngle * ((float)System.Math.PI / 180f));
 		if (vehicle.hasGroundContact)
 		{
 			airTimeAccumulator = 0f;
@@ -253,7 +253,7 @@ public class IngameBendyEscapeAnimator : MonoBehaviour
 		}
 		// Needs both being upside down and over half a second airborne; any ground contact resets
 		// the timer.
-		if (num2 < num3 && airTimeAccumulator > 0.5f && !onlyJumpOnDestruction)
+		if (upDot < flipCos && airTimeAccumulator > 0.5f && !onlyJumpOnDestruction)
 		{
 			Jump(EscapeReason.Normal, Vector2.zero);
 		}
