@@ -160,7 +160,7 @@ public class IngameBendyEscapeAnimator : MonoBehaviour
 			IngameBendyFallingAnimator component = obj.GetComponent<IngameBendyFallingAnimator>();
 			component.SetSafeExit();
 			// Sideways push opposes the tilt: at +45 degrees, -sin(45)*10 gives about -7.07.
-			float sidewaysSpeed = (0f - Mathf.Sin(tiltAngle * Mathf.Deg2Rad)) * 10f;
+			float sidewaysSpeed = -Mathf.Sin(tiltAngle * Mathf.Deg2Rad) * 10f;
 			// Inherits half the vehicle's x speed and a fifth of its y speed, plus a fixed upward
 			// 20 and -10 toward the camera in z.
 			Vector3 velocity = new Vector3(entityParent.masterLinearVelocity.x * 0.5f + sidewaysSpeed, entityParent.masterLinearVelocity.y * 0.2f + 20f, -10f);
