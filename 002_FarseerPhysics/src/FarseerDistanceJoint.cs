@@ -45,8 +45,8 @@ public class FarseerDistanceJoint : FarseerJoint
 
 	public override FarseerPhysics.Dynamics.Joints.Joint Create(FarseerPhysics.Dynamics.World world)
 	{
-		float num = this.transform.ZFlipValue();
-		float num2 = this.farseerRigidbodyB.transform.ZFlipValue();
+		float farseerRigidbodyAFlip = this.transform.ZFlipValue();
+		float farseerRigidbodyBFlip = this.farseerRigidbodyB.transform.ZFlipValue();
 		// Identical anchors give a zero-length axis; a small offset prevents that.
 		if (this.anchor == this.connectedAnchor)
 		{
@@ -64,14 +64,14 @@ public class FarseerDistanceJoint : FarseerJoint
 			this.anchorAUnflipped = tranformationMatrix.inverse.MultiplyPoint(worldAnchor).XY();
 			// Dividing by the flip value stores the anchor without the mirror, and multiplying it
 			// back below applies the current flip.
-			this.anchorAUnflipped.x /= num;
+			this.anchorAUnflipped.x /= farseerRigidbodyAFlip;
 			this.anchorBUnflipped = tranformationMatrix2.inverse.MultiplyPoint(worldAnchor2).XY();
-			this.anchorBUnflipped.x /= num2;
+			this.anchorBUnflipped.x /= farseerRigidbodyBFlip;
 		}
 		Vector2 unityAnchorA = this.anchorAUnflipped;
-		unityAnchorA.x *= num;
+		unityAnchorA.x *= farseerRigidbodyAFlip;
 		Vector2 unityAnchorB = this.anchorBUnflipped;
-		unityAnchorB.x *= num2;
+		unityAnchorB.x *= farseerRigidbodyBFlip;
 		
 		this.distanceJoint = new DistanceJoint(this.farseerRigidbodyA.body, this.farseerRigidbodyB.body, unityAnchorA.ToXnaVector(), unityAnchorB.ToXnaVector(), false);
 		// The length is kept positive, so a length of 0 becomes 0.0001.

@@ -59,7 +59,7 @@ public class FarseerPrismaticJoint : FarseerJoint
 
 	public override FarseerPhysics.Dynamics.Joints.Joint Create(FarseerPhysics.Dynamics.World world)
 	{
-		float num = this.transform.ZFlipValue();
+		float farseerRigidbodyAFlip = this.transform.ZFlipValue();
 		if (!this.anchorsInitialized)
 		{
 			Vector3 worldAnchor = base.transform.TransformPoint(this.anchor);
@@ -67,7 +67,7 @@ public class FarseerPrismaticJoint : FarseerJoint
 			Matrix4x4 tranformationMatrix = this.farseerRigidbodyA.GetTranformationMatrix();
 			Matrix4x4 tranformationMatrix2 = this.farseerRigidbodyB.GetTranformationMatrix();
 			this.anchorAUnflipped = tranformationMatrix.inverse.MultiplyPoint(worldAnchor).XY();
-			this.anchorAUnflipped.x /= num;
+			this.anchorAUnflipped.x /= farseerRigidbodyAFlip;
 			// Both anchors come from the same world point, so the slide starts with the bodies
 			// aligned.
 			this.anchorBUnflipped = tranformationMatrix2.inverse.MultiplyPoint(worldAnchor).XY();
@@ -75,9 +75,9 @@ public class FarseerPrismaticJoint : FarseerJoint
 		}
 		// The axis is mirrored on a copy, so the stored field keeps its original direction.
 		Vector2 unityAxis = this.axis;
-		unityAxis.x *= num;
+		unityAxis.x *= farseerRigidbodyAFlip;
 		Vector2 unityAnchorA = this.anchorAUnflipped;
-		unityAnchorA.x *= num;
+		unityAnchorA.x *= farseerRigidbodyAFlip;
 		Vector2 unityAnchorB = this.anchorBUnflipped;
 		unityAnchorB.x *= this.farseerRigidbodyB.transform.ZFlipValue();
 		this.prismaticJoint = new PrismaticJoint(this.farseerRigidbodyA.body, this.farseerRigidbodyB.body, unityAnchorA.ToXnaVector(), unityAnchorB.ToXnaVector(), unityAxis.ToXnaVector(), false);
@@ -93,11 +93,11 @@ public class FarseerPrismaticJoint : FarseerJoint
 		if (!this.useSpecificReferenceAngle)
 		{
 			this.useSpecificReferenceAngle = true;
-			this.specificReferenceAngle = this.prismaticJoint.ReferenceAngle / num;
+			this.specificReferenceAngle = this.prismaticJoint.ReferenceAngle / farseerRigidbodyAFlip;
 		}
 		else
 		{
-			this.prismaticJoint.ReferenceAngle = this.specificReferenceAngle * num;
+			this.prismaticJoint.ReferenceAngle = this.specificReferenceAngle * farseerRigidbodyAFlip;
 		}
 		return this.prismaticJoint;
 	}

@@ -56,8 +56,8 @@ public class FarseerRevoluteJoint : FarseerJoint
 
 	public override FarseerPhysics.Dynamics.Joints.Joint Create(FarseerPhysics.Dynamics.World world)
 	{
-		float num = this.transform.ZFlipValue();
-		float num2 = this.farseerRigidbodyB.transform.ZFlipValue();
+		float farseerRigidbodyAFlip = this.transform.ZFlipValue();
+		float farseerRigidbodyBFlip = this.farseerRigidbodyB.transform.ZFlipValue();
 		Vector3 worldAnchor = base.transform.TransformPoint(this.anchor);
 		if (!this.anchorsInitialized)
 		{
@@ -65,45 +65,45 @@ public class FarseerRevoluteJoint : FarseerJoint
 			Matrix4x4 tranformationMatrix = this.farseerRigidbodyA.GetTranformationMatrix();
 			Matrix4x4 tranformationMatrix2 = this.farseerRigidbodyB.GetTranformationMatrix();
 			this.anchorAUnflipped = tranformationMatrix.inverse.MultiplyPoint(worldAnchor).XY();
-			this.anchorAUnflipped.x /= num;
+			this.anchorAUnflipped.x /= farseerRigidbodyAFlip;
 			this.anchorBUnflipped = tranformationMatrix2.inverse.MultiplyPoint(worldAnchor).XY();
-			this.anchorBUnflipped.x /= num2;
+			this.anchorBUnflipped.x /= farseerRigidbodyBFlip;
 		}
 		Vector2 unityAnchorA = this.anchorAUnflipped;
-		unityAnchorA.x *= num;
+		unityAnchorA.x *= farseerRigidbodyAFlip;
 		Vector2 unityAnchorB = this.anchorBUnflipped;
-		unityAnchorB.x *= num2;
+		unityAnchorB.x *= farseerRigidbodyBFlip;
 		this.revoluteJoint = new RevoluteJoint(this.farseerRigidbodyA.body, this.farseerRigidbodyB.body, unityAnchorA.ToXnaVector(), unityAnchorB.ToXnaVector(), false);
 		this.revoluteJoint.LimitEnabled = this.limitEnabled;
 		// Limits are entered in degrees; 0.017453292 converts to radians, so 90 becomes about
 		// 1.5708.
-		float num3 = this.lowerLimit * 0.017453292f;
-		float num4 = this.upperLimit * 0.017453292f;
-		if (num > 0f)
+		float lowerLimitRadians = this.lowerLimit * 0.017453292f;
+		float upperLimitRadians = this.upperLimit * 0.017453292f;
+		if (farseerRigidbodyAFlip > 0f)
 		{
-			this.revoluteJoint.SetLimits(num3, num4);
+			this.revoluteJoint.SetLimits(lowerLimitRadians, upperLimitRadians);
 		}
 		else
 		{
 			// Mirroring reverses the direction of rotation, so the limits are negated and swapped
 			// to keep lower ≤ upper; 10..45 becomes -45..-10.
-			this.revoluteJoint.SetLimits(-num4, -num3);
+			this.revoluteJoint.SetLimits(-upperLimitRadians, -lowerLimitRadians);
 		}
 		this.revoluteJoint.MotorEnabled = this.motorEnabled;
 		this.revoluteJoint.MaxMotorTorque = this.maxMotorTorque;
 		this.revoluteJoint.MotorImpulse = this.motorImpulse;
 		// The motor speed is in degrees per second and is converted to radians; the flip value
 		// reverses it for mirrored objects.
-		this.revoluteJoint.MotorSpeed = this.motorSpeed * 0.017453292f * num;
+		this.revoluteJoint.MotorSpeed = this.motorSpeed * 0.017453292f * farseerRigidbodyAFlip;
 		this.revoluteJoint.UserData = this;
 		if (!this.useSpecificReferenceAngle)
 		{
 			this.useSpecificReferenceAngle = true;
-			this.specificReferenceAngle = this.revoluteJoint.ReferenceAngle / num;
+			this.specificReferenceAngle = this.revoluteJoint.ReferenceAngle / farseerRigidbodyAFlip;
 		}
 		else
 		{
-			this.revoluteJoint.ReferenceAngle = this.specificReferenceAngle * num;
+			this.revoluteJoint.ReferenceAngle = this.specificReferenceAngle * farseerRigidbodyAFlip;
 		}
 		return this.revoluteJoint;
 	}
