@@ -75,10 +75,10 @@ public class FarseerRevoluteJoint : FarseerJoint
 		unityAnchorB.x *= farseerRigidbodyBFlip;
 		this.revoluteJoint = new RevoluteJoint(this.farseerRigidbodyA.body, this.farseerRigidbodyB.body, unityAnchorA.ToXnaVector(), unityAnchorB.ToXnaVector(), false);
 		this.revoluteJoint.LimitEnabled = this.limitEnabled;
-		// Limits are entered in degrees; 0.017453292 converts to radians, so 90 becomes about
+		// Limits are entered in degrees; Mathf.Deg2Rad converts to radians, so 90 becomes about
 		// 1.5708.
-		float lowerLimitRadians = this.lowerLimit * 0.017453292f;
-		float upperLimitRadians = this.upperLimit * 0.017453292f;
+		float lowerLimitRadians = this.lowerLimit * Mathf.Deg2Rad;
+		float upperLimitRadians = this.upperLimit * Mathf.Deg2Rad;
 		if (farseerRigidbodyAFlip > 0f)
 		{
 			this.revoluteJoint.SetLimits(lowerLimitRadians, upperLimitRadians);
@@ -94,7 +94,7 @@ public class FarseerRevoluteJoint : FarseerJoint
 		this.revoluteJoint.MotorImpulse = this.motorImpulse;
 		// The motor speed is in degrees per second and is converted to radians; the flip value
 		// reverses it for mirrored objects.
-		this.revoluteJoint.MotorSpeed = this.motorSpeed * 0.017453292f * farseerRigidbodyAFlip;
+		this.revoluteJoint.MotorSpeed = this.motorSpeed * Mathf.Deg2Rad * farseerRigidbodyAFlip;
 		this.revoluteJoint.UserData = this;
 		if (!this.useSpecificReferenceAngle)
 		{
