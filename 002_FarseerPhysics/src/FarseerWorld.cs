@@ -357,8 +357,7 @@ public class FarseerWorld : SingletonMonoBehaviour<FarseerWorld>
         List<Fixture> list;
 		// Pairs with no entry keep the decision they already have; an entry can only set enabled
 		// from the list.
-		bool flag = !this.ignoredCollisions.TryGetValue(fixtureA, out list);
-		if (flag)
+		if (!this.ignoredCollisions.TryGetValue(fixtureA, out list))
 		{
 			return;
 		}
