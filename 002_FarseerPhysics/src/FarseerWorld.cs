@@ -250,44 +250,44 @@ public class FarseerWorld : SingletonMonoBehaviour<FarseerWorld>
 	/// </summary>
 	public static void StableBubbleSort<T>(List<T> list, Func<T, T, int> comparer)
 	{
-		int num = list.Count;
+		int end = list.Count;
 		do
 		{
-			int num2 = 1;
-			for (int i = 0; i < num - 1; i++)
+			int lastSwap = 1;
+			for (int i = 0; i < end - 1; i++)
 			{
 				if (comparer(list[i], list[i + 1]) > 0)
 				{
 					T value = list[i + 1];
 					list[i + 1] = list[i];
 					list[i] = value;
-					num2 = i + 1;
+					lastSwap = i + 1;
 				}
 			}
-			num = num2;
+			end = lastSwap;
 		}
-		while (num > 1);
+		while (end > 1);
 	}
 
 	public static void StableBubbleSort<T>(T[] list, Func<T, T, int> comparer)
 	{
-		int num = list.Length;
+		int end = list.Length;
 		do
 		{
-			int num2 = 1;
-			for (int i = 0; i < num - 1; i++)
+			int lastSwap = 1;
+			for (int i = 0; i < end - 1; i++)
 			{
 				if (comparer(list[i], list[i + 1]) > 0)
 				{
 					T value = list[i + 1];
 					list[i + 1] = list[i];
 					list[i] = value;
-					num2 = i + 1;
+					lastSwap = i + 1;
 				}
 			}
-			num = num2;
+			end = lastSwap;
 		}
-		while (num > 1);
+		while (end > 1);
 	}
 
 	public bool Raycast(Vector2 source, Vector2 direction, out FarseerRaycastHit raycastHit, float maximumDistance, Category categoryMask, FarseerWorld.RaycastFilterPredicate predicate = null)
@@ -307,12 +307,12 @@ public class FarseerWorld : SingletonMonoBehaviour<FarseerWorld>
 
 	private float GetClosestHitWithMatchingCategories(Fixture fixture, Vector2 point, Vector2 normal, float fraction, FarseerWorld.RaycastFilterPredicate predicate = null)
 	{
-		bool flag = this.raycaster.categoryMask == Category.All || (fixture.CollisionCategories & this.raycaster.categoryMask) != Category.None;
-		if (flag && predicate != null)
+		bool accepted = this.raycaster.categoryMask == Category.All || (fixture.CollisionCategories & this.raycaster.categoryMask) != Category.None;
+		if (accepted && predicate != null)
 		{
-			flag = predicate(fixture, point, normal);
+			accepted = predicate(fixture, point, normal);
 		}
-		if (!flag)
+		if (!accepted)
 		{
 			// Returning -1 tells Farseer to skip this fixture and keep going; returning the
 			// fraction clips the ray there, so the last accepted hit is the closest one.
