@@ -237,9 +237,9 @@ public class FarseerWorld : SingletonMonoBehaviour<FarseerWorld>
 			GameObject gameObject = farseerRigidbody.gameObject;
 			// Z is kept from the scene, because the physics world is 2D.
 			gameObject.transform.position = new Vector3(body.Position.X, body.Position.Y, gameObject.transform.position.z);
-			// Rotation is in radians; 57.29578 converts it to degrees, and dividing by the flip
+			// Rotation is in radians; Mathf.Rad2Deg converts it to degrees, and dividing by the flip
 			// value reverses the sign for mirrored objects.
-			farseerRigidbody.eulerZ = body.Rotation / PortalExtensions.ZFlipValue(farseerRigidbody.transform) * 57.29578f;
+			farseerRigidbody.eulerZ = body.Rotation / PortalExtensions.ZFlipValue(farseerRigidbody.transform) * Mathf.Rad2Deg;
 		}
 	}
 
