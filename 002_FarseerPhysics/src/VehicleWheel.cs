@@ -282,8 +282,8 @@ public class VehicleWheel : MonoBehaviour
         if (frictionCoeff == 0)
             return Vector2.zero;
 
-        // Despite the name this is coefficient times mass per wheel, used as the friction size.
-        float accelerationToHaveFriction = frictionCoeff * GetVehicleMassPerWheel();
+        // This is coefficient times mass per wheel, used as the friction size.
+        float frictionForce = frictionCoeff * GetVehicleMassPerWheel();
 
         float accelerationForOneStep = frictionCoeff;
         float speedChangeForOneStep = SingletonInitializationBehaviour<PhysicsSynchronizer>.instance.deltaTime * accelerationForOneStep;
@@ -307,9 +307,9 @@ public class VehicleWheel : MonoBehaviour
         // the wheel rather than reversing it; speed 0.1 with a step change of 0.5 gives 20
         // percent.
         if (speedChangeForOneStep > -velocityInFriction)
-            accelerationToHaveFriction *= -velocityInFriction / speedChangeForOneStep;
+            frictionForce *= -velocityInFriction / speedChangeForOneStep;
 
-        return frictionSign * accelerationToHaveFriction;
+        return frictionSign * frictionForce;
     }
 
     public float GetBridgeTrackPenetrationForce(float distance)
