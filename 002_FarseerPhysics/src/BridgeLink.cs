@@ -937,11 +937,9 @@ public class BridgeLink : BridgeConstructionElement {
     }
 
     private int _GetJointIndex(BridgeJoint joint) {
-        // Casting to Object makes this plain reference equality and skips any overloaded equality
-        // operator.
-        if( (Object) joint == (Object) this._joints[0] ) {
+        if( joint == this._joints[0] ) {
             return 0;
-        } else if( (Object) joint == (Object) this._joints[1] ) {
+        } else if( joint == this._joints[1] ) {
             return 1;
         }
         return -1;
