@@ -10,7 +10,7 @@ namespace TordeRel.Math
 
             // Calculate main hash
             for (int i = 0; i < data.Length; i++)
-                hash = (data[i] ^ hash) * unchecked ((int)16777619);
+                hash = (data[i] ^ hash) * 16777619;
 
             // Scramble
             hash += hash << 13;
