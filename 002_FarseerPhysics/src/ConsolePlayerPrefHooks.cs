@@ -275,7 +275,7 @@ public class ConsolePlayerPrefHooks:MonoBehaviour
                 return false;
             }
 
-            value = (string)ConsolePlayerPrefsProfile.instance.GetString(key);
+            value = ConsolePlayerPrefsProfile.instance.GetString(key);
             return true;
         }
 
