@@ -198,7 +198,7 @@ public class Portal2D : LevelStateListeningInitializationBehaviour
                 {
                     if ((int)portals[j].id == i + 1)
                     {
-                        if ((UnityEngine.Object)partner1 == (UnityEngine.Object)null)
+                        if (partner1 == null)
                         {
                             partner1 = portals[j];
                         }
@@ -209,7 +209,7 @@ public class Portal2D : LevelStateListeningInitializationBehaviour
                         }
                     }
                 }
-                if ((UnityEngine.Object)partner1 == (UnityEngine.Object)null || (UnityEngine.Object)partner2 == (UnityEngine.Object)null)
+                if (partner1 == null || partner2 == null)
                     continue;
                 else
                 {
