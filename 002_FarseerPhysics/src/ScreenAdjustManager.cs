@@ -69,7 +69,7 @@ public class ScreenAdjustManager : InitializationBehaviour, IControllerInputHand
 		screenheigthInUnits = System.Math.Abs( AdjustCam.ViewportToWorldPoint( new Vector3( 0,1, AdjustCam.nearClipPlane ) ).y) + System.Math.Abs( AdjustCam.ViewportToWorldPoint( new Vector3( 0, 0, AdjustCam.nearClipPlane ) ).y );
 		// Without SetViewPort, editing starts from the full screen and the quad keeps its scene
 		// size.
-		if ( (Object)SetViewPort.Instance != null ) {
+		if ( SetViewPort.Instance != null ) {
 			r = SetViewPort.Instance.reloadViewportFromPlayerPrefs();
 			setQuadPositionAndScale();
 		}else{
