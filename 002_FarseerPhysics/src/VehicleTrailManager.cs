@@ -21,10 +21,10 @@ public class VehicleTrailManager : InitializationBehaviour
       if (trail.destroy)
       {
         trail.destroyTime -= Time.deltaTime;
-        if ((double) trail.destroyTime < 0.0)
+        if (trail.destroyTime < 0.0)
         {
-          UnityEngine.Object.Destroy((UnityEngine.Object) trail.trail);
-          UnityEngine.Object.Destroy((UnityEngine.Object) trail.instanceMaterial);
+          UnityEngine.Object.Destroy(trail.trail);
+          UnityEngine.Object.Destroy(trail.instanceMaterial);
           this.trails.RemoveAt(index);
           // Stepping back after RemoveAt keeps the loop from skipping the entry that shifted into
           // this slot.
@@ -68,7 +68,7 @@ public class VehicleTrailManager : InitializationBehaviour
   {
     for (int index = 0; index < this.trails.Count; ++index)
     {
-      if ((UnityEngine.Object) this.trails[index].anchor == (UnityEngine.Object) anchor)
+      if (this.trails[index].anchor == anchor)
         return true;
     }
     return false;
@@ -81,7 +81,7 @@ public class VehicleTrailManager : InitializationBehaviour
     for (int index = 0; index < this.trails.Count; ++index)
     {
       TrailAnchor trail = this.trails[index];
-      if ((UnityEngine.Object) trail.anchor == (UnityEngine.Object) vehicleTrailAnchor)
+      if (trail.anchor == vehicleTrailAnchor)
         trail.rend.material = material;
     }
   }
@@ -91,14 +91,14 @@ public class VehicleTrailManager : InitializationBehaviour
     for (int index = 0; index < this.trails.Count; ++index)
     {
       TrailAnchor trail = this.trails[index];
-      if ((UnityEngine.Object) trail.anchor == (UnityEngine.Object) vehicleTrailAnchor)
+      if (trail.anchor == vehicleTrailAnchor)
       {
         // Nulling the anchor stops LateUpdate from following it and makes later lookups for this
         // anchor miss.
-        trail.anchor = (VehicleTrailAnchor) null;
+        trail.anchor = null;
         trail.destroy = true;
         trail.destroyTime = destroyTrailTime;
-        if ((UnityEngine.Object) trail.trail != (UnityEngine.Object) null)
+        if (trail.trail != null)
         {
           // The material is copied so this fading trail gets its own instance, destroyed with it
           // in LateUpdate; the clip matrix is copied across explicitly.
@@ -132,7 +132,7 @@ public class VehicleTrailManager : InitializationBehaviour
     {
       get
       {
-        if ((UnityEngine.Object) this._rend == (UnityEngine.Object) null)
+        if (this._rend == null)
           this._rend = this.trail.GetComponent<TrailRenderer>();
         return this._rend;
       }
