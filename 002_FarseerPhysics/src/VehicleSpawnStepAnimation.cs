@@ -32,7 +32,7 @@ public class VehicleSpawnStepAnimation : InitializationBehaviour
     this.splinePositioner.mode = SplinePositioner.Mode.Distance;
     // Hidden until OnReset knows whether the level has enough cars to use this slot.
     this.GetComponent<MeshRenderer>().enabled = false;
-    yield return (object) WaitAll(base.AwakeEx(), this.GetService<Vehicles>(ref this.vehicles), this.GetService<IBinding<LevelTargetInfo>>(ref this.selectedLevelBinding));
+    yield return WaitAll(base.AwakeEx(), this.GetService<Vehicles>(ref this.vehicles), this.GetService<IBinding<LevelTargetInfo>>(ref this.selectedLevelBinding));
     this.currentPosition = this.position;
     this.vehicles.ResetSpawnAnimation += new Action<float>(this.OnReset);
     this.vehicles.StepSpawnAnimation += new Action(this.OnStepSpawnAnimation);
@@ -41,15 +41,15 @@ public class VehicleSpawnStepAnimation : InitializationBehaviour
   private void SetStartSpline()
   {
     GameObject gameObject = GameObject.FindGameObjectWithTag("StartSpline");
-    if ((UnityEngine.Object) gameObject != (UnityEngine.Object) null)
+    if (gameObject != null)
       this.splinePositioner.computer = gameObject.GetComponent<SplineComputer>();
     else
-      Debug.LogError((object) "StartSpline not found");
+      Debug.LogError("StartSpline not found");
   }
 
   protected override void OnDestroyEx()
   {
-    if ((UnityEngine.Object) this.vehicles != (UnityEngine.Object) null)
+    if (this.vehicles != null)
     {
       this.vehicles.ResetSpawnAnimation -= new Action<float>(this.OnReset);
       this.vehicles.StepSpawnAnimation -= new Action(this.OnStepSpawnAnimation);
@@ -60,19 +60,19 @@ public class VehicleSpawnStepAnimation : InitializationBehaviour
   protected override void OnServiceChanged()
   {
     base.OnServiceChanged();
-    if (!this.HasChanged((IDependencyObject) this.selectedLevelBinding))
+    if (!this.HasChanged(this.selectedLevelBinding))
       return;
     this.carCount = this.selectedLevelBinding.Data.GetConfiguration(SerializedLevel.Mode.NORMAL).carCount;
   }
 
   private void OnReset(float speed)
   {
-    if ((UnityEngine.Object) this.splinePositioner.computer == (UnityEngine.Object) null)
+    if (this.splinePositioner.computer == null)
       this.SetStartSpline();
     if (this.stepAnimation != null)
     {
       this.stepAnimation.Abort();
-      this.stepAnimation = (FarseerCoroutine) null;
+      this.stepAnimation = null;
     }
     // When the level has fewer cars than this slot, the marker is parked hidden at the far end and
     // never steps.
@@ -130,12 +130,12 @@ public class VehicleSpawnStepAnimation : InitializationBehaviour
       aniTime += PhysicsSynchronizer.instance.deltaTime * speed;
       targetDistance = Mathf.Lerp(startDistance, endDistance, aniTime);
       this.splinePositioner.SetDistance(targetDistance, false);
-      yield return (object) null;
+      yield return null;
     }
     this.splinePositioner.SetDistance(endDistance, false);
     if (Mathf.Approximately(endDistance, 0.0f))
       this.GetComponent<MeshRenderer>().enabled = false;
     --this.currentPosition;
-    this.stepAnimation = (FarseerCoroutine) null;
+    this.stepAnimation = null;
   }
 }
