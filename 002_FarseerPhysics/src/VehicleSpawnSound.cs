@@ -15,7 +15,7 @@ public class VehicleSpawnSound : InitializationBehaviour
 
   protected override IEnumerable AwakeEx()
   {
-    yield return (object) WaitAll(base.AwakeEx(), this.GetService<Vehicles>(ref this.vehicles));
+    yield return WaitAll(base.AwakeEx(), this.GetService<Vehicles>(ref this.vehicles));
     // Subscribing only after the Vehicles service is resolved; OnDestroyEx checks for null in case
     // that never happened.
     this.vehicles.VehicleSpawned += new Action(this.OnVehicleSpawned);
@@ -23,7 +23,7 @@ public class VehicleSpawnSound : InitializationBehaviour
 
   protected override void OnDestroyEx()
   {
-    if ((UnityEngine.Object) this.vehicles != (UnityEngine.Object) null)
+    if (this.vehicles != null)
       this.vehicles.VehicleSpawned -= new Action(this.OnVehicleSpawned);
     base.OnDestroyEx();
   }
