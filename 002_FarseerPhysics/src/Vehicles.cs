@@ -92,14 +92,14 @@ public class Vehicles : LevelStateListeningInitializationBehaviour
 
   protected override IEnumerable AwakeEx()
   {
-    yield return (object) WaitAll(base.AwakeEx(), this.GetService<IBinding<LevelTargetInfo>>(ref this.selectedLevelBinding), this.GetService<GameTracker>(ref this.gameTracker), this.GetService<PhysicsSynchronizer>(ref this.physicsSynchronizer));
+    yield return WaitAll(base.AwakeEx(), this.GetService<IBinding<LevelTargetInfo>>(ref this.selectedLevelBinding), this.GetService<GameTracker>(ref this.gameTracker), this.GetService<PhysicsSynchronizer>(ref this.physicsSynchronizer));
     this.physicsSynchronizer.SpawnVehicles += new Action(this.OnVehicleSpawnStepped);
     SingletonMonoBehaviour<FarseerWorld>.Instance.OnSimulationEnd += new Action(this.RemoveVehicles);
   }
 
   protected override void OnDestroyEx()
   {
-    if ((UnityEngine.Object) this.physicsSynchronizer != (UnityEngine.Object) null)
+    if (this.physicsSynchronizer != null)
       this.physicsSynchronizer.SpawnVehicles -= new Action(this.OnVehicleSpawnStepped);
     if (SingletonMonoBehaviour<FarseerWorld>.DoesInstanceExist())
       SingletonMonoBehaviour<FarseerWorld>.Instance.OnSimulationEnd -= new Action(this.RemoveVehicles);
@@ -136,7 +136,7 @@ public class Vehicles : LevelStateListeningInitializationBehaviour
     {
       Vehicles.SpawnAction spawnAction = this.spawnActions[0];
       // Actions are ordered by time, so the first one not yet due ends this step's processing.
-      if ((double) spawnAction.time > (double) PhysicsSynchronizer.instance.simulatedTime)
+      if (spawnAction.time > (double) PhysicsSynchronizer.instance.simulatedTime)
         break;
       if (spawnAction.isAnimationTrigger)
       {
@@ -183,7 +183,7 @@ public class Vehicles : LevelStateListeningInitializationBehaviour
     // Turns vehicles to face along the spawn direction; when spawnRight points toward negative x a
     // different rotation is used instead.
     Quaternion rotation = Quaternion.Euler(0.0f, 180f, 0.0f) * Quaternion.Inverse(Quaternion.FromToRotation(Vector3.right, spawnRight));
-    if ((double) spawnRight.x < 0.0)
+    if (spawnRight.x < 0.0)
       rotation = Quaternion.FromToRotation(Vector3.right, -spawnRight);
     // A zero interval is replaced by one time unit between vehicles, and the animation speed falls
     // back to 1.
@@ -191,7 +191,7 @@ public class Vehicles : LevelStateListeningInitializationBehaviour
     if ((double) interval == 0.0)
       interval = 1f;
     float spawnRate = 1f;
-    if ((double) this.vehicleSpecs.timeOffsetBetweenVehicles != 0.0)
+    if (this.vehicleSpecs.timeOffsetBetweenVehicles != 0.0)
       spawnRate = 1f / this.vehicleSpecs.timeOffsetBetweenVehicles;
     // The queue animation runs at least minSpawnAnimationSpeed; e.g. interval 0.5 gives speed
     // max(2, 4) = 4.
@@ -200,13 +200,13 @@ public class Vehicles : LevelStateListeningInitializationBehaviour
     {
       // Each vehicle gets an animation trigger at index*interval and its spawn 1/speed later, when
       // the step finishes; e.g. index 2, interval 0.5, speed 4 gives 1.0 and 1.25.
-      float triggerTime = (float) index * interval;
+      float triggerTime = index * interval;
       float spawnTime = triggerTime + 1f / animationSpeed;
       Vehicles.SpawnAction spawnAction1 = new Vehicles.SpawnAction()
       {
         time = triggerTime,
         isAnimationTrigger = true,
-        vehicleToSpawn = (Vehicles.VehicleToSpawn) null
+        vehicleToSpawn = null
       };
       Vehicles.VehicleToSpawn vehicleToSpawn = new Vehicles.VehicleToSpawn()
       {
