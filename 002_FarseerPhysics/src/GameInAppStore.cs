@@ -61,8 +61,7 @@ public class GameInAppStore : InAppStore
 		}
 		else
 		{
-			float realtimeSinceStartup = Time.realtimeSinceStartup;
-			float num = Mathf.Abs(realtimeSinceStartup - realTimeSinceStartupWhenTabbedOut);
+			float num = Mathf.Abs(Time.realtimeSinceStartup - realTimeSinceStartupWhenTabbedOut);
 			if (num > 180f)
 			{
 				Debug.Log("Tabbed back in after " + num + " seconds. Updating product infos.");
