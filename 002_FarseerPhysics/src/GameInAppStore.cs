@@ -61,10 +61,10 @@ public class GameInAppStore : InAppStore
 		}
 		else
 		{
-			float num = Mathf.Abs(Time.realtimeSinceStartup - realTimeSinceStartupWhenTabbedOut);
-			if (num > 180f)
+			float pausedSeconds = Mathf.Abs(Time.realtimeSinceStartup - realTimeSinceStartupWhenTabbedOut);
+			if (pausedSeconds > 180f)
 			{
-				Debug.Log("Tabbed back in after " + num + " seconds. Updating product infos.");
+				Debug.Log("Tabbed back in after " + pausedSeconds + " seconds. Updating product infos.");
 				UpdateProductInfos();
 			}
 		}
