@@ -62,7 +62,7 @@ public class GameInAppStore : InAppStore
 		else
 		{
 			float pausedSeconds = Mathf.Abs(Time.realtimeSinceStartup - realTimeSinceStartupWhenTabbedOut);
-			if (pausedSeconds > 180f)
+			if (pausedSeconds > minimalPauseTimeToTriggerItemInfoUpdate)
 			{
 				Debug.Log("Tabbed back in after " + pausedSeconds + " seconds. Updating product infos.");
 				UpdateProductInfos();
