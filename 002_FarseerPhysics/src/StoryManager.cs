@@ -114,7 +114,7 @@ public class StoryManager : SingletonInitializationBehaviour<StoryManager>
 	}
 
 	/// <summary>
-	/// Polls every frame until the LoadingScreen layer is set, then opens the story layer.
+	/// Polls every frame until the LoadingScreen layer is cleared, then opens the story layer.
 	/// </summary>
 	private IEnumerable WaitForMainMenuAndStartStory()
 	{
