@@ -136,7 +136,7 @@ public class Vehicles : LevelStateListeningInitializationBehaviour
     {
       Vehicles.SpawnAction spawnAction = this.spawnActions[0];
       // Actions are ordered by time, so the first one not yet due ends this step's processing.
-      if (spawnAction.time > (double) PhysicsSynchronizer.instance.simulatedTime)
+      if (spawnAction.time > PhysicsSynchronizer.instance.simulatedTime)
         break;
       if (spawnAction.isAnimationTrigger)
       {
@@ -188,7 +188,7 @@ public class Vehicles : LevelStateListeningInitializationBehaviour
     // A zero interval is replaced by one time unit between vehicles, and the animation speed falls
     // back to 1.
     float interval = this.vehicleSpecs.timeOffsetBetweenVehicles;
-    if ((double) interval == 0.0)
+    if (interval == 0.0)
       interval = 1f;
     float spawnRate = 1f;
     if (this.vehicleSpecs.timeOffsetBetweenVehicles != 0.0)
