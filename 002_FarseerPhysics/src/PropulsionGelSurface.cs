@@ -31,14 +31,7 @@ public class PropulsionGelSurface : LevelStateListeningInitializationBehaviour
         base.OnLevelStateReset(lastState, state);
         foreach (KeyValuePair<int, Vehicle> pair in collisionVehicles)
         {
-            pair.Value.currentMaxSpeed /= maxSpeedMultiplier;
-            pair.Value.currentAcceleration /= accelerationMultiplier;
-            pair.Value.currentMaxHorizontalAcceleration /= horizontalAccelerationMultiplier;
-            AudioObject resetSoundObject = collisionSounds[pair.Key].Get();
-            if (resetSoundObject != null)
-            {
-                resetSoundObject.Stop();
-            }
+            EndBoost(pair.Value, pair.Key);
         }
         collisionVehicles.Clear();
         collisions.Clear();
@@ -119,16 +112,22 @@ public class PropulsionGelSurface : LevelStateListeningInitializationBehaviour
             // The last wheel leaving undoes the speed boost and stops the surface sound.
             collisions.Remove(colliderID);
             collisionVehicles.Remove(colliderID);
-            veh.currentMaxSpeed /= maxSpeedMultiplier;
-            veh.currentAcceleration /= accelerationMultiplier;
-            veh.currentMaxHorizontalAcceleration /= horizontalAccelerationMultiplier;
-
-            AudioObject collisionSoundObject = collisionSounds[colliderID].Get();
-            if (collisionSoundObject != null) 
-            {
-                collisionSoundObject.Stop();
-            }
+            EndBoost(veh, colliderID);
             collisionSounds.Remove(colliderID);
+        }
+    }
+
+    // Undoes the speed boost of a vehicle on the gel and stops its surface sound.
+    void EndBoost(Vehicle veh, int colliderID)
+    {
+        veh.currentMaxSpeed /= maxSpeedMultiplier;
+        veh.currentAcceleration /= accelerationMultiplier;
+        veh.currentMaxHorizontalAcceleration /= horizontalAccelerationMultiplier;
+
+        AudioObject collisionSoundObject = collisionSounds[colliderID].Get();
+        if (collisionSoundObject != null) 
+        {
+            collisionSoundObject.Stop();
         }
     }
 }
