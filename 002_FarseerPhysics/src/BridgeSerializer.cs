@@ -49,7 +49,6 @@ public class BridgeSerializer
         catch (System.Exception ex)
         {
             Debug.LogError("Exception during SerializeBridge: " + ex);
-            bytes = null;
             return false;
         }
 
