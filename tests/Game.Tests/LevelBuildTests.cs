@@ -25,8 +25,9 @@ namespace Game.Tests
 			Assert.Equal(LS.Intro, LevelStateManager.instance.state);
 			Assert.Equal(4, BridgeController.instance._brLinks.Count);
 			// Level01 holds none of the objects its signs stand for, so the intro shows each sign dimmed.
-			Assert.Equal(3, Object.FindObjectsOfType<LevelSign>().Length);
-			Assert.All(Object.FindObjectsOfType<LevelSign>(), sign => Assert.Equal(new Color(200f / 255f, 206f / 255f, 207f / 255f, 80f / 255f), sign.GetComponent<Image>().color));
+			LevelSign[] signs = Object.FindObjectsOfType<LevelSign>();
+			Assert.Equal(3, signs.Length);
+			Assert.All(signs, sign => Assert.Equal(new Color(200f / 255f, 206f / 255f, 207f / 255f, 80f / 255f), sign.GetComponent<Image>().color));
 
 			Button build = Play.Button("BuildButton");
 			Assert.True(build.isActiveAndEnabled);
