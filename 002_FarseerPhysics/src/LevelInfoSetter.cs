@@ -23,8 +23,8 @@ public class LevelInfoSetter : UIText<IBinding<TargetInfo>>
     }
 
 	/// <summary>
-	/// ID and TARGETINFOANDTITLE read Data without a null check; only NAME tolerates an unbound
-	/// target.
+	/// ID, TARGETINFO and TARGETINFOANDTITLE read Data without a null check; only NAME tolerates
+	/// an unbound target.
 	/// </summary>
 	protected override string GetText(IBinding<TargetInfo> service)
 	{
@@ -37,7 +37,8 @@ public class LevelInfoSetter : UIText<IBinding<TargetInfo>>
 				// Pads the id to two digits, so id 7 with title "Start" shows "07 - Start" after
 				// localisation.
 				return service.Data.id.ToString("00") + " - " + localizer.Text(service.Data.title);
-			// TARGETINFO falls here and shows an empty string.
+		case TargetInfoToSet.TARGETINFO:
+				return service.Data.targetInfo;
 			default:
 			return string.Empty;
 		}
