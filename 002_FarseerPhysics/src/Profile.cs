@@ -69,8 +69,8 @@ public class Profile : SingletonInitializationBehaviour<Profile>
         {
             LoadOrCreateSerializedProfile();
 
-            // If the file exists but the read fails, ProfileStorage never calls back, so this loop
-            // never ends.
+            // A file that exists but can't be read is loaded as null, which Load replaces with a
+            // new profile, so this loop ends.
             while (serializedProfile == null)
             {
                 yield return null;

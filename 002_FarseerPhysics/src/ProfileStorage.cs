@@ -46,8 +46,8 @@ public class ProfileStorage : InitializationBehaviour
     }
 
     /// <summary>
-    /// readComplete runs only on success. On Error only an error is logged, so a caller waiting for
-    /// the bytes is never called back.
+    /// readComplete gets the bytes on success. On Error an error is logged and readComplete gets
+    /// null, so a caller waiting for the bytes is not left waiting.
     /// </summary>
     public static void Read(System.Action<byte[]> readComplete)
     {
@@ -69,7 +69,10 @@ public class ProfileStorage : InitializationBehaviour
             }
             
             UnityEngine.Debug.LogError("Reading Profile failed!");
-            
+            if (readComplete != null)
+            {
+                readComplete(null);
+            }
         });
     }
 

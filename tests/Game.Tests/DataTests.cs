@@ -192,7 +192,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ADamagedProfileFileIsReplacedByANewProfile()
+		public void ADamagedOrUnreadableProfileFileIsReplacedByANewProfile()
 		{
 			Directory.CreateDirectory(dataPath);
 			string file = System.IO.Path.Combine(dataPath, ProfileStorage.serializedProfileFilename);
@@ -201,6 +201,14 @@ namespace Game.Tests
 			Assert.False(profile.appRated);
 			SerializedProfile stored;
 			Assert.Equal(ProfileSerializer.DeSerializationStatus.Success, ProfileSerializer.Deserialize(File.ReadAllBytes(file), out stored));
+
+			// A file that another program holds open can't be read; the start goes on with a new profile.
+			EngineHost.Reset();
+			EngineHost.PersistentDataPath = dataPath;
+			using (new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+			{
+				Assert.NotNull(StartProfile().serializedProfile);
+			}
 		}
 
 		[Fact]
