@@ -59,15 +59,15 @@ public class StoryDialog : DependencyObject
 	}
 
 	/// <summary>
-	/// The callback runs before the dialog closes, so a handler may call Init again. The dialog is
-	/// closed afterwards anyway.
+	/// The dialog closes before the callback runs, so a handler may call Init again to open the
+	/// next dialog.
 	/// </summary>
 	public void Answer(int answer)
 	{
+		active = false;
 		if (onAnswered != null)
 		{
 			onAnswered(answer);
 		}
-		active = false;
 	}
 }
